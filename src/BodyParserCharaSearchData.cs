@@ -1,0 +1,25 @@
+public class BodyParserCharaSearchData : BaseBodyParser
+{
+  /// <summary>
+  /// Enum order must match s_KeyNameArr so a Key value indexes its name.
+  /// </summary>
+  public enum Key
+  {
+    cid,
+		pid,
+	}
+  private static readonly string[] s_KeyNameArr = new string[]
+  {
+		"cid",
+		"pid",
+	};
+	
+		public override void Replace(object data)
+		{
+		}
+		
+		public override void Override(object data)
+		{
+		  string[] keys = s_KeyNameArr;
+		}
+}

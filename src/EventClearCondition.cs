@@ -1,0 +1,12 @@
+using UnityEngine;
+using Utility;
+using Network;
+
+/// <summary>
+/// None at 0 means the event has no clear condition.
+/// </summary>
+public enum EventClearCondition
+{
+	None,
+	SRank,
+};

@@ -1,0 +1,63 @@
+using UnityEngine;
+
+/// <summary>
+/// UISpriteのUtility
+/// </summary>
+public static class SpriteUtil
+{
+    /// <summary>
+    /// Spriteに数値を表示する
+    /// </summary>
+    /// <param name="spr">Spriteの配列 ex) (ones, tens) or (ones, tens, hundreds)</param>
+    /// <param name="baseName">スプライトのbase名 ex) num_0</param>
+    /// <param name="num">表示する数値</param>
+    /// <param name="bZeroPadding">0埋めするか</param>
+    /// <param name="align">左詰めか右詰めか</param>
+    public static float SetSpriteNameFromNum(ref UISprite[] spr, string baseName, int num, bool bZeroPadding, Align align) {
+
+        float offsetPosX = 0.0f;
+
+        if(spr != null) {
+            // The digit count comes from the decimal string, so a negative number counts its minus
+            // sign as a digit.
+            int n = num.ToString().Length;
+
+            if(spr.Length > 1 && align == Align.Left) {
+                Vector3 N0PosX = spr[0].transform.localPosition;
+                Vector3 N1PosX = spr[1].transform.localPosition;
+                // Shift for left alignment: unused slots times the spacing between spr[0] and
+                // spr[1]. For example, 3 slots, 1 digit and spacing -20 give an offset of -40.
+                offsetPosX = (spr.Length - n) * (N1PosX.x - N0PosX.x);
+            }
+
+            for(int i = 0; i < spr.Length; i++) {
+
+                if(!bZeroPadding) {
+                    // Slots above the digit count are hidden but never shown again, so reusing the
+                    // array for a longer number leaves them hidden.
+                    if(n < i + 1) {
+                        spr[i].gameObject.SetActive(false);
+                    }
+                    Vector3 pos = spr[i].transform.localPosition;
+                    // Positions are shifted relative to where they are now, so calling again
+                    // accumulates the offset.
+                    spr[i].transform.localPosition = new Vector3(pos.x + offsetPosX, pos.y, pos.z);
+                }
+
+                int beforeSaku = (int)System.Math.Pow(10, i);
+                int saku = (int)System.Math.Pow(10, i + 1);
+
+                // Digit i is (num % 10^(i+1)) / 10^i; for 472 and i=1 this is 72/10 = 7.
+                spr[i].spriteName = baseName + ((num % saku) / beforeSaku).ToString();
+
+            }
+        }
+                
+        return offsetPosX;
+    }
+
+    public enum Align {
+        Left,
+        Right
+    }
+}
