@@ -1,6 +1,4 @@
 using UnityEngine;
-using Utility;
-using Network;
 using System.Security.Cryptography;
 
 /// <summary>

@@ -1,7 +1,4 @@
 using UnityEngine;
-using AI;
-using Util;
-using BattleParam;
 
 /// <summary>
 /// Members take implicit values from 0 in order, so inserting one shifts every later value.

@@ -1,4 +1,3 @@
-using BattleParam;
 
 /// <summary>
 ///
@@ -422,24 +421,3 @@ public enum AttackFlag
 	Max,			// 最大	最大値を取る際に利用するため、最後に配置しておいてください
 }
 
-// スキル使用攻撃範囲
-public enum AttackRangeLevel
-{
-	/// <summary>
-	/// Implicit values: Small 0, Middle 1, Big 2.
-	/// </summary>
-	Small,	// ちょい盾下（OLD）
-	Middle,	// 盾下まで
-	Big,	// たちよい度前まで
-}
-
-// スキル使用攻撃速度
-public enum AttackSpeedLevel
-{
-	/// <summary>
-	/// Implicit values: Slow 0, Normal 1, Fast 2.
-	/// </summary>
-	Slow,
-	Normal,
-	Fast,
-}

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Master;
-using M4u;
 
 /// <summary>
 /// The hundreds digit groups the bonuses: 1xx revive, 2xx death, 3xx status, 4xx party limits, 5xx

@@ -1038,7 +1038,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		_stateMachine.SetNextState( State.ReportWait );
 	}
 	
-	public void NextScene( bool isWin )
+	public void NextScene( bool isWin = false )
 	{
 		// Undoes pause or fast-forward so the next scene runs at normal speed.
 		Time.timeScale = 1;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using GreatBattle;
-using MemShuffle;
+using static MemShuffle;
 
 /// <summary>
 /// バトルに出るキャラクターのパラメーター 

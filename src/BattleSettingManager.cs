@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using MapConstants;
+using static MapConstants;
 
 /// <summary>
 /// バトル設定関連のマネージャー.

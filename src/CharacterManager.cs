@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using BattleUtil;
+using static BattleUtil;
 
 /// <summary>
 /// Character管理クラス
@@ -110,7 +110,7 @@ public class CharacterManager : SingletonMonoBehaviour<CharacterManager>
     //*************************************************************
 
     // キャラクタ追加
-    public void AddCharaBehavior(CharaBehavior chr, bool bActive)
+    public void AddCharaBehavior(CharaBehavior chr, bool bActive = false)
     {
         // 存在してなければ追加する
         if (!_charas.Contains(chr))
@@ -141,7 +141,7 @@ public class CharacterManager : SingletonMonoBehaviour<CharacterManager>
     }
 
     // キャラクタ取り除く
-    public void DeleteCharaBehavior(CharaBehavior chr, bool forceDelete)
+    public void DeleteCharaBehavior(CharaBehavior chr, bool forceDelete = false)
     {
         // 全て削除の場合
         if (forceDelete)

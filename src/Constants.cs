@@ -75,6 +75,9 @@ public class Constants
     public const float PlayerMoveSpeedAttacker = 1.8000001f;  // プレイヤー移動速度（攻撃⇒ザコ）
     public const float PlayerMoveSpeedRider = 2.0f;     // プレイヤー移動速度（騎兵⇒ザコ）
     public const float PlayerMoveSpeedShooter = 1.6f;   // プレイヤー移動速度（弓⇒ザコ）
+    public const float WalkSpeed = 1.0f;                // 歩き速度率（移動・モーション）
+    public const float StopSpeed = 1.0f;                // 停止中のモーション速度率
+    public const float ActWalkSpeedRate = 0.8f;         // 歩いている相手に詰める時の接近率
 
     public const int   SummonThiefEnemyId = 4;          // 盗賊のキャラID
     public const float WaveHeal = 0.2f;                 // 波の回復
@@ -223,6 +226,7 @@ public class Constants
     public const int BowDummyNum = 2;                       // 連射のダミー数
     public const float BowShotSpeed = 12.0f;                // 弓矢スピード
     public const float GunShotSpeed = 20.0f;                // 銃矢スピード
+    public const float BowAttackChainRange = StrongBowBulletRadius; // 強弓の連射判定で数える範囲
 
     public const float AttackerRiderDamageRate = 1.2f;      // 攻撃時の騎兵の攻撃倍率
     public const float ShooterRiderDamageRate = 1.5f;       // 射撃時の騎兵の攻撃倍率

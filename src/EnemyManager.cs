@@ -744,7 +744,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
             InterfaceManager.Instance.StartEnemyInfoCutIn(cb);
         }
 
-        cb.AppearEnemy( info );
+        cb.AppearEnemy( info, false );
         // In PvP the boss cut-in plays only in waves 1 and 2.
         if (!BattleSettingManager.Instance.PVP || GetCurrentWave() < 3)
         {
@@ -867,7 +867,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
                 // Bosses always use advent 1 unless they are set to 3. A negative wait becomes
                 // immediate (advent 2). Advent 2 with a nonzero wait falls back to 0. PvP
                 // overrides all of this: wave 3 is immediate and waves 1 and 2 are 1.
-                if ( enemy.boss_flag != BossFlag.Non && enemy.advent != 3 )
+                if ( enemy.boss_flag != BossFlag.None && enemy.advent != 3 )
 				{
 					enemy.advent = 1;
 				}
@@ -1090,17 +1090,17 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
                 ci.weapons = new CardInfo.WeaponData[3];
                 ci.weapons[0] = new CardInfo.WeaponData();
 
-                ci.skillid = new int[Constants.Hero.HAS_SKILL_MAX];
+                ci.skillid = new int[h.ability_id.Length];
 
-                ci.potentialLv = new int[Constants.Item.ITEM_LIMIT_BREAK_WEAPONS_MAX];
+                ci.potentialLv = new int[ci.weapons.Length];
 
-                for ( int j=0; j<Constants.Hero.HAS_SKILL_MAX; ++j )
+                for ( int j=0; j<h.ability_id.Length; ++j )
                 {
                     ci.skillid[j] = h.ability_id[j];
                 }
                 if ( _atks[i] > 0 )
                 {
-                    for ( int j=0; j<Constants.Item.ITEM_LIMIT_BREAK_WEAPONS_MAX; ++j )
+                    for ( int j=0; j<ci.weapons.Length; ++j )
                     {
                         ci.potentialLv[j] = 20;
                     }
@@ -1110,7 +1110,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
                 {
                     // The level is max level plus limit breaks times the per-break level bonus. HP
                     // and attack then add the per-level gains above max level.
-                    ci.lv = h.maxlv + h.limit_break * Constants.Hero.LIMIT_BREAK_ADD_MAX_LEVEL;
+                    ci.lv = h.maxlv + h.limit_break * heroCharaParameter.kLimitBreakBonusLV;
                 }
 
                 ci.HP  = h.maxhp + h.limit_break * h.limit_break_bonus_hp;

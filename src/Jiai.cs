@@ -1,6 +1,4 @@
 using UnityEngine;
-using Utility;
-using Network;
 
 //-------------------------------------------------------------
 // 次の絆クエスト情報

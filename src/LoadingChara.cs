@@ -1,5 +1,5 @@
 using UnityEngine;
-using Sound;
+using static Sound;
 
 /// <summary>
 /// A small runner that moves left across the loading screen. A tap makes it jump, and reaching a
@@ -83,7 +83,7 @@ public class LoadingChara : MonoBehaviour
                         myAnim.Play(animName);
 
                         // 喋りたいが、ちょっとつらい
-                        if (deltaTime > 0.4f && Sound.Voice.IsFinishLoadVoice((int)(Sound.Voice.eCueSheet.ShimatoraVoice)))
+                        if (deltaTime > 0.4f && Sound.Voice.IsFinishLoadVoice(100))
                         {
                             Sound.Voice.PlayVoice(SoundConstants.ShimatoraVoice.menu11);
                             isPlayVoice = true;
@@ -200,7 +200,7 @@ public class LoadingChara : MonoBehaviour
             light.color = Color.gray;
             light.intensity = 0.4f;
 
-            Sound.Voice.LoadVoice((int)(Sound.Voice.eCueSheet.ShimatoraVoice));
+            Sound.Voice.LoadVoice(100);
 
             deltaTime = 0;
             animName = "walk";

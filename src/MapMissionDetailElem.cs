@@ -392,7 +392,7 @@ public class MapMissionDetailElem : BaseObject
     // Only a finished mission, as set in Refresh, reacts to a click on the plate.
     if(_enableRewardGet == false) { return; }
 
-    Sound.SE.PlaySE(SEID.HANYOU_TOUCH_04);
+    Sound.SE.PlaySE(SoundConstants.kSEHanyouTouch04);
 
     if(_initdesc._onClickCallback != null) {
       if (_gaMissionInfo != null) {
@@ -422,7 +422,7 @@ public class MapMissionDetailElem : BaseObject
   // GOボタンの動作
   private void OnClickGO()
   {
-    Sound.SE.PlaySE(SEID.HANYOU_TOUCH_04);
+    Sound.SE.PlaySE(SoundConstants.kSEHanyouTouch04);
 
     if(_initdesc._onClickGO != null) {
       _initdesc._onClickGO(_gaMissionInfo.mission_id);

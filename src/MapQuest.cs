@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Sound;
 using Network;
 using SM;
 
@@ -144,18 +143,18 @@ public class RecommendWindow : BaseObject
 
     public void OnTapClose()
     {
-        Sound.SE.PlaySE(SEID.SE_HANYOU_TOUCH_04);
+        Sound.SE.PlaySE(SoundConstants.kSEHanyouTouch04);
         isDone = true;
 
     }
     public void OnTapPartyBtn()
     {
-        Sound.SE.PlaySE(SEID.SE_HANYOU_TOUCH_04);
+        Sound.SE.PlaySE(SoundConstants.kSEHanyouTouch04);
         _onClickParty = true;
     }
     public void OnTapGachaBtn()
     {
-        Sound.SE.PlaySE(SEID.SE_HANYOU_TOUCH_04);
+        Sound.SE.PlaySE(SoundConstants.kSEHanyouTouch04);
         _onClickLottery = true;
     }
 

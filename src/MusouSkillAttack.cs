@@ -76,15 +76,15 @@ internal class MusouSkillAttack : MusouSkillBase
 			if (item.IsTargetable())
 			{
 				int mask = Constants.AddAttackFlag(0, AttackFlag.Musou);
-				CharaBehavior.AttackOther(DamageType.Skill, item, num, 0f, 0, mask);
+				CharaBehavior.AttackOther(DamageType.Skill, item, num, 0f, 0, mask, 0);
 				SoundUtil.PlaySE("SE_BATTLE_ATTACK_01", item._transform.position, 1f, loop: false);
 				// Runs even without debuff data, with every value left at 0.
-				item._support.SetSupport(AttackDown, DefenseDown, SpeedDown, Time, null, -1, isMusou: true);
+				item._support.SetSupport(AttackDown, DefenseDown, SpeedDown, Time, null, -1, true);
 				// Only living human-type enemies without the chabudai guard are knocked back, and
 				// only when the state change yields an exBlowAway.
 				if (BlowAway && item.IsAlive() && JobTypeExt.IsHuman(item._param.jobType) && !Constants.GetGuardFlag(item.GetGuardFlag(), GuardFlag.GuardChabudai) && item.SetExBehaviorState(BehaviorState.exBlowAway) is exBlowAway exBlowAway)
 				{
-					exBlowAway.Initialize();
+					exBlowAway.Initialize(0f);
 					_blowAways.Add(exBlowAway);
 					item._motion.SetPauseUpdater(_pauseUpdater);
 				}

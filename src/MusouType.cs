@@ -1,8 +1,5 @@
 using UnityEngine;
-using Utility;
-using Effect;
 using System.Security.Cryptography;
-using Network;
 
 /// <summary>
 /// None at 0 means no type. The named types follow from 1 to 8.

@@ -226,7 +226,7 @@ public class RaidConfirmUnlock : BaseObject
     {
         if (_initdesc._yesClbk != null)
         {
-            Sound.SE.PlaySE(Sound.SEID.SE_HANYOU_TOUCH_04);
+            Sound.SE.PlaySE(SoundConstants.kSEHanyouTouch04);
             _initdesc._yesClbk(_curUseKeyTotal);
         }
     }
@@ -235,20 +235,20 @@ public class RaidConfirmUnlock : BaseObject
     {
         if (_initdesc._noClbk != null)
         {
-            Sound.SE.PlaySE(Sound.SEID.SE_CANCEL);
+            Sound.SE.PlaySE(SoundConstants.kSECancel);
             _initdesc._noClbk();
         }
     }
 
     private void OnClickIncrement()
     {
-        Sound.SE.PlaySE(Sound.SEID.SE_HANYOU_TOUCH_04);
+        Sound.SE.PlaySE(SoundConstants.kSEHanyouTouch04);
         ChangeUseKeyTotal(true);
     }
 
     private void OnClickDecrement()
     {
-        Sound.SE.PlaySE(Sound.SEID.SE_HANYOU_TOUCH_04);
+        Sound.SE.PlaySE(SoundConstants.kSEHanyouTouch04);
         ChangeUseKeyTotal(false);
     }
 

@@ -812,7 +812,7 @@ public class PanelBattleGUI : MonoBehaviour
 		
 		// The generic tip appears for a voluntary give-up or when a continue is still allowed;
 		// otherwise the tip depends on how the battle was lost.
-		if(SingletonMonoBehaviour<BattleManager>.Instance.CanContinue() == false && result != BattleManager.ResultType.GiveUp)
+		if(SingletonMonoBehaviour<BattleManager>.Instance.CanContinue() == false && result != BattleManager.ResultType.Battle)
 		{
 			title = (result == BattleManager.ResultType.LineOver) ? "tips_info_03" : "tips_info_04";
 		}

@@ -783,14 +783,14 @@ public class StatusGauge : BaseObject
             CharaStatus.StatusType statType = CharaStatus.StatusType.None;
                         
             //debuff
-            if (attackFlag.GetAttackFlag(AttackFlag.Poison))        statType = CharaStatus.StatusType.Poison;
-            if (attackFlag.GetAttackFlag(AttackFlag.Wound))         statType = CharaStatus.StatusType.Wound;
-            if (attackFlag.GetAttackFlag(AttackFlag.Crackup))       statType = CharaStatus.StatusType.Crackup;
-            if (attackFlag.GetAttackFlag(AttackFlag.Slow))          statType = CharaStatus.StatusType.Slow;
-            if (attackFlag.GetAttackFlag(AttackFlag.Blind))         statType = CharaStatus.StatusType.Blind;
-            if (attackFlag.GetAttackFlag(AttackFlag.Silent))        statType = CharaStatus.StatusType.Silent;
-            if (attackFlag.GetAttackFlag(AttackFlag.Stun))          statType = CharaStatus.StatusType.Stun;
-            if (attackFlag.GetAttackFlag(AttackFlag.DeathCount))    statType = CharaStatus.StatusType.DeathCount;
+            if (Constants.GetAttackFlag(attackFlag, AttackFlag.Poison))        statType = CharaStatus.StatusType.Poison;
+            if (Constants.GetAttackFlag(attackFlag, AttackFlag.Wound))         statType = CharaStatus.StatusType.Wound;
+            if (Constants.GetAttackFlag(attackFlag, AttackFlag.Crackup))       statType = CharaStatus.StatusType.Crackup;
+            if (Constants.GetAttackFlag(attackFlag, AttackFlag.Slow))          statType = CharaStatus.StatusType.Slow;
+            if (Constants.GetAttackFlag(attackFlag, AttackFlag.Blind))         statType = CharaStatus.StatusType.Blind;
+            if (Constants.GetAttackFlag(attackFlag, AttackFlag.Silent))        statType = CharaStatus.StatusType.Silent;
+            if (Constants.GetAttackFlag(attackFlag, AttackFlag.Stun))          statType = CharaStatus.StatusType.Stun;
+            if (Constants.GetAttackFlag(attackFlag, AttackFlag.DeathCount))    statType = CharaStatus.StatusType.DeathCount;
 
             spr.spriteName = CharaStatus.GetMessageSpriteName(statType);
         }

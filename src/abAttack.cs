@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Sound;
+using static Sound;
 
 public class abAttack : abBase
 {
@@ -632,7 +632,7 @@ public class abAttack : abBase
 				}
 				else
 				{
-					attackFlag = attackFlag.AddAttackFlag(AttackFlag.NoKnockback);
+					attackFlag = Constants.AddAttackFlag(attackFlag, AttackFlag.NoKnockback);
 				}
 				// With Param int 2 set, each hit goes to a random enemy in range instead of the
 				// preferred target.
@@ -739,7 +739,7 @@ public class abAttack : abBase
 			}
 			else
 			{
-				attackFlag = attackFlag.AddAttackFlag(AttackFlag.NoKnockback);
+				attackFlag = Constants.AddAttackFlag(attackFlag, AttackFlag.NoKnockback);
 			}
 			int attack = this.GetAttack(attackRate);
 			CharaBehavior attackTarget = this._chara.GetAttackTarget();
@@ -772,7 +772,7 @@ public class abAttack : abBase
 			int attack = this.GetAttack(0f);
 			float pushPower = this.GetPushPower();
 			int attackFlag = this.GetAttackFlag();
-			attackFlag = attackFlag.AddAttackFlag(AttackFlag.KnockbackFix);
+			attackFlag = Constants.AddAttackFlag(attackFlag, AttackFlag.KnockbackFix);
 			int attackDown = this.GetAttackDown();
 			List<CharaBehavior> charas = CharacterManager.Instance.GetCharas(this._chara._type.GetOpposition());
 			foreach (CharaBehavior charaBehavior in charas)
@@ -802,7 +802,7 @@ public class abAttack : abBase
 				int attackFlag = this.GetAttackFlag();
 				int attackDown = this.GetAttackDown();
 				this._chara.Attack(DamageType.Skill, attackTarget, attack, pushPower, attackDown, attackFlag, this.GetFixAttack());
-				if (attackTarget._param.jobType.IsHuman() && !attackTarget.GetGuardFlag().GetGuardFlag(GuardFlag.GuardChabudai) && attackTarget.IsAlive())
+				if (attackTarget._param.jobType.IsHuman() && !Constants.GetGuardFlag(attackTarget.GetGuardFlag(), GuardFlag.GuardChabudai) && attackTarget.IsAlive())
 				{
 					exBlowAway exBlowAway = attackTarget.SetExBehaviorState(BehaviorState.exBlowAway) as exBlowAway;
 					if (exBlowAway != null)
@@ -952,7 +952,7 @@ public class abAttack : abBase
 					}
 					else
 					{
-						param.attackflag = param.attackflag.AddAttackFlag(AttackFlag.NoKnockback);
+						param.attackflag = Constants.AddAttackFlag(param.attackflag, AttackFlag.NoKnockback);
 						param.pushPower = 0f;
 						param.attackDown = 0;
 					}
@@ -1010,10 +1010,10 @@ public class abAttack : abBase
 				float pushPower = this.GetPushPower();
 				int attackFlag = this.GetAttackFlag();
 				int attackDown = this.GetAttackDown();
-				attackFlag = attackFlag.AddAttackFlag(AttackFlag.IsBullet);
-				attackFlag = attackFlag.AddAttackFlag(AttackFlag.KnockbackFix);
-				attackFlag = attackFlag.AddAttackFlag(AttackFlag.RejectBreak);
-				attackFlag = attackFlag.AddAttackFlag(AttackFlag.Laser);
+				attackFlag = Constants.AddAttackFlag(attackFlag, AttackFlag.IsBullet);
+				attackFlag = Constants.AddAttackFlag(attackFlag, AttackFlag.KnockbackFix);
+				attackFlag = Constants.AddAttackFlag(attackFlag, AttackFlag.RejectBreak);
+				attackFlag = Constants.AddAttackFlag(attackFlag, AttackFlag.Laser);
 				List<BattleUtil.Pair<CharaBehavior, float>> list = new List<BattleUtil.Pair<CharaBehavior, float>>();
 				List<CharaBehavior> charas = CharacterManager.Instance.GetCharas(this._chara._type.GetOpposition());
 				foreach (CharaBehavior charaBehavior in charas)
@@ -1030,7 +1030,7 @@ public class abAttack : abBase
 				foreach (BattleUtil.Pair<CharaBehavior, float> pair in list)
 				{
 					this._chara.Attack(DamageType.Skill, pair.Chara, attack, pushPower, attackDown, attackFlag, this.GetFixAttack());
-					if (!attackFlag.GetAttackFlag(AttackFlag.GuardBreak) && pair.Chara._ability.HasAbility(AbilitySkillType.ShieldAction))
+					if (!Constants.GetAttackFlag(attackFlag, AttackFlag.GuardBreak) && pair.Chara._ability.HasAbility(AbilitySkillType.ShieldAction))
 					{
 						if (this._effect != null)
 						{
@@ -1079,7 +1079,7 @@ public class abAttack : abBase
 		{
 			Bullet.CreateParam param = this.CreateBulletParam(true);
 			param.type = Bullet.BulletType.Explosion;
-			param.attackflag = param.attackflag.AddAttackFlag(AttackFlag.KnockbackBullet);
+			param.attackflag = Constants.AddAttackFlag(param.attackflag, AttackFlag.KnockbackBullet);
 			if (param.weaponType.IsBow())
 			{
 				param.isGroundAttack = true;
@@ -1249,7 +1249,7 @@ public class abAttack : abBase
 			param.multiHitNum = -1;
 			param.multiHitRate = 1f;
 			param.radius = this.Param.GetFloat(2);
-			param.attackflag = param.attackflag.AddAttackFlag(AttackFlag.RejectBreak);
+			param.attackflag = Constants.AddAttackFlag(param.attackflag, AttackFlag.RejectBreak);
 			int attack = this.GetAttack(0f);
 			float pushPower = this.GetPushPower();
 			int attackFlag = this.GetAttackFlag();
@@ -1294,7 +1294,7 @@ public class abAttack : abBase
 				{
 					// Non-humans and cyclone guards only hop and show an invalid status instead of
 					// being lifted.
-					if (!charaBehavior._param.jobType.IsHuman() || charaBehavior.GetGuardFlag().GetGuardFlag(GuardFlag.GuardCyclone))
+					if (!charaBehavior._param.jobType.IsHuman() || Constants.GetGuardFlag(charaBehavior.GetGuardFlag(), GuardFlag.GuardCyclone))
 					{
 						charaBehavior._move.SetJump(0.5f, 0.3f);
 						charaBehavior._statusGauge.SetStatusText(CharaStatus.StatusType.Invalid, CharaStatus.StatusType.None);
@@ -1329,7 +1329,7 @@ public class abAttack : abBase
 				List<CharaBehavior> charas = CharacterManager.Instance.GetCharas(oposition);
 				foreach (CharaBehavior charaBehavior in charas)
 				{
-					if (charaBehavior.GetGuardFlag().GetGuardFlag(GuardFlag.GuardKnockOut))
+					if (Constants.GetGuardFlag(charaBehavior.GetGuardFlag(), GuardFlag.GuardKnockOut))
 					{
 						this._chara.AddAttackTarget(charaBehavior);
 					}
@@ -1344,7 +1344,7 @@ public class abAttack : abBase
 				int attackDown = this.GetAttackDown();
 				// The first hit carries no push or down; the knock-out state applies them later.
 				this._chara.Attack(DamageType.Skill, attackTarget, attack, 0f, 0, attackFlag, this.GetFixAttack());
-				if (attackTarget._param.jobType.IsHuman() && !attackTarget.GetGuardFlag().GetGuardFlag(GuardFlag.GuardKnockOut))
+				if (attackTarget._param.jobType.IsHuman() && !Constants.GetGuardFlag(attackTarget.GetGuardFlag(), GuardFlag.GuardKnockOut))
 				{
 					exKnockOut exKnockOut = attackTarget.SetExBehaviorState(BehaviorState.exKnockOut) as exKnockOut;
 					if (exKnockOut != null)

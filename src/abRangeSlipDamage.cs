@@ -1,4 +1,3 @@
-using counter;
 
 /// <summary>
 /// Every Param.GetFloat(2) seconds, drains each foe in range by a share of its max HP, never below

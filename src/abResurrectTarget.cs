@@ -1,4 +1,3 @@
-using counter;
 
 /// <summary>
 /// Revives one fixed ally by id, paying HP as a share of max HP, up to a set revive count.

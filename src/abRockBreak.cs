@@ -1,5 +1,5 @@
 using UnityEngine;
-using Sound;
+using static Sound;
 
 /// <summary>
 /// Breaks enemy rock bullets that come close while the ability's motion plays.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using counter;
 
 /// <summary>
 /// Throws a chain at a mid-range foe and, for human targets without rope guard, drags them to the

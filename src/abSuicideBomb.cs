@@ -1,5 +1,5 @@
 using UnityEngine;
-using Sound;
+using static Sound;
 
 /// <summary>
 /// Counts down, shows the blast range in the last second, then explodes and sets the owner's HP to

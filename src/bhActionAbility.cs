@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClassBS;
 
 public class bhActionAbility : bhBase {
     private AbilitySkillType _type;

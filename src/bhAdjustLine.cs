@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleUtil;
 
 /// <summary>
 /// Shooter state that walks along z only, keeping x, until an enemy comes into its firing lane.

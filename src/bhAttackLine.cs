@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleUtil;
 
 /// <summary>
 /// Standing shot attack for shooters. A set _exAttack handles every phase instead of this code.
@@ -116,8 +115,8 @@ public class bhAttackLine : bhBase {
         float attackCoolUp = _chara._support.GetSupportAttackSpeed();
         var attackUpAbility = _chara._ability.GetAbility( AbilitySkillType.NormalShotUp );
         if ( attackUpAbility != null ) {
-            attackUp *= attackUpAbility._param.GetFloat( AbilityParam.IndexType.Param2 );
-            attackCoolUp *= attackUpAbility._param.GetFloat( AbilityParam.IndexType.Param3 );
+            attackUp *= attackUpAbility._param.GetFloat( 1 );
+            attackCoolUp *= attackUpAbility._param.GetFloat( 2 );
         }
         // Both branches are the same at present; being a strong shooter only affects chaining and
         // bullets.
@@ -252,8 +251,8 @@ public class bhAttackLine : bhBase {
 		var atkUpAbility = _chara._ability.GetAbility( AbilitySkillType.NormalShotUp );
 		if ( atkUpAbility != null ) {
 			// Param1 is read both as a float multiplier on attack and as an int flat bonus.
-			atk1 = Mathf.FloorToInt( atk1 * atkUpAbility._param.GetFloat( AbilityParam.IndexType.Param1 ) );
-			fixAtk = atkUpAbility._param.GetInt( AbilityParam.IndexType.Param1 );
+			atk1 = Mathf.FloorToInt( atk1 * atkUpAbility._param.GetFloat( 0 ) );
+			fixAtk = atkUpAbility._param.GetInt( 0 );
 			attackflag |= atkUpAbility._param.attack_flag;
 			pow += atkUpAbility._param.push_power;
 			attackDown += atkUpAbility._param.attack_down;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClassBS;
 
 /// <summary>
 /// Auto-play step. Shooters move up or down the grid to a row they can fire from; other fighters
@@ -26,9 +25,9 @@ public class bhAutoPlay : bhMoveBase {
 			return false;
 		}
 
-		// A move request above Skill, or an enemy target already set, takes priority over
+		// A move request above Auto, or an enemy target already set, takes priority over
 		// auto-play, so any stored pick is dropped.
-		if ( _chara._moveReq > MoveReqType.Skill || _chara._enemyTarget != null ) {
+		if ( _chara._moveReq > MoveReqType.Auto || _chara._enemyTarget != null ) {
 			_autoPlayAttackTarget = null;
 			return false;
 		}
@@ -130,7 +129,7 @@ public class bhAutoPlay : bhMoveBase {
 
 		if ( _chara.GetNearEnemy() != null ) { return true; }
 
-		if ( _chara._moveReq > MoveReqType.Skill || _chara._enemyTarget != null ) { return true; }
+		if ( _chara._moveReq > MoveReqType.Auto || _chara._enemyTarget != null ) { return true; }
 
 		if ( _thinkingTime > 0f ) {
 			float st = _thinkingTime - SingletonMonoBehaviour<BattleManager>.Instance.GetBattleTime();

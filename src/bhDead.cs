@@ -238,7 +238,7 @@ public class bhDead : bhBase
 			{
 				SingletonMonoBehaviour<SummonManager>.Instance.CreateSummonIcon( 
 					pos2d,
-					DataTable.SummonInfoTable.RandomSummonCategory.HELPER,
+					0,
 					players[ select ],
 					0,
 					0f );
@@ -247,7 +247,7 @@ public class bhDead : bhBase
 		{
 			SingletonMonoBehaviour<SummonManager>.Instance.CreateSummonIcon( 
 				pos2d,
-				DataTable.SummonInfoTable.RandomSummonCategory.PLAYER,
+				2,
 				null,
 				0,
 				0f );
@@ -267,8 +267,8 @@ public class bhDead : bhBase
 		// clip ends.
 		bool bEndDeadMotion = _chara._motion.GetAnimeTime() < _chara._motion.GetAnimeLength();
 
-		// Player0 finishes as soon as the clip ends, with no minimum wait.
-		if( _chara._type == CharaType.Player0 )
+		// A player finishes as soon as the clip ends, with no minimum wait.
+		if( _chara._type == CharaType.Player )
 		{
 			return !bEndDeadMotion;
 		}

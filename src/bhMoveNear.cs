@@ -1,4 +1,3 @@
-using BattleUtil;
 
 /// <summary>
 /// Move-and-search behaviour that picks the nearest target.

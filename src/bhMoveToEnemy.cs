@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleUtil;
 
 /// <summary>
 /// Walks toward _enemyTarget until it is within reach. Shooters instead try to line up on its lane.

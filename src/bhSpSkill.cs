@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using BattleUtil;
 
 /// <summary>
 /// Special skill behaviour: plays the skill motion, then applies one effect (status up, fog or
