@@ -4,7 +4,6 @@ using Downloader;
 using NPatch.Utility;
 using NPatch;
 using Rect = UnityEngine.Rect;
-using PDollarGestureRecognizer;
 using DeviceImitator.Internal;
 
 public static class AppConfig

@@ -1,7 +1,6 @@
 using AdvScript;
 using UnityEngine;
 using System.Collections.Generic;
-using SimpleJSON;
 using DazzleType;
 
 /// @brief 全データダウンロード画面クラス

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UniRx;
 
 /// <summary>
 /// Page that lists every raid as an icon on one grid, applies the sort panel's order and filters,

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using UniRx;
 
 /// <summary>
 /// Page that groups beginner-recommended raids into titled units. isEmpty counts only banners, so

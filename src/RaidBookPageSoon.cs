@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using System;
 using System.Collections.Generic;
-using UniRx;
 
 /// <summary>
 /// Page that groups upcoming raids into units by date, one unit per AddUnit call, and shows today's
