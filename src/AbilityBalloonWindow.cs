@@ -167,7 +167,7 @@ public class AbilityBalloonWindow : MonoBehaviour
             }
             else
             {
-                PartyTextureUtil.Default(coreTex);
+                PartyTextureUtil.Default(coreTex, null);
                 TextureManager.LoadCoreTexture(coreTexName);
                 // Applies the texture once its load has finished; until then the default texture
                 // is shown.

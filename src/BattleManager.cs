@@ -927,7 +927,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 				{
 					foreach( EnemyInfo enemyInfo in waveInfo.enemy )
 					{
-						if( enemyInfo.treasure != Treasure.None )
+						if( enemyInfo.treasure != TreasureType.None )
 						{
 							if( !DataManager.battle.treasureOwnerIndex.Contains(enemyInfo.enemyIdx) )
 							{

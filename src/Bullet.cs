@@ -674,7 +674,7 @@ public class Bullet : BaseObject
 			}
 		}
 		// Sorted with BattleUtil.Compare before being returned.
-		this._targets.Sort(new Comparison<BattleUtil.Pair<CharaBehavior, float>>(BattleUtil.Compare));
+		this._targets.Sort(BattleUtil.Compare);
 		return this._targets;
 	}
 

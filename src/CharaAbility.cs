@@ -287,10 +287,10 @@ public class CharaAbility
 			{
 				for( int i = 0; i < this._effects.Count; i++ )
 				{
-					var effect = this._effects[i];
+					var exist = this._effects[i];
 
 					//親も、AbilityInfoも、スキルIDも同じなら.（つまり同じアビリティなら）
-					if ( effect._parent == parent && effect._info == info && effect._info.Param.ability_id == abilityId )
+					if ( exist._parent == parent && exist._info == info && exist._info.Param.ability_id == abilityId )
 					{
 						return;
 					}
@@ -412,7 +412,7 @@ public class CharaAbility
 					if (chara.IsTargetable() == false) continue;
 
 					//現時点で対象になってるか	自分＝攻撃者（ブーストとか）
-					if (this.CheckScope(ability.scope, parent, chara, no) == false) continue;
+					if (CheckScope(ability.scope, parent, chara, no) == false) continue;
 
 					//対象の発動条件のチェック
 					if (chara._ability.CheckCondition( ability.ReceiveCondition, parent, true ) == false) continue;

@@ -2576,8 +2576,8 @@ public class CharaBehavior : MonoBehaviour
                     int onlyFlag = 0;
                     foreach (AbilityEffect effect in abilityList)
                     {
-                        int flag_check = effect.GetParam().GetInt(0);
-                        int flag_value = effect.GetParam().GetInt(1);
+                        int flag_check = effect._param.GetInt(0);
+                        int flag_value = effect._param.GetInt(1);
 
                         bool only_flag = false;
                         // The attacker's AttackFlag abilities apply their flags only for a

@@ -154,7 +154,7 @@ public class CharaStatus
 	/// With a type missing from the table, TryGetValue sets name to null and the large variant
 	/// becomes "_L" alone.
 	/// </summary>
-	public static string GetStatusSpriteName(StatusType type, bool isLarge)
+	public static string GetStatusSpriteName(StatusType type, bool isLarge = false)
 	{
 		string name = string.Empty;
 		StatusSpriteName.TryGetValue(type, out name);

@@ -398,12 +398,12 @@ public static class CharacterFactory
 				{
 					continue;
 				}
-				// A derived ability loads the motions of its DERIVE_SKILL_NUM linked abilities in
+				// A derived ability loads the motions of its DeriveAbilityMax linked abilities in
 				// place of its own motion. Linked ids that are not found are skipped.
 				if (ability.ability_effect_type.IsDerive())
 				{
 					// 派生スキルは除外
-					for (int i = 0; i < CharaAbility.DERIVE_SKILL_NUM; i++)
+					for (int i = 0; i < CharaAbility.DeriveAbilityMax; i++)
 					{
 						var skillID = CharaAbility.GetDeriveAbilityID(ability, i);
 						var ablity = DataManager.ability.GetAbility(skillID);
@@ -1089,7 +1089,7 @@ public static class CharacterFactory
 				else if (ability.ability_effect_type.IsDerive())
 				{
 					// 派生スキルは除外
-					for (int i = 0; i < CharaAbility.DERIVE_SKILL_NUM; i++)
+					for (int i = 0; i < CharaAbility.DeriveAbilityMax; i++)
 					{
 						var skillID = CharaAbility.GetDeriveAbilityID(ability, i);
 						var ablity = DataManager.ability.GetAbility(skillID);
@@ -1157,7 +1157,7 @@ public static class CharacterFactory
 			}
 		}
 	}
-	public static void SetAnimation(Animation anim, string path, string file, string name, AnimationFileData anim_data)
+	public static void SetAnimation(Animation anim, string path, string file, string name, AnimationFileData anim_data = null)
 	{
 		// The file and path are passed in the opposite order from LoadRequest.
 		var clip = (AnimationClip)AssetBundleManager.Instance.GetObject(typeof(AnimationClip), file, path);

@@ -802,7 +802,7 @@ public class PanelBattleGUI : MonoBehaviour
 			{
 				SingletonMonoBehaviour<BattleManager>.Instance.NextScene();
 			}
-		}, PanelCommonDialog.TitleType.TextOnly, title, message, "OK");
+		}, PanelCommonDialog.TitleType.TextOnly, title, message, "OK", null);
 	}
 	
 	/** あきらめた後の結果表示用ダイアログ */
@@ -837,7 +837,7 @@ public class PanelBattleGUI : MonoBehaviour
 			{
 				SingletonMonoBehaviour<BattleManager>.Instance.NextScene();
 			}
-		}, PanelCommonDialog.TitleType.SimpleTexture, title, string.Empty, "OK");
+		}, PanelCommonDialog.TitleType.SimpleTexture, title, string.Empty, "OK", null);
 
 		yield return null;
 	}
@@ -860,7 +860,7 @@ public class PanelBattleGUI : MonoBehaviour
 				
 				// SE再生
 				Sound.SE.PlaySE("SE_HANYOU_TOUCH_04");
-			}, title + "\n" + message + "(Err:" + ((int)result).ToString() + ")"
+			}, title + "\n" + message + "(Err:" + ((int)result).ToString() + ")", "OK", null
 		);
 	}
 

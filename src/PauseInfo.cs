@@ -416,7 +416,7 @@ public class PauseInfo : MonoBehaviour
 						var can = SingletonMonoBehaviour<MusouManager>.Instance.CanMusou(player._heroWork._battleParam.cardIndex);
 						info.sprMusouPlate.spriteName = can ? "sort_btn_yellow" : "sort_btn_void";
 						info.labelMusouText.color = can ? Color.white : Color.gray;
-						info.sprMusouIcon.spriteName = GlobalUtil.GetOugiIconName(can);
+						info.sprMusouIcon.spriteName = GlobalUtil.GetOugiIconName(true, true, !can);
 					}
 					else
 					{

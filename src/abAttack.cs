@@ -1026,7 +1026,7 @@ public class abAttack : abBase
 				}
 				// Hits the nearest enemies first. A shield holder without guard break stops the
 				// beam 6 units before itself, and the enemies behind it are not hit this tick.
-				list.Sort(new Comparison<BattleUtil.Pair<CharaBehavior, float>>(BattleUtil.Compare));
+				list.Sort(BattleUtil.Compare);
 				foreach (BattleUtil.Pair<CharaBehavior, float> pair in list)
 				{
 					this._chara.Attack(DamageType.Skill, pair.Chara, attack, pushPower, attackDown, attackFlag, this.GetFixAttack());

@@ -22,7 +22,7 @@ public class abCounter : abActionBase {
 
 	public override bool CheckEntry() {
 		// Blocked only when an attack ability is set and waiting for its hit.
-		if ( _chara._ability.AttackAbility != CharaAbility.Type.Invalid && _chara._attackWaitHit ) {
+		if ( _chara._ability.AttackAbility != AbilitySkillType.None && _chara._attackWaitHit ) {
 			return false;
 		}
 

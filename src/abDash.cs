@@ -57,7 +57,7 @@ public class abDash : abActionBase {
 		_dash = false;
 
 		// Riders may chain into a rush if the dash covered the rush distance.
-		if ( Param.GetInt( 0 ) > 0 && _chara._param.jobType.IsRider() && _chara._ability.AttackAbility == CharaAbility.Type.Invalid ) {
+		if ( Param.GetInt( 0 ) > 0 && _chara._param.jobType.IsRider() && _chara._ability.AttackAbility == AbilitySkillType.None ) {
 			float moveDist = GetMoveDistance();
 			if ( moveDist >= _chara.GetRiderRushDistance() ) {
 				_chara._rushRun = CharaBehavior.RushRun.None;
