@@ -1,10 +1,6 @@
 using UnityEngine;
 using MiniJSON;
-using Downloader;
-using NPatch.Utility;
-using NPatch;
 using Rect = UnityEngine.Rect;
-using DeviceImitator.Internal;
 
 public static class AppConfig
 {

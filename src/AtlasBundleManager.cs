@@ -1,4 +1,3 @@
-using Downloader;
 using System.Collections.Generic;
 using UnityEngine;
 

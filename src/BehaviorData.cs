@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Utility;
 
 using CharaBSDict = System.Collections.Generic.Dictionary<BehaviorState, BehaviorStateData>;
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Utility;
-using Effect;
 
 /// <summary>
 /// Values 1 and 2 are unused. The explicit numbers must stay as they are.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Bronze;
 
 
 public class ChainStoryMainView : BaseObject

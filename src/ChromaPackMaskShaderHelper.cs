@@ -1,5 +1,4 @@
 using UnityEngine;
-using Bronze;
 
 public class ChromaPackMaskShaderHelper : BaseObject
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// Reports whether a local-space point lies inside an area that background dragging should ignore.

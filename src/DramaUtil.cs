@@ -2,7 +2,6 @@
 
 using UnityEngine;
 using System;
-using Gsc.App;
 
 #endregion
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Utility;
-using Network;
 
 /// <summary>
 /// None at 0 means the event has no clear condition.

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Utility;
-using Effect;
-using Network;
 
 //-------------------------------------------------------------
 // フレンド申請のモード

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Utility;
-using Network;
 
 /// <summary>
 /// The three tutorial modes follow PREMIUM as 3 to 5.

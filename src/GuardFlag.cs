@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility;
 
 /// <summary>
 /// Members count up from 0 by position. Dummy001 and Dummy002 hold 13 and 14, so removing them

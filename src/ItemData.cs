@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility;
 
 //App互換
 public enum ITEMUSE_TYPE {

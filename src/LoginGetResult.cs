@@ -1,7 +1,4 @@
 using MiniJSON;
-using Network;
-using Utility;
-using Effect;
 
 /// <summary>
 /// The explicit numbers 0 to 15 identify the categories and must not be renumbered.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Miscellaneous;
 using System.Diagnostics;
 
 /// <summary>

@@ -78,7 +78,7 @@ public class MapLoginBonusElem : BaseObject
         _spriteTreasurebox.enabled = false;
 
         // A treasure box takes priority over any texture or category icon for the same item.
-        if( item.treasure != TreasureboxSizeType.NONE )
+        if( item.treasure != TreasureType.None )
         {
             // 宝箱再生処理
             _spriteTreasurebox.enabled = true;

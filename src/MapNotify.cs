@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SGNetwork;
 
 public class MapNotify : BaseObject
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Network;
-using SM;
 
 // おすすめウインドウ一枚
 public class RecommendWindow : BaseObject

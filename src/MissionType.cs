@@ -1,6 +1,4 @@
 using UnityEngine;
-using Utility;
-using Network;
 
 /// <summary>
 /// NORMAL, DAILY and Special are pinned at 0, 1 and 2.

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Utility;
-using Effect;
-using Network;
 
 /// <summary>
 /// Each plan has a plain form and a continuous form. None at 0 means there is no plan.

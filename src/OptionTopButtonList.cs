@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using ScenarioPackLoadUtility;
 
 /**
  * @brief   オプション画面右側トップボタンリスト

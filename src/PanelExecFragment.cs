@@ -28,7 +28,7 @@ public class PanelExecFragment : MonoBehaviour {
 	{
 		_item				= item;
 
-		if( item.type == Defines.ItemType.CHARA ){
+		if( item.type == TreasureKind.chara ){
 			// Started by name so that OnDisable can stop it by name.
 			StartCoroutine( "LoadCharaTex" );
 		}

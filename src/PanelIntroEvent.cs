@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Miscellaneous;
 
 /// <summary>
 /// 師匠演出パネルのイベント処理用.

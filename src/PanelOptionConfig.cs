@@ -1,4 +1,3 @@
-using AdvScript;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,5 @@
-using AdvScript;
 using UnityEngine;
 using System.Collections.Generic;
-using DazzleType;
 
 /// @brief 全データダウンロード画面クラス
 public class PanelOptionDownloadAll : PanelOptionBase

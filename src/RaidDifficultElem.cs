@@ -137,9 +137,9 @@ public class RaidDifficultElem : BaseObject
 			else
 			{
 				// スキップ可能かどうか
-				Rank eventSkipFlag = info.DidGetSkip(isGrow);
+				EventEnesetInfo.SkipStatus eventSkipFlag = info.DidGetSkip(isGrow);
 				bool bPlayerHavePoint = (DataManager.user.player.skipPt > 0);
-				bool isNoSkip = (eventSkipFlag == Rank.None);
+				bool isNoSkip = (eventSkipFlag == EventEnesetInfo.SkipStatus.OK);
 				// A bright mark means the skip can be used; a grey mark means there is no skip for
 				// this rank or no skip points, but the mark is still shown.
 				if (isNoSkip && bPlayerHavePoint)

@@ -966,7 +966,7 @@ public class SeqChainStory : _BaseSeqSubMap
 	void ST_HttpDrama_Enter()
 	{
 		ResetFlg();
-		daAccessor dm = DataManager.accessor;
+		DataAccessor dm = DataManager.accessor;
 		dm.EntryQuest(OnEntryQuestDone, _selectedDispInfo._questID,  _diChainStory._storyID);
 	}
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ItemData;
 
 /// <summary>
 /// Screen for a limited-time daily battle event, driven by a state machine that the parent sequence
@@ -455,7 +454,7 @@ public class SeqDailyBattle : _BaseSeqSubMap
 
 	bool IsNeedFirstDescSubjuMoney(DailyBattleSetting setting)
 	{
-		PlayerData player = DataManager.user.player;
+		PlayerInfo player = DataManager.user.player;
 		return setting != null &&
 			   setting.sub_type == DailyBattleSetting.SubType.Money &&
 			   player.CheckClientFlag(USER_FLAGS.READ_DAILYMONEY_GUIDE) == false;
@@ -463,7 +462,7 @@ public class SeqDailyBattle : _BaseSeqSubMap
 	bool IsNeedFirstDescSubjuChip(DailyBattleSetting setting)
 	{
 
-		PlayerData player = DataManager.user.player;
+		PlayerInfo player = DataManager.user.player;
 		return setting != null &&
 			setting.sub_type == DailyBattleSetting.SubType.Chip &&
 			player.CheckClientFlag(USER_FLAGS.READ_DAILYCHIP_GUIDE) == false;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using WonderCity.UI;
-using B22;
 
 /// <summary>SeqMapのstaticな変数置き場. プレイヤー進行等でリセットするかどうか考えて使ってください.</summary>
 public partial class SeqMap : MonoBehaviour

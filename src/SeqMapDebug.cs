@@ -1,6 +1,4 @@
 using UnityEngine;
-using WonderCity.UI;
-using WonderCity.Utility;
 
 public partial class SeqMap 
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CallbackDefs;
 
 public class SeqWeapon : MonoBehaviour {
 	public enum State {
@@ -1386,6 +1385,18 @@ public class SeqWeapon : MonoBehaviour {
 	public GameObject GetWeaponInfoExitBtn() {
 		return _panelWeaponInfo != null? _panelWeaponInfo.GetExitBtn() : null;
 	}
+
+	/// <summary>
+	/// This screen builds no recipe list or make confirm window (RequestWeaponMake sends nothing),
+	/// so there is nothing to point at.
+	/// </summary>
+	public RecipeListItem GetRecipeListItem(int id) {
+		return null;
+	}
+
+	public GameObject GetCreateWeaponOKBtn() {
+		return null;
+	}
 	
 #endregion
 
@@ -1412,6 +1423,21 @@ public class SeqWeapon : MonoBehaviour {
 		if (_stateMachine.CurrentState == State.WeaponInfo) {
 			return _panelWeaponInfo.IsEndFadeIn();
 		}
+		return false;
+	}
+
+	/// <summary>
+	/// The recipe list and the make effect are never entered as states here, so these stay false.
+	/// </summary>
+	public bool IsEndRecipeListFadeIn() {
+		return false;
+	}
+
+	public bool IsEndMakeEffectFadeIn() {
+		return false;
+	}
+
+	public bool IsOpenCreateConfirmWindow() {
 		return false;
 	}
 

@@ -1,6 +1,4 @@
 using System;
-using UI;
-using UI.WhiteCat;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using System;
-using Downloader;
-using DataTable;
 
 /// <summary>
 /// Voiceプレイヤを管理する

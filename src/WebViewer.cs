@@ -1,6 +1,4 @@
 using UnityEngine;
-using BCube2.Network;
-using TownModel;
 
 /// <summary>
 /// Hosts the web view and turns its page messages into game actions; it is found again only by the
