@@ -114,13 +114,13 @@ public class dramaDataBase {
 	/// </summary>
 	public void add(daDrama drama, bool isSave) {
 		if (dramaDB == null) {
-			LogFile.Info("dramaDataBase::add, dramaDB is null. avoid null accessing");
+			DebugUtils.LogNormal("dramaDataBase::add, dramaDB is null. avoid null accessing");
 			return;
 		}
 		drama.ver = DataManager.getServerTime();
 
 		if (!dramaDB.ContainsKey(drama.dramaID)) {
-			LogFile.Info("dramaDataBase::add, newCache");
+			DebugUtils.LogNormal("dramaDataBase::add, newCache");
 			List<daDrama> Newlist = new List<daDrama>();
 			Newlist.Add(drama);
 			dramaDB.Add(drama.dramaID, Newlist);
@@ -143,7 +143,7 @@ public class dramaDataBase {
 				return x.chapter - y.chapter;
 			});
 			foreach (daDrama dr in dramalist) {
-				LogFile.Trace("Check Save dramaID:" + dr.dramaID + " Chapter:" + dr.chapter);
+				DebugUtils.LogNormal("Check Save dramaID:" + dr.dramaID + " Chapter:" + dr.chapter);
 			}
 		}
 
@@ -193,7 +193,7 @@ public class dramaDataBase {
 			NativePlugin.WriteBinary(povpath, data);
 		}
 		catch (Exception e) {
-			LogFile.Info("writepov failed " + e);
+			DebugUtils.LogNormal("writepov failed " + e);
 		}
 	}
 
@@ -223,7 +223,7 @@ public class dramaDataBase {
 				return;
 			}
 		} catch (Exception e) {
-			LogFile.Trace("povdata load failed. [" + e + "]");
+			DebugUtils.LogNormal("povdata load failed. [" + e + "]");
 		}
 
 		object list = Json.Deserialize(deserialized);

@@ -153,6 +153,12 @@ public class RewardTitleSlide : BaseObject
 	}
 	/////////////////////////////////////////////////////////////////////////////
 
+	[Conditional("DISP_DEBUG_LOG")]
+	void DebugMessage(string message)
+	{
+		DebugUtils.LogNormal(message);
+	}
+
 	void ST_Idle_Enter()
 	{
 		DebugMessage( "▲Reward SlideST_Idle_Enter" );
