@@ -65,13 +65,13 @@ public class BodyParserGreatBattle : BaseBodyParser
 		MiniJSON.Json.ToObject(manager.lastResponse, data);
 		manager.SetParty();
 		
-		int ticketGetNum = manager.lastResponse.ticket_get_num;
+		int ticketGetNum = manager.lastResponse.dice_get_num;
 		
 		// A positive ticket count flags the ticket effect on the local map; zero or less leaves
 		// the flag as it was.
 		if(ticketGetNum > 0)
 		{
-			DataManager.localMap._needEffectGreatBattleTicket = true;
+			manager.needEffectGreatBattleTicket = true;
 		}
 	}
 

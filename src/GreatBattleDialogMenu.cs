@@ -10,6 +10,16 @@ public class GreatBattleDialogMenu
 {
 	public const string kResPath = "2D_WC/Prefab/GreatBattle/GreatBattle_Dialog_Menu";
 
+	/// <summary>
+	/// The index each button passes to the callback.
+	/// </summary>
+	public enum MenuCommand
+	{
+		Cancel,
+		Break,
+		Retire,
+	}
+
 	private  enum WebViewType
 	{
 		EventInformation,

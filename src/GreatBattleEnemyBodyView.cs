@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-using Common.ResourceLoad;
 
 public class GreatBattleEnemyBodyView : BaseObject
 {

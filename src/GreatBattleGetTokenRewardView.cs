@@ -1,4 +1,3 @@
-using HitCodes;
 using System;
 using UnityEngine;
 

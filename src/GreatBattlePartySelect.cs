@@ -31,14 +31,14 @@ public class GreatBattlePartySelect {
 		
 		// Only the first four slots are checked; empty slots are skipped.
 		for (int i = 0; i < 4; i++) {
-			DeckUnitInfo info = deck.party [i];
+			PartyDeck.DeckInfo info = deck.party [i];
 			if( info.live > 0 && !IsValidMember(info.hero, difficulty) ) {
 				isActive = false;
 			}
 		}
 
 		for (int i = 0; i < 4; i++) {
-			DeckUnitInfo info = deck.party [i];
+			PartyDeck.DeckInfo info = deck.party [i];
 			if( info.live > 0 && info.hero <= 0 ) {
 				isActive = false;
 			}

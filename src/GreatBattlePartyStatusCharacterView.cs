@@ -59,7 +59,7 @@ public class GreatBattlePartyStatusCharacterView : BaseObject
     // create
     public static GreatBattlePartyStatusCharacterView Create(Player player, int index, GameObject parent)
     {
-        var obj = NGUITools.AddChild(parent, ResourceManager.GetInstance().GetPrefabFromResouces(ResourceManager.Prefab.CharacterUI));
+        var obj = NGUITools.AddChild(parent, GreatBattle.ResourceManager.GetInstance().GetPrefabFromResouces(GreatBattle.ResourceManager.Prefab.CharacterUI));
         return obj.GetComponent<GreatBattlePartyStatusCharacterView>().Initialize(player, index);
     }
 
@@ -181,7 +181,7 @@ public class GreatBattlePartyStatusCharacterView : BaseObject
         // more.
         if (_model == null || _model.isDead || _model.heroIndex < 0 || _model.isEmpty)
             return;
-        ChildEffectView.PlayEffect(ResourceManager.Prefab.EffectRecovery, cachedGameObject);
+        ChildEffectView.PlayEffect(GreatBattle.ResourceManager.Prefab.EffectRecovery, cachedGameObject);
     }
 
     // 情報切替

@@ -13,7 +13,7 @@ public class GreatBattleSquareInfoView : BaseObject
     public static GreatBattleSquareInfoView Create(string prefabName)
     {
         // create
-        GameObject obj = GameObject.Instantiate(ResourceManager.GetInstance().GetPrefabFromResouces(prefabName)) as GameObject;
+        GameObject obj = GameObject.Instantiate(GreatBattle.ResourceManager.GetInstance().GetPrefabFromResouces(prefabName)) as GameObject;
         GreatBattleSquareInfoView view = obj.GetComponent<GreatBattleSquareInfoView>();
         // The view is parented to the UI root. Update then keeps it over its square on screen.
         view.SetParent(ViewManager.GetInstance().GetUIRoot());

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using GreatBattle.MasterData;
+using static GreatBattle.MasterData;
 using System.Collections.Generic;
 
 /// <summary>

@@ -12,7 +12,7 @@ public class GreatBattleTokenEffectView : BaseObject
 
     public static GreatBattleTokenEffectView Create(Vector3 start, Vector3 target, Action callback)
     {
-        GameObject prefab = ResourceManager.GetInstance().GetEffect(ResourceManager.Effect.TokenTrail);
+        GameObject prefab = GreatBattle.ResourceManager.GetInstance().GetEffect(GreatBattle.ResourceManager.Effect.TokenTrail);
         GameObject obj = GameObject.Instantiate(prefab) as GameObject;
         
         var view = obj.GetComponent<GreatBattleTokenEffectView>();

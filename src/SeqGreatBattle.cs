@@ -265,7 +265,7 @@ public class SeqGreatBattle : BaseObject
 
                     // Downloads are only queued here, not awaited; the step finishes at once.
                     if (!_initMotion) {
-                        var tmp = ResourceManager.GetInstance().GetAllMotionAssetNames();
+                        var tmp = GreatBattle.ResourceManager.GetInstance().GetAllMotionAssetNames();
 
                         foreach (var motion in tmp) {
                             AssetBundleManager.Instance.DownloadRequest(typeof(UnityEngine.AnimationClip), motion.path, motion.name, AssetBundleManager.ePriority.Normal);
@@ -315,7 +315,7 @@ public class SeqGreatBattle : BaseObject
                 }
 
                 // 背景、旗
-                foreach (var name in ResourceManager.GetInstance().AssetTextures) {
+                foreach (var name in GreatBattle.ResourceManager.GetInstance().AssetTextures) {
                     TextureManager.LoadTexture("Bundle/GreatBattle/Texture", name);
                 }
 

@@ -164,8 +164,8 @@ public class SeqGreatBattleBriefing : _BaseSeqSubMap
 
         if(data.IsValid() == true)
         {
-            string                                      strStart;
-            string                                      strEnd;
+            int                                         strStart;
+            int                                         strEnd;
             GreatBattle.MasterData.Setting              setting;
 
             setting = DataManager.greatBattle.GetSetting(data.greatbattle_id);

@@ -53,7 +53,7 @@ public class SeqGreatBattleResultPhaseTreasure : SeqGreatBattleResultPhase
 		{
 			var chest = ItemTreasureBox.Create(cachedGameObject);
 			_allTreasures[i] = chest;
-			chest.Initialize(data.treasure[i]);
+			chest.Initialize(data.treasure[i], false);
 		}
 	}
 

@@ -1,4 +1,4 @@
-using GreatBattle.MasterData;
+using static GreatBattle.MasterData;
 using System;
 using System.Collections.Generic;
 
@@ -278,6 +278,16 @@ public class daGreatBattle : IComparer<Setting>, IComparer<Route>, IComparer<Shi
 	{
 		var s = GetSetting(greatBattleId);
 		return s.main_reward_list[index];
+	}
+
+	public Setting.StirUpInfo GetStirUpInfo(int greatBattleId, int battleLv)
+	{
+		var s = GetSetting(greatBattleId);
+		if (s == null || s.stir_up_list == null)
+		{
+			return null;
+		}
+		return Array.Find(s.stir_up_list, a => a.lv == battleLv);
 	}
 
 	public Dice GetDice(int diceId)

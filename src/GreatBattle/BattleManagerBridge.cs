@@ -1,5 +1,4 @@
 using UnityEngine;
-using Common.ResourceLoad;
 using System.Collections.Generic;
 
 namespace GreatBattle
@@ -22,6 +21,8 @@ namespace GreatBattle
         /// means a fresh battle rather than a resumed one.
         /// </summary>
         public BattleManagerBridge.WaveStatusBridge _waveStatus;
+
+        private int _preBattleLevel;
 
         /****************************
          * class define
@@ -109,6 +110,13 @@ namespace GreatBattle
             EnesetInfo eneset = enemyData.GetData();
             // The party is always registered under slot 1 of EnemyManager.
             EnemyManager.SetEneset(1, eneset);
+            // The level the battle is fought at, before its result raises it.
+            _preBattleLevel = MetaDataManager.GetInstance().lastResponse.battle_lv_current;
+        }
+
+        public int GetPreBattleLevel()
+        {
+            return _preBattleLevel;
         }
 
         /**

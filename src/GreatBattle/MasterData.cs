@@ -139,6 +139,7 @@ namespace GreatBattle
             public int          end;
             public MainReward[] main_reward_list;
             public TokenDistributionData[] token_distribution_list; 
+            public StirUpInfo[] stir_up_list;
 
             /// <summary>
             /// 開催中のクエストが存在するか
@@ -151,6 +152,17 @@ namespace GreatBattle
 
             public class MainReward
             {
+                public int          id;
+                public string       type;
+            }
+
+            /// <summary>
+            /// Notice shown when a battle level is first reached.
+            /// </summary>
+            public class StirUpInfo
+            {
+                public int          lv;
+                public string       comment;
                 public int          id;
                 public string       type;
             }

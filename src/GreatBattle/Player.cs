@@ -54,6 +54,13 @@ public class Player {
 	// リタイアの禁止をする制御
 	private bool _retireEnabled = true;
 
+	// ランダムイベントで付いた効果. ResetAllBuffで消える.
+	private float _enemyParameterBuff;
+	private bool _rushBuff;
+	private int _treasureMultiplyBuff;
+	private List<PlayerPartyCharacter.Attribute> _forbiddenAttributes = new List<PlayerPartyCharacter.Attribute>();
+	private List<Treasure> _obtainedTreasures = new List<Treasure>();
+
 
 	//--------------------------------------------------------------------
 	// public methods.
@@ -373,6 +380,61 @@ PartyDataBridge.GetInstance().SetPartyInfo( _allCharacters , this);
 	public void ReduceLife(float value)
 	{
 		_party.ReduceLifebyRate(value);
+	}
+
+	/// <summary>
+	/// Revives up to count KO'd party characters, in slot order.
+	/// </summary>
+	public void Resurrection(int count)
+	{
+		for (int i = 0; i < 4 && count > 0; ++i)
+		{
+			var character = _party.GetCharacter(i);
+			if (character != null && character.isDead)
+			{
+				character.Resurrection();
+				--count;
+			}
+		}
+	}
+
+	//--------------------------------------------------------------------
+	// buffs.
+
+	public void ResetAllBuff()
+	{
+		_enemyParameterBuff = 0f;
+		_rushBuff = false;
+		_treasureMultiplyBuff = 0;
+		_forbiddenAttributes.Clear();
+	}
+
+	public void AddEnemyParameterBuff(float odds)
+	{
+		_enemyParameterBuff += odds;
+	}
+
+	public void AddRushBuff()
+	{
+		_rushBuff = true;
+	}
+
+	public void AddTreasureMultiplyBuff(int value)
+	{
+		_treasureMultiplyBuff += value;
+	}
+
+	public void ForbidCharacters(PlayerPartyCharacter.Attribute attribute)
+	{
+		if (!_forbiddenAttributes.Contains(attribute))
+		{
+			_forbiddenAttributes.Add(attribute);
+		}
+	}
+
+	public List<Treasure> GetObtainedTreasures()
+	{
+		return _obtainedTreasures;
 	}
 
 	//--------------------------------------------------------------------

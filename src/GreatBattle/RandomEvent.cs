@@ -60,6 +60,22 @@ namespace GreatBattle
 		{
 		}
 
+		/// <summary>
+		/// Whether the roulette shows the event as good news.
+		/// </summary>
+		public virtual bool IsGoodEvent()
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Whether the event's effect lasts past the square it happened on.
+		/// </summary>
+		public virtual bool IsContinuable()
+		{
+			return false;
+		}
+
 		public virtual string GetText()
 		{
 			// Reads the name from master data by id on each call.

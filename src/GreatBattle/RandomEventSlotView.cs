@@ -145,7 +145,7 @@ namespace GreatBattle
       // Keeps at least six more steps so the roulette never stops abruptly.
       while (this._remainingIndicateCount < 6)
         this._remainingIndicateCount += 6;
-      ViewManager.GetInstance().PlayPlayerMotion(CharacterMotionManager.MotionName.RAISE_ITEM_END, (DragonAction.Param) null);
+      ViewManager.GetInstance().PlayPlayerMotion(CharacterMotionManager.MotionName.RAISE_ITEM_END, null);
     }
 
     public float GetIntervalOdds()

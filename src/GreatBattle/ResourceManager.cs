@@ -78,6 +78,22 @@ namespace GreatBattle
             public static readonly string RandomEventHpUp = "RandomEvent/GreatBattle_ShowEvent_HPUp";
             public static readonly string RandomEventHpDown = "RandomEvent/GreatBattle_ShowEvent_HPDown";
             public static readonly string RandomEventDice = "RandomEvent/GreatBattle_ShowEvent_Dice"; 
+            public static readonly string RandomEventForward = "RandomEvent/GreatBattle_ShowEvent_Forward";
+            public static readonly string RandomEventBackward = "RandomEvent/GreatBattle_ShowEvent_Backward";
+            public static readonly string RandomEventBattleLevelUp = "RandomEvent/GreatBattle_ShowEvent_BattleLevelUp";
+            public static readonly string RandomEventBattleLevelDown = "RandomEvent/GreatBattle_ShowEvent_BattleLevelDown";
+            public static readonly string RandomEventEnemyParamUp = "RandomEvent/GreatBattle_ShowEvent_EnemyParamUp";
+            public static readonly string RandomEventEnemyParamDown = "RandomEvent/GreatBattle_ShowEvent_EnemyParamDown";
+            public static readonly string RandomEventRush = "RandomEvent/GreatBattle_ShowEvent_Rush";
+            public static readonly string RandomEventResurrection = "RandomEvent/GreatBattle_ShowEvent_Resurrection";
+            public static readonly string RandomEventRevenantForbidden = "RandomEvent/GreatBattle_ShowEvent_RevenantForbidden";
+            public static readonly string RandomEventTreasureMultiply = "RandomEvent/GreatBattle_ShowEvent_TreasureMultiply";
+
+            /// <summary>
+            /// 決戦レベル変化
+            /// </summary>
+            public static readonly string GainBattleLevel = "Effect/GreatBattle_Effect_GainBattleLevel";
+            public static readonly string BattleLevelEffect = "GreatBattle_LevelEffect";
 
             /// <summary>
             /// Square info names have no folder prefix and resolve directly under Prefab.Dir.
@@ -111,6 +127,9 @@ namespace GreatBattle
             public static readonly string SquareArrow = "gbt_tile_arrow_a";
             public static readonly string CharacterFinish = "gbt_eff_finish_a";
             public static readonly string TokenTrail = "gbt_eff_point_get_trail_a";
+            public static readonly string TreasureMultiplySquareEffect = "gbt_eff_treasure_multiply_a";
+            public static readonly string RandomEventSlot = "gbt_eff_roulette_a";
+            public static readonly string RandomEventSlotPanel = "gbt_eff_rouletteelem_a";
         }
 
         /// <summary>

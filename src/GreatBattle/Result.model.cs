@@ -57,9 +57,14 @@ namespace GreatBattle
 
 		private void LoadData(Action callback)
 		{
-			// The returned info becomes preInfo, which the battle-level reward check relies on.
+			// Taken before the end request, whose response resets the run; it becomes preInfo, which
+			// the battle-level reward check relies on.
+			var info = new PreInfo() {
+				greatbattle_id = MetaDataManager.GetInstance().lastResponse.greatbattle_id,
+				difficulty = MetaDataManager.GetInstance().GetCurrentDifficulty()
+			};
 			DataManager.accessor.postGreatBattleEnd(
-				(res, result, info) =>
+				(res, result) =>
 				{
 					// A failed request or a missing greatbattle_earns key shows an error dialog
 					// that returns to TitleTop.

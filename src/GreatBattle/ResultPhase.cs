@@ -1,6 +1,5 @@
 namespace GreatBattle
 {
-	using SerialProcessControl;
 	using System;
 	using UnityEngine;
 

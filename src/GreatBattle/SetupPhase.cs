@@ -1,6 +1,4 @@
 namespace GreatBattle {
-using SerialProcessControl;
-using SMVC.Communication;
 using System;
 using System.Collections.ObjectModel;
 
@@ -153,7 +151,7 @@ public class SetupPhase : Phase {
 
 		EffectView.PlayEffect(
 				ResourceManager.Prefab.StartEffect,
-				ended: ()=>
+				callback: ()=>
 				{
 					PlayInitialBGM();
 					callback();

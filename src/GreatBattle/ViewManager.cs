@@ -37,6 +37,7 @@ namespace GreatBattle
         private Dictionary<int, GameObject> _enemyObjects = new Dictionary<int, GameObject>();
 
         private Action _onTokenRewardEffectFinished;
+        private Action _onBattleLevelEffectFinished;
 
         private ViewManager()
         {
@@ -347,6 +348,29 @@ namespace GreatBattle
         }
 
         /// <summary>
+        /// Redraws the level badge of the main UI from the player's level.
+        /// </summary>
+        public void UpdateBattleLevel()
+        {
+            _battleMain.GetComponentInChildren<GreatBattleLevelView>().InitializeBattleLevel();
+        }
+
+        /// <summary>
+        /// Plays the level-up effect; the callback registered last runs when it ends.
+        /// </summary>
+        public void ShowBattleLevelRewardEffect()
+        {
+            GameObject effect = GameObject.Instantiate(ResourceManager.GetInstance().GetPrefabFromResouces(ResourceManager.Prefab.BattleLevelEffect)) as GameObject;
+            AddModalView(effect);
+            effect.GetComponent<GreatBattleLevelEffectView>().Play(true, _onBattleLevelEffectFinished);
+        }
+
+        public void RegisterBattleLevelEffectFinishedCallback(Action callback)
+        {
+            _onBattleLevelEffectFinished = callback;
+        }
+
+        /// <summary>
         /// The scale is reset after the view is handed to the main view, so any scale change made
         /// during parenting is overwritten.
         /// </summary>
@@ -598,7 +622,7 @@ namespace GreatBattle
             WeaponType weaponType = DataManager.weapon.get(enemyParam.main_weapon_id).type;
             // Infantry with a lance moves 0.6 nearer the centre, so it ends at x - 0.4 instead of
             // x - 1.
-            rhino_offset = (enemyParam != null && enemyParam.job_type == JobType.INFANTRY && weaponType == WeaponType.LANCE) ? -0.6f : 0.0f;
+            rhino_offset = (enemyParam != null && enemyParam.job_type == JobType.Attacker && weaponType == WeaponType.LANCE) ? -0.6f : 0.0f;
             GameObject enemy = _enemyObjects[_player.square.id];
             enemy.GetComponent<GreatBattlePieceView>().MoveTo(new Vector2(pos.x - 1 - rhino_offset, pos.z), 0.3f, null);
         }
