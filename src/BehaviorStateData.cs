@@ -1,25 +1,4 @@
 using UnityEngine;
-using BattleUtil;
-
-/// <summary>
-/// スキル行動範囲タイプ
-/// </summary>
-public enum RangeType
-{
-    CircleSelf,                 // 円系。自分が中心
-    CircleAdjust,               // 円系。攻撃・回避するもの
-    CircleFix,                  // 円系。効果範囲は固定
-    CircleTarget,               // 円系。攻撃対象が中心
-    CircleAdjustEnemyTarget,    // 円系。攻撃・回避するもので敵がターゲット
-    CircleTargetEnemyTarget,    // 円系。攻撃・回避するもので敵がターゲット
-
-    BoxSelf,                    // 矩形系。自分が中心
-    BoxAdjust,                  // 矩形系。攻撃・回避するもの
-    BoxFix,                     // 矩形系。効果範囲は固定
-    BoxTarget,                  // 矩形系。攻撃対象が中心
-    BoxAdjustEnemyTarget,       // 矩形系。攻撃・回避するもので敵がターゲット
-    BoxTargetEnemyTarget,       // 矩形系。攻撃・回避するもので敵がターゲット
-}
 
 /// <summary>
 /// 移動方向タイプ
@@ -93,7 +72,7 @@ internal static class CharaTypeExt
         {
             return CharaType.Enemy;
         }
-        // Anything other than Player, including None, gets Player as its opposition.
+        // Anything other than Player, including All, gets Player as its opposition.
         return CharaType.Player;
     }
 

@@ -98,7 +98,7 @@ public class CardListItem : MonoBehaviour
 	public int RmVal { get { return _saleInfo == null ? 0 : _saleInfo.RmVal; } }
 	public int PtVal { get { return _saleInfo == null ? 0 : _saleInfo.PtVal; } }
 	public int PriceVal { get { return _saleInfo == null ? 0 : _saleInfo.PriceVal; } }
-	public JobType Job { get { return _memData == null ? JobType.NONE : _memData.GetCardJob(); }}
+	public JobType Job { get { return _memData == null ? JobType.Max : _memData.GetCardJob(); }}
 	public bool IsSelected { get { return _bSelected; }}
 	public bool IsDisable { get { return _bDisable; }}
 	public int WepEffHp { get { return _wepEffHp; }}

@@ -660,7 +660,7 @@ public class CharaMaterial : MonoBehaviour
         float dir = (target.x - _myTransform.position.x);
         if ( Mathf.Abs( dir ) > 0.01f )
         {
-            InitDirection( (dir < 0) ? CharaType.PLAYER : CharaType.ENEMY );
+            InitDirection( (dir < 0) ? CharaType.Player : CharaType.Enemy );
         }
     }
 
@@ -752,7 +752,7 @@ public class CharaMaterial : MonoBehaviour
         float dir = (target.x - _myTransform.position.x);
         if ( Mathf.Abs( dir ) > 0.01f )
         {
-            SetDirection( (dir < 0) ? CharaType.PLAYER : CharaType.ENEMY );
+            SetDirection( (dir < 0) ? CharaType.Player : CharaType.Enemy );
         }
     }
 
@@ -774,7 +774,7 @@ public class CharaMaterial : MonoBehaviour
     /** 向きを取得。*/
     public CharaType GetDirection()
     {
-        return (IsPlayerDirection()) ? CharaType.PLAYER : CharaType.ENEMY;
+        return (IsPlayerDirection()) ? CharaType.Player : CharaType.Enemy;
     }
 
     /** 自由度を用いた向きを取得。*/

@@ -1,4 +1,4 @@
-using MemShuffle;
+using static MemShuffle;
 
 public	class	expParam{
 	private	ParamS_int	_exp_type	= new ParamS_int();

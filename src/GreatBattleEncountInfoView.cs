@@ -355,7 +355,7 @@ public class GreatBattleEncountInfoView : BaseObject
 			bodyTransform.localRotation = Quaternion.Euler( _rifleRot );
 			bodyTransform.localPosition = _riflePos;
 		}
-		else if( enemy.job_type == JobType.Fighter
+		else if( enemy.job_type == JobType.Attacker
 			  && weaponType == WeaponType.LANCE )
 		{
 			// 槍兵
@@ -426,7 +426,7 @@ public class GreatBattleEncountInfoView : BaseObject
 				motionManager.GetHumanMotionFileName( GreatBattle.CharacterMotionManager.Motion.Shooter.BOW_SUMMON2, true ),
 				motionManager.GetHumanMotionPath( true ), null, null, null );
 		}
-		else if( enemy.job_type == JobType.Fighter
+		else if( enemy.job_type == JobType.Attacker
 			&& weaponType == WeaponType.LANCE )
 		{
 			// 槍兵
@@ -496,7 +496,7 @@ public class GreatBattleEncountInfoView : BaseObject
 				motionManager.GetHumanMotionFileName( GreatBattle.CharacterMotionManager.Motion.Shooter.GUN_ENCOUNT01_P_LOOP, true ),
 				motionManager.GetHumanMotionPath( true ), null, null );
 		}
-		else if( enemy.job_type == JobType.Fighter
+		else if( enemy.job_type == JobType.Attacker
 			&& weaponType == WeaponType.LANCE )
 		{
 			// 槍兵

@@ -209,7 +209,7 @@ public class GreatBattlePieceView : BaseObject
 
 	public bool IsSpearman()
 	{
-		return _jobType == JobType.Warrior && _weaponType == WeaponType.LANCE;
+		return _jobType == JobType.Attacker && _weaponType == WeaponType.LANCE;
 	}
 
 	public bool IsGolem()

@@ -1,30 +1,3 @@
-/// <summary>
-/// キャラクタータイプ
-/// </summary>
-public enum CharaType
-{
-    Player,
-    Enemy,
-    None,
-}
-
-/// <summary>
-/// ジョブタイプ
-/// </summary>
-public enum JobType
-{
-    Attacker,   //前衛
-    Shooter,    //後衛
-    Rider,      //突撃
-    All,        //全職対象
-    Thief,      //敵盗賊
-    SummonThief,//召喚盗賊
-    PointThief, //ポイント盗賊
-    Golem,      //ゴーレム
-    Animal,     //動物
-    Meta,       //メタスライム
-}
-
 public static class JobTypeExt
 {
     public static bool IsAttacker(this JobType type)

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using MemShuffle;
+using static MemShuffle;
 
 // サーバーから送られてくる武器の構造　
 // 暗号化

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using MemShuffle;
+using static MemShuffle;
 
 /// <summary>
 /// Per-battle statistics store: counters are only ever incremented or set during a battle and are

@@ -1,87 +1,68 @@
-/// <summary>
-/// 職種
-/// </summary>
-public enum WeaponType
-{
-    Guitar,
-    Watermelon,
-    Lance,
-    Scarf,
-    Fan,
-    Dress,
-    Flag,
-    Bat,
-    Foodstuff,
-    Axe,
-    BlindGuitar,
-    BlindWatermelon,
-    Bow,
-    Sword,
-    Spear,
-    Bouquet,
-    Star,
-    Date,
-    Ing,
-    Crow,
-    PokemonGuitar,
-    PokemonWatermelon,
-    Pickaxe,
-    Crosssdstringm,
-    Charging,
-    Party,
-    Leash,
-    Cannon,
-    EggBox,
-    Jenka,
-    Banana,
-    PlayBall,
-    CocaRin,
-    LifeSaver,
-    ConstructionCone,
-    Hammerhead,
-    Seeds,
-    PokemonBall,
-    Bunkie,
-    JapaneseRedCross,
-    Collider,
-    Bag,
-    Morningstar,
-    JokerCard,
-    Mouse,
-    Gemstone,
-    Lamp,
-    Animal,
-    Custard,
-    /// <summary>
-    /// None comes last, so new weapons inserted before it shift its numeric value.
-    /// </summary>
-    None,
-}
-
 public static class WeaponTypeExt
 {
-    public static bool IsGuitar(this WeaponType type)
-    {
-        switch (type)
-        {
-        case WeaponType.Guitar:
-        // Blind and Pokemon variants count as guitars for these checks.
-        case WeaponType.BlindGuitar:
-        case WeaponType.PokemonGuitar:
-            return true;
-        default:
-            return false;
-        }
-    }
     public static bool IsBow(this WeaponType type)
     {
         switch (type)
         {
         // Only Bow counts; IsBow decides the narrow 0.7 shooting lane.
-        case WeaponType.Bow:
+        case WeaponType.BOW:
             return true;
         default:
             return false;
+        }
+    }
+    // 射撃武器（弾を撃つ）かどうか
+    public static bool IsShooter(this WeaponType type)
+    {
+        switch (type)
+        {
+        case WeaponType.BOW:
+        case WeaponType.GUN:
+        case WeaponType.RIFLE:
+        case WeaponType.CROSSBOW:
+            return true;
+        default:
+            return false;
+        }
+    }
+    // 打撃武器（殴る）かどうか
+    public static bool IsBeat(this WeaponType type)
+    {
+        switch (type)
+        {
+        case WeaponType.ROD:
+        case WeaponType.CLUB:
+        case WeaponType.HAMMER:
+        case WeaponType.SHIELD:
+            return true;
+        default:
+            return false;
+        }
+    }
+    // 武器種の表示名
+    public static string GetTypeSting(this WeaponType type)
+    {
+        switch (type)
+        {
+        case WeaponType.SWORD:      return "剣";
+        case WeaponType.SICKLE:     return "大鎌";
+        case WeaponType.LANCE:      return "槍";
+        case WeaponType.BOW:        return "弓";
+        case WeaponType.GUN:        return "銃";
+        case WeaponType.ROD:        return "杖";
+        case WeaponType.MAGIC:      return "魔導書";
+        case WeaponType.KNIFE:      return "ナイフ";
+        case WeaponType.AXE:        return "斧";
+        case WeaponType.BLADE:      return "刃張りハリセン";
+        case WeaponType.RIFLE:      return "ライフル";
+        case WeaponType.KATANA:     return "刀";
+        case WeaponType.CLUB:       return "棍棒";
+        case WeaponType.HAMMER:     return "ハンマー";
+        case WeaponType.SHIELD:     return "盾";
+        case WeaponType.CROSSBOW:   return "弩";
+        case WeaponType.HANDLANCE:  return "槍";
+        default:
+            return string.Empty;
         }
     }
 }

@@ -209,7 +209,7 @@ public class abDashAttack : abActionBase
 				_attackEnemies.Clear();
 				_dashDistance = dashRange;
 				//方向転換
-				_chara._material.InitDirection((_chara._material.IsPlayerDirection() ? CharaType.ENEMY : CharaType.PLAYER), true);
+				_chara._material.InitDirection((_chara._material.IsPlayerDirection() ? CharaType.Enemy : CharaType.Player), true);
 				//移動モーションに切り替え
 				SetMotion(0, 0);
 				return false;

@@ -22,7 +22,7 @@ public class bhMoveAway : bhMoveBase {
         // ability backs off only when the pending hit is its third; any other unit backs off after
         // every attack.
         if (_chara._duringAttack) {
-			if (_chara.IsStrongAttacker() && _chara._ability.AttackAbility == AbilitySkillType.NONE) {
+			if (_chara.IsStrongAttacker() && _chara._ability.AttackAbility == AbilitySkillType.None) {
 				if (_chara._attackWaitHit &&
                     _chara._attackCount+1 == 3) {
                     _attackOnce = true;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using MemShuffle;
+using static MemShuffle;
 
 /// <summary>
 /// Runtime live-character record; every field is stored through a ParamS wrapper and exposed as a

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MemShuffle;
+using static MemShuffle;
 
 /// <summary>
 /// LIVEスキルの情報

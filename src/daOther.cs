@@ -4,7 +4,7 @@ using MiniJSON;
 using System.Collections;
 using System.Collections.Generic;
 
-using MemShuffle;
+using static MemShuffle;
 
 /// <summary>
 /// キャラクタ用馬リストクラス

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using MemShuffle;
+using static MemShuffle;
 
 /// <summary>
 /// Values are held in ParamS_int wrappers instead of plain ints, and read and written only through

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using System;
-using MemShuffle;
+using static MemShuffle;
 
 [System.Serializable]
 public class CharaInfo

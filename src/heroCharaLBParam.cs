@@ -1,5 +1,5 @@
 using System.Linq;
-using MemShuffle;
+using static MemShuffle;
 
 // ヒーローモード用
 public class heroCharaLBParam

@@ -1,4 +1,4 @@
-using MemShuffle;
+using static MemShuffle;
 
 // ヒーローモード用
 public class heroCharaReinParam
