@@ -192,9 +192,12 @@ namespace GreatBattle
 			return lastResponse.greatbattle_id;
 		}
 
+		/// <summary>
+		/// The difficulty chosen on entering the board; before any choice, the server's.
+		/// </summary>
 		public int GetCurrentDifficulty()
 		{
-			if (lastResponse.difficulty_current >= 0 || _data == null || _data.difficultyData == null) {
+			if (_data == null || _data.difficultyData == null) {
 				return lastResponse.difficulty_current;
 			}
 			return _data.difficultyData.difficulty;
