@@ -17,6 +17,7 @@ public enum CardListType
     PotentialList,		//スクロールありのリストタイプ
     Base,				//素材のセットされていない状態
     Helper,				//補助素材のセットされている状態
+    None,				//どのリストでもない
 }
 
 /// <summary>

@@ -227,15 +227,15 @@ public static class GlobalUtil
 		// empty filter shows everyone.
 		bool enable = false;
 		bool js = false;
-		// Rarity flags are the filter ids from Rarity_1 up to, but not including, Age_Sengoku.
-		for (int i=(int)PartyManager.FilterType.Rarity_1; i<(int)PartyManager.FilterType.Age_Sengoku; ++i)
+		// Rarity flags are the filter ids from Rarity_01 up to, but not including, Age_Sengoku.
+		for (int i=(int)PartyManager.FilterType.Rarity_01; i<(int)PartyManager.FilterType.Age_Sengoku; ++i)
 		{
 			if(GlobalUtil.CheckArrayBitFlag(filterFlag, i))
 			{
 				enable = true;
 
-				// For example, Rarity_1 + 2 gives rarity 3.
-				int rarityLv = i - (int)PartyManager.FilterType.Rarity_1 + 1;	//FilterType.Rarity_1は1に、Rarity_2は2になるように
+				// For example, Rarity_01 + 2 gives rarity 3.
+				int rarityLv = i - (int)PartyManager.FilterType.Rarity_01 + 1;	//FilterType.Rarity_1は1に、Rarity_2は2になるように
 				if(param.rarity == rarityLv)
 				{
 					js = true;

@@ -792,7 +792,7 @@ public class PanelPartyList : MonoBehaviour
 	/// </summary>
 	void AutoEdit( AutoEditType editType )
 	{
-		PartyManager.SortType sortType = (editType == AutoEditType.HP) ? PartyManager.SortType.POWERDOWN_HP : PartyManager.SortType.POWERDOWN_ATK;
+		PartyManager.SortType sortType = (editType == AutoEditType.HP) ? PartyManager.SortType.HP_Desc : PartyManager.SortType.Atk_Desc;
 		int[] sortLockFlag = new int[( int )PartyManager.SortLockType.MAX];
 		//Lockされたキャラ以外を対象にする
 		GlobalUtil.SetArrayBitFlagOn( ref sortLockFlag, (int)PartyManager.SortLockType.UN_LOCKED );

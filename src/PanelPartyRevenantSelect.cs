@@ -239,7 +239,7 @@ public class PanelPartyRevenantSelect : MonoBehaviour
 		int[] filterFlag = PartyManager.GetCardFilterFlag(PartyManager.ListType.Revenant_Select);
 		// The tutorial always sorts by attack power, whatever sort the player saved.
 		if (SequenceManager.IsTutorial())
-			sortIndex = (int)PartyManager.SortType.AttackPower;
+			sortIndex = (int)PartyManager.SortType.Atk_Desc;
 
 		// ソート取得
 		_cardInfoList = _initDesc._partyMgr.GetPartySelectCards(changeGroupIdx, (PartyManager.SortType)sortIndex, filterFlag , changeData._charaInfo);

@@ -111,7 +111,7 @@ public class PartyConfirmItem : BaseObject
 		if (memberData._cardInfo != null)
 		{
 			_revenantId = memberData._cardInfo.ID;
-			if (memberData._cardInfo.type == Player_supportData.CLASS_TYPE.HERO)
+			if (memberData._cardInfo.type == CardType.Chara)
 			{
 				heroCharaParameter heroParameter = DataManager.hero.get(_revenantId);
 				_labelRevenantLevel.text = PartyLevelUtil.GetColoredStringLvNow(memberData._cardInfo);

@@ -630,6 +630,17 @@ public class PartyManager
 		Max,
 	};
 
+	/// <summary>
+	/// Positions in the flag array that AutoEdit hands to GetAllCards as its filter, where
+	/// position 1 is FilterType.Kind_Revenant; MAX sizes the array.
+	/// </summary>
+	public enum SortLockType
+	{
+		LOCKED,
+		UN_LOCKED,
+		MAX,
+	}
+
 	//絞り込みタイプ
 	public enum FilterType
 	{

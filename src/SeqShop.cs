@@ -1066,7 +1066,7 @@ public class SeqShop : MonoBehaviour {
 				// list must not be empty.
 				ItemDetail itemDetail = _selectedItemDesc.item_list[0];
 				// カードなら報酬シーンに
-				if(_selectedItemDesc.item_list[0].type == ShopItemType.CARD) {
+				if(_selectedItemDesc.item_list[0].type == TreasureKind.card) {
 					SeqReward.ClearNewCardList();
 					CardInfo card = null;
 					int numCard = DataManager.user.player.NumCard(itemDetail.id);
