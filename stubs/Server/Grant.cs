@@ -1,0 +1,112 @@
+// Stand-in for the game server: gives the user a reward (an ItemDetail {type, id, val}: card,
+// character, item, stone, weapon) and adds the body node that shows the change to the game.
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	internal static class Grant
+	{
+		// The game's TreasureKind numbers.
+		public const int CARD = 0, ITEM = 3, STONE = 4, CHARA = 7, WEAPON = 8;
+
+		public static JsonObject Detail(int type, int id, int val)
+		{
+			return new JsonObject { ["type"] = type, ["id"] = id, ["val"] = val };
+		}
+
+		/// <summary>A new card (CardInfo) from the hero master data, at level 1.</summary>
+		public static JsonObject NewCard(Req req, int cid)
+		{
+			JsonObject hero = req.Master.Row("charainfo", "heroinfo", "cid", cid);
+			int weapon = hero != null ? (int)hero["main_weapon_id"] : -1;
+			return new JsonObject {
+				["idx"] = req.User.NewIdx(), ["type"] = 0, ["flag"] = 0, ["id"] = cid,
+				["hp"] = hero != null ? (int)hero["inihp"] : 100, ["atk"] = hero != null ? (int)hero["iniap"] : 10,
+				["lv"] = 1, ["maxlv"] = hero != null ? (int)hero["maxlv"] : 50, ["limit_break"] = 0,
+				["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
+				["skillid"] = new JsonArray(), ["potentialLv"] = new JsonArray(0, 0, 0),
+				["weapons"] = new JsonArray(
+					new JsonObject { ["wid"] = weapon, ["abilities"] = new JsonArray() },
+					new JsonObject { ["wid"] = -1, ["abilities"] = new JsonArray() },
+					new JsonObject { ["wid"] = -1, ["abilities"] = new JsonArray() }),
+				["primary_widx"] = 0, ["main_weapon_id"] = weapon,
+				["sellPrice"] = hero != null ? (int)hero["sell_item_val"] : 100, ["is_new"] = true, ["locked"] = false,
+			};
+		}
+
+		/// <summary>A new character (CharaInfo), at level 1.</summary>
+		public static JsonObject NewChara(Req req, int cid)
+		{
+			return new JsonObject {
+				["idx"] = req.User.NewIdx(), ["id"] = cid, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1,
+				["ability_lv"] = new JsonArray(1), ["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
+			};
+		}
+
+		/// <summary>A new weapon from the weapon master data.</summary>
+		public static JsonObject NewWeapon(Req req, int wid)
+		{
+			return new JsonObject {
+				["idx"] = req.User.NewIdx(), ["wid"] = wid, ["id"] = wid, ["lv"] = 1, ["exp"] = 0,
+				["abilities"] = new JsonArray(), ["locked"] = false, ["is_new"] = true,
+			};
+		}
+
+		/// <summary>
+		/// Gives one reward and adds its node to the answer. New cards are appended, so the game also
+		/// lists them as obtained.
+		/// </summary>
+		public static void Give(Req req, JsonObject answer, JsonObject detail)
+		{
+			UserState u = req.User;
+			int type = (int)detail["type"];
+			int id = (int)detail["id"];
+			int val = (int)detail["val"];
+			switch (type) {
+			case CARD: {
+				JsonArray added = new JsonArray();
+				for (int i = 0; i < val; i++) {
+					JsonObject card = NewCard(req, id);
+					u.cards.Add(card);
+					added.Add(card.DeepClone());
+				}
+				answer.Body(Res.CARD_LIST, Res.APPEND, added);
+				break;
+			}
+			case CHARA:
+				if (u.Find(u.charas, "id", id) == null) {
+					JsonObject chara = NewChara(req, id);
+					u.charas.Add(chara);
+					answer.Body(Res.CHARACTER_LIST, Res.APPEND, new JsonArray(chara.DeepClone()));
+				}
+				break;
+			case WEAPON: {
+				JsonArray added = new JsonArray();
+				for (int i = 0; i < val; i++) {
+					JsonObject weapon = NewWeapon(req, id);
+					u.weapons.Add(weapon);
+					added.Add(weapon.DeepClone());
+				}
+				answer.Body(Res.WEAPON_LIST, Res.APPEND, added);
+				break;
+			}
+			case STONE:
+				u.stoneGiven += val;
+				answer.Body(Res.STONE_CNT, Res.REPLACE, u.StoneCnt());
+				break;
+			default:
+				u.AddItem(id, val);
+				answer.Body(Res.ITEM_LIST, Res.OVERRIDE, new JsonArray(new JsonObject { ["item_id"] = id, ["cnt"] = u.Item(id) }));
+				break;
+			}
+		}
+
+		/// <summary>Puts a reward into the present box.</summary>
+		public static void Present(UserState u, string title, JsonObject detail)
+		{
+			u.presents.Add(new JsonObject {
+				["idx"] = u.NewIdx(), ["title"] = title, ["text"] = title, ["name"] = title, ["data"] = detail,
+			});
+		}
+	}
+}

@@ -1,0 +1,280 @@
+// Stand-in for the game server: quests, dramas and battles (quest, raid, daily battle, subjugation,
+// fortune), the helpers, continue and stamina recovery. A win pays out and opens the next quests.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	internal static class QuestApi
+	{
+		// The game's QuestType numbers used here.
+		const int HeroChara = 0, Main = 2;
+		const int Win = 1;
+
+		public static void Register(Router r)
+		{
+			r.Api("/tutorial/entry", req => Entry(req, TutorialQuest(req), "quest"));
+			r.Api("/quest/entry_battle_quest", req => Entry(req, req.Int("qid"), "quest"));
+			r.Api("/quest/entry_drama_quest", req => Entry(req, req.Int("qid"), "quest"));
+			r.Api("/quest/result_battle_quest", req => Result(req, req.Int("qid")));
+			r.Api("/quest/result_drama_quest", req => Result(req, req.Int("qid")));
+			r.Api("/quest/finished_conditions", req => Res.Ok().Set("finishedConditions", Digest(req, req.Int("qid"))?["conditions"]?.DeepClone() ?? new JsonArray()));
+			r.Api("/quest/drama", QuestDramas);
+			r.Api("/quest/skip", req => Res.Ok());
+			r.Api("/raid/list", req => Res.Ok().Body(Res.RAID_LIST, Res.REPLACE, req.Master.Table("raidList")));
+			r.Api("/raid/get_data", req => Res.Ok().Body(Res.RAID_LIST, Res.OVERRIDE, new JsonArray(req.Master.Table("raidList").AsArray().Where(x => (int)x["raid_id"] == req.Int("rid")).Select(x => x.DeepClone()).ToArray())));
+			r.Api("/raid/unlock", RaidUnlock);
+			r.Api("/raid/entry", req => Entry(req, req.Int("rid"), "raid"));
+			r.Api("/raid/result", req => Result(req, req.User.playQuest));
+			r.Api("/raid/skipEntry", RaidSkip);
+			r.Api("/daily_battle/get", req => Res.Ok().Body(Res.DAILY_BATTLE_LIST, Res.REPLACE, req.Master.Table("dailyBattleList")));
+			r.Api("/daily_battle/entry", req => Entry(req, req.Int("id"), "daily"));
+			r.Api("/daily_battle/result", req => Result(req, req.User.playQuest));
+			r.Api("/subjugation/list", req => Res.Ok().Body(Res.SUBJUGATION_LIST, Res.REPLACE, req.Master.Table("subjugationList")));
+			r.Api("/subjugation/entry", req => Entry(req, req.Int("s_id"), "subjugation"));
+			r.Api("/subjugation/result", req => Result(req, req.User.playQuest));
+			r.Api("/fortune/normal", Fortune);
+			r.Api("/user/help", Helpers);
+			r.Api("/user/continue", Continue);
+			r.Api("/user/recover_ap", RecoverAP);
+		}
+
+		////////////////////////////////////////////////////////////////
+		// Quest lists
+		////////////////////////////////////////////////////////////////
+		/// <summary>The open quests (QuestCurrent) as the main, character and other quest lists.</summary>
+		public static void AddQuestLists(UserState u, JsonObject answer)
+		{
+			IEnumerable<JsonObject> quests = u.quests.OfType<JsonObject>();
+			answer.Body(Res.MAIN_QUEST_LIST, Res.REPLACE, List(quests.Where(q => (int)q["type"] == Main)))
+				.Body(Res.CHARA_QUEST_LIST, Res.REPLACE, List(quests.Where(q => (int)q["type"] == HeroChara)))
+				.Body(Res.OTHER_QUEST_LIST, Res.REPLACE, List(quests.Where(q => (int)q["type"] != Main && (int)q["type"] != HeroChara)));
+		}
+
+		static JsonArray List(IEnumerable<JsonObject> items)
+		{
+			return new JsonArray(items.Select(i => i.DeepClone()).ToArray());
+		}
+
+		public static JsonArray Finished(UserState u)
+		{
+			return u.finished.DeepClone().AsArray();
+		}
+
+		// The quest's digest (master "questdigest", one list per quest type).
+		static JsonObject Digest(Req req, int qid)
+		{
+			foreach (JsonNode list in req.Master.Get("questdigest")["questdigest"].AsArray()) {
+				JsonObject d = list.AsArray().OfType<JsonObject>().FirstOrDefault(q => (int)q["quest_id"] == qid);
+				if (d != null) return d;
+			}
+			return null;
+		}
+
+		// During the tutorial the quest is the one the current step plays (tables.json "tutorialQuest").
+		static int TutorialQuest(Req req)
+		{
+			JsonNode qid = req.Master.Tables["tutorialQuest"][req.Int("tid").ToString()];
+			return qid != null ? (int)qid : 0;
+		}
+
+		////////////////////////////////////////////////////////////////
+		// Entry and result
+		////////////////////////////////////////////////////////////////
+		/// <summary>
+		/// Pays the stamina and answers the battle set-up: "questInfo" with the enemy set, the
+		/// party's cards and characters (as JSON text the game hashes) and a time stamp, and the
+		/// quest's drama when it has one.
+		/// </summary>
+		static JsonObject Entry(Req req, int id, string mode)
+		{
+			UserState u = req.User;
+			int cost = 0;
+			JsonObject digest = mode == "quest" ? Digest(req, id) : null;
+			if (digest != null) {
+				cost = (int)digest["stamina"];
+			}
+			int recover = (int)req.Master.Get("const")["stamina_recover"];
+			if (!u.UseStamina(cost, recover)) {
+				return Res.Err(Res.ERR_USER_NOT_ENOUGH_STAMINA);
+			}
+			u.playQuest = id;
+			u.playMode = mode;
+
+			JsonObject answer = Res.Ok().Body(Res.USER_DATA, Res.OVERRIDE, u.Player());
+			JsonNode drama = req.Master.Tables["dramas"][id.ToString()];
+			if (drama != null) {
+				drama = drama.DeepClone();
+				drama["dramaID"] = id;
+				answer["drama"] = drama;
+			}
+			bool dramaOnly = digest != null && digest["kind_prm"] != null && (int)digest["kind_prm"] == 0;
+			if (!dramaOnly) {
+				int pt = req.Int("pt");
+				JsonArray party = u.deck["deck" + pt]?["party"] as JsonArray ?? new JsonArray();
+				IEnumerable<long> heroes = party.Select(m => (long)m["hero"]).Where(x => x >= 0);
+				IEnumerable<long> lives = party.Select(m => (long)m["live"]).Where(x => x >= 0);
+				JsonArray cards = List(u.cards.OfType<JsonObject>().Where(c => heroes.Contains((long)c["idx"])));
+				JsonArray charas = List(u.charas.OfType<JsonObject>().Where(c => lives.Contains((long)c["idx"])));
+				JsonArray hero = new JsonArray(
+					new JsonObject { ["type"] = Res.CARD_LIST, ["proc"] = Res.OVERRIDE, ["data"] = cards },
+					new JsonObject { ["type"] = Res.CHARACTER_LIST, ["proc"] = Res.OVERRIDE, ["data"] = charas });
+				JsonNode eneset = req.Master.Tables["enesets"][id.ToString()] ?? req.Master.Tables["enesets"]["default"];
+				answer["questInfo"] = new JsonObject {
+					["id"] = id, ["eneset"] = eneset.ToJsonString(), ["hero"] = hero.ToJsonString(),
+					["live"] = charas.ToJsonString(), ["timestamp"] = UserState.Now.ToString(),
+					["stamina"] = cost, ["waveMax"] = eneset["wave"].AsArray().Count, ["partyIdx"] = pt,
+				};
+			}
+			return answer;
+		}
+
+		/// <summary>
+		/// A win (res 1, or an OK drama) pays the quest's exp and money and its reward once, marks the
+		/// quest cleared and opens the quests that follow it (tables.json "questOpen"). A loss only
+		/// ends the play.
+		/// </summary>
+		static JsonObject Result(Req req, int qid)
+		{
+			UserState u = req.User;
+			int res = req.Int("res");
+			JsonObject answer = Res.Ok();
+			JsonObject earns = new JsonObject { ["exp"] = 0, ["gold"] = 0, ["treasure"] = new JsonArray() };
+			u.playQuest = 0;
+			if (res == Win) {
+				JsonObject digest = Digest(req, qid);
+				int stamina = digest != null ? (int)digest["stamina"] : 5;
+				int exp = stamina * 10;
+				int gold = stamina * 50;
+				u.AddExp(exp);
+				u.AddItem(10, gold);
+				earns["exp"] = exp;
+				earns["gold"] = gold;
+				JsonObject current = u.Find(u.quests, "id", qid);
+				bool first = current == null || (int)current["win_cnt"] == 0;
+				if (current != null) {
+					current["win_cnt"] = (int)current["win_cnt"] + 1;
+					current["result_rank"] = 3;
+				}
+				if (first) {
+					JsonNode reward = req.Master.Tables["questReward"][qid.ToString()];
+					if (reward != null) {
+						Grant.Give(req, answer, reward.DeepClone().AsObject());
+						earns["quest_reward"] = reward.DeepClone();
+					}
+					if (digest != null && !u.finished.OfType<JsonObject>().Any(f => (int)f["quest_id"] == qid)) {
+						u.finished.Add(new JsonObject { ["quest_id"] = qid, ["quest_type"] = (int)digest["type"] });
+					}
+					JsonNode open = req.Master.Tables["questOpen"][qid.ToString()];
+					foreach (JsonNode next in open != null ? open.AsArray() : new JsonArray()) {
+						JsonObject d = Digest(req, (int)next);
+						if (d != null && u.Find(u.quests, "id", (int)next) == null) {
+							u.quests.Add(new JsonObject { ["id"] = (int)next, ["type"] = (int)d["type"], ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+						}
+					}
+				}
+				answer.Set("result_rank", 3);
+			}
+			u.AddStatus(answer);
+			AddQuestLists(u, answer);
+			return answer.Set("earns", earns).Set("finished_quest", Finished(u));
+		}
+
+		static JsonObject QuestDramas(Req req)
+		{
+			int qid = req.Int("qid");
+			JsonNode drama = req.Master.Tables["dramas"][qid.ToString()];
+			JsonArray list = new JsonArray();
+			if (drama != null) {
+				list.Add(new JsonObject { ["chapter"] = 1, ["drama"] = drama.DeepClone() });
+			}
+			return Res.Ok().Set("drama_list", list);
+		}
+
+		////////////////////////////////////////////////////////////////
+		// Raid, fortune
+		////////////////////////////////////////////////////////////////
+		// Keys of the raid's kind open it for a day.
+		static JsonObject RaidUnlock(Req req)
+		{
+			UserState u = req.User;
+			int key = req.Int("key");
+			int num = req.Int("num");
+			if (u.Item(key) < num) {
+				return Res.Err(Res.ERR_NOT_ENOUGH);
+			}
+			u.AddItem(key, -num);
+			JsonObject unlock = new JsonObject { ["key_num"] = u.Item(key), ["start"] = UserState.Now, ["end"] = UserState.Now + 86400, ["next_start"] = 0 };
+			return u.AddStatus(Res.Ok()).Set("unlock_data", unlock);
+		}
+
+		// A skip spends skip points and counts as a won raid.
+		static JsonObject RaidSkip(Req req)
+		{
+			UserState u = req.User;
+			int num = Math.Max(1, req.Int("num"));
+			if (u.skipPt < num) {
+				return Res.Err(Res.ERR_NOT_ENOUGH);
+			}
+			u.skipPt -= num;
+			req.Args["res"] = new List<string> { Win.ToString() };
+			return Result(req, req.Int("rid"));
+		}
+
+		// Today's fortune: a small amount of money.
+		static JsonObject Fortune(Req req)
+		{
+			JsonObject reward = Grant.Detail(Grant.ITEM, 10, 100);
+			JsonObject answer = Res.Ok();
+			Grant.Give(req, answer, reward);
+			return answer.Set("quest_reward", reward.DeepClone());
+		}
+
+		////////////////////////////////////////////////////////////////
+		// Helpers, continue, stamina
+		////////////////////////////////////////////////////////////////
+		static JsonObject Helpers(Req req)
+		{
+			JsonObject list = new JsonObject { ["list"] = req.Master.Table("helpers"), ["validtime"] = UserState.Now + 600 };
+			return Res.Ok().Body(Res.HELP_LIST, Res.REPLACE, list);
+		}
+
+		// Continuing a battle costs one stone, or a stamina drink by type.
+		static JsonObject Continue(Req req)
+		{
+			if (!Pay(req.User, req.Int("type"))) {
+				return Res.Err(Res.ERR_NOT_ENOUGH);
+			}
+			return req.User.AddStatus(Res.Ok());
+		}
+
+		// Full stamina for a stone or a drink (type 0 stone, 1 drink, 2 the big drink, val of them).
+		static JsonObject RecoverAP(Req req)
+		{
+			UserState u = req.User;
+			int times = Math.Max(1, req.Int("val", 1));
+			for (int i = 0; i < times; i++) {
+				if (!Pay(u, req.Int("type"))) {
+					return Res.Err(Res.ERR_NOT_ENOUGH);
+				}
+			}
+			u.stmRefillTime = UserState.Now;
+			return u.AddStatus(Res.Ok()).Set("recovery_val", u.staminaMax);
+		}
+
+		static bool Pay(UserState u, int type)
+		{
+			if (type == 0) {
+				return u.UseStones(1);
+			}
+			int item = type == 1 ? 14 : 17;
+			if (u.Item(item) < 1) {
+				return false;
+			}
+			u.AddItem(item, -1);
+			return true;
+		}
+	}
+}

@@ -1,0 +1,147 @@
+// Stand-in for the game server: the item shop, the stone store (answers unpaid: a purchase never adds
+// stones), friends (the other players are tables.json "players") and the ad campaign checks.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	internal static class ShopApi
+	{
+		// The game's PaymentType: stones, revenant memory (item 16), VIP points (item 20).
+		const int PayECube = 0, PayRM = 1, PayVip = 2;
+
+		public static void Register(Router r)
+		{
+			r.Api("/shop/list", ShopList);
+			r.Api("/shop/buy", Buy);
+			r.Api("/shop/purchase", StoneList);
+			r.Api("/shop/stone_purchase", req => Res.Err(Res.ERR_PURCHASE_INVALID_DATA));
+			r.Api("/friend/list", req => Res.Ok().Body(Res.FRIEND_LIST, Res.REPLACE, Friends(req, req.User.friends.ToArray())));
+			r.Api("/friend/offered", req => Res.Ok().Body(Res.FRIEND_OFFERED_LIST, Res.REPLACE, Friends(req, req.User.offers.ToArray())));
+			r.Api("/friend/accept", req => Befriend(req, req.Int("fid")));
+			r.Api("/friend/offer", req => Befriend(req, req.Int("fid")));
+			r.Api("/friend/release", Release);
+			r.Api("/friend/remove_offer", RemoveOffer);
+			r.Api("/friend/search", Search);
+			r.Api("/atom*", req => Res.Err(Res.ERR_EVENT_NOT_FOUND));
+			r.Api("/playbit*", req => Res.Err(Res.ERR_EVENT_NOT_FOUND));
+		}
+
+		////////////////////////////////////////////////////////////////
+		// Item shop
+		////////////////////////////////////////////////////////////////
+		static JsonObject ShopList(Req req)
+		{
+			JsonArray list = req.Master.Table("shop").AsArray();
+			foreach (JsonObject goods in list.OfType<JsonObject>()) {
+				int bought;
+				req.User.bought.TryGetValue((int)goods["goods_id"], out bought);
+				goods["bought"] = bought;
+			}
+			return Res.Ok().Set("list", list).Set("validtime", UserState.Now + 3600);
+		}
+
+		/// <summary>
+		/// Buys c of goods g: pays price * c and gives the goods' items c times, within its limit.
+		/// What was bought is counted per goods.
+		/// </summary>
+		static JsonObject Buy(Req req)
+		{
+			UserState u = req.User;
+			int count = Math.Max(1, req.Int("c"));
+			JsonObject goods = req.Master.Table("shop").AsArray().OfType<JsonObject>().FirstOrDefault(g => (int)g["goods_id"] == req.Int("g"));
+			if (goods == null) {
+				return Res.Err(Res.ERR_API_WRONG_FORMAT);
+			}
+			int bought;
+			u.bought.TryGetValue((int)goods["goods_id"], out bought);
+			if ((int)goods["limit"] > 0 && bought + count > (int)goods["limit"]) {
+				return Res.Err(Res.ERR_NOT_ENOUGH);
+			}
+			int price = (int)goods["price"] * count;
+			bool paid;
+			switch ((int)goods["payment_type"]) {
+			case PayECube: paid = u.UseStones(price); break;
+			case PayRM: paid = u.Item(16) >= price; if (paid) u.AddItem(16, -price); break;
+			case PayVip: paid = u.Item(20) >= price; if (paid) u.AddItem(20, -price); break;
+			default: paid = false; break;
+			}
+			if (!paid) {
+				return Res.Err(Res.ERR_NOT_ENOUGH);
+			}
+			u.bought[(int)goods["goods_id"]] = bought + count;
+			JsonObject answer = Res.Ok();
+			for (int i = 0; i < count; i++) {
+				foreach (JsonObject detail in goods["item_list"].AsArray().OfType<JsonObject>()) {
+					Grant.Give(req, answer, (JsonObject)detail.DeepClone());
+				}
+			}
+			return u.AddStatus(answer);
+		}
+
+		// The stone packs on sale: "itemlist" for the editor build, "purchase" for the devices.
+		static JsonObject StoneList(Req req)
+		{
+			JsonArray packs = req.Master.Table("stoneShop").AsArray();
+			if (req.Str("os") == "editor") {
+				return Res.Ok().Set("itemlist", packs);
+			}
+			JsonArray digest = new JsonArray(packs.OfType<JsonObject>().Select(p => (JsonNode)new JsonObject {
+				["id"] = p["itemid"].DeepClone(), ["enable"] = true, ["sale"] = p["sale"].DeepClone(), ["bonus"] = p["bonus"].DeepClone(), ["icon"] = p["icon"].DeepClone(),
+			}).ToArray());
+			return Res.Ok().Set("purchase", new JsonObject { ["list"] = digest, ["validtime"] = UserState.Now + 3600, ["limit"] = 0, ["sale"] = false });
+		}
+
+		////////////////////////////////////////////////////////////////
+		// Friends
+		////////////////////////////////////////////////////////////////
+		static JsonObject Friends(Req req, int[] uids)
+		{
+			JsonArray list = new JsonArray(req.Master.Table("players").AsArray().OfType<JsonObject>()
+				.Where(p => uids.Contains((int)p["uid"])).Select(p => p.DeepClone()).ToArray());
+			return new JsonObject { ["list"] = list, ["validtime"] = UserState.Now + 600 };
+		}
+
+		// An offer to another player is taken at once; accepting an offer made to the user likewise.
+		static JsonObject Befriend(Req req, int fid)
+		{
+			UserState u = req.User;
+			if (!req.Master.Table("players").AsArray().Any(p => (int)p["uid"] == fid)) {
+				return Res.Err(Res.ERR_USER_NON_EXIST);
+			}
+			u.offers.Remove(fid);
+			if (!u.friends.Contains(fid)) {
+				if (u.friends.Count >= u.friendMax) return Res.Err(Res.ERR_NOT_ENOUGH);
+				u.friends.Add(fid);
+			}
+			return Res.Ok().Body(Res.FRIEND_LIST, Res.REPLACE, Friends(req, u.friends.ToArray()))
+				.Body(Res.FRIEND_OFFERED_LIST, Res.REPLACE, Friends(req, u.offers.ToArray()))
+				.Body(Res.USER_DATA, Res.OVERRIDE, u.Player());
+		}
+
+		static JsonObject Release(Req req)
+		{
+			req.User.friends.Remove(req.Int("fid"));
+			return Res.Ok().Body(Res.FRIEND_LIST, Res.REPLACE, Friends(req, req.User.friends.ToArray()))
+				.Body(Res.USER_DATA, Res.OVERRIDE, req.User.Player());
+		}
+
+		static JsonObject RemoveOffer(Req req)
+		{
+			foreach (long fid in req.Longs("fid")) {
+				req.User.offers.Remove((int)fid);
+			}
+			return Res.Ok().Body(Res.FRIEND_OFFERED_LIST, Res.REPLACE, Friends(req, req.User.offers.ToArray()));
+		}
+
+		// A player is found by its shown id (open_id) or its uid.
+		static JsonObject Search(Req req)
+		{
+			long id = req.Long("oid");
+			JsonNode found = req.Master.Table("players").AsArray().OfType<JsonObject>()
+				.FirstOrDefault(p => (long)p["open_id"] == id || (int)p["uid"] == id);
+			return found == null ? Res.Err(Res.ERR_USER_NON_EXIST) : Res.Ok().Set("friend", found.DeepClone());
+		}
+	}
+}
