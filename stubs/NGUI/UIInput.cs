@@ -1,0 +1,102 @@
+// Stand-in for the UI library (NGUI): value controls (UIProgressBar, UISlider, UIScrollBar) and the text field UIInput.
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A value from 0 to 1; a change runs onChange.
+/// </summary>
+public class UIProgressBar : MonoBehaviour
+{
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	float mValue = 1f;
+	float mAlpha = 1f;
+
+	public float value {
+		get { return mValue; }
+		set {
+			float val = Mathf.Clamp01(value);
+			if (mValue == val) return;
+			mValue = val;
+			EventDelegate.Execute(onChange);
+		}
+	}
+
+	public float alpha { get { return mAlpha; } set { mAlpha = value; } }
+}
+
+public class UISlider : UIProgressBar
+{
+}
+
+/// <summary>
+/// A scroll bar: the value is the scroll position, barSize the part of the content in view.
+/// </summary>
+public class UIScrollBar : UIProgressBar
+{
+	float mSize = 1f;
+
+	public float barSize { get { return mSize; } set { mSize = Mathf.Clamp01(value); } }
+}
+
+/// <summary>
+/// A text field. The host types by setting value (which runs onChange) and then calling Submit
+/// (which runs onSubmit); the label shows the value, or defaultText while it is empty.
+/// </summary>
+public class UIInput : MonoBehaviour
+{
+	public delegate char OnValidate(string text, int charIndex, char addedChar);
+
+	public UILabel label;
+
+	/// <summary>
+	/// Checks each typed character; returning 0 drops it.
+	/// </summary>
+	public OnValidate onValidate;
+
+	public List<EventDelegate> onSubmit = new List<EventDelegate>();
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	string mValue = "";
+	string mDefaultText = "";
+
+	public string value {
+		get { return mValue; }
+		set {
+			string val = value ?? "";
+			if (mValue == val) return;
+			mValue = val;
+			UpdateLabel();
+			EventDelegate.Execute(onChange);
+		}
+	}
+
+	public string defaultText {
+		get { return mDefaultText; }
+		set {
+			mDefaultText = value ?? "";
+			UpdateLabel();
+		}
+	}
+
+	public bool isSelected {
+		get { return UICamera.selectedObject == gameObject; }
+		set {
+			if (value) UICamera.selectedObject = gameObject;
+			else if (isSelected) UICamera.selectedObject = null;
+		}
+	}
+
+	void UpdateLabel()
+	{
+		if (label != null) label.text = string.IsNullOrEmpty(mValue) ? mDefaultText : mValue;
+	}
+
+	public void Submit() { EventDelegate.Execute(onSubmit); }
+
+	void OnSelect(bool selected)
+	{
+		if (selected) UICamera.selectedObject = gameObject;
+		else if (UICamera.selectedObject == gameObject) UICamera.selectedObject = null;
+	}
+}
