@@ -1,0 +1,156 @@
+// Stand-in for the game engine (UnityEngine): GameObject, a named, active-or-not node carrying
+// components, in the scene or (as a prefab asset) outside it.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_components = new List<Component>();
+		internal bool m_activeSelf = true;
+		internal bool m_isAsset;
+		internal bool m_dontDestroyOnLoad;
+		readonly Transform m_transform;
+
+		public string tag = "Untagged";
+		public int layer;
+
+		public GameObject() : this("New Game Object") { }
+
+		public GameObject(string name) : this(name, false) { }
+
+		public GameObject(string name, params Type[] components) : this(name, false)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+
+		internal GameObject(string name, bool asset)
+		{
+			this.name = name;
+			m_isAsset = asset;
+			m_transform = new Transform();
+			m_transform.m_gameObject = this;
+			m_components.Add(m_transform);
+			EngineHost.Register(this);
+		}
+
+		public Transform transform { get { return m_transform; } }
+
+		public GameObject gameObject { get { return this; } }
+
+		public bool activeSelf { get { return m_activeSelf; } }
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				for (Transform t = m_transform; (object)t != null; t = t.m_parent)
+					if (!t.m_gameObject.m_activeSelf) return false;
+				return true;
+			}
+		}
+
+		// In the scene, active, not destroyed: scripts on it get their callbacks.
+		internal bool IsLive
+		{
+			get { return !m_destroyed && !m_isAsset && activeInHierarchy; }
+		}
+
+		public void SetActive(bool value)
+		{
+			if (m_activeSelf == value || m_destroyed) return;
+			m_activeSelf = value;
+			EngineHost.Refresh(this);
+		}
+
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		public static GameObject Find(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return null;
+			bool rooted = name.StartsWith("/");
+			string path = rooted ? name.Substring(1) : name;
+			int slash = path.IndexOf('/');
+			string first = slash < 0 ? path : path.Substring(0, slash);
+			foreach (GameObject go in EngineHost.SceneObjects())
+			{
+				if (go.name != first || !go.activeInHierarchy) continue;
+				if (rooted && (object)go.m_transform.m_parent != null) continue;
+				if (slash < 0) return go;
+				Transform t = go.m_transform.Find(path.Substring(slash + 1));
+				if ((object)t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+
+		public Component AddComponent(Type componentType)
+		{
+			return AddComponentCore(componentType, true);
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponentCore(typeof(T), true);
+		}
+
+		internal Component AddComponentCore(Type type, bool lifecycle)
+		{
+			if (m_destroyed) throw new InvalidOperationException("AddComponent on a destroyed GameObject");
+			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type r in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+					if (r != null && r != type && (object)GetComponent(r) == null && !r.IsAbstract) AddComponentCore(r, lifecycle);
+			if (type == typeof(Transform)) return m_transform;
+			Component c = (Component)Activator.CreateInstance(type, true);
+			c.m_gameObject = this;
+			m_components.Add(c);
+			EngineHost.Register(c);
+			if (lifecycle) EngineHost.Refresh(this, false);
+			return c;
+		}
+
+		public Component GetComponent(Type type) { return m_transform.GetComponent(type); }
+
+		public T GetComponent<T>() { return m_transform.GetComponent<T>(); }
+
+		public Component GetComponent(string type) { return m_transform.GetComponent(type); }
+
+		public T[] GetComponents<T>() { return m_transform.GetComponents<T>(); }
+
+		public Component[] GetComponents(Type type) { return m_transform.GetComponents(type); }
+
+		public T GetComponentInChildren<T>() { return m_transform.GetComponentInChildren<T>(); }
+
+		public T GetComponentInChildren<T>(bool includeInactive) { return m_transform.GetComponentInChildren<T>(includeInactive); }
+
+		public T[] GetComponentsInChildren<T>() { return m_transform.GetComponentsInChildren<T>(); }
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_transform.GetComponentsInChildren<T>(includeInactive); }
+
+		public T GetComponentInParent<T>() { return m_transform.GetComponentInParent<T>(); }
+
+		public void SendMessage(string methodName) { m_transform.SendMessage(methodName); }
+
+		public void SendMessage(string methodName, object value) { m_transform.SendMessage(methodName, value); }
+
+		public void SendMessage(string methodName, SendMessageOptions options) { m_transform.SendMessage(methodName, options); }
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_transform.SendMessage(methodName, value, options); }
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_transform.BroadcastMessage(methodName, parameter, options); }
+
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_transform.SendMessageUpwards(methodName, value, options); }
+
+		internal override void DestroyNow()
+		{
+			if (m_destroyed) return;
+			// Callbacks first (children too), then the objects go.
+			EngineHost.Deactivate(this);
+			foreach (Transform child in m_transform.m_children.ToArray()) child.m_gameObject.DestroyNow();
+			foreach (Component c in m_components.ToArray()) c.DestroyNow();
+			m_transform.m_destroyed = true;
+			if ((object)m_transform.m_parent != null) m_transform.m_parent.m_children.Remove(m_transform);
+			m_destroyed = true;
+		}
+	}
+}
