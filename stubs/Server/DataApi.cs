@@ -40,7 +40,7 @@ namespace GameServer
 		{
 			int now = UserState.Now;
 			JsonArray banners = new JsonArray(req.Master.Table("banner").AsArray()
-				.Where(b => (int)b["start"] <= now && now < (int)b["end"]).Select(b => b.DeepClone()).ToArray());
+				.Where(b => b["start"].I() <= now && now < b["end"].I()).Select(b => b.DeepClone()).ToArray());
 			return Res.Ok().Set("bannerinfo", banners).Set("incentiveinfo", req.Master.Table("incentive"));
 		}
 	}

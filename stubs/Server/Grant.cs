@@ -18,11 +18,11 @@ namespace GameServer
 		public static JsonObject NewCard(Req req, int cid)
 		{
 			JsonObject hero = req.Master.Row("charainfo", "heroinfo", "cid", cid);
-			int weapon = hero != null ? (int)hero["main_weapon_id"] : -1;
+			int weapon = hero != null ? hero["main_weapon_id"].I() : -1;
 			return new JsonObject {
 				["idx"] = req.User.NewIdx(), ["type"] = 0, ["flag"] = 0, ["id"] = cid,
-				["hp"] = hero != null ? (int)hero["inihp"] : 100, ["atk"] = hero != null ? (int)hero["iniap"] : 10,
-				["lv"] = 1, ["maxlv"] = hero != null ? (int)hero["maxlv"] : 50, ["limit_break"] = 0,
+				["hp"] = hero != null ? hero["inihp"].I() : 100, ["atk"] = hero != null ? hero["iniap"].I() : 10,
+				["lv"] = 1, ["maxlv"] = hero != null ? hero["maxlv"].I() : 50, ["limit_break"] = 0,
 				["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
 				["skillid"] = new JsonArray(), ["potentialLv"] = new JsonArray(0, 0, 0),
 				["weapons"] = new JsonArray(
@@ -30,7 +30,7 @@ namespace GameServer
 					new JsonObject { ["wid"] = -1, ["abilities"] = new JsonArray() },
 					new JsonObject { ["wid"] = -1, ["abilities"] = new JsonArray() }),
 				["primary_widx"] = 0, ["main_weapon_id"] = weapon,
-				["sellPrice"] = hero != null ? (int)hero["sell_item_val"] : 100, ["is_new"] = true, ["locked"] = false,
+				["sellPrice"] = hero != null ? hero["sell_item_val"].I() : 100, ["is_new"] = true, ["locked"] = false,
 			};
 		}
 
@@ -59,9 +59,9 @@ namespace GameServer
 		public static void Give(Req req, JsonObject answer, JsonObject detail)
 		{
 			UserState u = req.User;
-			int type = (int)detail["type"];
-			int id = (int)detail["id"];
-			int val = (int)detail["val"];
+			int type = detail["type"].I();
+			int id = detail["id"].I();
+			int val = detail["val"].I();
 			switch (type) {
 			case CARD: {
 				JsonArray added = new JsonArray();

@@ -45,7 +45,7 @@ namespace GameServer
 		{
 			JsonObject run = Run(req.User);
 			run["greatbattle_id"] = req.Int("greatbattle_id");
-			JsonArray infos = new JsonArray(new JsonObject { ["result_rank"] = -1, ["battle_lv"] = (int)run["battle_lv_max"] });
+			JsonArray infos = new JsonArray(new JsonObject { ["result_rank"] = -1, ["battle_lv"] = run["battle_lv_max"].I() });
 			return Data(req.User, Res.Ok().Body(Res.GREATBATTLE_LIST, Res.REPLACE, infos));
 		}
 
@@ -55,7 +55,7 @@ namespace GameServer
 			UserState u = req.User;
 			JsonObject run = Run(u);
 			run["difficulty_current"] = req.Int("difficulty");
-			run["difficulty_max"] = Math.Max((int)run["difficulty_max"], req.Int("difficulty"));
+			run["difficulty_max"] = Math.Max(run["difficulty_max"].I(), req.Int("difficulty"));
 			run["battle_lv_current"] = Math.Max(1, req.Int("battle_lv"));
 			run["squares_current"] = 0;
 			run["step"] = 0;
@@ -72,7 +72,7 @@ namespace GameServer
 			if (req.Args.ContainsKey("squares_id")) {
 				run["squares_current"] = req.Int("squares_id");
 			}
-			run["step"] = (int)run["step"] + pips;
+			run["step"] = run["step"].I() + pips;
 			run["dice_get_num"] = 0;
 			return Data(req.User, Res.Ok().Set("dice", pips));
 		}
@@ -82,10 +82,10 @@ namespace GameServer
 		{
 			JsonObject run = Run(req.User);
 			if (req.Int("res") == 1) {
-				run["battle_lv_max"] = Math.Max((int)run["battle_lv_max"], (int)run["battle_lv_current"] + 1);
+				run["battle_lv_max"] = Math.Max(run["battle_lv_max"].I(), run["battle_lv_current"].I() + 1);
 				run["dice_get_num"] = 1;
 			} else {
-				run["retire_cnt"] = (int)run["retire_cnt"] + req.Int("retire_cnt");
+				run["retire_cnt"] = run["retire_cnt"].I() + req.Int("retire_cnt");
 			}
 			return Data(req.User, req.User.AddStatus(Res.Ok()));
 		}

@@ -30,15 +30,15 @@ namespace GameServer
 			JsonArray list = new JsonArray();
 			JsonArray simple = new JsonArray();
 			foreach (JsonObject g in req.Master.Table("gacha").AsArray().OfType<JsonObject>()) {
-				if ((int)g["starttime"] > now || now >= (int)g["endtime"]) continue;
+				if (g["starttime"].I() > now || now >= g["endtime"].I()) continue;
 				g.Remove("pool");
 				int drawn;
-				req.User.gachaDraws.TryGetValue((int)g["gacha_id"], out drawn);
+				req.User.gachaDraws.TryGetValue(g["gacha_id"].I(), out drawn);
 				foreach (JsonObject button in g["button"].AsArray().OfType<JsonObject>()) {
 					button["total_buy_cnt"] = drawn;
 				}
 				simple.Add(new JsonObject { ["gacha_id"] = g["gacha_id"].DeepClone(), ["type"] = g["type"].DeepClone(), ["kind"] = g["kind"].DeepClone(), ["name"] = g["name"].DeepClone(), ["open"] = true });
-				list.Add(g);
+				list.Add(g.DeepClone());
 			}
 			return Res.Ok().Set("gacha_list", list).Body(Res.GACHA_LIST, Res.REPLACE, simple);
 		}
@@ -51,19 +51,19 @@ namespace GameServer
 		{
 			UserState u = req.User;
 			int gachaId = req.Int("gacha_id");
-			JsonObject gacha = req.Master.Table("gacha").AsArray().OfType<JsonObject>().FirstOrDefault(g => (int)g["gacha_id"] == gachaId);
+			JsonObject gacha = req.Master.Table("gacha").AsArray().OfType<JsonObject>().FirstOrDefault(g => g["gacha_id"].I() == gachaId);
 			JsonObject setting = gacha?["button"].AsArray().OfType<JsonObject>()
-				.Select(b => b["setting"] as JsonObject).FirstOrDefault(s => s != null && (int)s["id"] == req.Int("button_id"));
+				.Select(b => b["setting"] as JsonObject).FirstOrDefault(s => s != null && s["id"].I() == req.Int("button_id"));
 			if (setting == null) {
 				return Res.Err(Res.ERR_API_WRONG_FORMAT);
 			}
-			int price = (int)setting["price"];
-			int count = (int)setting["lot_cnt"];
+			int price = setting["price"].I();
+			int count = setting["lot_cnt"].I();
 			if (u.cards.Count + count > u.cardMax) {
 				return Res.Err(Res.ERR_USER_OVER_CARD_MAX_LIMIT);
 			}
 			bool paid;
-			switch ((int)setting["type"]) {
+			switch (setting["type"].I()) {
 			case PayStone: paid = u.UseStones(price); break;
 			case PayPaidStone: paid = u.stonePay >= price && u.UseStones(price); break;
 			case PayTicket: paid = Spend(u, 15, price); break;
@@ -76,7 +76,7 @@ namespace GameServer
 			JsonArray pool = gacha["pool"].AsArray();
 			JsonObject answer = Res.Ok();
 			for (int i = 0; i < count; i++) {
-				Grant.Give(req, answer, Grant.Detail(Grant.CARD, (int)pool[Random.Shared.Next(pool.Count)], 1));
+				Grant.Give(req, answer, Grant.Detail(Grant.CARD, pool[Random.Shared.Next(pool.Count)].I(), 1));
 			}
 			int drawn;
 			u.gachaDraws.TryGetValue(gachaId, out drawn);
@@ -105,7 +105,7 @@ namespace GameServer
 				JsonObject present = u.Find(u.presents, "idx", idx);
 				if (present == null) continue;
 				JsonObject data = present["data"].AsObject();
-				if ((int)data["type"] == Grant.CARD && u.cards.Count + (int)data["val"] > u.cardMax) continue;
+				if (data["type"].I() == Grant.CARD && u.cards.Count + data["val"].I() > u.cardMax) continue;
 				u.presents.Remove(present);
 				removed.Add(new JsonObject { ["idx"] = idx });
 				given.Add((JsonObject)data.DeepClone());
@@ -126,7 +126,7 @@ namespace GameServer
 			JsonArray changed = new JsonArray();
 			foreach (long id in req.Longs("m")) {
 				JsonObject mission = u.Find(u.missions, "mission_id", id);
-				if (mission == null || (int)mission["status"] != MissionFinish) continue;
+				if (mission == null || mission["status"].I() != MissionFinish) continue;
 				mission["status"] = MissionGotReward;
 				changed.Add(mission.DeepClone());
 				JsonObject master = req.Master.Row("missionlist", "missionlist", "id", id);

@@ -44,7 +44,7 @@ namespace GameServer
 		{
 			JsonObject ver = new JsonObject();
 			foreach (string name in _master.Keys) {
-				ver[name] = (int)Tables["version"];
+				ver[name] = Tables["version"].I();
 			}
 			ver["servertime"] = UserState.Now;
 			ver["reload"] = 0;
@@ -59,7 +59,7 @@ namespace GameServer
 
 		public JsonObject Row(string name, string key, string idKey, long id)
 		{
-			return Rows(name, key).FirstOrDefault(o => (long)o[idKey] == id);
+			return Rows(name, key).FirstOrDefault(o => o[idKey].L() == id);
 		}
 
 		////////////////////////////////////////////////////////////////

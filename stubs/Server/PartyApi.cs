@@ -81,13 +81,13 @@ namespace GameServer
 				u.Remove(u.cards, "idx", m);
 				removed.Add(new JsonObject { ["idx"] = m });
 			}
-			int exp = (int)card["exp"] + materials.Count * 100;
-			int lv = (int)card["lv"];
-			while (exp >= 100 && lv < (int)card["maxlv"]) {
+			int exp = card["exp"].I() + materials.Count * 100;
+			int lv = card["lv"].I();
+			while (exp >= 100 && lv < card["maxlv"].I()) {
 				exp -= 100;
 				lv++;
-				card["hp"] = (int)card["hp"] + 10;
-				card["atk"] = (int)card["atk"] + 2;
+				card["hp"] = card["hp"].I() + 10;
+				card["atk"] = card["atk"].I() + 2;
 			}
 			card["lv"] = lv;
 			card["exp"] = exp;
@@ -106,7 +106,7 @@ namespace GameServer
 				JsonObject o = u.Find(list, "idx", idx);
 				if (o == null || (o["locked"] != null && (bool)o["locked"])) continue;
 				list.Remove(o);
-				u.AddItem(MONEY, o["sellPrice"] != null ? (int)o["sellPrice"] : 100);
+				u.AddItem(MONEY, o["sellPrice"] != null ? o["sellPrice"].I() : 100);
 				removed.Add(new JsonObject { ["idx"] = idx });
 			}
 			return u.AddStatus(Res.Ok().Body(type, Res.REMOVE, removed));
@@ -120,7 +120,7 @@ namespace GameServer
 			return Change(req, req.User.cards, req.Long("cidx"), Res.CARD_LIST, c => {
 				JsonArray weapons = c["weapons"].AsArray();
 				if (weapon != null && slot >= 0 && slot < weapons.Count) {
-					weapons[slot]["wid"] = (int)weapon["wid"];
+					weapons[slot]["wid"] = weapon["wid"].I();
 				}
 			});
 		}
@@ -132,7 +132,7 @@ namespace GameServer
 			return Change(req, req.User.cards, req.Long("cidx"), Res.CARD_LIST, c => {
 				JsonArray lv = c["potentialLv"].AsArray();
 				while (lv.Count <= slot) lv.Add(0);
-				lv[slot] = (int)lv[slot] + count;
+				lv[slot] = lv[slot].I() + count;
 			});
 		}
 

@@ -24,7 +24,7 @@ namespace GameServer
 			r.Api("/quest/drama", QuestDramas);
 			r.Api("/quest/skip", req => Res.Ok());
 			r.Api("/raid/list", req => Res.Ok().Body(Res.RAID_LIST, Res.REPLACE, req.Master.Table("raidList")));
-			r.Api("/raid/get_data", req => Res.Ok().Body(Res.RAID_LIST, Res.OVERRIDE, new JsonArray(req.Master.Table("raidList").AsArray().Where(x => (int)x["raid_id"] == req.Int("rid")).Select(x => x.DeepClone()).ToArray())));
+			r.Api("/raid/get_data", req => Res.Ok().Body(Res.RAID_LIST, Res.OVERRIDE, new JsonArray(req.Master.Table("raidList").AsArray().Where(x => x["raid_id"].I() == req.Int("rid")).Select(x => x.DeepClone()).ToArray())));
 			r.Api("/raid/unlock", RaidUnlock);
 			r.Api("/raid/entry", req => Entry(req, req.Int("rid"), "raid"));
 			r.Api("/raid/result", req => Result(req, req.User.playQuest));
@@ -48,9 +48,9 @@ namespace GameServer
 		public static void AddQuestLists(UserState u, JsonObject answer)
 		{
 			IEnumerable<JsonObject> quests = u.quests.OfType<JsonObject>();
-			answer.Body(Res.MAIN_QUEST_LIST, Res.REPLACE, List(quests.Where(q => (int)q["type"] == Main)))
-				.Body(Res.CHARA_QUEST_LIST, Res.REPLACE, List(quests.Where(q => (int)q["type"] == HeroChara)))
-				.Body(Res.OTHER_QUEST_LIST, Res.REPLACE, List(quests.Where(q => (int)q["type"] != Main && (int)q["type"] != HeroChara)));
+			answer.Body(Res.MAIN_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() == Main)))
+				.Body(Res.CHARA_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() == HeroChara)))
+				.Body(Res.OTHER_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() != Main && q["type"].I() != HeroChara)));
 		}
 
 		static JsonArray List(IEnumerable<JsonObject> items)
@@ -63,12 +63,16 @@ namespace GameServer
 			return u.finished.DeepClone().AsArray();
 		}
 
-		// The quest's digest (master "questdigest", one list per quest type).
+		// The quest's digest (master "questdigest", one list per quest type), with its "type".
 		static JsonObject Digest(Req req, int qid)
 		{
-			foreach (JsonNode list in req.Master.Get("questdigest")["questdigest"].AsArray()) {
-				JsonObject d = list.AsArray().OfType<JsonObject>().FirstOrDefault(q => (int)q["quest_id"] == qid);
-				if (d != null) return d;
+			JsonArray lists = req.Master.Get("questdigest")["questdigest"].AsArray();
+			for (int type = 0; type < lists.Count; type++) {
+				JsonObject d = lists[type].AsArray().OfType<JsonObject>().FirstOrDefault(q => q["quest_id"].I() == qid);
+				if (d != null) {
+					d["type"] = type;
+					return d;
+				}
 			}
 			return null;
 		}
@@ -77,7 +81,7 @@ namespace GameServer
 		static int TutorialQuest(Req req)
 		{
 			JsonNode qid = req.Master.Tables["tutorialQuest"][req.Int("tid").ToString()];
-			return qid != null ? (int)qid : 0;
+			return qid != null ? qid.I() : 0;
 		}
 
 		////////////////////////////////////////////////////////////////
@@ -94,9 +98,9 @@ namespace GameServer
 			int cost = 0;
 			JsonObject digest = mode == "quest" ? Digest(req, id) : null;
 			if (digest != null) {
-				cost = (int)digest["stamina"];
+				cost = digest["stamina"].I();
 			}
-			int recover = (int)req.Master.Get("const")["stamina_recover"];
+			int recover = req.Master.Get("const")["stamina_recover"].I();
 			if (!u.UseStamina(cost, recover)) {
 				return Res.Err(Res.ERR_USER_NOT_ENOUGH_STAMINA);
 			}
@@ -110,14 +114,14 @@ namespace GameServer
 				drama["dramaID"] = id;
 				answer["drama"] = drama;
 			}
-			bool dramaOnly = digest != null && digest["kind_prm"] != null && (int)digest["kind_prm"] == 0;
+			bool dramaOnly = digest != null && digest["kind_prm"] != null && digest["kind_prm"].I() == 0;
 			if (!dramaOnly) {
 				int pt = req.Int("pt");
 				JsonArray party = u.deck["deck" + pt]?["party"] as JsonArray ?? new JsonArray();
-				IEnumerable<long> heroes = party.Select(m => (long)m["hero"]).Where(x => x >= 0);
-				IEnumerable<long> lives = party.Select(m => (long)m["live"]).Where(x => x >= 0);
-				JsonArray cards = List(u.cards.OfType<JsonObject>().Where(c => heroes.Contains((long)c["idx"])));
-				JsonArray charas = List(u.charas.OfType<JsonObject>().Where(c => lives.Contains((long)c["idx"])));
+				IEnumerable<long> heroes = party.Select(m => m["hero"].L()).Where(x => x >= 0);
+				IEnumerable<long> lives = party.Select(m => m["live"].L()).Where(x => x >= 0);
+				JsonArray cards = List(u.cards.OfType<JsonObject>().Where(c => heroes.Contains(c["idx"].L())));
+				JsonArray charas = List(u.charas.OfType<JsonObject>().Where(c => lives.Contains(c["idx"].L())));
 				JsonArray hero = new JsonArray(
 					new JsonObject { ["type"] = Res.CARD_LIST, ["proc"] = Res.OVERRIDE, ["data"] = cards },
 					new JsonObject { ["type"] = Res.CHARACTER_LIST, ["proc"] = Res.OVERRIDE, ["data"] = charas });
@@ -145,7 +149,7 @@ namespace GameServer
 			u.playQuest = 0;
 			if (res == Win) {
 				JsonObject digest = Digest(req, qid);
-				int stamina = digest != null ? (int)digest["stamina"] : 5;
+				int stamina = digest != null ? digest["stamina"].I() : 5;
 				int exp = stamina * 10;
 				int gold = stamina * 50;
 				u.AddExp(exp);
@@ -153,9 +157,9 @@ namespace GameServer
 				earns["exp"] = exp;
 				earns["gold"] = gold;
 				JsonObject current = u.Find(u.quests, "id", qid);
-				bool first = current == null || (int)current["win_cnt"] == 0;
+				bool first = current == null || current["win_cnt"].I() == 0;
 				if (current != null) {
-					current["win_cnt"] = (int)current["win_cnt"] + 1;
+					current["win_cnt"] = current["win_cnt"].I() + 1;
 					current["result_rank"] = 3;
 				}
 				if (first) {
@@ -164,22 +168,37 @@ namespace GameServer
 						Grant.Give(req, answer, reward.DeepClone().AsObject());
 						earns["quest_reward"] = reward.DeepClone();
 					}
-					if (digest != null && !u.finished.OfType<JsonObject>().Any(f => (int)f["quest_id"] == qid)) {
-						u.finished.Add(new JsonObject { ["quest_id"] = qid, ["quest_type"] = (int)digest["type"] });
+					if (digest != null && !u.finished.OfType<JsonObject>().Any(f => f["quest_id"].I() == qid)) {
+						u.finished.Add(new JsonObject { ["quest_id"] = qid, ["quest_type"] = digest["type"].I() });
 					}
 					JsonNode open = req.Master.Tables["questOpen"][qid.ToString()];
 					foreach (JsonNode next in open != null ? open.AsArray() : new JsonArray()) {
-						JsonObject d = Digest(req, (int)next);
-						if (d != null && u.Find(u.quests, "id", (int)next) == null) {
-							u.quests.Add(new JsonObject { ["id"] = (int)next, ["type"] = (int)d["type"], ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+						JsonObject d = Digest(req, next.I());
+						if (d != null && u.Find(u.quests, "id", next.I()) == null) {
+							u.quests.Add(new JsonObject { ["id"] = next.I(), ["type"] = d["type"].I(), ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
 						}
 					}
 				}
 				answer.Set("result_rank", 3);
+				CountMissions(req, answer);
 			}
 			u.AddStatus(answer);
 			AddQuestLists(u, answer);
 			return answer.Set("earns", earns).Set("finished_quest", Finished(u));
+		}
+
+		// Quest-clearing missions (category 0) count a win; one that reaches its number is finished.
+		static void CountMissions(Req req, JsonObject answer)
+		{
+			JsonArray changed = new JsonArray();
+			foreach (JsonObject mission in req.User.missions.OfType<JsonObject>()) {
+				JsonObject master = req.Master.Row("missionlist", "missionlist", "id", mission["mission_id"].L());
+				if (master == null || master["category"].I() != 0 || mission["status"].I() != 1) continue;
+				mission["num"] = mission["num"].I() + 1;
+				if (mission["num"].I() >= master["num"].I()) mission["status"] = 2;
+				changed.Add(mission.DeepClone());
+			}
+			answer.Body(Res.MISSION_LIST, Res.OVERRIDE, changed);
 		}
 
 		static JsonObject QuestDramas(Req req)

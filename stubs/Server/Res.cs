@@ -59,6 +59,22 @@ namespace GameServer
 			return answer;
 		}
 
+		// A number of a node, whether it was parsed from text or set in memory as int or long.
+		public static long L(this JsonNode node)
+		{
+			JsonValue v = node.AsValue();
+			long l;
+			int i;
+			if (v.TryGetValue(out l)) return l;
+			if (v.TryGetValue(out i)) return i;
+			return long.Parse(v.ToJsonString(), System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		public static int I(this JsonNode node)
+		{
+			return (int)node.L();
+		}
+
 		public static JsonObject Set(this JsonObject answer, string key, JsonNode value)
 		{
 			answer[key] = value;

@@ -112,24 +112,41 @@ namespace GameServer
 			string sid = ctx.Request.Cookies["sid"];
 
 			JsonObject answer;
-			lock (_store) {
-				Handler h;
-				req.User = _store.User;
-				if (_open.TryGetValue(path, out h)) {
-					answer = h(req);
-				} else if (Find(path, out h)) {
-					answer = (req.User == null || req.User.sid != sid) ? Res.Err(Res.ERR_API_INVALID_SESSION) : h(req);
-				} else {
-					ctx.Response.StatusCode = 404;
-					return;
+			try {
+				lock (_store) {
+					answer = Dispatch(req, sid);
 				}
-				answer["mVer"] = _master.Versions(req.User);
-				_store.Save();
+			} catch (Exception e) {
+				Console.WriteLine("server stand-in: " + path + ": " + e);
+				ctx.Response.StatusCode = 500;
+				return;
+			}
+			if (answer == null) {
+				ctx.Response.StatusCode = 404;
+				return;
 			}
 			byte[] body = Gzip(Encoding.UTF8.GetBytes(answer.ToJsonString(JsonOptions)));
 			ctx.Response.ContentType = "application/octet-stream";
 			ctx.Response.ContentLength = body.Length;
 			await ctx.Response.Body.WriteAsync(body, 0, body.Length);
+		}
+
+		// Open paths answer without a session; the others need the user's session id (cookie "sid").
+		JsonObject Dispatch(Req req, string sid)
+		{
+			Handler h;
+			req.User = _store.User;
+			JsonObject answer;
+			if (_open.TryGetValue(req.Path, out h)) {
+				answer = h(req);
+			} else if (Find(req.Path, out h)) {
+				answer = (req.User == null || req.User.sid != sid) ? Res.Err(Res.ERR_API_INVALID_SESSION) : h(req);
+			} else {
+				return null;
+			}
+			answer["mVer"] = _master.Versions(req.User);
+			_store.Save();
+			return answer;
 		}
 
 		// "/atom?..." and "/playbit?..." carry their own parameters after the path name.

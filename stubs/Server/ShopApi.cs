@@ -36,7 +36,7 @@ namespace GameServer
 			JsonArray list = req.Master.Table("shop").AsArray();
 			foreach (JsonObject goods in list.OfType<JsonObject>()) {
 				int bought;
-				req.User.bought.TryGetValue((int)goods["goods_id"], out bought);
+				req.User.bought.TryGetValue(goods["goods_id"].I(), out bought);
 				goods["bought"] = bought;
 			}
 			return Res.Ok().Set("list", list).Set("validtime", UserState.Now + 3600);
@@ -50,18 +50,18 @@ namespace GameServer
 		{
 			UserState u = req.User;
 			int count = Math.Max(1, req.Int("c"));
-			JsonObject goods = req.Master.Table("shop").AsArray().OfType<JsonObject>().FirstOrDefault(g => (int)g["goods_id"] == req.Int("g"));
+			JsonObject goods = req.Master.Table("shop").AsArray().OfType<JsonObject>().FirstOrDefault(g => g["goods_id"].I() == req.Int("g"));
 			if (goods == null) {
 				return Res.Err(Res.ERR_API_WRONG_FORMAT);
 			}
 			int bought;
-			u.bought.TryGetValue((int)goods["goods_id"], out bought);
-			if ((int)goods["limit"] > 0 && bought + count > (int)goods["limit"]) {
+			u.bought.TryGetValue(goods["goods_id"].I(), out bought);
+			if (goods["limit"].I() > 0 && bought + count > goods["limit"].I()) {
 				return Res.Err(Res.ERR_NOT_ENOUGH);
 			}
-			int price = (int)goods["price"] * count;
+			int price = goods["price"].I() * count;
 			bool paid;
-			switch ((int)goods["payment_type"]) {
+			switch (goods["payment_type"].I()) {
 			case PayECube: paid = u.UseStones(price); break;
 			case PayRM: paid = u.Item(16) >= price; if (paid) u.AddItem(16, -price); break;
 			case PayVip: paid = u.Item(20) >= price; if (paid) u.AddItem(20, -price); break;
@@ -70,7 +70,7 @@ namespace GameServer
 			if (!paid) {
 				return Res.Err(Res.ERR_NOT_ENOUGH);
 			}
-			u.bought[(int)goods["goods_id"]] = bought + count;
+			u.bought[goods["goods_id"].I()] = bought + count;
 			JsonObject answer = Res.Ok();
 			for (int i = 0; i < count; i++) {
 				foreach (JsonObject detail in goods["item_list"].AsArray().OfType<JsonObject>()) {
@@ -99,7 +99,7 @@ namespace GameServer
 		static JsonObject Friends(Req req, int[] uids)
 		{
 			JsonArray list = new JsonArray(req.Master.Table("players").AsArray().OfType<JsonObject>()
-				.Where(p => uids.Contains((int)p["uid"])).Select(p => p.DeepClone()).ToArray());
+				.Where(p => uids.Contains(p["uid"].I())).Select(p => p.DeepClone()).ToArray());
 			return new JsonObject { ["list"] = list, ["validtime"] = UserState.Now + 600 };
 		}
 
@@ -107,7 +107,7 @@ namespace GameServer
 		static JsonObject Befriend(Req req, int fid)
 		{
 			UserState u = req.User;
-			if (!req.Master.Table("players").AsArray().Any(p => (int)p["uid"] == fid)) {
+			if (!req.Master.Table("players").AsArray().Any(p => p["uid"].I() == fid)) {
 				return Res.Err(Res.ERR_USER_NON_EXIST);
 			}
 			u.offers.Remove(fid);
@@ -140,7 +140,7 @@ namespace GameServer
 		{
 			long id = req.Long("oid");
 			JsonNode found = req.Master.Table("players").AsArray().OfType<JsonObject>()
-				.FirstOrDefault(p => (long)p["open_id"] == id || (int)p["uid"] == id);
+				.FirstOrDefault(p => p["open_id"].L() == id || p["uid"].I() == id);
 			return found == null ? Res.Err(Res.ERR_USER_NON_EXIST) : Res.Ok().Set("friend", found.DeepClone());
 		}
 	}

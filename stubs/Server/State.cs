@@ -127,7 +127,7 @@ namespace GameServer
 
 		public JsonObject Find(JsonArray list, string key, long value)
 		{
-			return list.OfType<JsonObject>().FirstOrDefault(o => o[key] != null && (long)o[key] == value);
+			return list.OfType<JsonObject>().FirstOrDefault(o => o[key] != null && o[key].L() == value);
 		}
 
 		public void Remove(JsonArray list, string key, long value)

@@ -92,28 +92,28 @@ namespace GameServer
 			UserState u = new UserState {
 				uuid = uuid, uid = Random.Shared.Next(100000, 999999), open_id = Random.Shared.Next(100000000, 999999999),
 				create_time = UserState.Now, stmRefillTime = UserState.Now,
-				lv = (int)t["lv"], stoneGiven = (int)t["stoneGiven"], staminaMax = (int)t["staminaMax"],
-				searchMax = (int)t["searchMax"], searchPt = (int)t["searchMax"], skipMax = (int)t["skipMax"],
-				skipPt = (int)t["skipMax"], costMax = (int)t["costMax"], cardMax = (int)t["cardMax"],
-				weaponMax = (int)t["weaponMax"], friendMax = (int)t["friendMax"], optionFlag = (int)t["optionFlag"],
+				lv = t["lv"].I(), stoneGiven = t["stoneGiven"].I(), staminaMax = t["staminaMax"].I(),
+				searchMax = t["searchMax"].I(), searchPt = t["searchMax"].I(), skipMax = t["skipMax"].I(),
+				skipPt = t["skipMax"].I(), costMax = t["costMax"].I(), cardMax = t["cardMax"].I(),
+				weaponMax = t["weaponMax"].I(), friendMax = t["friendMax"].I(), optionFlag = t["optionFlag"].I(),
 				places = t["places"].DeepClone().AsArray(), quests = t["quests"].DeepClone().AsArray(),
 				missions = t["missions"].DeepClone().AsArray(),
 			};
 			foreach (var kv in t["items"].AsObject()) {
-				u.items[int.Parse(kv.Key)] = (int)kv.Value;
+				u.items[int.Parse(kv.Key)] = kv.Value.I();
 			}
 			Req make = new Req { User = u, Master = req.Master };
 			foreach (JsonNode cid in t["charas"].AsArray()) {
-				u.charas.Add(Grant.NewChara(make, (int)cid));
+				u.charas.Add(Grant.NewChara(make, cid.I()));
 			}
 			foreach (JsonNode cid in t["cards"].AsArray()) {
-				u.cards.Add(Grant.NewCard(make, (int)cid));
+				u.cards.Add(Grant.NewCard(make, cid.I()));
 			}
 			for (int i = 0; i < 9; i++) {
 				JsonArray party = new JsonArray();
 				for (int j = 0; j < 4; j++) {
 					bool first = i == 0 && j == 0;
-					party.Add(new JsonObject { ["live"] = first ? (long)u.charas[0]["idx"] : -1, ["hero"] = first ? (long)u.cards[0]["idx"] : -1 });
+					party.Add(new JsonObject { ["live"] = first ? u.charas[0]["idx"].L() : -1, ["hero"] = first ? u.cards[0]["idx"].L() : -1 });
 				}
 				u.deck["deck" + i] = new JsonObject { ["party"] = party };
 			}
@@ -269,7 +269,7 @@ namespace GameServer
 		// Finished quests and the cards owned, for the book.
 		static JsonObject Book(Req req)
 		{
-			JsonArray cards = new JsonArray(req.User.cards.OfType<JsonObject>().Select(c => (int)c["id"]).Distinct()
+			JsonArray cards = new JsonArray(req.User.cards.OfType<JsonObject>().Select(c => c["id"].I()).Distinct()
 				.Select(id => (JsonNode)new JsonObject { ["id"] = id }).ToArray());
 			return Res.Ok().Set("finished_quest", QuestApi.Finished(req.User)).Set("card_list", cards);
 		}
