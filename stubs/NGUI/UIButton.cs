@@ -232,13 +232,19 @@ public class UIButtonOffset : MonoBehaviour
 /// </summary>
 public class UIButtonMessage : MonoBehaviour
 {
-	public GameObject target;
+	GameObject mTarget;
+
+	/// <summary>
+	/// The object that gets the message; this object unless set.
+	/// </summary>
+	public GameObject target { get { return mTarget; } set { mTarget = value; } }
+
 	public string functionName;
 
 	void OnClick()
 	{
 		if (!enabled || string.IsNullOrEmpty(functionName)) return;
-		GameObject go = target != null ? target : gameObject;
+		GameObject go = mTarget != null ? mTarget : gameObject;
 		go.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }
@@ -250,7 +256,7 @@ public class UIToggle : MonoBehaviour
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	bool mValue = false;
+	[SerializeField] bool mValue = false;
 
 	public bool value {
 		get { return mValue; }

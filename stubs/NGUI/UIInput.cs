@@ -9,8 +9,8 @@ public class UIProgressBar : MonoBehaviour
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	float mValue = 1f;
-	float mAlpha = 1f;
+	[SerializeField] float mValue = 1f;
+	[SerializeField] float mAlpha = 1f;
 
 	public float value {
 		get { return mValue; }
@@ -34,7 +34,7 @@ public class UISlider : UIProgressBar
 /// </summary>
 public class UIScrollBar : UIProgressBar
 {
-	float mSize = 1f;
+	[SerializeField] float mSize = 1f;
 
 	public float barSize { get { return mSize; } set { mSize = Mathf.Clamp01(value); } }
 }
@@ -57,8 +57,8 @@ public class UIInput : MonoBehaviour
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	string mValue = "";
-	string mDefaultText = "";
+	[SerializeField] string mValue = "";
+	[SerializeField] string mDefaultText = "";
 
 	public string value {
 		get { return mValue; }

@@ -40,10 +40,13 @@ public abstract class UITweener : MonoBehaviour
 
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
+	GameObject mEventReceiver;
+
 	/// <summary>
 	/// The object that receives the message named by callWhenFinished, with this tweener.
 	/// </summary>
-	public GameObject eventReceiver;
+	public GameObject eventReceiver { get { return mEventReceiver; } set { mEventReceiver = value; } }
+
 	public string callWhenFinished;
 
 	bool mStarted = false;

@@ -32,11 +32,11 @@ public class UIWidget : UIRect
 		BottomRight,
 	}
 
-	protected Color mColor = Color.white;
-	protected Pivot mPivot = Pivot.Center;
-	protected int mWidth = 100;
-	protected int mHeight = 100;
-	protected int mDepth = 0;
+	[SerializeField] protected Color mColor = Color.white;
+	[SerializeField] protected Pivot mPivot = Pivot.Center;
+	[SerializeField] protected int mWidth = 100;
+	[SerializeField] protected int mHeight = 100;
+	[SerializeField] protected int mDepth = 0;
 
 	public virtual Color color { get { return mColor; } set { mColor = value; } }
 
@@ -119,8 +119,8 @@ public abstract class UIBasicSprite : UIWidget
 		Both,
 	}
 
-	protected float mFillAmount = 1f;
-	protected Flip mFlip = Flip.Nothing;
+	[SerializeField] protected float mFillAmount = 1f;
+	[SerializeField] protected Flip mFlip = Flip.Nothing;
 
 	public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
 
@@ -130,7 +130,7 @@ public abstract class UIBasicSprite : UIWidget
 public class UISprite : UIBasicSprite
 {
 	UIAtlas mAtlas;
-	string mSpriteName;
+	[SerializeField] string mSpriteName;
 
 	public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
 
@@ -146,9 +146,9 @@ public class UISlicedSprite : UISprite
 
 public class UITexture : UIBasicSprite
 {
-	Texture mTexture;
-	Material mMat;
-	Rect mRect = new Rect(0f, 0f, 1f, 1f);
+	[SerializeField] Texture mTexture;
+	[SerializeField] Material mMat;
+	[SerializeField] Rect mRect = new Rect(0f, 0f, 1f, 1f);
 
 	public Texture mainTexture { get { return mTexture != null ? mTexture : (mMat != null ? mMat.mainTexture : null); } set { mTexture = value; } }
 
@@ -185,9 +185,9 @@ public class UILabel : UIWidget
 		ResizeHeight,
 	}
 
-	string mText = "";
-	int mFontSize = 16;
-	Overflow mOverflow = Overflow.ShrinkContent;
+	[SerializeField] string mText = "";
+	[SerializeField] int mFontSize = 16;
+	[SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
 
 	public NGUIText.Alignment alignment = NGUIText.Alignment.Automatic;
 	public Color effectColor = Color.black;
