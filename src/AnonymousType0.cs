@@ -261,7 +261,7 @@ public static class PartyTextureUtil
         return TextureManager.ApplyTo(texture, assetName, true);
     }
 
-    public static void Default(UITexture texture, Texture2D texture2D, Material material = null)
+    public static void Default(UITexture texture, Texture2D texture2D = null, Material material = null)
     {
         texture.mainTexture = texture2D;
         texture.material = material;

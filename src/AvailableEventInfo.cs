@@ -12,6 +12,11 @@ public class AvailableEventInfo
 	public enum Type
 	{
 		/// <summary>
+		/// 種別なし(一覧に出さない)
+		/// </summary>
+		None = -1,
+
+		/// <summary>
 		/// 期間限定イベント
 		/// </summary>
 		Raid,

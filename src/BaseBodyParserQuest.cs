@@ -9,11 +9,20 @@ public class BaseBodyParserQuest : BaseBodyParser
 	protected const string kIDKey = "id";
 
 
-	List<QuestCurrent> _dataList;
+	List<QuestCurrent> _list;
+
+	/// <summary>
+	/// The list handed to the constructor; a subclass made without one names its list here.
+	/// </summary>
+	protected virtual List<QuestCurrent> _dataList { get { return _list; } }
+
+	protected BaseBodyParserQuest()
+	{
+	}
 
 	public BaseBodyParserQuest( List<QuestCurrent> dataList )
 	{
-		_dataList = dataList;
+		_list = dataList;
 	}
 
 	public override void Replace( object data )

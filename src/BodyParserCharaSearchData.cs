@@ -22,4 +22,13 @@ public class BodyParserCharaSearchData : BaseBodyParser
 		{
 		  string[] keys = s_KeyNameArr;
 		}
+
+		// Like Replace, these keep nothing: DataAccessor's parser table has no entry for search data.
+		public override void Append(object data)
+		{
+		}
+
+		public override void Remove(object data)
+		{
+		}
 }

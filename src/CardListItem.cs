@@ -135,7 +135,7 @@ public class CardListItem : MonoBehaviour
 	//-------------------------------------------------------------
 	// 初期化
 	//-------------------------------------------------------------
-	public void Initialize(PartyManager partyManager, GameObject owner, PartyManager.MemberData memberData, int deckNo, bool bLoadTex = true)
+	public void Initialize(PartyManager partyManager, GameObject owner, PartyManager.MemberData memberData, int deckNo = -1, bool bLoadTex = true)
 	{
 		_partyManager = partyManager;
 		_listPanel	= owner;
@@ -1148,7 +1148,7 @@ public class CardListItem : MonoBehaviour
 	/// Textures load only while the item is active in the hierarchy, as Unity cannot start
 	/// coroutines on an inactive object.
 	/// </summary>
-	public void SetCardTex( bool show )
+	public void SetCardTex( bool show = true )
 	{
 		if ( show &&	// 描画対象になっているか
 		 	 gameObject.activeInHierarchy )

@@ -219,7 +219,7 @@ public class CardPotentialListBox : BaseObject
 		var data = new AbilityInfo();
 		data.Initialize(info._param, AbilityAddType.Potential);
 
-		_balloon.DisplayInfo(_initDesc._cardInfo, idx, data, info._icon.cachedTransform.position);
+		_balloon.DisplayInfo(_initDesc._cardInfo, idx, data, info._icon.cachedTransform.position, false);
 
 		// Records where the box was when the balloon opened; CheckScroll compares against this.
 		_tmpPos = cachedTransform.position;

@@ -234,7 +234,7 @@ public class LotteryDialogConfirmECube : BaseObject
             given_left = given_total;
         }
         else if (
-            btnInfo.type == GachaButtonInfo.PayType.cmn      ||
+            btnInfo.type == GachaButtonInfo.PayType.stone    ||
             btnInfo.type == GachaButtonInfo.PayType.stone_ticket)
         {
             // Given eCubes are spent first and the shortfall comes from paid ones, e.g. 30 given,

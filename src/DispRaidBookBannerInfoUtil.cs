@@ -25,8 +25,8 @@ public class DispRaidBookBannerInfoUtil {
 		// at 3-4, and the time at 6-10. For example, "05/14 18:00" gives month 5, day 14 and
 		// "18:00".
 		if (scheduleTime != null) {
-			udcStartTime = DataManager.getTimeString(scheduleTime.start, toMilliseconds: false, to_second: false);
-			udcEndTime = DataManager.getTimeString(scheduleTime.end, toMilliseconds: false, to_second: false);
+			udcStartTime = DataManager.getTimeString(scheduleTime.start, false, false);
+			udcEndTime = DataManager.getTimeString(scheduleTime.end, false, false);
 		}
 		// -1 marks "no key period", the same as the -1 defaults in DispRaidBookBannerInfo.
 		var keyTimeStartValue = (keyTime != null) ? keyTime.start : -1;

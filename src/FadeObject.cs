@@ -10,7 +10,7 @@ public class FadeObject : MonoBehaviour
         SetColor(_startColor);
     }
 
-    public void FadeStart(float time, Color start, Color target, bool endDestroy)
+    public void FadeStart(float time, Color start, Color target, bool endDestroy = false)
     {
         _time = _timeMax = time;
         _startColor = start;

@@ -166,7 +166,7 @@ public class FirstDesc
 	/// MESSAGE and TEXTURE entries mark their flag as seen when shown; REVIEW entries mark it only
 	/// on No or Review, so Next lets the prompt appear again.
 	/// </summary>
-	public static void ShowFirstDesc(Action resultCallBack, eFirstDescID id, GameObject parent, bool resetPosition)
+	public static void ShowFirstDesc(Action resultCallBack, eFirstDescID id, GameObject parent = null, bool resetPosition = false)
 	{ 	
 		// Any type not listed here shows nothing and never calls resultCallBack.
 		switch(_itemList[(int)id].type)

@@ -16,7 +16,7 @@ public class BannerInfo
 	/// </summary>
 	public bool			IsHolding()
 	{
-		if( type == BannerType.Character ) {
+		if( type == BannerType.StartDash ) {
 			int	ct = DataManager.user.player.create_time;
 			return DataManager.IsOpen( 0, ct + limit * 60 * 60 * 24 );
 		}

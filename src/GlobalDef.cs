@@ -16,6 +16,7 @@ public enum TransitionType
 	None,
 	Fade,
 	FadeWait,
+	NoWait,		// フェードもロード表示もなしで即読み込み
 }
 
 //! パーティのモーション

@@ -171,7 +171,7 @@ public static class GlobalUtil
 	/// Suffix order is size, then "_Sp" for any rarity above zero, then "_Non". For example,
 	/// Action, small, rarity 2 and blank gives "btl_icon_ch_Ability03_Action_S_Sp_Non".
 	/// </summary>
-	public static string GetAbilityTypeSpName(AbilityType type, bool large, bool isBlank, int rarity)
+	public static string GetAbilityTypeSpName(AbilityType type, bool large = true, bool isBlank = false, int rarity = 0)
 	{
 		string name = kAbilityBlankIconName;
 		

@@ -92,7 +92,7 @@ public class ItemTreasureBox : BaseObject
 		if (!showContents && item.IsCardType)
 		{
 			_spriteItem.enabled = true;
-			_spriteItem.spriteName = ItemDetailParam.GetSpriteNameCard(item);
+			_spriteItem.spriteName = ItemDetailParam.GetSpriteNameCard(item, ItemDetailParam.IconType.Large);
 			// Immediate transition so the panel is already in PlayWait or LoadWait when Initialize
 			// returns, which IsLoadDone and IsLoadWait report on.
 			_stateMachine.SetNextStateImmediate(State.PlayWait);

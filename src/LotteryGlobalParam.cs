@@ -15,6 +15,7 @@ public static class LotteryGlobalParam
 		/// Transition used after a rarity rare gacha.
 		/// </summary>
 		Reward,		// レアリティレアガチャ後の遷移
+		Tutorial,	// チュートリアルからの遷移
 	}
 	private static TransitionType	_transitionType = TransitionType.MainMenu;
 	private static GachaInfo.LotteryType _lotType;

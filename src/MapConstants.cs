@@ -9,6 +9,8 @@ public static class MapConstants
 	{
 		Win,
 		Lose,
+		None,		// 戦闘していない
+		Forcing,	// 強制終了
 	}
 
 	public enum RenderQueue

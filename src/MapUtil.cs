@@ -853,7 +853,7 @@ public static class MapUtil
 				{
 					// Events gated on clearing main quest 10045001 are skipped while any main
 					// quest is still available.
-					if (qc.type == QDCondition.Type.mainQuestClear
+					if (qc.type == QDCondition.Type.quest
 						&& qc.id == 10045001
 						&& questDa.DoExistMainQuest())
 					{

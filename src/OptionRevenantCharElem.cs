@@ -297,9 +297,9 @@ public class OptionRevenantCharElem : BaseObject
     //===========================================================
     private void CheckViewMode()
     {
-        // Default mode shows quest progress only; any other mode shows exchange pieces only, and
+        // HeroQuest mode shows quest progress only; any other mode shows exchange pieces only, and
         // each appears only when its flag is set.
-        if(_viewMode == PanelOptionRevenant.ViewMode.Default)
+        if(_viewMode == PanelOptionRevenant.ViewMode.HeroQuest)
         {
             _heroQuest.SetActive(_isHeroQuest);
 

@@ -9,7 +9,7 @@ public class OptionWeaponElem : BaseObject
 	[UnityEngine.SerializeField] TextureController _texCtr = null;
 	[UnityEngine.SerializeField] UIEventTrigger _uiEvTrigger = null;
 
-	private DispOwnedWeapon _diInfoCache = null;
+	private DispOwnedWeapon _diInfoCache;
 	private EventDelegate _cachedEvDelegate = null;
 	private System.Action<DispOwnedWeapon> _onClickCallback = null;
 

@@ -107,7 +107,7 @@ public class PanelCharaList : PartyBaseScrollView
 	private void ResetCharaStatus()
 	{
 		foreach (var item in _listItems) {
-			item.SetCardStatus(SelectStatus.None);
+			item.SetCardStatus(SelectStatus.None, -1);
 		}
 	}
 

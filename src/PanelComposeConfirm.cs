@@ -364,8 +364,8 @@ public class PanelComposeConfirm : MonoBehaviour
 					},
 					PanelCommonDialog.TitleType.None, string.Empty, confirmText,
 					"はい", "いいえ",
-					isClickOutSideClose: true,
-					isHideSideButton: true,
+					true,
+					true,
 					winType: PanelCommonDialog.WindowType.Type04);
 			}else{
 				_bClick = true;

@@ -506,7 +506,7 @@ public class PanelOptionItem : PanelOptionBase
                 }
                 ShowInfoWindow(msg, State.IdleItem);
 	        }
-        }, itemID);
+        }, itemID, 1);
     }
     /// <summary>
     /// The full drink reports staminaMax as the recovered amount, e.g. 120 for a cap of 120, even

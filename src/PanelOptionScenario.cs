@@ -297,7 +297,7 @@ public class PanelOptionScenario : PanelOptionBase
 			_mainStoryView = WidgetUtil.Create<OptionScenarioViewMain>("2D_WC/Prefab/Option/Scenario/OptionScenarioViewMain", cachedGameObject);
 			_mainStoryView.Init(OnClickStoryElem);
 		}
-		_mainStoryView.Bringin(first: true);
+		_mainStoryView.Bringin(true);
 	}
 
 	private void ST_MainIdle()

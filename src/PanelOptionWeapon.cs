@@ -46,7 +46,7 @@ public class PanelOptionWeapon : PanelOptionBase
 
 	private bool _needRefreshSort = false;
 
-	private DispOwnedWeapon _selectedDiInfo = null;
+	private DispOwnedWeapon _selectedDiInfo;
 
 	private bool _onClickExit = false;
 

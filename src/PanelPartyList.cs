@@ -128,7 +128,7 @@ public class PanelPartyList : MonoBehaviour
 	/// BackKey
 	public bool CheckAndroidBackKey()
 	{
-		if ( SequenceManager.IsAndroidBack( requestReset:false ) == false ) {
+		if ( SequenceManager.IsAndroidBack( false ) == false ) {
 			return false;
 		}
 
@@ -696,7 +696,7 @@ public class PanelPartyList : MonoBehaviour
 
 		if ( lifeRecoverItemNum <= 0 ) {
 			InfoWindow.Show( (_)=>{},
-				PanelCommonDialog.TitleType.None, string.Empty, Message.Get( Message.GameInfo.GBBattleNoRecoverItem ), "OK", string.Empty, true, true, windowType:PanelCommonDialog.WindowType.Type04  );
+				PanelCommonDialog.TitleType.None, string.Empty, Message.Get( Message.GameInfo.GBBattleNoRecoverItem ), "OK", string.Empty, true, true, winType:PanelCommonDialog.WindowType.Type04  );
 			return;
 		}
 
@@ -712,7 +712,7 @@ public class PanelPartyList : MonoBehaviour
 							_initDesc._onClickRecoverHeroCB( listItem.HeroIdx );
 						}
 					 },
-					 PanelCommonDialog.TitleType.None, string.Empty, message, "はい", "いいえ", true, true, windowType:PanelCommonDialog.WindowType.Type04  );
+					 PanelCommonDialog.TitleType.None, string.Empty, message, "はい", "いいえ", true, true, winType:PanelCommonDialog.WindowType.Type04  );
 	}
 
 	public void SetChangeTarget()

@@ -141,7 +141,7 @@ public class PanelPotentialRelease : MonoBehaviour
 			_abilityInfo[(int)Mode.Release].inst.text       = abilityData.text;
 			_abilityInfo[(int)Mode.Release].name.text       = title;
 			_abilityInfo[(int)Mode.Release].nameShadow.text = title;
-			_abilityInfo[(int)Mode.Release].icon.spriteName = GlobalUtil.GetAbilityTypeSpName(false, abilityData);
+			_abilityInfo[(int)Mode.Release].icon.spriteName = GlobalUtil.GetAbilityTypeSpName(false, abilityData, true, false);
 		}
 		else
 		{
@@ -150,7 +150,7 @@ public class PanelPotentialRelease : MonoBehaviour
 			_abilityInfo[(int)Mode.PowerUp].lvNumMax.text   = potenData.max_lv.ToString();
 			_abilityInfo[(int)Mode.PowerUp].name.text       = title;
 			_abilityInfo[(int)Mode.PowerUp].nameShadow.text = title;
-			_abilityInfo[(int)Mode.PowerUp].icon.spriteName = GlobalUtil.GetAbilityTypeSpName(false, abilityData);
+			_abilityInfo[(int)Mode.PowerUp].icon.spriteName = GlobalUtil.GetAbilityTypeSpName(false, abilityData, true, false);
 
 			int paramNum = 0, paramBefore = 0;
 			// Only ATK and HP potentials fill the type labels; other types show 0 for both values.

@@ -102,7 +102,7 @@ public class PanelResult : MonoBehaviour
 
     bool _questClearBonusFull = true;               //!< クエスト報酬ボーナス.
     bool _questClearRankSFirst = false;             //!< 条件なし 報酬3倍.
-    QuestCurrent.Rank _questClearRank = QuestCurrent.Rank.NONE;//!< クエスト報酬ランク.
+    QuestCurrent.Rank _questClearRank = QuestCurrent.Rank.None;//!< クエスト報酬ランク.
 
     int _lvUpCharaCnt = 0;                          //!< レベルアップキャラクター演出カウンター.
 

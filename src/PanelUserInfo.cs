@@ -186,11 +186,11 @@ public class PanelUserInfo : BaseObject
     void SetPremiumType(MonthlyPurchaseHistory history) {
         if (_labelPremiumType != null && history != null) {
             // Other plan types leave the label text unchanged.
-            switch (history.MonthlyType) {
-                case MonthlyType.PREMIUM_NORMAL: _labelPremiumType.text = "プレミアム"; break;
-                case MonthlyType.PREMIUM_EX: _labelPremiumType.text = "EXプレミアム"; break;
-                case MonthlyType.STANDARD_NORMAL: _labelPremiumType.text = "スタンダード"; break;
-                case MonthlyType.STANDARD_EX: _labelPremiumType.text = "EXスタンダード"; break;
+            switch ((MonthlyType)history.MonthlyType) {
+                case MonthlyType.Delux: _labelPremiumType.text = "プレミアム"; break;
+                case MonthlyType.DeluxContinuous: _labelPremiumType.text = "EXプレミアム"; break;
+                case MonthlyType.Standard: _labelPremiumType.text = "スタンダード"; break;
+                case MonthlyType.StandardContinuous: _labelPremiumType.text = "EXスタンダード"; break;
             }
         }
     }
@@ -199,7 +199,7 @@ public class PanelUserInfo : BaseObject
 
         if (_labelPremiumTime != null && history != null) {
 
-            _labelPremiumTime.text = DataManager.getDiffTime( history.EndTime, isShortType:true );
+            _labelPremiumTime.text = DataManager.getDiffTime( history.EndTime, true );
 
         }
     }

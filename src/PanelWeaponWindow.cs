@@ -31,6 +31,14 @@ public class PanelWeaponWindow : MonoBehaviour {
 
 	private		string	_texName;
 
+	/// <summary>
+	/// Starts the window empty for the panel that holds it, so the first SetInfo loads a picture.
+	/// </summary>
+	public void Initialize(GameObject owner){
+		StopCoroutines();
+		_texName = string.Empty;
+	}
+
 	public void SetInfo(WeaponInfo weaponInfo){
 		// Stops any texture wait started for the previous weapon before switching.
 		StopCoroutines();

@@ -50,6 +50,31 @@ public class PanelWebDialog : BaseObject
 		_statemachine.SetNextState(State.Bringin);
 	}
 
+	public UIButton _reloadButton { get { return _btnReload; } }
+
+	/// <summary>
+	/// Opens url under title at once; onClose(true) is called when the dialog has closed.
+	/// </summary>
+	public void SetWebViewDialog(Action<bool> onClose, string title, string url){
+		_title = title;
+		_url = url;
+		_doneCallback = () => { if (onClose != null) onClose(true); };
+		CreateAndBringin();
+	}
+
+	/// <summary>
+	/// Closes the dialog: immediate removes the web view and this object at once, otherwise the
+	/// slide-out plays and the done callback follows.
+	/// </summary>
+	public void Dismiss(bool immediate){
+		if (immediate) {
+			WcUtil.SafeDestroyGameObject(ref _webViewer);
+			Destroy(gameObject);
+		} else {
+			_statemachine.SetNextState(State.Dismiss);
+		}
+	}
+
 	void CreateWebViewWindow( string titleLabel, string url )
 	{
 

@@ -72,7 +72,7 @@ public class PastSelectPlaceScrollView : BaseObject
 			var dispInfo = list[i];
 			if(dispInfo == null) continue;
 			
-			if(dispInfo._mode == DispPastPlaceSelectInfo.ModelMode.Unit)
+			if(dispInfo._mode == DispPastPlaceSelectInfo.Mode.Main)
 			{
 				//!< 移動先ストーリーエピソードなElemの生成.
 				PastSelectPlaceMainElem elem = WidgetUtil.Create<PastSelectPlaceMainElem>("2D_WC/Prefab/Map/Past/PastSelectPlaceMainElem", _uitable.gameObject);

@@ -13,7 +13,7 @@ public class RaidBookSortUnitFilterAcquisition : RaidBookSortUnitBase<PanelSortR
 		base.Initialize(UnitType.CheckBox);
 
 		// Buttons beyond the label count or the serialized array length are left uninitialized.
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterAcquisition.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterAcquisition.Max; i++)
 		{
 			if ((i < labels.Length) && (i < _nullButton.Length))
 			{
@@ -29,7 +29,7 @@ public class RaidBookSortUnitFilterAcquisition : RaidBookSortUnitBase<PanelSortR
 	{
 		// Every value up to MAX is set explicitly, so values missing from the list are cleared
 		// rather than left as they were.
-		for (int i = 0; i < (int) PanelSortRaidBook.FilterAcquisition.MAX; i++)
+		for (int i = 0; i < (int) PanelSortRaidBook.FilterAcquisition.Max; i++)
 		{
 			var attr = (PanelSortRaidBook.FilterAcquisition) i;
 			var flag = (selects.IndexOf(attr) >= 0);

@@ -18,7 +18,7 @@ public class RaidBookSortUnitFilterCore : RaidBookSortUnitBase<PanelSortRaidBook
 	{
 		base.Initialize(UnitType.CheckBox);
 
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterCore.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterCore.Max; i++)
 		{
 			if ((i < labels.Length) && (i < _nullButton.Length))
 			{
@@ -32,7 +32,7 @@ public class RaidBookSortUnitFilterCore : RaidBookSortUnitBase<PanelSortRaidBook
 	// 外部指示
 	public void DirectSelect(List<PanelSortRaidBook.FilterCore> selects)
 	{
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterCore.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterCore.Max; i++)
 		{
 			var attr = (PanelSortRaidBook.FilterCore)i;
 			var flag = (selects.IndexOf(attr) >= 0);
@@ -43,7 +43,7 @@ public class RaidBookSortUnitFilterCore : RaidBookSortUnitBase<PanelSortRaidBook
 
 	public void LoadIconTexture()
 	{
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterCore.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterCore.Max; i++)
 		{
 			if ((i < labels.Length) && (i < _nullButton.Length))
 			{

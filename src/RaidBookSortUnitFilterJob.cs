@@ -16,7 +16,7 @@ public class RaidBookSortUnitFilterJob : RaidBookSortUnitBase<PanelSortRaidBook.
 	{
 		base.Initialize(UnitType.CheckBox);
 
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterJob.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterJob.Max; i++)
 		{
 			if ((i < labels.Length) && (i < _nullButton.Length))
 			{
@@ -31,7 +31,7 @@ public class RaidBookSortUnitFilterJob : RaidBookSortUnitBase<PanelSortRaidBook.
 	// 外部指示
 	public void DirectSelect(System.Collections.Generic.List<PanelSortRaidBook.FilterJob> selects)
 	{
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterJob.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterJob.Max; i++)
 		{
 			var attr = (PanelSortRaidBook.FilterJob)i;
 			var flag = (selects.IndexOf(attr) >= 0);

@@ -21,7 +21,7 @@ public class RaidBookSortUnitFilterKey : RaidBookSortUnitBase<PanelSortRaidBook.
 	{
 		base.Initialize(UnitType.CheckBox);
 
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterKey.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterKey.Max; i++)
 		{
 			if ((i < labels.Length) && (i < _nullButton.Length))
 			{
@@ -36,7 +36,7 @@ public class RaidBookSortUnitFilterKey : RaidBookSortUnitBase<PanelSortRaidBook.
 	// 外部指示
 	public void DirectSelect(System.Collections.Generic.List<PanelSortRaidBook.FilterKey> selects)
 	{
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterKey.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterKey.Max; i++)
 		{
 			var attr = (PanelSortRaidBook.FilterKey)i;
 			var flag = (selects.IndexOf(attr) >= 0);

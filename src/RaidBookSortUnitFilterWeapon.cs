@@ -16,7 +16,7 @@ public class RaidBookSortUnitFilterWeapon : RaidBookSortUnitBase<PanelSortRaidBo
 
 		// The labels cover six values, so any FilterWeapon value past the sixth gets no label or
 		// setup.
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterWeapon.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterWeapon.Max; i++)
 		{
 			if ((i < labels.Length) && (i < _nullButton.Length))
 			{
@@ -30,7 +30,7 @@ public class RaidBookSortUnitFilterWeapon : RaidBookSortUnitBase<PanelSortRaidBo
 	// 外部指示
 	public void DirectSelect(System.Collections.Generic.List<PanelSortRaidBook.FilterWeapon> selects)
 	{
-		for (int i = 0; i < (int)PanelSortRaidBook.FilterWeapon.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.FilterWeapon.Max; i++)
 		{
 			var attr = (PanelSortRaidBook.FilterWeapon)i;
 			var flag = (selects.IndexOf(attr) >= 0);

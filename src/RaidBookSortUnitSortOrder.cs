@@ -12,7 +12,7 @@ public class RaidBookSortUnitSortOrder : RaidBookSortUnitBase<PanelSortRaidBook.
 	{
 		base.Initialize(UnitType.Radio);
 
-		for (int i = 0; i < (int)PanelSortRaidBook.SortOrder.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.SortOrder.Max; i++)
 		{
 			if ((i < labels.Length) && (i < _nullButton.Length))
 			{

@@ -12,7 +12,7 @@ public class RaidBookSortUnitSortType : RaidBookSortUnitBase<PanelSortRaidBook.S
 	{
 		base.Initialize(UnitType.Radio);
 
-		for (int i = 0; i < (int)PanelSortRaidBook.SortType.MAX; i++)
+		for (int i = 0; i < (int)PanelSortRaidBook.SortType.Max; i++)
 		{
 			if ((i < labels.Length) && (i < _nullButton.Length))
 			{

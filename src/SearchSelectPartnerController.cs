@@ -333,7 +333,7 @@ public class SearchSelectPartnerController : BaseObject
 	{
 		switch (diPartner._type)
 		{
-			case DispSearchSelectPartner.Type.MainQuest:
+			case DispSearchSelectPartner.Type.Main:
 				_mainQuestElem.EnableSelection(true);
 				_partnerScrollViewMain.UnSelect();
 				break;

@@ -863,7 +863,7 @@ public class SeqChainStory : _BaseSeqSubMap
 			_seqsubPreBattle.Init(desc);
 		}
 		
-		MapCommonInterface._panelUserInfo.SafeSetActive(false);
+		WidgetUtil.SafeSetActive(MapCommonInterface._panelUserInfo, false);
 		
 		SetActiveImpl(false);
 		
@@ -880,7 +880,7 @@ public class SeqChainStory : _BaseSeqSubMap
 			
 		SetActiveImpl(true);
 		
-		MapCommonInterface._panelUserInfo.SafeSetActive(true);
+		WidgetUtil.SafeSetActive(MapCommonInterface._panelUserInfo, true);
 	}
 	
 	void ST_PreBattle()

@@ -1257,7 +1257,7 @@ public class SeqHome : _BaseSeqSubMap
 	bool IsBannerShowable( BannerType type )
 	{
 		// 個別に表示して良いかのチェック
-		if (type == BannerType.Notice
+		if (type == BannerType.InfoApp
 		||	type == BannerType.Beginner
 		||	type == BannerType.GachaPickup
 		||	type == BannerType.Gacha)

@@ -240,7 +240,7 @@ public class SeqPresent : MonoBehaviour
 		InfoWindow.Show(delegate
 		{
 			_stateMachine.SetNextState(nextState);
-		}, PanelCommonDialog.TitleType.None, null, msg, "OK", null, markup: true, completeDestroy: true, PanelCommonDialog.WindowType.Type04, 0, 0, closeToButtonOut: true, disableCollider: true);
+		}, PanelCommonDialog.TitleType.None, null, msg, "OK", null, true, true, PanelCommonDialog.WindowType.Type04, 0, 0);
 	}
 
 	private void ShowInfoWindowToSequence(string msg, State nextState, string sequence, string buttonName)
@@ -263,7 +263,7 @@ public class SeqPresent : MonoBehaviour
 			{
 				_stateMachine.SetNextState(nextState);
 			}
-		}, PanelCommonDialog.TitleType.None, null, msg, buttonName, "いいえ", markup: true, completeDestroy: true, PanelCommonDialog.WindowType.Type04, 0, 0, closeToButtonOut: true, disableCollider: true);
+		}, PanelCommonDialog.TitleType.None, null, msg, buttonName, "いいえ", true, true, PanelCommonDialog.WindowType.Type04, 0, 0);
 	}
 
 	/// <summary>
@@ -356,7 +356,7 @@ public class SeqPresent : MonoBehaviour
 		SequenceManager.ShowProgressIcon();
 		DataManager.accessor.getPresentList(delegate(DP_RESULT result)
 		{
-			SequenceManager.ShowProgressIcon(isShow: false);
+			SequenceManager.ShowProgressIcon(is_show: false);
 			// The callback can arrive after the screen was destroyed. Unity's overloaded ==
 			// reports a destroyed object as null.
 			if (!(this == null))
@@ -580,11 +580,11 @@ public class SeqPresent : MonoBehaviour
 		{
 			InfoWindow.Show(delegate
 			{
-			}, PanelCommonDialog.TitleType.None, null, "プレゼントボックス内のアイテム数が\n上限に近づいています。\n[FF0000]上限を超えると古いものから削除されます。[-]\n\n削除される前にアイテムを受け取ってください。", "OK", null, markup: true, completeDestroy: true, PanelCommonDialog.WindowType.Type04, 0, 0, closeToButtonOut: true, disableCollider: true);
+			}, PanelCommonDialog.TitleType.None, null, "プレゼントボックス内のアイテム数が\n上限に近づいています。\n[FF0000]上限を超えると古いものから削除されます。[-]\n\n削除される前にアイテムを受け取ってください。", "OK", null, true, true, PanelCommonDialog.WindowType.Type04, 0, 0);
 		}
 		_afterAwake = false;
 		_userOwnInfo.Refresh();
-		_presentInfoList.EnablePlataButtonAll(isEnable: true);
+		_presentInfoList.EnablePlataButtonAll(true);
 		EnableTwoSelectAllButtons(b: true);
 		_goBtnRecvSelected.SetActive(false);
 	}
@@ -621,9 +621,9 @@ public class SeqPresent : MonoBehaviour
 			}
 			// The Android back key is consumed even while a dialog is open. It only leaves the
 			// screen when no dialog is showing.
-			if (SequenceManager.IsAndroidBack(isConsume: false))
+			if (SequenceManager.IsAndroidBack(false))
 			{
-				SequenceManager.SetAndroidBack(b: false);
+				SequenceManager.SetAndroidBack(false);
 				if (!InfoWindow.IsShow())
 				{
 					_stateMachine.SetNextStateImmediate(State.ReturnToMap);
@@ -750,7 +750,7 @@ public class SeqPresent : MonoBehaviour
 		ResetFlg();
 		EnableTwoSelectAllButtons(b: false);
 		_goBtnRecvSelected.SetActive(true);
-		_presentInfoList.EnablePlataButtonAll(isEnable: false);
+		_presentInfoList.EnablePlataButtonAll(false);
 	}
 
 	private void ST_Select()
@@ -815,7 +815,7 @@ public class SeqPresent : MonoBehaviour
 		s_localYWhenReceiveSingle = 0f;
 		DataManager.accessor.receivePresent(delegate(DP_RESULT result)
 		{
-			SequenceManager.ShowProgressIcon(isShow: false);
+			SequenceManager.ShowProgressIcon(is_show: false);
 			if (!(this == null))
 			{
 				_needRefreshScrollView = true;

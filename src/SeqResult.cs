@@ -38,7 +38,7 @@ public class SeqResult : MonoBehaviour
                 {
                     foreach (CardInfo card in DataManager.battle.earning.card)
                     {
-                        if (card != null && card.is_new && card.type == CardInfo.CardType.CHARA)
+                        if (card != null && card.is_new && card.type == CardType.Chara)
                         {
                             newCardExist = true;
                         }
@@ -52,7 +52,7 @@ public class SeqResult : MonoBehaviour
                         if (item != null && item.IsCardType)
                         {
                             CardInfo card = SeqReward.GetNewCard(item.id);
-                            if (card != null && card.is_new && card.type == CardInfo.CardType.CHARA)
+                            if (card != null && card.is_new && card.type == CardType.Chara)
                             {
                                 newCardExist = true;
                             }

@@ -96,7 +96,7 @@ public class SeqSubMapSelectHelperAndParty : BaseObject, PanelHelperSelect.IList
     private static readonly Blackboard s_blackboard = new Blackboard();
 
     //=================================================================================================================
-    private MapCommonInterface.ProcState	_oldProcState = MapCommonInterface.ProcState.None;
+    private MapCommonInterface.ProcState	_oldProcState;		// set on entering, before it is read
     private SubState _subState = SubState.Idle;
 
     //---------------------------------------------------------------------------------------

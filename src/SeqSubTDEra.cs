@@ -63,7 +63,7 @@ public class SeqSubTDEra : MonoBehaviour
 			}
 			else
 			{
-				di._mode = info.enable ? DispTDEraInfo.Mode.Normal : DispTDEraInfo.Mode.Locked;
+				di._mode = info.enable ? DispTDEraInfo.Mode.Normal : DispTDEraInfo.Mode.Lock;
 			}
 			diList.Add(di);
 		}

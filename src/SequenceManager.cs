@@ -236,18 +236,18 @@ public static class SequenceManager
     }
 
     //	ProgessIconの表示
-    public static void ShowProgressIcon(bool show)
+    public static void ShowProgressIcon(bool is_show = true)
     {
-		_onBlock = show;
+		_onBlock = is_show;
 
 		//	非ブロックを常に優先させる
-		if ( show == false )
+		if ( is_show == false )
 		{
 			_loadingTransition.ShowConnecting(_onNonBlock , false );
 		}
 		else
 		{
-			_loadingTransition.ShowConnecting(show , true );
+			_loadingTransition.ShowConnecting(is_show , true );
 		}
 
         // Keeps the device awake only while a blocking request is shown.

@@ -60,7 +60,7 @@ public class ShopCommonItemView : BaseObject {
 
         // Hero, weapon and core look up master data by id. If the lookup fails, the category and
         // title are set but the icon and stats are not.
-        if (kind == TreasureKind.hero)
+        if (kind == TreasureKind.chara)
         {
             heroCharaParameter hero = DataManager.hero.get(id2);
             if (hero != null)

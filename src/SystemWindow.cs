@@ -134,7 +134,7 @@ public class SystemWindow : MonoBehaviour
 	/// When a window is already showing, the request is queued and shown after the current one
 	/// closes.
 	/// </summary>
-	public static void SetErrorWindow(Action<bool> callback, string message, string okButton, string cancelButton)
+	public static void SetErrorWindow(Action<bool> callback, string message, string okButton = "OK", string cancelButton = null)
 	{
 		if( !_onShow){
 			GameObject obj = Instantiate(Resources.Load("2D_WC/Prefab/System/SystemWindow")) as GameObject;	

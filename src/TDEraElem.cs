@@ -17,7 +17,7 @@ public class TDEraElem : BaseObject, ScrollViewWithAutoScroll.IElem
 
 	private Action<int> _onClickElem           = null;
 	private daAreaInfo _areaInfo               = null;
-	private DispTDEraInfo.Mode _showMode       = DispTDEraInfo.Mode.MODE_NORMAL;
+	private DispTDEraInfo.Mode _showMode       = DispTDEraInfo.Mode.Normal;
 	private TDEraElem.InitDesc _initdesc;
 
 	public void SetClickCallback(Action<int> a)
@@ -50,7 +50,7 @@ public class TDEraElem : BaseObject, ScrollViewWithAutoScroll.IElem
 		_showMode = diInfo._mode;
 
 		// テクスチャセット
-		if(_showMode == DispTDEraInfo.Mode.MODE_NORMAL)
+		if(_showMode == DispTDEraInfo.Mode.Normal)
 		{
 			// Only normal mode loads the real art. Any other mode shows the shared locked banner
 			// and hides the title.
@@ -114,7 +114,7 @@ public class TDEraElem : BaseObject, ScrollViewWithAutoScroll.IElem
 	public void OnClickElem()
 	{
 		// Taps on elements that are not in normal mode play no sound and report nothing.
-		if (_showMode == DispTDEraInfo.Mode.MODE_NORMAL)
+		if (_showMode == DispTDEraInfo.Mode.Normal)
 		{
 			Sound.SE.PlaySE("SE_HANYOU_TOUCH_04");
 			if (this._onClickElem != null)

@@ -520,7 +520,7 @@ public static class TutorialManager
 		return ret;
 	}
 
-	public static string NextTutorialSequence( bool changeSequence )
+	public static string NextTutorialSequence( bool changeSequence = true )
 	{
 		Step oldStep = _tutorialStep;
 		// nextSeq is worked out from the scene before any change below, even in branches that set

@@ -319,7 +319,7 @@ public abstract class _BaseDragBg : BaseObject
 	#region finger
 	void OnFingerDown(int fingerIndex, Vector2 fingerPos)
 	{
-		DebugAddFingerGestureLog(DebugFingerGestureLog.CallbackType.FINGER_DOWN);
+		DebugAddFingerGestureLog(DebugFingerGestureLog.CallbackType.OnFingerDown);
 
 		_fingerIdx = fingerIndex;
 		_fingerPosLocal = ConvertScreenToLocal(fingerPos);
@@ -334,7 +334,7 @@ public abstract class _BaseDragBg : BaseObject
 
 	void OnFingerMoveBegin(int fingerIndex, Vector2 fingerPos)
 	{
-		DebugAddFingerGestureLog(DebugFingerGestureLog.CallbackType.FINGER_MOVE_BEGIN);
+		DebugAddFingerGestureLog(DebugFingerGestureLog.CallbackType.OnFingerMoveBegin);
 
 		// Only the finger matching _curFingerIdx is followed. It starts at 0 and is reassigned
 		// only when a drag begins.
@@ -352,7 +352,7 @@ public abstract class _BaseDragBg : BaseObject
 
 	void OnFingerMove(int fingerIndex, Vector2 fingerPos)
 	{
-		DebugAddFingerGestureLog(DebugFingerGestureLog.CallbackType.FINGER_MOVE);
+		DebugAddFingerGestureLog(DebugFingerGestureLog.CallbackType.OnFingerMove);
 
 		if (_curFingerIdx != fingerIndex)
 		{
@@ -366,7 +366,7 @@ public abstract class _BaseDragBg : BaseObject
 
 	void OnFingerUp(int fingerIndex, Vector2 fingerPos, float timeHeldDown)
 	{
-		DebugAddFingerGestureLog(DebugFingerGestureLog.CallbackType.FINGER_UP);
+		DebugAddFingerGestureLog(DebugFingerGestureLog.CallbackType.OnFingerUp);
 
 		if (_curFingerIdx != fingerIndex)
 		{

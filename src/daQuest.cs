@@ -502,6 +502,7 @@ public class QuestDigest
 	public QDAppendSkill	append_skill;	// 0 追加で持つスキル
 	public QDHelper[]		helper;		// 0 追加で持つヘルパー情報
 	public QDDropItemList[]	drop_item_list;	// 0 ドロップ情報
+	public QuestDigestFlag	flag;			// 0 開放フラグ(連鎖グループ等)
 	
 	public int		quest_id;// 3 クエストの id ( note: App_api の書き方ではプライベート変数)
 	public int		area_id;// 3 エリアid
@@ -602,7 +603,7 @@ public class QuestDigest
 	public bool IsFirstQuest( int heroId)
 	{
 		heroCharaParameter param = DataManager.hero.get (heroId);
-		if (param != null && type == QuestType.MainStoryQuest) 
+		if (param != null && type == QuestType.HeroChara) 
 		{
 			//エントリークエストのIDが一致するか
 			return this.quest_id == param.first_quest;
