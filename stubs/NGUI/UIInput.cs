@@ -40,8 +40,9 @@ public class UIScrollBar : UIProgressBar
 }
 
 /// <summary>
-/// A text field. The host types by setting value (which runs onChange) and then calling Submit
-/// (which runs onSubmit); the label shows the value, or defaultText while it is empty.
+/// A text field. A touch (OnClick) or isSelected gives it the focus. The host types by setting value
+/// (which runs onChange) and calling Submit (which runs onSubmit), then takes the focus away
+/// (isSelected = false). The label shows the value, or defaultText while it is empty.
 /// </summary>
 public class UIInput : MonoBehaviour
 {
@@ -93,6 +94,14 @@ public class UIInput : MonoBehaviour
 	}
 
 	public void Submit() { EventDelegate.Execute(onSubmit); }
+
+	/// <summary>
+	/// A touch on the field gives it the focus.
+	/// </summary>
+	void OnClick()
+	{
+		if (enabled) isSelected = true;
+	}
 
 	void OnSelect(bool selected)
 	{
