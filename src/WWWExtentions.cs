@@ -10,4 +10,17 @@ static class WWWExtentions
 
         return false;
     }
+
+    /// <summary>
+    /// The body's bytes when they are gzip'd (they start with the gzip magic 1F 8B), to be
+    /// unpacked; null for a body sent as plain text.
+    /// </summary>
+    public static byte[] check(this WWW www) {
+        byte[] bytes = www.bytes;
+        if (bytes != null && bytes.Length >= 2 && bytes[0] == 0x1F && bytes[1] == 0x8B) {
+            return bytes;
+        }
+
+        return null;
+    }
 }
