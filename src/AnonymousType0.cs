@@ -114,7 +114,7 @@ public static class PartyAbilityExt
     /// An ability counts as unlocked when the owned card's skill list contains aID. When no owned
     /// card matches cIdx, it falls back to the hero master data and quest progress for cID.
     /// </summary>
-    public static bool IsUnlocked(long cIdx, int cID, int aID)
+    public static bool IsUnlocked(this long cIdx, int cID, int aID)
     {
         bool flag = false;
         CardInfo cardInfoByIndex = DataManager.user.player.GetCardInfoByIndex(cIdx);

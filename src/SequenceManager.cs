@@ -251,7 +251,7 @@ public static class SequenceManager
 		}
 
         // Keeps the device awake only while a blocking request is shown.
-        NativePlugin.AvoidIdleTimer(show);
+        NativePlugin.AvoidIdleTimer(is_show);
     }
 
     //	非ブロックProgressIconの表示

@@ -77,4 +77,49 @@ public static class StringExtensions
 		}
 		return string.Join("\n", lines);
 	}
+
+	/// <summary>
+	/// Turns half-width ASCII into its full-width form, e.g. "Ab 7" into "Ａｂ　７"; other
+	/// characters are kept.
+	/// </summary>
+	public static string ToZenkaku(this string text)
+	{
+		if (string.IsNullOrEmpty(text))
+		{
+			return text;
+		}
+		StringBuilder sb = new StringBuilder(text.Length);
+		foreach (char c in text)
+		{
+			if (c == ' ')
+			{
+				sb.Append('\u3000');
+			}
+			else if (c >= '!' && c <= '~')
+			{
+				sb.Append((char)(c - '!' + '\uFF01'));
+			}
+			else
+			{
+				sb.Append(c);
+			}
+		}
+		return sb.ToString();
+	}
+
+	/// <summary>
+	/// A name a label can show as typed: no control characters, no characters outside the basic
+	/// plane (emoji) and no square brackets, which NGUI reads as markup.
+	/// </summary>
+	public static bool Validation(this string text)
+	{
+		foreach (char c in text)
+		{
+			if (char.IsControl(c) || char.IsSurrogate(c) || c == '[' || c == ']')
+			{
+				return false;
+			}
+		}
+		return true;
+	}
 }

@@ -37,7 +37,7 @@ public static class WidgetUtil
         }
         return child;
     }
-    public static T FindChildByPath<T>(Transform trRoot, string path) where T : Component
+    public static T FindChildByPath<T>(this Transform trRoot, string path) where T : Component
     {
         // trRoot is not null-checked here, unlike FindTransform; a null root throws.
         Transform tr = trRoot.FindChild(path);
@@ -79,7 +79,7 @@ public static class WidgetUtil
     public static void Parent(Transform trChild, Transform trParent) {
         Parent(trChild, trParent, Vector3.zero, Quaternion.identity);
     }
-    public static void Parent(Transform trChild, Transform trParent, Vector3 localPos, Quaternion localQut) {
+    public static void Parent(this Transform trChild, Transform trParent, Vector3 localPos, Quaternion localQut) {
         // SetParent keeps world position by default, so the local values are overwritten right
         // after to place the child relative to the new parent.
         trChild.SetParent(trParent);
