@@ -39,8 +39,8 @@ public class UIButtonColor : MonoBehaviour
 	/// </summary>
 	public GameObject tweenTarget { get { return mTweenTarget; } set { mTweenTarget = value; } }
 
-	public Color hover = new Color(0.88f, 0.78f, 0.59f, 1f);
-	public Color pressed = new Color(0.72f, 0.64f, 0.48f, 1f);
+	public Color hover = new Color(0.9f, 0.9f, 0.9f, 1f);
+	public Color pressed = new Color(0.7f, 0.7f, 0.7f, 1f);
 	public Color disabledColor = Color.grey;
 	public float duration = 0.2f;
 

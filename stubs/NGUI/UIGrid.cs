@@ -46,17 +46,17 @@ public class UIGrid : MonoBehaviour
 	/// </summary>
 	public List<Transform> GetChildList()
 	{
-		return ChildList(transform, hideInactive, (int)sorting, onCustomSort);
+		return ChildList(transform, hideInactive, sorting, onCustomSort);
 	}
 
-	internal static List<Transform> ChildList(Transform trans, bool hideInactive, int sorting, Comparison<Transform> custom)
+	internal static List<Transform> ChildList(Transform trans, bool hideInactive, Sorting sorting, Comparison<Transform> custom)
 	{
 		List<Transform> list = new List<Transform>();
 		for (int i = 0; i < trans.childCount; ++i) {
 			Transform t = trans.GetChild(i);
 			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
 		}
-		switch ((Sorting)sorting) {
+		switch (sorting) {
 		case Sorting.Alphabetic: list.Sort(SortByName); break;
 		case Sorting.Horizontal: list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x)); break;
 		case Sorting.Vertical: list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y)); break;
@@ -103,7 +103,7 @@ public class UITable : MonoBehaviour
 
 	public List<Transform> GetChildList()
 	{
-		return UIGrid.ChildList(transform, hideInactive, (int)UIGrid.Sorting.None, null);
+		return UIGrid.ChildList(transform, hideInactive, UIGrid.Sorting.None, null);
 	}
 
 	protected virtual void Start() { Reposition(); }
