@@ -5,13 +5,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
-	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
+	public enum AnimationCullingType { AlwaysAnimate = 0 }
 
 	public sealed class AnimationEvent
 	{
@@ -233,12 +233,6 @@ namespace UnityEngine
 			foreach (AnimationState s in m_states) { s.m_enabled = false; s.time = 0f; }
 		}
 
-		public void Stop(string name)
-		{
-			AnimationState s = Find(name);
-			if (s != null) { s.m_enabled = false; s.time = 0f; }
-		}
-
 		public void Rewind()
 		{
 			foreach (AnimationState s in m_states) s.time = 0f;
@@ -298,8 +292,6 @@ namespace UnityEngine
 		public bool isPaused { get { return m_paused; } }
 
 		public int particleCount { get { return 0; } }
-
-		public void Play() { Play(true); }
 
 		public void Play(bool withChildren)
 		{

@@ -51,21 +51,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_gameObject.m_components)
-				if (!c.m_destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_gameObject.m_components)
-				if (Match(c, type)) list.Add(c);
-			return list.ToArray();
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -132,27 +117,6 @@ namespace UnityEngine
 		{
 			if (!Deliver(m_gameObject, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			for (Transform t = transform; (object)t != null; t = t.m_parent) any |= Deliver(t.m_gameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool any = Broadcast(transform, methodName, parameter);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		static bool Broadcast(Transform t, string methodName, object parameter)
-		{
-			if (!t.m_gameObject.activeInHierarchy) return false;
-			bool any = Deliver(t.m_gameObject, methodName, parameter);
-			foreach (Transform child in t.m_children.ToArray()) any |= Broadcast(child, methodName, parameter);
-			return any;
 		}
 
 		// Calls the method of that name on every script of the object that has one; true if any had it.

@@ -42,14 +42,16 @@ namespace UnityEngine
 			Coroutine c = new Coroutine { m_owner = owner, m_root = routine, m_methodName = methodName };
 			c.m_stack.Push(routine);
 			s_running.Add(c);
+			owner.m_routines.RemoveAll(r => r.m_done);
+			owner.m_routines.Add(c);
 			c.Step(true);
 			return c;
 		}
 
 		internal static void Stop(MonoBehaviour owner, Predicate<Coroutine> which)
 		{
-			foreach (Coroutine c in s_running)
-				if (c.m_owner == (object)owner && !c.m_done && which(c)) c.m_done = true;
+			foreach (Coroutine c in owner.m_routines)
+				if (!c.m_done && which(c)) c.m_done = true;
 		}
 
 		internal static void Clear() { s_running.Clear(); }

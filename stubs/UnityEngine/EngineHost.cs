@@ -251,8 +251,11 @@ namespace UnityEngine
 		// Scene objects (not assets, not destroyed), in creation order.
 		internal static IEnumerable<GameObject> SceneObjects()
 		{
-			foreach (GameObject go in s_objects.ToArray())
+			for (int i = 0; i < s_objects.Count; i++)
+			{
+				GameObject go = s_objects[i];
 				if (!go.m_destroyed && !go.m_isAsset) yield return go;
+			}
 		}
 
 		internal static void ScheduleDestroy(Object obj, float delay)

@@ -20,11 +20,6 @@ namespace UnityEngine
 
 		public GameObject(string name) : this(name, false) { }
 
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		internal GameObject(string name, bool asset)
 		{
 			this.name = name;
@@ -64,8 +59,6 @@ namespace UnityEngine
 			EngineHost.Refresh(this);
 		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		public static GameObject Find(string name)
 		{
 			if (string.IsNullOrEmpty(name)) return null;
@@ -84,11 +77,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component AddComponent(Type componentType)
-		{
-			return AddComponentCore(componentType, true);
-		}
-
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponentCore(typeof(T), true);
@@ -98,8 +86,10 @@ namespace UnityEngine
 		{
 			if (m_destroyed) throw new InvalidOperationException("AddComponent on a destroyed GameObject");
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type r in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (r != null && r != type && (object)GetComponent(r) == null && !r.IsAbstract) AddComponentCore(r, lifecycle);
+			{
+				Type r = req.m_Type0;
+				if (r != null && r != type && (object)GetComponent(r) == null && !r.IsAbstract) AddComponentCore(r, lifecycle);
+			}
 			if (type == typeof(Transform)) return m_transform;
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
@@ -113,11 +103,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return m_transform.GetComponent<T>(); }
 
-		public Component GetComponent(string type) { return m_transform.GetComponent(type); }
-
 		public T[] GetComponents<T>() { return m_transform.GetComponents<T>(); }
-
-		public Component[] GetComponents(Type type) { return m_transform.GetComponents(type); }
 
 		public T GetComponentInChildren<T>() { return m_transform.GetComponentInChildren<T>(); }
 
@@ -127,8 +113,6 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_transform.GetComponentsInChildren<T>(includeInactive); }
 
-		public T GetComponentInParent<T>() { return m_transform.GetComponentInParent<T>(); }
-
 		public void SendMessage(string methodName) { m_transform.SendMessage(methodName); }
 
 		public void SendMessage(string methodName, object value) { m_transform.SendMessage(methodName, value); }
@@ -136,10 +120,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, SendMessageOptions options) { m_transform.SendMessage(methodName, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_transform.SendMessage(methodName, value, options); }
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_transform.BroadcastMessage(methodName, parameter, options); }
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_transform.SendMessageUpwards(methodName, value, options); }
 
 		internal override void DestroyNow()
 		{

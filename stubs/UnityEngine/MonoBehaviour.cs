@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		internal bool m_awoken;
 		internal bool m_started;
+		internal readonly System.Collections.Generic.List<Coroutine> m_routines = new System.Collections.Generic.List<Coroutine>();
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -47,11 +48,6 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine)
 		{
 			Coroutine.Stop(this, c => c.m_root == routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Coroutine.Stop(this, c => c == routine);
 		}
 
 		public void StopCoroutine(string methodName)

@@ -20,8 +20,6 @@ namespace UnityEngine
 			set { m_name = value ?? ""; }
 		}
 
-		public int GetInstanceID() { return m_id; }
-
 		static bool IsNull(Object o) { return (object)o == null || o.m_destroyed; }
 
 		public static bool operator ==(Object x, Object y)
@@ -93,11 +91,6 @@ namespace UnityEngine
 			return (T)FindObjectOfType(typeof(T));
 		}
 
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(FindAll(type)).ToArray();
-		}
-
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<T> list = new List<T>();
@@ -114,10 +107,7 @@ namespace UnityEngine
 				if (type.IsAssignableFrom(typeof(GameObject))) { yield return go; continue; }
 				foreach (Component c in go.m_components.ToArray())
 				{
-					if (c.m_destroyed || !type.IsInstanceOfType(c)) continue;
-					Behaviour b = c as Behaviour;
-					if ((object)b != null && !b.enabled) continue;
-					yield return c;
+					if (!c.m_destroyed && type.IsInstanceOfType(c)) yield return c;
 				}
 			}
 		}

@@ -16,8 +16,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
-
-		public Vector3 GetPoint(float distance) { return origin + m_direction * distance; }
 	}
 
 	public struct RaycastHit
@@ -33,12 +31,6 @@ namespace UnityEngine
 	{
 		Vector3 m_normal;
 		float m_distance;
-
-		public Plane(Vector3 inNormal, Vector3 inPoint)
-		{
-			m_normal = inNormal.normalized;
-			m_distance = -Vector3.Dot(m_normal, inPoint);
-		}
 
 		public Plane(Vector3 inNormal, float d)
 		{
@@ -101,8 +93,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		int m_mask;
-
-		public static implicit operator int(LayerMask mask) { return mask.m_mask; }
 
 		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_mask = intVal }; }
 

@@ -5,7 +5,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Depth = 3, Nothing = 4 }
 
 	public class Camera : Behaviour
 	{
@@ -74,7 +74,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LightType { Spot = 0, Directional = 1, Point = 2 }
+	public enum LightType { Directional = 1, Point = 2 }
 
 	public class Light : Behaviour
 	{
@@ -276,5 +276,5 @@ namespace UnityEngine.Rendering
 {
 	public enum GraphicsDeviceType { Direct3D9 = 1, OpenGLCore = 17 }
 
-	public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+	public enum ShadowCastingMode { On = 1 }
 }

@@ -35,12 +35,6 @@ namespace UnityEngine
 			set { m_localScale = value; }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return m_localRotation.eulerAngles; }
-			set { m_localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 position
 		{
 			get { return (object)m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
@@ -51,12 +45,6 @@ namespace UnityEngine
 		{
 			get { return (object)m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
 			set { m_localRotation = (object)m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 lossyScale
@@ -127,8 +115,6 @@ namespace UnityEngine
 			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
 		}
 
-		public void LookAt(Transform target) { LookAt(target.position); }
-
 		// Set by the engine when the transform changes; here only scripts set and clear it.
 		public bool hasChanged { get; set; }
 
@@ -190,15 +176,6 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return m_children[index]; }
 
-		public int GetSiblingIndex() { return (object)m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
-
-		public void SetAsLastSibling()
-		{
-			if ((object)m_parent == null) return;
-			m_parent.m_children.Remove(this);
-			m_parent.m_children.Add(this);
-		}
-
 		// A child by name, or by a path "a/b/c" of child names; inactive children count.
 		public Transform Find(string name)
 		{
@@ -216,13 +193,6 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string name) { return Find(name); }
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; (object)t != null; t = t.m_parent)
-				if ((object)t == (object)p) return true;
-			return false;
-		}
 
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 	}

@@ -30,8 +30,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null) { }
 
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_url = url;
