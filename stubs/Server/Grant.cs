@@ -47,8 +47,7 @@ namespace GameServer
 		public static JsonObject NewWeapon(Req req, int wid)
 		{
 			return new JsonObject {
-				["idx"] = req.User.NewIdx(), ["wid"] = wid, ["id"] = wid, ["lv"] = 1, ["exp"] = 0,
-				["abilities"] = new JsonArray(), ["locked"] = false, ["is_new"] = true,
+				["idx"] = req.User.NewIdx(), ["id"] = wid, ["abilities"] = new JsonArray(), ["locked"] = false, ["sell_gold"] = 100,
 			};
 		}
 

@@ -97,7 +97,7 @@ namespace GameServer
 			return u.AddStatus(answer).Set("result", "success");
 		}
 
-		// Sold cards or weapons leave the box and pay their sell price (100 money each when unset).
+		// Sold cards or weapons leave the box and pay their sell price (sellPrice, sell_gold).
 		static JsonObject Sell(Req req, JsonArray list, List<long> idxs, int type)
 		{
 			UserState u = req.User;
@@ -106,7 +106,8 @@ namespace GameServer
 				JsonObject o = u.Find(list, "idx", idx);
 				if (o == null || (o["locked"] != null && (bool)o["locked"])) continue;
 				list.Remove(o);
-				u.AddItem(MONEY, o["sellPrice"] != null ? o["sellPrice"].I() : 100);
+				JsonNode price = o["sellPrice"] ?? o["sell_gold"];
+				u.AddItem(MONEY, price != null ? price.I() : 100);
 				removed.Add(new JsonObject { ["idx"] = idx });
 			}
 			return u.AddStatus(Res.Ok().Body(type, Res.REMOVE, removed));
@@ -120,7 +121,7 @@ namespace GameServer
 			return Change(req, req.User.cards, req.Long("cidx"), Res.CARD_LIST, c => {
 				JsonArray weapons = c["weapons"].AsArray();
 				if (weapon != null && slot >= 0 && slot < weapons.Count) {
-					weapons[slot]["wid"] = weapon["wid"].I();
+					weapons[slot]["wid"] = weapon["id"].I();
 				}
 			});
 		}
