@@ -53,7 +53,7 @@ public class ATOMUtil : MonoBehaviour
 			delegate(DP_RESULT res, string msg)
 			{
 				SequenceManager.ShowProgressIcon(false);
-				if( res != DP_RESULT.DPRES_OK || msg == null){
+				if( res != DP_RESULT.OK || msg == null){
 					msg = rewardError;
 				}
 				showDialog(callback, msg);

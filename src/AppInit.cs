@@ -279,7 +279,7 @@ public class AppInit : MonoBehaviour
 
 	public void OnGetContentsRoot(DP_RESULT result)
 	{
-		if (result == DP_RESULT.FINISHED)
+		if (result == DP_RESULT.OK)
 		{
 			_state = SeqState.StartGame;
 		}

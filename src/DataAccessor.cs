@@ -1956,7 +1956,7 @@ public class DataAccessor : MonoBehaviour
 					if (c == null) {
 						continue;
 					}
-					if (c.type != CardType.Card) {
+					if (c.type != CardType.Chara) {
 						continue;	// リストに積むのは通常カードのみ
 					}
 					SeqReward.AddCardList(c);
@@ -2531,6 +2531,7 @@ public class DataAccessor : MonoBehaviour
 						DataManager.weapon.clear();
 						thread = new Thread(() => {
 							Json.ToObject (DataManager.weapon, result);
+							Json.ToObject (DataManager.weaponMaterial, result);
 							DataManager.weapon.SortList();
 						});
 						thread.Start();

@@ -358,3 +358,12 @@ public enum USER_FLAGS
 	/// </summary>
 	READ_BATTLE_OPTION_GUIDE= 1 << 28,  // バトルオプション説明読了消化
 }
+
+/// <summary>
+/// 合成(昇進)の結果。CharaResultInfo.successMode に入る値
+/// </summary>
+public static class CHARA_SUCSESS_MODE
+{
+	public const int FAIL = 0;		// 通常
+	public const int SUCCESS = 1;	// 大成功
+}

@@ -27,7 +27,7 @@ public class DispTDBondQuestCache
 		for (int i = 0; i < questList.Count; ++i)
 		{
 			QuestCurrent current = questList[i];
-			if(current.type != QuestType.Chara)	continue;
+			if(current.type != QuestType.HeroChara)	continue;
 			int ownerCID = questData.GetQuestOwnerID(current.id);
 			heroCharaParameter param = heroDataArray.get(ownerCID);
 			// Quests whose owner hero is not found are left out, so _bondQuestTotal can be lower

@@ -60,7 +60,7 @@ public class GreatBattleBriefing {
 	public string GetLimitTime() {
 		foreach (var eventInfo in DataManager.user.eventList) {
 			if (eventInfo.type == AvailableEventInfo.Type.GreatBattle) {
-				return DataManager.getDiffTime(eventInfo.end);
+				return DataManager.getDiffTime(eventInfo.end, true);
 			}
 		}
 		return string.Empty;

@@ -11,8 +11,8 @@ public class MapTransitionDesc
 	public int _param3;
 
 	/// <summary>
-	/// Takes four raw server ints: scene type, map type and two extra parameters. A MainBattle
-	/// mission on the Map scene is redirected to the player's current main-quest area and place.
+	/// Takes four raw server ints: scene type, map type and two extra parameters. A Map-scene
+	/// mission with no map type (None) is redirected to the player's current main-quest area and place.
 	/// </summary>
 	public void SetFromServerMissionData(int param0, int param1, int param2, int param3)
 	{
@@ -26,21 +26,21 @@ public class MapTransitionDesc
 		if (_sceneName == "Map")
 		{
 			MapType mapType = _mapType;
-			if (mapType == MapType.MainBattle)
+			if (mapType == MapType.None)
 			{
 				quest = DataManager.quest;
 				if (quest.GetMainQuestAreaAndPlaceID(ref result, ref result2))
 				{
 					_sceneName = "Map";
-					// Area 1 opens as MainQuest, any other area as MainAdventure. If the lookup
+					// Area 1 opens as Search, any other area as Past. If the lookup
 					// fails, the raw server values are kept.
 					if (result == 1)
 					{
-						_mapType = MapType.MainQuest;
+						_mapType = MapType.Search;
 					}
 					else
 					{
-						_mapType = MapType.MainAdventure;
+						_mapType = MapType.Past;
 					}
 					_param2 = result;
 					_param3 = result2;

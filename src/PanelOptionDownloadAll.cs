@@ -301,7 +301,7 @@ public class PanelOptionDownloadAll : PanelOptionBase
 
         // A not-modified reply is treated like success, because the file list held locally is then
         // current.
-        if (res == DP_RESULT.COMPLETE || res == DP_RESULT.ERR_API_NOT_MODIFIED)
+        if (res == DP_RESULT.OK || res == DP_RESULT.ERR_API_NOT_MODIFIED)
         {
             List<string> lDLList = DataManager.file.getNonExistFileList(null, null, _excludePathList, true);
             _downloadFileList = lDLList;

@@ -323,7 +323,7 @@ public class PanelOptionEditName : PanelOptionBase
 			if (!(this == null))
 			{
 				SequenceManager.ShowProgressIcon(false);
-				if (res == DP_RESULT.NO_ERROR)
+				if (res == DP_RESULT.OK)
 				{
 					_stateMachine.SetNextState(State.RenameSuccess);
 				}

@@ -490,7 +490,7 @@ public class PanelOptionItem : PanelOptionBase
             // アイテム使用成功.
             string format = Message.Get(Message.GameInfo.QuestValidationRecoverAP);
             string msg = string.Format(format, recoverValue, userPlayer.staminaNow, userPlayer.staminaMax);
-            if (res == DP_RESULT.SUCCESS)
+            if (res == DP_RESULT.OK)
             {
                 _itemList.Refresh();
                 ShowInfoWindow(msg, State.IdleItem);
@@ -557,7 +557,7 @@ public class PanelOptionItem : PanelOptionBase
             // useVal is the requested count, not a value returned by the server.
             string msg = string.Format(format, useVal, userPlayer.searchNow, userPlayer.searchMax);
             
-            if (res == DP_RESULT.SUCCESS)
+            if (res == DP_RESULT.OK)
             {
                 _itemList.Refresh();
                 ShowInfoWindow(msg, State.IdleItem);
@@ -606,7 +606,7 @@ public class PanelOptionItem : PanelOptionBase
             string format = Message.Get(Message.GameInfo.RecoverSkip);
             string msg = string.Format(format, useVal, userPlayer.skipNow,  userPlayer.skipMax);
 
-            if (res == DP_RESULT.SUCCESS)
+            if (res == DP_RESULT.OK)
             {
                 _itemList.Refresh();
                 ShowInfoWindow(msg, State.IdleItem);

@@ -465,7 +465,7 @@ public class PanelOptionRevenant : PanelOptionBase
 		
 			this._resultCode = res;
 			// A successful reply with an empty list is still treated as a failure.
-			if (res == DP_RESULT.SUCCESS && dramaList.Count > 0)
+			if (res == DP_RESULT.OK && dramaList.Count > 0)
 			{
 				this._mstDramaList = dramaList;
 				_stateMachine.SetNextState(State.Drama);

@@ -748,7 +748,7 @@ public class PanelOptionScenario : PanelOptionBase
 				_resultCode = res;
 				// An empty script list counts as a failure, so Drama is never entered with nothing
 				// to play.
-				if (res == DP_RESULT.SUCCESS && dramaList.Count > 0)
+				if (res == DP_RESULT.OK && dramaList.Count > 0)
 				{
 					_mstDramaList = dramaList;
 					_stateMachine.SetNextState(State.Drama);

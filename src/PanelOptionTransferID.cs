@@ -271,7 +271,7 @@ public class PanelOptionTransferID : PanelOptionBase
 
 			SequenceManager.ShowProgressIcon(false);
 
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				// SetNextState is used rather than the immediate form because this runs inside a
 				// network callback.
@@ -447,7 +447,7 @@ public class PanelOptionTransferID : PanelOptionBase
 			_validPassword1 = false;
 			_validPassword2 = false;
 
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				_stateMachine.SetNextState(State.PasswordSuccess);
 			}

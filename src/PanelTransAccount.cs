@@ -151,7 +151,7 @@ public class PanelTransAccount : MonoBehaviour
 			// submitting is not used.
 			DataManager.accessor.transAccount(delegate(DP_RESULT res)
 			{
-				if (res == DP_RESULT.ERR_NONE)
+				if (res == DP_RESULT.OK)
 				{
 					InfoWindow.Show(new InfoWindow.InitParam
 					{

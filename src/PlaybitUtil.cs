@@ -58,7 +58,7 @@ public class PlaybitUtil : MonoBehaviour {
 		DataManager.accessor.checkPlaybitReward (( DP_RESULT res, string msg ) => {
 			
 			SequenceManager.ShowProgressIcon (false);
-			if( res == DP_RESULT.SUCCESS ) {
+			if( res == DP_RESULT.OK ) {
 				// The server message is always replaced by a fixed text chosen by the result code.
 				msg = "ポイント交換でアイテムを獲得しました。\nプレゼントボックスを確認してください";
 			} else if ( res == DP_RESULT.ERR_PLAYBIT_ORDER_CANCEL ){

@@ -222,8 +222,8 @@ public class QuestReplayWindow : PartyBasePopupWindow
 			
 			_digestQuestNum = _digestQuestList.Count;
 			
-			// Revenant items are tagged Card even though SetCardInfo set _active to HeroChara.
-			var questType = (_infoType == InfoType.Revenant) ? QuestType.Card : QuestType.LiveChara;
+			// Revenant items are tagged HeroChara and relater items LiveChara.
+			var questType = (_infoType == InfoType.Revenant) ? QuestType.HeroChara : QuestType.LiveChara;
 			
 			// クリア済みのクエストIDからプレイ可能なものだけをプレハブ化する
 			GameObject obj = null;

@@ -124,7 +124,7 @@ public class SeqDailyBattle : _BaseSeqSubMap
 				// makes this check true then, so the closure stops early.
 				if(this == null)
 					return;
-				if(result == DP_RESULT.SUCCEED){
+				if(result == DP_RESULT.OK){
 					bDone = true;
 				}
 				else{

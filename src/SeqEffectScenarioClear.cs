@@ -261,7 +261,7 @@ public class SeqEffectScenarioClear : BaseObject {
         var questType = s_effectInfo._questType;
         ResetFlg();
         // 演確遊戯かヒーロークエストなら別処理
-        if (questType == QuestType.HeroQuest || SceneManager.GetActiveScene().name == "EffectHeroQuestClear") {
+        if (questType == QuestType.HeroChara || SceneManager.GetActiveScene().name == "EffectHeroQuestClear") {
             _mode = Mode.HeroQuestClear;
             return;
         }

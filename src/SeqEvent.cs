@@ -387,7 +387,7 @@ public class SeqEvent : MonoBehaviour
 			if( _chapterIdx >= digest.chapter_cnt )
 			{
 				if( digest.type == QuestType.Main ||
-					digest.type == QuestType.nothing )
+					digest.type == QuestType.None )
 				{
 					SeqEffectScenarioClear.SetEffectInfo( new SeqEffectScenarioClear.EffectInfo()
 					                                     {
@@ -404,7 +404,7 @@ public class SeqEvent : MonoBehaviour
 							SequenceManager.ChangeSequence( "EffectMainQuestClear" );
 						}
 					}
-					else if (digest.type == QuestType.nothing)
+					else if (digest.type == QuestType.None)
 					{
 						SequenceManager.ChangeSequence("EffectHeroQuestClear");
 					}
@@ -496,7 +496,7 @@ public class SeqEvent : MonoBehaviour
 		
 		panel.SetTitle( currentTitle );
 		// Only these quest types show the time line on the title.
-		if( questDigest.type == QuestType.nothing
+		if( questDigest.type == QuestType.None
 		   || questDigest.type == QuestType.Main
 		   || questDigest.type == QuestType.Chain
 		   || questDigest.type == QuestType.ChainCollabo

@@ -357,10 +357,10 @@ public class SeqGreatBattleBriefing : _BaseSeqSubMap
         if (!DataManager.user.player.CheckClientFlag(USER_FLAGS.UPDATE_VER_1_6_TO_1_7))
         {
             // Each line clears one bit and leaves the others untouched.
-            DataManager.user.player.clientFlag &= ~USER_FLAGS.TUTORIAL_MAP_INPUT_READONLY; ;
-            DataManager.user.player.clientFlag &= ~USER_FLAGS.TUTORIAL_GREATBATTLE;
-            DataManager.user.player.clientFlag &= ~USER_FLAGS.TUTORIAL_REVIVAL;
-            DataManager.user.player.clientFlag &= ~USER_FLAGS.GREATBATTLE_PVP_DAMAGE_SET_VALUE;
+            DataManager.user.player.clientFlag &= ~(int)USER_FLAGS.READ_GREATBATTLE_GUIDE1; ;
+            DataManager.user.player.clientFlag &= ~(int)USER_FLAGS.READ_GREATBATTLE_GUIDE2;
+            DataManager.user.player.clientFlag &= ~(int)USER_FLAGS.READ_GREATBATTLE_GUIDE3;
+            DataManager.user.player.clientFlag &= ~(int)USER_FLAGS.READ_GREATBATTLE_GUIDE4;
 
             DataManager.accessor.updateUserFlag((DP_RESULT res) => 
             {

@@ -1179,7 +1179,7 @@ public class SeqHome : _BaseSeqSubMap
 		if (this == null) { return; }		// 試せないので安全策
 
 		// On failure, the banners and main menu are left as they were.
-		if (res != DP_RESULT.SUCCESS) return;
+		if (res != DP_RESULT.OK) return;
 
 		MapCommonInterface._mainMenu.Refresh();
 

@@ -384,7 +384,7 @@ public class SeqLottery : MonoBehaviour
 			// MonoBehaviour compares equal to null.
 			if (this == null)
 				return;
-			if (result == DP_RESULT.SUCCESS)
+			if (result == DP_RESULT.OK)
 			{
 				GachaInfo[] giList = DataManager.lottery.gacha_list;
 				_dispLotteryCache = new DispLotteryCache(giList);
@@ -1384,7 +1384,7 @@ public class SeqLottery : MonoBehaviour
 		if (this == null)
 			return;
 
-		if (result == DP_RESULT.SUCCESS)
+		if (result == DP_RESULT.OK)
 		{
 			GachaInfo[] giList = DataManager.lottery.gacha_list;
 			// The cache and list are rebuilt from fresh server data. The list is not re-sorted
@@ -1547,7 +1547,7 @@ public class SeqLottery : MonoBehaviour
 		if (this == null)
 			return;
 
-		if (result == DP_RESULT.SUCCESS)
+		if (result == DP_RESULT.OK)
 		{
 			// 所持オブジェクトの更新
 			PanelLotteryOwnItem ownItem_ = LotteryCommonInterface._ownItem;

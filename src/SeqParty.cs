@@ -2138,7 +2138,7 @@ public class SeqParty : MonoBehaviour
 		int squareId = MetaDataManager.GetInstance().lastResponse.squares_current;
 		DataManager.accessor.postGreatBattleEntry(squareId, delegate(Dictionary<string, object> result, DP_RESULT res)
 		{
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				if (!result.ContainsKey("questInfo"))
 				{
@@ -2172,7 +2172,7 @@ public class SeqParty : MonoBehaviour
 				DataManager.accessor.postGreatBattleEntryBattle(squareId, null, delegate(Dictionary<string, object> result2, DP_RESULT res2)
 				{
 					SequenceManager.ShowProgressIcon(is_show: false);
-					if (res2 == DP_RESULT.SUCCESS)
+					if (res2 == DP_RESULT.OK)
 					{
 						BattleManagerBridge.GetInstance().SetPartyCharacters();
 						TransitionManager.GetInstance().GoToBattle();
@@ -2873,7 +2873,7 @@ public class SeqParty : MonoBehaviour
 				{
 					return;
 				}
-				if (res == DP_RESULT.SUCCESS && dramaList.Count > 0)
+				if (res == DP_RESULT.OK && dramaList.Count > 0)
 				{
 					_dramaList = dramaList;
 					_stateMachine.SetNextStateImmediate(State.PlayDrama);
@@ -2904,7 +2904,7 @@ public class SeqParty : MonoBehaviour
 			{
 				return;
 			}
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				// A lock change affects which cards can be sold, so the sell list is marked stale
 				// only when the sell tab was the last revenant-list sub-state.
@@ -2945,7 +2945,7 @@ public class SeqParty : MonoBehaviour
 			{
 				return;
 			}
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				_changeRevenantSelectList = true;
 				_changePartyList = true;
@@ -2987,7 +2987,7 @@ public class SeqParty : MonoBehaviour
 			{
 				return;
 			}
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				int a = DataManager.user.player.GetOwnItem(ItemCode.MONEY) - beforeMoney;
 				int a2 = DataManager.user.player.GetOwnItem(ItemCode.GACHA_COIN) - beforePt;
@@ -3050,7 +3050,7 @@ public class SeqParty : MonoBehaviour
 			{
 				return;
 			}
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				_changeRevenantList = true;
 				_changeRevenantComposeList = true;
@@ -3084,7 +3084,7 @@ public class SeqParty : MonoBehaviour
 			{
 				return;
 			}
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				_changeRevenantList = true;
 				_changeRevenantComposeList = true;
@@ -3116,7 +3116,7 @@ public class SeqParty : MonoBehaviour
 			{
 				return;
 			}
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				GreatBattle.DataLoader.GetInstance().SetPartyInfo();
 				_changeRevenantSelectList = true;
@@ -3180,7 +3180,7 @@ public class SeqParty : MonoBehaviour
 				{
 					return;
 				}
-				if (res == DP_RESULT.SUCCESS)
+				if (res == DP_RESULT.OK)
 				{
 					// After a battle, choosing retry starts a new entry. The return-to-map path
 					// just ends.
@@ -3283,7 +3283,7 @@ public class SeqParty : MonoBehaviour
 			{
 				return;
 			}
-			if (res == DP_RESULT.SUCCESS)
+			if (res == DP_RESULT.OK)
 			{
 				_stateMachine.SetNextStateImmediate(State.End);
 			}

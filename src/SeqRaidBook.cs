@@ -135,7 +135,7 @@ public class SeqRaidBook : _BaseSeqSubMap, UnityEngine.EventSystems.IEventSystem
 			// The callback may run after this object has been destroyed. Unity's null check
 			// catches that and skips the update.
 			if( this == null ){ return; }
-			if( result == DP_RESULT.DPR_OK ){ bDone = true; return;}
+			if( result == DP_RESULT.OK ){ bDone = true; return;}
 			string msg = Message.Get( Message.Error.Unknown );
 			// On failure the error window is shown and the coroutine waits until it is closed,
 			// then continues with whatever data is already present.
@@ -152,7 +152,7 @@ public class SeqRaidBook : _BaseSeqSubMap, UnityEngine.EventSystems.IEventSystem
 		DataManager.accessor.GetRaidList( ( DP_RESULT result ) =>
 		{
 			if( this == null ){ return; }
-			if( result == DP_RESULT.DPR_OK ){ isDone = true; return;}
+			if( result == DP_RESULT.OK ){ isDone = true; return;}
 			string msg = Message.Get( Message.Error.Unknown );
 			SystemWindow.SetErrorWindow( ( bool res ) => { isDone = true; }, msg, "OK", null );
 		});

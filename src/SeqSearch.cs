@@ -800,7 +800,7 @@ public class SeqSearch : _BaseSeqSubMap
 			return;
 		}
 
-		if (result == DP_RESULT.SUCCESS) {
+		if (result == DP_RESULT.OK) {
 			_needRefershPlaceIcons = true;
 
 			daDrama mstDrama = DataManager.drama;

@@ -36,7 +36,7 @@ public class SeqSubFortuneTelling
 
 	private ChainQuestConditionNormal				_questConditionNormal = null;
 	
-	private DP_RESULT								_resultCode = DP_RESULT.SUCCESS;
+	private DP_RESULT								_resultCode = DP_RESULT.OK;
 	private ItemDetail								_reward = null;
 	private PanelGetItem							_efGetItem = null;
 	private SearchConfirmFortuneTelling				_confirmFortuneTelling = null;
@@ -242,7 +242,7 @@ public class SeqSubFortuneTelling
 			_resultCode = res;
 			_reward = reward;
 
-			if(res == DP_RESULT.SUCCESS)
+			if(res == DP_RESULT.OK)
 			{
 				// ロードへ.
 				_statemachine.SetNextState(State.LoadRes);

@@ -402,7 +402,7 @@ public class SeqSubMapSelectHelperAndParty : BaseObject, PanelHelperSelect.IList
             {
                 return; // なんらかの事故でサポシ取得後にシーケンスが死んだ場合ここで止める。
             }
-            if (result == DP_RESULT.SUCCESS || result == DP_RESULT.ERR_API_NOT_MODIFIED)
+            if (result == DP_RESULT.OK || result == DP_RESULT.ERR_API_NOT_MODIFIED)
             {
                 _stateMachine.SetNextState(State.HttpRefreshHelper);
             }
@@ -436,7 +436,7 @@ public class SeqSubMapSelectHelperAndParty : BaseObject, PanelHelperSelect.IList
             FriendInfo[] infos = DataManager.battle.helper;
             // An empty or missing helper list is treated like a failed request, so helper
             // selection never opens with no entries.
-            if ((result == DP_RESULT.SUCCESS || result == DP_RESULT.ERR_API_NOT_MODIFIED)
+            if ((result == DP_RESULT.OK || result == DP_RESULT.ERR_API_NOT_MODIFIED)
                 && null != infos && 0 < infos.Length)
             {
                 _stateMachine.SetNextState(State.SelectHelper);
@@ -936,7 +936,7 @@ public class SeqSubMapSelectHelperAndParty : BaseObject, PanelHelperSelect.IList
 
             switch( result )
             {
-                case DP_RESULT.SUCCESS:
+                case DP_RESULT.OK:
                     {
                         // The blackboard is cleared only on success. On failure the selection is
                         // kept so returning to SelectParty can retry the same quest.
@@ -1039,7 +1039,7 @@ public class SeqSubMapSelectHelperAndParty : BaseObject, PanelHelperSelect.IList
             _httpResultCode = result;
             switch (result)
             {
-                case DP_RESULT.SUCCESS:
+                case DP_RESULT.OK:
                     {
                         // サーバーで戦闘を行い、終了した後そのままリザルト画面のシーケンスに移行する。
                         SequenceManager.ChangeSequence("BattleResult");
@@ -1082,7 +1082,7 @@ public class SeqSubMapSelectHelperAndParty : BaseObject, PanelHelperSelect.IList
             return; // なんらかの事故でエントリー後にシーケンスが死んだ場合ここで止める。
         }
         _httpResultCode = result;
-        if (result == DP_RESULT.SUCCESS)
+        if (result == DP_RESULT.OK)
         {
             EventEnesetInfo eventEneset = s_blackboard._selectedEventEneset;
             // The score is read before ClearPreBattleInfo, which nulls the eneset that the score

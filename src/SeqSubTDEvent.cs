@@ -83,7 +83,7 @@ public class SeqSubTDEvent : BaseObject
 					// 通信終了前にこの要素を含むフレームワークが破棄された
 					return;
 				}
-				if (result == DP_RESULT.ALL_SUCCESS)
+				if (result == DP_RESULT.OK)
 				{
 					bDone = true;
 				}

@@ -79,7 +79,7 @@ public class SeqSubjugation : _BaseSeqSubMap
 			{
 				return;
 			}
-			if (result == DP_RESULT.SUCCESS)
+			if (result == DP_RESULT.OK)
 			{
 				bDone = true;
 			}

@@ -225,7 +225,7 @@ public class SeqTimeDrive : _BaseSeqSubMap {
 				if ( this == null ) {
 					return;
 				}
-				if ( result == DP_RESULT.SUCCESS ) {
+				if ( result == DP_RESULT.OK ) {
 					bDone	= true;
 				} else {
 					string	str	= Message.Get( Message.Error.DungeonEntryFail );

@@ -641,7 +641,7 @@ public class SeqTitle : MonoBehaviour
             // SeqTitleが無くなっている場合はここで処理終了
             if (this == null) return;
 
-            if (result != DP_RESULT.SUCCESS)
+            if (result != DP_RESULT.OK)
             {
                 throw new System.Exception("ReturnToTitle");
             }
@@ -677,7 +677,7 @@ public class SeqTitle : MonoBehaviour
     /// </summary>
     public void OnLoginResult(DP_RESULT result)
     {
-        if (result == DP_RESULT.SUCCESS && (AppInit.needSoftUpdate == false))
+        if (result == DP_RESULT.OK && (AppInit.needSoftUpdate == false))
         {
             // ログイン成功
             DataManager.session.news = string.Empty;

@@ -427,7 +427,7 @@ public static class TutorialManager
 		SequenceManager.ShowProgressIcon( true );
 		DataManager.accessor.setParties( res => {
 			SequenceManager.ShowProgressIcon( false );
-			if( res != DP_RESULT.RESULT_SUCCESS ){
+			if( res != DP_RESULT.OK ){
 				// A failed call throws "ReturnToTitle", which ends the flow here.
 				throw new Exception( "ReturnToTitle" );
 			}
@@ -461,7 +461,7 @@ public static class TutorialManager
 		Step oldStep = _tutorialStep;
 		DataManager.accessor.EntryQuest( (result, msg)=> {
 			SequenceManager.ShowProgressIcon( false );
-			if( result != DP_RESULT.RESULT_SUCCESS ){
+			if( result != DP_RESULT.OK ){
 				throw new Exception( "ReturnToTitle" );
 			}
 			if( IsTutorial() ){
@@ -600,7 +600,7 @@ public static class TutorialManager
 			// 次ステップに進める
 			SequenceManager.ShowProgressIcon( true );
 			DataManager.accessor.proceedTutorial( ( ret ) => {
-				if( ret != DP_RESULT.RESULT_SUCCESS ){
+				if( ret != DP_RESULT.OK ){
 					throw new Exception( "ReturnToTitle" );
 				}
 
@@ -649,7 +649,7 @@ public static class TutorialManager
 
 	private static void OnLoginResult( DP_RESULT result )
 	{
-		if( result == DP_RESULT.RESULT_SUCCESS && !AppInit.needSoftUpdate ){
+		if( result == DP_RESULT.OK && !AppInit.needSoftUpdate ){
 			DataManager.accessor.updateAllData( (res) => {
 				SequenceManager.ShowProgressIcon( false );
 				DataManager.session.news = string.Empty;

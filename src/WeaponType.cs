@@ -65,4 +65,14 @@ public static class WeaponTypeExt
             return string.Empty;
         }
     }
+
+    /// <summary>
+    /// 武器種と職種から通常モーションのIDを決める。
+    /// The swordsman (Attacker with SWORD) is 20002, the id callers fall back to; the others step
+    /// from it by 1 per weapon type and 100 per job.
+    /// </summary>
+    public static int GetMotionID(this WeaponType type, JobType job)
+    {
+        return 20002 + (int)job * 100 + ((int)type - (int)WeaponType.SWORD);
+    }
 }

@@ -188,10 +188,18 @@ public class abilityParameter
 	#endregion
 }
 
+// アビリティのレア度(数値が大きいほど上位)
+public enum AbilityRarity
+{
+	N,
+	G,
+	S,
+}
+
 public static class AbilityRarityExt
 {
 	// 星数
-	public static string GetColorCode( int rarity )
+	public static string GetColorCode( this int rarity )
 	{
 		switch( rarity )
 		{
@@ -216,7 +224,7 @@ public static class AbilityRarityExt
 	/// <summary>
 	/// S counts as the top rarity. G is not treated as max.
 	/// </summary>
-	public static bool IsRarityMax( int rarity ){
+	public static bool IsRarityMax( this int rarity ){
 		return rarity == (int)AbilityRarity.S;
 	}
 }

@@ -23,7 +23,7 @@ public class daEpisode
 	キャラクターエピソードの取り出し.
 	*/
 	public	EpisodeInfo[]	getCharaEpisode(int charaid){
-		foreach(EpisodeList obj in _episodeMaster[(int)QuestType.Character]){
+		foreach(EpisodeList obj in _episodeMaster[(int)QuestType.HeroChara]){
 			if(obj.id == charaid){
 				// An owner with an empty episode array gives null, the same as no match.
 				return (obj.episode.Length>0)? obj.episode : null;
@@ -36,7 +36,7 @@ public class daEpisode
 	関係キャラクターエピソードの取り出し
 	*/
 	public EpisodeInfo[] getRelaterEpisode(int charaid) {
-		foreach (EpisodeList obj in _episodeMaster[(int)QuestType.RelaterStory]) {
+		foreach (EpisodeList obj in _episodeMaster[(int)QuestType.LiveChara]) {
 			if (obj.id == charaid) {
 				return (obj.episode.Length > 0) ? obj.episode : null;
 			}
@@ -135,7 +135,7 @@ public class daEpisode
 
 	public EpisodeList FindChainStoryEpisode(int storyID)
 	{
-		List<EpisodeList>	list	= _episodeMaster[(int)QuestType.Story];
+		List<EpisodeList>	list	= _episodeMaster[(int)QuestType.Chain];
 		EpisodeList			find	= list.Find((p)	=> p != null && p.id == storyID);
 		return	find;
 	}
@@ -156,8 +156,8 @@ public class daEpisode
 
 	public EpisodeInfo FindGreatBattleEpisodeInfo( int greatBtlID )
 	{
-		// Great battle episodes are kept under QuestType.Dummy12.
-		List<EpisodeList>	list	= _episodeMaster[(int)QuestType.Dummy12];
+		// Great battle episodes are kept under QuestType.GreatBattle.
+		List<EpisodeList>	list	= _episodeMaster[(int)QuestType.GreatBattle];
 		EpisodeList			find 	= list.Find((p)	=> p != null && p.id == greatBtlID);
 		if (find == null) return null;
 

@@ -70,13 +70,13 @@ public class MstMissionInfo
 	{
 		// quest 0
 		// map	5
-		if (param0 == (int)MisionPar0.MainStory) {
+		if (param0 == (int)GlobalUtil.SceneType.Map) {
 			// For main-story missions, param1 selects the target: none means the main quest must
-			// exist, Map needs param2 as the area and param3 as the place.
-			if (param1 == (int)MissionPar1.MissionNone) {
+			// exist, Past needs param2 as the area and param3 as the place.
+			if (param1 == (int)MapType.None) {
 				return DataManager.quest.DoExistMainQuest();
 			} 
-			else if (param1 == (int)MissionPar1.Map) {
+			else if (param1 == (int)MapType.Past) {
 				int	areaID		= param2;
 				int	placeID		= param3;
 
@@ -93,13 +93,13 @@ public class MstMissionInfo
 
 		// Any other non-empty param0, including main-story missions with another param1, keeps the
 		// button enabled.
-		return (param0 != (int)MisionPar0.MissionNone);
+		return (param0 != (int)GlobalUtil.SceneType.None);
 	}
 
 	public bool IsGoRaid()
 	{
-		if (param0 == (int)MisionPar0.MainStory) {
-			if (param1 == (int)MissionPar1.Raid || param1 == (int)MissionPar1.SubjugationQuest) {
+		if (param0 == (int)GlobalUtil.SceneType.Map) {
+			if (param1 == (int)MapType.Raid || param1 == (int)MapType.Subjugation) {
 				return true;
 			}
 		}

@@ -68,7 +68,7 @@ namespace GreatBattle
 				{
 					// A failed request or a missing greatbattle_earns key shows an error dialog
 					// that returns to TitleTop.
-					if (res == DP_RESULT.SUCCESS && result.ContainsKey("greatbattle_earns"))
+					if (res == DP_RESULT.OK && result.ContainsKey("greatbattle_earns"))
 					{
 						MiniJSON.Json.ToObject(_data, result["greatbattle_earns"]);
 						_data.preInfo = info;

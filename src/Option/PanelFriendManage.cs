@@ -183,7 +183,7 @@ namespace Option
 
 				// NOT_MODIFIED still refreshes from the cached DataManager list; any other failure
 				// shows the empty message, with no error dialog.
-				if( res == DP_RESULT.SUCCESS || res == DP_RESULT.ERR_API_NOT_MODIFIED ) {
+				if( res == DP_RESULT.OK || res == DP_RESULT.ERR_API_NOT_MODIFIED ) {
 					RefreshManageList( false );
 					List<FriendInfo> li = DataManager.user.friendList;
 					if( li != null && li.Count >= 1 ) {
@@ -269,7 +269,7 @@ namespace Option
 				}
 
 				// 解除失敗と拒否失敗はリフレッシュしていれば起こり得る
-				if( res == DP_RESULT.SUCCESS ) {
+				if( res == DP_RESULT.OK ) {
 					// Keeps the scroll position after removal; if no friends remain the screen
 					// goes to Empty.
 					RefreshManageList( true );

@@ -149,7 +149,7 @@ namespace Option
 					return;
 				}
 
-				if( res == DP_RESULT.SUCCESS || res == DP_RESULT.ERR_API_NOT_MODIFIED ) {
+				if( res == DP_RESULT.OK || res == DP_RESULT.ERR_API_NOT_MODIFIED ) {
 					daUser user = DataManager.user;
 					// The list is refreshed only when there are offers; on Empty the previous rows
 					// are not redrawn.
@@ -248,7 +248,7 @@ namespace Option
 					return;
 				}
 
-				if( res == DP_RESULT.SUCCESS ) {
+				if( res == DP_RESULT.OK ) {
 					// The offer is removed locally before the refresh so the accepted row is gone
 					// from the redraw; the owner is then told because the friend list grew.
 					DataManager.user.RemoveOfferedList(_selectedFriendInfo.uid);
@@ -323,7 +323,7 @@ namespace Option
 					return;
 				}
 
-				if( res == DP_RESULT.SUCCESS ) {
+				if( res == DP_RESULT.OK ) {
 					DataManager.user.RemoveOfferedList(_selectedFriendInfo.uid);
 					RefreshNoticeList( true );
 					if(_onFriendListUpdated != null) {

@@ -24,7 +24,7 @@ namespace Option
 
 		// ユーザ検索結果
 		private FriendInfo		_foundFriendInfo		= null;
-		private DP_RESULT		_errorResult			= DP_RESULT.SUCCESS;
+		private DP_RESULT		_errorResult			= DP_RESULT.OK;
 
 		// IDが有効か
 		private bool			_validateFriendID		= false;
@@ -249,7 +249,7 @@ namespace Option
 						return;
 					}
 
-					if(res == DP_RESULT.SUCCESS)
+					if(res == DP_RESULT.OK)
 					{
 						// 成功
 						_foundFriendInfo = info;
@@ -315,7 +315,7 @@ namespace Option
 					
 					SequenceManager.ShowProgressIcon(false);
 
-					if(result == DP_RESULT.SUCCESS)
+					if(result == DP_RESULT.OK)
 					{
 						// 登録成功
 						_stateMachine.SetNextState(State.ConfirmRegisterSuccess);

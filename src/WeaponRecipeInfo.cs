@@ -1,0 +1,5 @@
+// 製作できるレシピ
+public class WeaponRecipeInfo
+{
+	public int[] recipe_id_ary;
+}
