@@ -281,10 +281,20 @@ namespace UnityEngine
 				Behaviour b = c as Behaviour;
 				if ((object)b == null || b.m_destroyed) continue;
 				MonoBehaviour mb = b as MonoBehaviour;
+				// A script whose Awake is still running is finished by the outer call.
+				if ((object)mb != null && mb.m_inAwake) continue;
 				if ((object)mb != null && !mb.m_awoken && go.IsLive)
 				{
 					mb.m_awoken = true;
-					Call(mb, "Awake");
+					mb.m_inAwake = true;
+					try
+					{
+						Call(mb, "Awake");
+					}
+					finally
+					{
+						mb.m_inAwake = false;
+					}
 				}
 				bool want = !b.m_destroyed && b.m_enabled && go.IsLive;
 				if (want && !b.m_enabledState)

@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		internal bool m_awoken;
 		internal bool m_started;
+		internal bool m_inAwake;
 		internal readonly System.Collections.Generic.List<Coroutine> m_routines = new System.Collections.Generic.List<Coroutine>();
 
 		public Coroutine StartCoroutine(IEnumerator routine)

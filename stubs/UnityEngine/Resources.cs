@@ -1,4 +1,4 @@
-// Stand-in for the game engine (UnityEngine): Resources and AssetBundle load assets through the host's
+// Stand-in for the game engine (UnityEngine): Resources (and AssetBundle) load assets through the host's
 // EngineHost.AssetLoader; plain assets it does not supply are blank placeholders of the asked type.
 using System;
 using System.Collections.Generic;
@@ -51,6 +51,7 @@ namespace UnityEngine
 
 		public TextAsset() { }
 
+		// For the host's EngineHost.AssetLoader, to hand out a text asset with content.
 		public TextAsset(string text) { m_text = text ?? ""; }
 
 		public string text { get { return m_text; } }
@@ -64,80 +65,18 @@ namespace UnityEngine
 	{
 	}
 
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		public AssetBundle assetBundle { get; internal set; }
-	}
-
-	public class AssetBundleRequest : AsyncOperation
-	{
-		public Object asset { get; internal set; }
-	}
-
-	// A bundle file stands for its name only: its assets come from EngineHost.AssetLoader, asked with
-	// "bundle-file-name/asset-name", with blank placeholders as for Resources.
+	// A bundle's data is not read: its assets come by name through EngineHost.AssetLoader, as for Resources.
 	public sealed class AssetBundle : Object
 	{
-		static readonly List<AssetBundle> s_loaded = new List<AssetBundle>();
-
-		AssetBundle(string name) { this.name = name; }
-
-		public static AssetBundle LoadFromFile(string path)
-		{
-			if (!File.Exists(path)) return null;
-			return Open(Path.GetFileName(path));
-		}
+		AssetBundle() { }
 
 		public static AssetBundle LoadFromMemory(byte[] binary)
 		{
-			return binary == null ? null : Open("memory");
+			return binary == null || binary.Length == 0 ? null : new AssetBundle();
 		}
 
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-		{
-			AssetBundleCreateRequest req = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
-			EngineHost.s_operations.Add(req);
-			return req;
-		}
+		public Object LoadAsset(string name) { return Resources.Load(name); }
 
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
-		{
-			AssetBundleCreateRequest req = new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) };
-			EngineHost.s_operations.Add(req);
-			return req;
-		}
-
-		static AssetBundle Open(string name)
-		{
-			AssetBundle b = new AssetBundle(name);
-			s_loaded.Add(b);
-			return b;
-		}
-
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-
-		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
-
-		public Object LoadAsset(string name, Type type)
-		{
-			string path = this.name + "/" + name;
-			Object found = EngineHost.AssetLoader == null ? null : EngineHost.AssetLoader(path, type);
-			return found ? found : Resources.Placeholder(path, type);
-		}
-
-		public AssetBundleRequest LoadAssetAsync(string name, Type type)
-		{
-			AssetBundleRequest req = new AssetBundleRequest { asset = LoadAsset(name, type) };
-			EngineHost.s_operations.Add(req);
-			return req;
-		}
-
-		public string[] GetAllAssetNames() { return new string[0]; }
-
-		public void Unload(bool unloadAllLoadedObjects)
-		{
-			s_loaded.Remove(this);
-			m_destroyed = true;
-		}
+		public void Unload(bool unloadAllLoadedObjects) { m_destroyed = true; }
 	}
 }
