@@ -1,7 +1,53 @@
 // The host's part: boots the engine stand-in on the first scene, pumps frames, reads a script of user actions.
+// usage: Start [--data DIR] [--port N] [SCRIPT]   (the script is read from stdin when no file is given)
+// script lines: tap PATH | type PATH TEXT | key escape | wait N | show   (# starts a comment)
+using System;
+using System.IO;
+using UnityEngine;
+
 public static class Program
 {
-	public static void Main(string[] args)
+	public static int Main(string[] args)
 	{
+		string dataRoot = Path.Combine(Directory.GetCurrentDirectory(), "run");
+		int port = 18080;
+		string script = null;
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--data") dataRoot = Path.GetFullPath(args[++i]);
+			else if (args[i] == "--port") port = int.Parse(args[++i]);
+			else script = args[i];
+		}
+
+		Host.Boot(dataRoot, port);
+		string lastScreen = null;
+		TextReader reader = script == null ? Console.In : new StreamReader(script);
+		string line;
+		while ((line = reader.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				continue;
+			Console.WriteLine("> " + line);
+			string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			bool done = true;
+			switch (words[0])
+			{
+				case "tap": done = Host.Tap(words[1]); Host.Frames(1); break;
+				case "type": done = Host.Type(words[1], words.Length > 2 ? words[2] : ""); Host.Frames(1); break;
+				case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Host.Frames(1); break;
+				case "wait": Host.Frames(int.Parse(words[1])); break;
+				case "show": lastScreen = null; break;
+				default: done = false; break;
+			}
+			if (!done)
+				Console.WriteLine("! nothing to " + line);
+			string screen = Host.Screen();
+			Console.Write(screen == lastScreen ? "(screen unchanged)\n" : screen);
+			lastScreen = screen;
+		}
+		EngineHost.Quit();
+		ServerStandIn.Stop();
+		return 0;
 	}
 }

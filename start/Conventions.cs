@@ -1,0 +1,92 @@
+// The host's part: how scenes and prefabs, which are not written, are built from the project's classes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static class Conventions
+{
+	// Each scene that SequenceManager.ChangeSequence is given, and the project's components its root carries.
+	public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
+	{
+		{ "DataCheck", new[] { typeof(SeqDataCheck) } },
+		{ "TitleTop", new[] { typeof(SeqTitle) } },
+		{ "Map", new[] { typeof(SeqMap), typeof(SeqMapTutorial) } },
+		{ "Party", new[] { typeof(SeqParty), typeof(SeqPartyTutorial) } },
+		{ "Event", new[] { typeof(SeqEvent) } },
+		{ "Battle", new[] { typeof(BattleManager), typeof(SeqBattleTutorial) } },
+		{ "BattleResult", new[] { typeof(SeqResult) } },
+		{ "Weapon", new[] { typeof(SeqWeapon), typeof(SeqWeaponTutorial) } },
+		{ "Shop", new[] { typeof(SeqShop) } },
+		{ "GreatBattle", new[] { typeof(SeqGreatBattle) } },
+		{ "Reward", new[] { typeof(SeqReward), typeof(SeqRewardTutorial) } },
+		{ "Lottery", new[] { typeof(SeqLottery), typeof(SeqLotteryTutorial) } },
+		{ "Present", new[] { typeof(SeqPresent), typeof(SeqPresentTutorial) } },
+		{ "Option", new[] { typeof(SeqOption) } },
+		{ "Intro", new[] { typeof(SeqIntro) } },
+		{ "EffectMainQuestClear", new[] { typeof(SeqEffectScenarioClear) } },
+		{ "EffectHeroQuestClear", new[] { typeof(SeqEffectScenarioClear) } },
+		{ "Empty", new Type[0] },
+	};
+
+	static Dictionary<string, Type> _projectTypes;
+
+	// The first scene: AppInit and the logo panel, wired as the scene would be.
+	public static void BuildFirstScene()
+	{
+		var root = new GameObject("AppInit");
+		root.SetActive(false);
+		var appInit = EngineHost.AddFilled<AppInit>(root);
+		var logoObject = new GameObject("PanelDorbetorLogo");
+		logoObject.SetActive(false);
+		var logo = EngineHost.AddFilled<PanelDorbetorLogo>(logoObject);
+		logo._appInit = appInit;
+		logo._tweenLogo.onFinished.Add(new EventDelegate(() => logo.SendMessage("DoneFadeLogo")));
+		root.SetActive(true);
+		logoObject.SetActive(true);
+	}
+
+	public static void BuildScene(string name)
+	{
+		Type[] types;
+		if (!Scenes.TryGetValue(name, out types))
+		{
+			Debug.LogError("no convention for scene " + name);
+			return;
+		}
+		if (types.Length == 0)
+			return;
+		var root = new GameObject(name);
+		root.SetActive(false);
+		foreach (var type in types)
+			EngineHost.AddFilled(root, type);
+		root.SetActive(true);
+	}
+
+	// A prefab path ".../Panel_X" gets the component PanelX when that class exists, else an empty object.
+	public static UnityEngine.Object LoadAsset(string path, Type type)
+	{
+		if (type != null && type != typeof(GameObject) && type != typeof(UnityEngine.Object))
+			return null;
+		string name = path.Substring(path.LastIndexOf('/') + 1);
+		var prefab = EngineHost.CreatePrefab(name);
+		Type component;
+		if (ProjectTypes().TryGetValue(name.Replace("_", ""), out component))
+			EngineHost.AddFilled(prefab, component);
+		return prefab;
+	}
+
+	static Dictionary<string, Type> ProjectTypes()
+	{
+		if (_projectTypes == null)
+		{
+			_projectTypes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+			foreach (var type in typeof(AppInit).Assembly.GetTypes())
+			{
+				if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsGenericTypeDefinition && !type.IsNested)
+					_projectTypes[type.Name] = type;
+			}
+		}
+		return _projectTypes;
+	}
+}

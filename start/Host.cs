@@ -1,0 +1,120 @@
+// The host's part: boots the engine stand-in on the first scene, pumps frames, acts on the screen and prints it as text.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+public static class Host
+{
+	// Starts the server stand-in on this machine, points the game's HTTP at it, and boots the first scene.
+	public static void Boot(string dataRoot, int port)
+	{
+		string stateDir = Path.Combine(dataRoot, "server");
+		string address = ServerStandIn.Start(port, stateDir);
+		Environment.SetEnvironmentVariable("http_proxy", address);
+		EngineHost.DataRoot = Path.Combine(dataRoot, "device");
+		EngineHost.SceneBuilder = Conventions.BuildScene;
+		EngineHost.AssetLoader = Conventions.LoadAsset;
+		Conventions.BuildFirstScene();
+	}
+
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+			EngineHost.Frame();
+	}
+
+	// Runs frames until the condition holds; false when it did not within the limit.
+	public static bool RunUntil(Func<bool> condition, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			if (condition())
+				return true;
+			EngineHost.Frame();
+		}
+		return condition();
+	}
+
+	public static IEnumerable<GameObject> ActiveObjects()
+	{
+		var stack = new Stack<Transform>(EngineHost.RootObjects.Where(o => o.activeSelf).Select(o => o.transform).Reverse());
+		while (stack.Count > 0)
+		{
+			var t = stack.Pop();
+			yield return t.gameObject;
+			for (int i = t.childCount - 1; i >= 0; i--)
+			{
+				var child = t.GetChild(i);
+				if (child.gameObject.activeSelf)
+					stack.Push(child);
+			}
+		}
+	}
+
+	public static string PathOf(GameObject go)
+	{
+		var names = new List<string>();
+		for (var t = go.transform; t != null; t = t.parent)
+			names.Add(t.name);
+		names.Reverse();
+		return string.Join("/", names);
+	}
+
+	// The active object at that path, or else the first active one whose path ends with it.
+	public static GameObject Find(string path)
+	{
+		var objects = ActiveObjects().ToList();
+		return objects.FirstOrDefault(o => PathOf(o) == path)
+			?? objects.FirstOrDefault(o => PathOf(o).EndsWith("/" + path));
+	}
+
+	public static bool Tap(string path)
+	{
+		var go = Find(path);
+		if (go == null)
+			return false;
+		UICamera.Notify(go, "OnClick", null);
+		return true;
+	}
+
+	public static bool Type(string path, string text)
+	{
+		var go = Find(path);
+		var input = go == null ? null : go.GetComponent<UIInput>();
+		if (input == null)
+			return false;
+		input.value = text;
+		UICamera.Notify(go, "OnSubmit", null);
+		return true;
+	}
+
+	static bool IsTappable(GameObject go)
+	{
+		var trigger = go.GetComponent<UIEventTrigger>();
+		if (trigger != null && trigger.onClick.Count > 0)
+			return true;
+		var button = go.GetComponent<UIButton>();
+		return button != null && button.onClick.Count > 0;
+	}
+
+	// What is on screen: the active objects with their labels' texts, and what can be tapped.
+	public static string Screen()
+	{
+		var text = new StringBuilder();
+		text.AppendLine("== scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", frame " + Time.frameCount);
+		foreach (var go in ActiveObjects())
+		{
+			var label = go.GetComponent<UILabel>();
+			if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
+				text.AppendLine("  " + PathOf(go) + ": " + label.text.Replace("\n", " / "));
+			else if (IsTappable(go))
+				text.AppendLine("  [tap] " + PathOf(go));
+			else if (go.GetComponent<UIInput>() != null)
+				text.AppendLine("  [type] " + PathOf(go));
+		}
+		return text.ToString();
+	}
+}
