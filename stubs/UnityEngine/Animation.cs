@@ -1,5 +1,6 @@
 // Stand-in for the game engine (UnityEngine): legacy Animation and ParticleSystem that only keep time:
 // a state plays for its clip's length (1 s when the length is unknown) and then ends as its wrap mode says.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -34,6 +35,8 @@ namespace UnityEngine
 		public void SampleAnimation(GameObject go, float time) { }
 	}
 
+	// Serializable so that Instantiate copies an Animation's states with it.
+	[Serializable]
 	public sealed class AnimationState
 	{
 		internal Animation m_owner;
@@ -109,12 +112,12 @@ namespace UnityEngine
 
 	public class Animation : Behaviour, IEnumerable
 	{
-		readonly List<AnimationState> m_states = new List<AnimationState>();
+		[SerializeField] List<AnimationState> m_states = new List<AnimationState>();
 		readonly List<string> m_queue = new List<string>();
 		// Clips given by AddClip or clip: only those exist. A stand-in Animation given none (built by the
 		// host in place of a prefab's) answers every name with a state of the fixed length.
-		bool m_hasClips;
-		AnimationClip m_clip;
+		[SerializeField] bool m_hasClips;
+		[SerializeField] AnimationClip m_clip;
 
 		public WrapMode wrapMode;
 		public AnimationCullingType cullingType;

@@ -22,9 +22,9 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 
-		public Vector3 point { get; internal set; }
+		public Vector3 point { get; set; }
 
-		public float distance { get; internal set; }
+		public float distance { get; set; }
 	}
 
 	public struct Plane
