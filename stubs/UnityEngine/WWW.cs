@@ -13,11 +13,26 @@ namespace UnityEngine
 {
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient s_client = new HttpClient(new HttpClientHandler
+		static HttpClient s_client;
+		static string s_proxy;
+
+		// The client goes through the proxy named by http_proxy, read again when the variable changes
+		// (a host may start its server stand-in on another port between runs).
+		static HttpClient Client
 		{
-			UseCookies = false,
-			AutomaticDecompression = DecompressionMethods.None
-		}) { Timeout = Timeout.InfiniteTimeSpan };
+			get
+			{
+				string proxy = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
+				if (s_client == null || proxy != s_proxy)
+				{
+					HttpClientHandler handler = new HttpClientHandler { UseCookies = false, AutomaticDecompression = DecompressionMethods.None };
+					if (!string.IsNullOrEmpty(proxy)) handler.Proxy = new WebProxy(proxy);
+					s_client = new HttpClient(handler) { Timeout = Timeout.InfiniteTimeSpan };
+					s_proxy = proxy;
+				}
+				return s_client;
+			}
+		}
 
 		readonly string m_url;
 		readonly Task m_task;
@@ -33,11 +48,12 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_url = url;
-			m_task = Task.Run(() => Fetch(postData, headers));
+			HttpClient client = Client;
+			m_task = Task.Run(() => Fetch(client, postData, headers));
 			lock (EngineHost.s_requests) EngineHost.s_requests.Add(this);
 		}
 
-		async Task Fetch(byte[] postData, Dictionary<string, string> headers)
+		async Task Fetch(HttpClient client, byte[] postData, Dictionary<string, string> headers)
 		{
 			try
 			{
@@ -56,7 +72,7 @@ namespace UnityEngine
 						if (req.Content != null) req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 					}
 				}
-				using (HttpResponseMessage resp = await s_client.SendAsync(req))
+				using (HttpResponseMessage resp = await client.SendAsync(req))
 				{
 					Dictionary<string, string> hs = new Dictionary<string, string>();
 					hs["STATUS"] = "HTTP/" + resp.Version + " " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
