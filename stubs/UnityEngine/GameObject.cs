@@ -82,13 +82,14 @@ namespace UnityEngine
 			return (T)AddComponentCore(typeof(T), true);
 		}
 
-		internal Component AddComponentCore(Type type, bool lifecycle)
+		internal Component AddComponentCore(Type type, bool lifecycle, bool addRequired = true)
 		{
 			if (m_destroyed) throw new InvalidOperationException("AddComponent on a destroyed GameObject");
+			// A clone copies its original's components one by one; those already met the requirements.
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				Type r = req.m_Type0;
-				if (r != null && r != type && (object)GetComponent(r) == null && !r.IsAbstract) AddComponentCore(r, lifecycle);
+				if (addRequired && r != null && r != type && (object)GetComponent(r) == null && !r.IsAbstract) AddComponentCore(r, lifecycle);
 			}
 			if (type == typeof(Transform)) return m_transform;
 			Component c = (Component)Activator.CreateInstance(type, true);

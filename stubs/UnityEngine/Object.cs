@@ -184,7 +184,7 @@ namespace UnityEngine
 			foreach (Component c in src.m_components)
 			{
 				if (c is Transform || c.m_destroyed) continue;
-				Component n = dst.AddComponentCore(c.GetType(), false);
+				Component n = dst.AddComponentCore(c.GetType(), false, false);
 				Behaviour b = c as Behaviour;
 				if ((object)b != null) ((Behaviour)n).m_enabled = b.m_enabled;
 				map[c] = n;
