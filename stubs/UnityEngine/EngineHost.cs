@@ -83,8 +83,10 @@ namespace UnityEngine
 			s_suppressLifecycle++;
 			try
 			{
+				int before = go.m_components.Count;
 				c = go.AddComponentCore(type, false);
-				foreach (Component each in go.m_components.ToArray()) Fill(go, each, 3);
+				// the component and the ones it required
+				foreach (Component each in go.m_components.GetRange(before, go.m_components.Count - before)) Fill(go, each, 3);
 			}
 			finally
 			{
