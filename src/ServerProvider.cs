@@ -167,10 +167,16 @@ public class ServerProvider : MonoBehaviour
 		});
 	}
 
-	// The hash handed on is the SHA-1 of the list as received, so an unchanged list can be told apart.
+	// The hash handed on is the SHA-1 of the file list received, so an unchanged list can be told apart.
 	public IEnumerator getDeliverList(Action<object, string> callback, ErrorRetry retry) {
 		return request(ServerHost, "/data/deliver_list", null, retry, true, (wc) => {
-			callback(wc.jsonData, CalcSHA1.CheckData(System.Text.Encoding.UTF8.GetBytes(wc.text)));
+			Dictionary<string, object> result = wc.jsonData as Dictionary<string, object>;
+			object files;
+			string hash = null;
+			if (result != null && result.TryGetValue("files", out files)) {
+				hash = CalcSHA1.CheckData(System.Text.Encoding.UTF8.GetBytes(Json.Serialize(files)));
+			}
+			callback(wc.jsonData, hash);
 		});
 	}
 
