@@ -118,8 +118,7 @@ namespace UnityEngine
 				else if (t == typeof(string)) f.SetValue(target, "");
 				else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
 				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
-				else if (depth > 0 && t.IsClass && t.IsSerializable && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
-					&& t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+				else if (depth > 0 && t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 				{
 					object plain = Activator.CreateInstance(t, true);
 					Fill(go, plain, depth - 1);

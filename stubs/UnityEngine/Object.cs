@@ -211,12 +211,25 @@ namespace UnityEngine
 			}
 		}
 
-		// The fields the engine keeps for a script: public or [SerializeField], not static, readonly or [NonSerialized].
+		// The fields the engine keeps for a script: public or [SerializeField], not static, readonly or
+		// [NonSerialized], of a type it can keep.
 		internal static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
 			if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) return false;
-			return !typeof(Delegate).IsAssignableFrom(f.FieldType);
+			return Keeps(f.FieldType);
+		}
+
+		// Numbers, strings, enums, the engine's objects, structs, the project's [Serializable] classes,
+		// and arrays / lists of those; not delegates, interfaces or the runtime's other collections.
+		internal static bool Keeps(Type t)
+		{
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.IsArray) return t.GetArrayRank() == 1 && Keeps(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Keeps(t.GetGenericArguments()[0]);
+			if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
+			if (t.IsValueType) return true;
+			return t.IsClass && t.IsSerializable && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
 		static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
@@ -254,7 +267,7 @@ namespace UnityEngine
 				foreach (object e in (IList)v) n.Add(CopyValue(e, map, depth + 1));
 				return n;
 			}
-			if (t.IsSerializable && !t.IsValueType && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			if (Keeps(t) && !t.IsValueType && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				object n = Activator.CreateInstance(t, true);
 				foreach (FieldInfo f in AllFields(t))
