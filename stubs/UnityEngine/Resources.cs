@@ -49,7 +49,7 @@ namespace UnityEngine
 	{
 		readonly string m_text = "";
 
-		public TextAsset() { }
+		TextAsset() { }
 
 		// For the host's EngineHost.AssetLoader, to hand out a text asset with content.
 		public TextAsset(string text) { m_text = text ?? ""; }
