@@ -134,8 +134,10 @@ namespace UnityEngine
 			return child;
 		}
 
+		// Sends OnApplicationQuit to the scripts, once.
 		public static void Quit()
 		{
+			if (Application.s_quitRequested) return;
 			Application.s_quitRequested = true;
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 				if (!mb.m_destroyed && !mb.m_gameObject.m_isAsset) Call(mb, "OnApplicationQuit");
