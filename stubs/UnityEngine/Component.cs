@@ -11,6 +11,8 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		internal GameObject m_gameObject;
+		// Known to EngineHost's frame (set the first time it is in the scene, active).
+		internal bool m_registered;
 
 		public GameObject gameObject { get { return m_gameObject; } }
 

@@ -41,7 +41,10 @@ namespace UnityEngine
 			}
 		}
 
+		// Scene objects in creation order; assets (prefabs) apart, held weakly.
 		static readonly List<GameObject> s_objects = new List<GameObject>();
+		static readonly List<WeakReference<GameObject>> s_assets = new List<WeakReference<GameObject>>();
+		// Components that have been in the scene, active: the ones a frame visits.
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		static readonly List<Animation> s_animations = new List<Animation>();
 		static readonly List<ParticleSystem> s_particles = new List<ParticleSystem>();
@@ -160,12 +163,19 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in s_objects)
+			List<GameObject> all = new List<GameObject>(s_objects);
+			foreach (WeakReference<GameObject> w in s_assets)
+			{
+				GameObject asset;
+				if (w.TryGetTarget(out asset)) all.Add(asset);
+			}
+			foreach (GameObject go in all)
 			{
 				go.m_destroyed = true;
 				foreach (Component c in go.m_components) c.m_destroyed = true;
 			}
 			s_objects.Clear();
+			s_assets.Clear();
 			s_behaviours.Clear();
 			s_animations.Clear();
 			s_particles.Clear();
@@ -223,6 +233,7 @@ namespace UnityEngine
 				if (!d.Key.m_destroyed) d.Key.DestroyNow();
 			}
 			s_objects.RemoveAll(go => go.m_destroyed);
+			if (Time.frameCount % 300 == 0) s_assets.RemoveAll(w => { GameObject a; return !w.TryGetTarget(out a) || a.m_destroyed; });
 			s_behaviours.RemoveAll(mb => mb.m_destroyed);
 			s_animations.RemoveAll(a => a.m_destroyed);
 			s_particles.RemoveAll(p => p.m_destroyed);
@@ -239,10 +250,28 @@ namespace UnityEngine
 				if (mb.m_started && Running(mb)) Call(mb, method);
 		}
 
-		internal static void Register(GameObject go) { s_objects.Add(go); }
-
-		internal static void Register(Component c)
+		internal static void Register(GameObject go)
 		{
+			if (go.m_isAsset) s_assets.Add(new WeakReference<GameObject>(go));
+			else s_objects.Add(go);
+		}
+
+		// An object moved between the scene and an asset (by SetParent); the scene list stays in creation order.
+		internal static void Moved(GameObject go)
+		{
+			if (go.m_isAsset)
+			{
+				s_objects.Remove(go);
+				s_assets.Add(new WeakReference<GameObject>(go));
+				return;
+			}
+			int i = s_objects.FindIndex(o => o.m_id > go.m_id);
+			s_objects.Insert(i < 0 ? s_objects.Count : i, go);
+		}
+
+		static void Register(Component c)
+		{
+			c.m_registered = true;
 			MonoBehaviour mb = c as MonoBehaviour;
 			if ((object)mb != null) s_behaviours.Add(mb);
 			Animation a = c as Animation;
@@ -281,6 +310,7 @@ namespace UnityEngine
 			if (s_suppressLifecycle > 0 || go.m_destroyed) return;
 			foreach (Component c in go.m_components.ToArray())
 			{
+				if (!c.m_registered && !c.m_destroyed && go.IsLive) Register(c);
 				Behaviour b = c as Behaviour;
 				if ((object)b == null || b.m_destroyed) continue;
 				MonoBehaviour mb = b as MonoBehaviour;

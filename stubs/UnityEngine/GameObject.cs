@@ -95,7 +95,6 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
 			m_components.Add(c);
-			EngineHost.Register(c);
 			if (lifecycle) EngineHost.Refresh(this, false);
 			return c;
 		}

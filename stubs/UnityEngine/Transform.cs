@@ -169,6 +169,7 @@ namespace UnityEngine
 		{
 			if (go.m_isAsset == asset) return;
 			go.m_isAsset = asset;
+			EngineHost.Moved(go);
 			foreach (Transform c in go.transform.m_children) SetAsset(c.m_gameObject, asset);
 		}
 
