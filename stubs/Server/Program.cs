@@ -2,11 +2,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using GameServer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
@@ -28,6 +31,8 @@ public static class ServerStandIn
 		Router router = new Router(new Store(stateDir), new Master(Path.Combine(AppContext.BaseDirectory, "data")));
 		WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
 		builder.Logging.ClearProviders();
+		// The host process keeps its own handling of Ctrl+C and SIGTERM.
+		builder.Services.AddSingleton<IHostLifetime, PlainLifetime>();
 		builder.WebHost.UseUrls("http://127.0.0.1:" + port);
 		_app = builder.Build();
 		_app.Run(router.Handle);
@@ -54,6 +59,13 @@ public static class ServerStandIn
 		int port = string.IsNullOrEmpty(portText) ? 18080 : int.Parse(portText);
 		string stateDir = args.Length > 1 ? args[1] : Path.Combine(Directory.GetCurrentDirectory(), "server-state");
 		Console.WriteLine("server stand-in on " + Start(port, stateDir));
-		_app.WaitForShutdown();
+		Thread.Sleep(Timeout.Infinite);
 	}
+}
+
+// Starts and stops with ServerStandIn.Start/Stop only, so the stand-in leaves signals to its host.
+class PlainLifetime : IHostLifetime
+{
+	public Task WaitForStartAsync(CancellationToken cancellationToken) { return Task.CompletedTask; }
+	public Task StopAsync(CancellationToken cancellationToken) { return Task.CompletedTask; }
 }
