@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public static class Conventions
+public static partial class Conventions
 {
 	// Each scene that SequenceManager.ChangeSequence is given, and the project's components its root carries.
 	public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
@@ -29,7 +29,43 @@ public static class Conventions
 		{ "Empty", new Type[0] },
 	};
 
+	// Prefab names that are not their class's name, and the components such a prefab carries.
+	static readonly Dictionary<string, Type[]> PrefabTypes = new Dictionary<string, Type[]>(StringComparer.OrdinalIgnoreCase);
+
+	// What a scene or prefab holds beyond filled fields; run on each built scene root and prefab.
+	static readonly List<Action<GameObject>> Wirings = new List<Action<GameObject>>();
+
 	static Dictionary<string, Type> _projectTypes;
+
+	// Each area of the game registers its scenes' and prefabs' wiring in a file of its own.
+	static partial void RegisterStartUp();
+	static partial void RegisterBattle();
+	static partial void RegisterLottery();
+	static partial void RegisterParty();
+	static partial void RegisterShop();
+	static partial void RegisterMap();
+	static partial void RegisterGreatBattle();
+
+	static Conventions()
+	{
+		RegisterStartUp();
+		RegisterBattle();
+		RegisterLottery();
+		RegisterParty();
+		RegisterShop();
+		RegisterMap();
+		RegisterGreatBattle();
+	}
+
+	// Runs the wiring on every T in the built object (inactive ones too).
+	static void Wire<T>(Action<T> wire) where T : Component
+	{
+		Wirings.Add(go =>
+		{
+			foreach (var component in go.GetComponentsInChildren<T>(true))
+				wire(component);
+		});
+	}
 
 	// The first scene: AppInit and the logo panel, wired as the scene would be.
 	public static void BuildFirstScene()
@@ -60,19 +96,48 @@ public static class Conventions
 		root.SetActive(false);
 		foreach (var type in types)
 			EngineHost.AddFilled(root, type);
+		Wire(root);
 		root.SetActive(true);
 	}
+
+	static void Wire(GameObject built)
+	{
+		foreach (var wiring in Wirings)
+			wiring(built);
+	}
+
+	// Untyped loads of art: what the folder holds, as a blank placeholder.
+	static readonly Dictionary<string, Type> ArtFolders = new Dictionary<string, Type>
+	{
+		{ "/Animation/", typeof(AnimationClip) },
+		{ "/Texture/", typeof(Texture2D) },
+		{ "/Materials/", typeof(Material) },
+		{ "Shader/", typeof(Shader) },
+	};
 
 	// A prefab path ".../Panel_X" gets the component PanelX when that class exists, else an empty object.
 	public static UnityEngine.Object LoadAsset(string path, Type type)
 	{
-		if (type != null && type != typeof(GameObject) && type != typeof(UnityEngine.Object))
+		if (type == typeof(UnityEngine.Object))
+		{
+			foreach (var folder in ArtFolders)
+				if (path.Contains(folder.Key))
+					return Resources.Load(path, folder.Value);
+		}
+		else if (type != typeof(GameObject))
 			return null;
 		string name = path.Substring(path.LastIndexOf('/') + 1);
 		var prefab = EngineHost.CreatePrefab(name);
+		Type[] components;
 		Type component;
-		if (ProjectTypes().TryGetValue(name.Replace("_", ""), out component))
+		if (PrefabTypes.TryGetValue(name, out components))
+		{
+			foreach (var each in components)
+				EngineHost.AddFilled(prefab, each);
+		}
+		else if (ProjectTypes().TryGetValue(name.Replace("_", ""), out component))
 			EngineHost.AddFilled(prefab, component);
+		Wire(prefab);
 		return prefab;
 	}
 

@@ -83,7 +83,7 @@ public static class Host
 	public static bool Type(string path, string text)
 	{
 		var go = Find(path);
-		var input = go == null ? null : go.GetComponent<UIInput>();
+		var input = go == null ? null : Get<UIInput>(go);
 		if (input == null)
 			return false;
 		input.value = text;
@@ -91,12 +91,18 @@ public static class Host
 		return true;
 	}
 
+	// Looks without making: GetComponent on a placeholder object would add the component.
+	static T Get<T>(GameObject go) where T : Component
+	{
+		return go.GetComponents<T>().FirstOrDefault();
+	}
+
 	static bool IsTappable(GameObject go)
 	{
-		var trigger = go.GetComponent<UIEventTrigger>();
+		var trigger = Get<UIEventTrigger>(go);
 		if (trigger != null && trigger.onClick.Count > 0)
 			return true;
-		var button = go.GetComponent<UIButton>();
+		var button = Get<UIButton>(go);
 		return button != null && button.onClick.Count > 0;
 	}
 
@@ -107,12 +113,12 @@ public static class Host
 		text.AppendLine("== scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", frame " + Time.frameCount);
 		foreach (var go in ActiveObjects())
 		{
-			var label = go.GetComponent<UILabel>();
+			var label = Get<UILabel>(go);
 			if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
 				text.AppendLine("  " + PathOf(go) + ": " + label.text.Replace("\n", " / "));
 			else if (IsTappable(go))
 				text.AppendLine("  [tap] " + PathOf(go));
-			else if (go.GetComponent<UIInput>() != null)
+			else if (Get<UIInput>(go) != null)
 				text.AppendLine("  [type] " + PathOf(go));
 		}
 		return text.ToString();

@@ -48,7 +48,15 @@ namespace UnityEngine
 		{
 			foreach (Component c in m_gameObject.m_components)
 				if (Match(c, type)) return c;
-			return null;
+			return Placeholder(type);
+		}
+
+		// What a scene or prefab would have carried: a placeholder object asked for a concrete component gets it.
+		Component Placeholder(Type type)
+		{
+			if (!m_gameObject.m_placeholder || m_destroyed || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)
+				|| type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+			return EngineHost.AddFilled(m_gameObject, type, 0);
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -84,7 +92,7 @@ namespace UnityEngine
 		{
 			List<Component> list = new List<Component>();
 			Collect(transform, typeof(T), includeInactive, list, true);
-			return list.Count > 0 ? (T)(object)list[0] : default(T);
+			return list.Count > 0 ? (T)(object)list[0] : (T)(object)Placeholder(typeof(T));
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }

@@ -58,7 +58,7 @@ namespace UnityEngine
 
 		public static GameObject CreatePrefab(string name)
 		{
-			return new GameObject(name, true);
+			return new GameObject(name, true) { m_placeholder = true };
 		}
 
 		public static IEnumerable<GameObject> RootObjects
@@ -82,6 +82,12 @@ namespace UnityEngine
 
 		public static Component AddFilled(GameObject go, Type type)
 		{
+			return AddFilled(go, type, 3);
+		}
+
+		// depth bounds the child objects made for Component and GameObject fields.
+		internal static Component AddFilled(GameObject go, Type type, int depth)
+		{
 			Component c;
 			s_suppressLifecycle++;
 			try
@@ -89,7 +95,7 @@ namespace UnityEngine
 				int before = go.m_components.Count;
 				c = go.AddComponentCore(type, false);
 				// the component and the ones it required
-				foreach (Component each in go.m_components.GetRange(before, go.m_components.Count - before)) Fill(go, each, 3);
+				foreach (Component each in go.m_components.GetRange(before, go.m_components.Count - before)) Fill(go, each, depth);
 			}
 			finally
 			{
@@ -132,7 +138,7 @@ namespace UnityEngine
 
 		static GameObject Child(GameObject parent, string name)
 		{
-			GameObject child = new GameObject(name, parent.m_isAsset);
+			GameObject child = new GameObject(name, parent.m_isAsset) { m_placeholder = true };
 			child.transform.SetParentCore(parent.transform);
 			return child;
 		}

@@ -11,6 +11,8 @@ namespace UnityEngine
 		internal bool m_activeSelf = true;
 		internal bool m_isAsset;
 		internal bool m_dontDestroyOnLoad;
+		// Made by the stand-in in place of scene or prefab data: asked for a component it lacks, it gets one.
+		internal bool m_placeholder;
 		readonly Transform m_transform;
 
 		public string tag = "Untagged";

@@ -175,6 +175,7 @@ namespace UnityEngine
 			map[src] = dst;
 			map[src.transform] = dst.transform;
 			dst.m_activeSelf = src.m_activeSelf;
+			dst.m_placeholder = src.m_placeholder;
 			dst.tag = src.tag;
 			dst.layer = src.layer;
 			Transform st = src.transform, dt = dst.transform;
