@@ -165,7 +165,7 @@ public class BattleEffectManager : SingletonMonoBehaviour<BattleEffectManager>
 						duration = during;
 					}
 				}
-				particle.Simulate(t_AdvanceTime, true, true);
+				particle.Simulate(t_AdvanceTime);
 				particle.Play(true);
 			}
 			if (createCtr && particleCtr != null)

@@ -317,7 +317,7 @@ namespace UnityEngine
 			}
 		}
 
-		public void Simulate(float t, bool withChildren, bool restart)
+		public void Simulate(float t, bool withChildren = true, bool restart = true)
 		{
 			foreach (ParticleSystem p in Systems(withChildren))
 			{
