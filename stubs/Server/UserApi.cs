@@ -139,6 +139,7 @@ namespace GameServer
 				.Body(Res.USER_PARAM, Res.REPLACE, new JsonObject { ["friend_offered"] = new JsonObject { ["cnt"] = u.offers.Count, ["validtime"] = UserState.Now + 3600 } })
 				.Body(Res.MISSION_LIST, Res.REPLACE, u.missions.DeepClone());
 			QuestApi.AddQuestLists(u, answer);
+			GreatBattleApi.AddData(req, answer);
 			return answer.Set("finished_quest", QuestApi.Finished(u)).Set("eventList", req.Master.Table("eventList"))
 				.Set("not_received_greatbattle_id", 0);
 		}
