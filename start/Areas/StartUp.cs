@@ -16,17 +16,35 @@ public static partial class Conventions
 		// The terms panel: its tween and its buttons.
 		Wire<PanelAgreement>(panel =>
 		{
-			panel._tweenPanel = panel.gameObject.AddComponent<TweenScale>();
-			panel._tweenPanel.onFinished.Add(new EventDelegate(panel, "TweenEventReceiver"));
+			panel._tweenPanel = Tween(panel.gameObject, panel);
 			OnClick(panel._btnCancel.gameObject, panel, "Decline");
 			OnClick(panel._btnGameStart.gameObject, panel, "Accept");
 			OnClick(panel._btnNotice.gameObject, panel, "ShowAgreement");
+		});
+		// The common dialog (the prefabs InfoWindow and HomeInfoWindow) and the error window: tween and buttons.
+		PrefabTypes["InfoWindow"] = PrefabTypes["HomeInfoWindow"] = new[] { typeof(PanelCommonDialog) };
+		Wire<PanelCommonDialog>(dialog =>
+		{
+			Tween(dialog._nullPanel, dialog);
+			OnClick(dialog._buttonOK.gameObject, dialog, "OK");
+			OnClick(dialog._buttonCancel.gameObject, dialog, "Cancel");
+		});
+		Wire<SystemWindow>(window =>
+		{
+			window._tweenPanel = Tween(window.gameObject, window);
+			OnClick(window._btnOK.gameObject, window, "Execute");
+			OnClick(window._btnCancel.gameObject, window, "Cancel");
 		});
 		// The intro scene: a texture for each of its fifteen pictures (_resources) and the hero's stand.
 		Wire<SeqIntro>(intro =>
 		{
 			intro._revTexture = Children<UITexture>(intro.gameObject, "_revTexture", 15);
 			intro._charaTexture = Children<UITexture>(intro.gameObject, "_charaTexture", 1);
+			// The name entry: the input and its two buttons sit in the panel that ShowNameDialog opens.
+			foreach (Component part in new Component[] { intro._inputName, intro._selectRandomName, intro._decideName })
+				part.transform.SetParent(intro._nullTxtInput.transform, false);
+			OnClick(intro._selectRandomName.gameObject, intro, "SelectRandom");
+			OnClick(intro._decideName.gameObject, intro, "DecideInput");
 		});
 	}
 
@@ -41,6 +59,14 @@ public static partial class Conventions
 			items[i] = child.AddComponent<T>();
 		}
 		return items;
+	}
+
+	// The panel's open/close tween, whose end the panel's TweenEventReceiver hears.
+	static UITweener Tween(GameObject panel, MonoBehaviour receiver)
+	{
+		var tween = panel.AddComponent<TweenScale>();
+		tween.onFinished.Add(new EventDelegate(receiver, "TweenEventReceiver"));
+		return tween;
 	}
 
 	// A button whose click calls a method of the script, as the prefab's button would.
