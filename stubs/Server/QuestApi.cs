@@ -181,6 +181,7 @@ namespace GameServer
 				}
 				answer.Set("result_rank", 3);
 				CountMissions(req, answer);
+				UserApi.TutorialQuestWon(req, qid, answer);
 			}
 			u.AddStatus(answer);
 			AddQuestLists(u, answer);

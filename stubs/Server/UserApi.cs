@@ -178,15 +178,34 @@ namespace GameServer
 				answer.Body(Res.USER_DECK, Res.REPLACE, u.deck.DeepClone());
 			}
 			if (u.tutorial == tid) {
-				JsonNode rewards = req.Master.Tables["tutorialRewards"][tid.ToString()];
-				if (rewards != null) {
-					foreach (JsonObject detail in rewards.AsArray().OfType<JsonObject>()) {
-						Grant.Give(req, answer, (JsonObject)detail.DeepClone());
-					}
-				}
-				u.tutorial = tid >= TutorialEnd ? TutorialFinished : tid + 1;
+				StepDone(req, answer);
 			}
 			return answer.Body(Res.USER_DATA, Res.OVERRIDE, u.Player());
+		}
+
+		/// <summary>
+		/// A win of the quest that the current step plays (tables.json "tutorialQuest": the prologue's
+		/// battle, the dramas, the tutorial battles) finishes that step, as /tutorial does for the others.
+		/// </summary>
+		public static void TutorialQuestWon(Req req, int qid, JsonObject answer)
+		{
+			JsonNode quest = req.Master.Tables["tutorialQuest"][req.User.tutorial.ToString()];
+			if (quest != null && quest.I() == qid) {
+				StepDone(req, answer);
+			}
+		}
+
+		// The current step's rewards are given and the user moves to the next step.
+		static void StepDone(Req req, JsonObject answer)
+		{
+			UserState u = req.User;
+			JsonNode rewards = req.Master.Tables["tutorialRewards"][u.tutorial.ToString()];
+			if (rewards != null) {
+				foreach (JsonObject detail in rewards.AsArray().OfType<JsonObject>()) {
+					Grant.Give(req, answer, (JsonObject)detail.DeepClone());
+				}
+			}
+			u.tutorial = u.tutorial >= TutorialEnd ? TutorialFinished : u.tutorial + 1;
 		}
 
 		static JsonObject Rename(Req req)
