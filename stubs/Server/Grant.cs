@@ -66,6 +66,7 @@ namespace GameServer
 				JsonArray added = new JsonArray();
 				for (int i = 0; i < val; i++) {
 					JsonObject card = NewCard(req, id);
+					card["is_new"] = u.Find(u.cards, "id", id) == null;
 					u.cards.Add(card);
 					added.Add(card.DeepClone());
 				}

@@ -1,5 +1,5 @@
 // Stand-in for the game server: the master data (data/master/NAME.json, one file per master data name
-// the game asks for), the server's own tables (data/tables.json: new user, gacha, shop, banners ...)
+// the game asks for), the server's own tables (data/tables.json: new user, shop, banners ...; data/AREA.json: an area's own)
 // and the files it delivers (data/contents/..., data/web/page.html).
 using System;
 using System.Collections.Generic;
@@ -23,6 +23,12 @@ namespace GameServer
 				_master[Path.GetFileNameWithoutExtension(file)] = JsonNode.Parse(System.IO.File.ReadAllText(file)).AsObject();
 			}
 			Tables = JsonNode.Parse(System.IO.File.ReadAllText(Path.Combine(dataDir, "tables.json"))).AsObject();
+			// An area's own tables (data/AREA.json) join the shared ones.
+			foreach (string file in Directory.GetFiles(dataDir, "*.json").Where(f => Path.GetFileName(f) != "tables.json").OrderBy(f => f)) {
+				foreach (KeyValuePair<string, JsonNode> table in JsonNode.Parse(System.IO.File.ReadAllText(file)).AsObject().ToList()) {
+					Tables[table.Key] = table.Value.DeepClone();
+				}
+			}
 		}
 
 		public IEnumerable<string> Names { get { return _master.Keys; } }

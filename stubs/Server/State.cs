@@ -60,7 +60,8 @@ namespace GameServer
 		public List<int> friends = new List<int>();
 		public List<int> offers = new List<int>();
 		public Dictionary<int, int> bought = new Dictionary<int, int>();
-		public Dictionary<int, int> gachaDraws = new Dictionary<int, int>();
+		// Per gacha id: draws, step-up steps, an era gacha's box.
+		public JsonObject gachas = new JsonObject();
 		public Dictionary<string, int> incentives = new Dictionary<string, int>();
 		public string account;
 		public string password;

@@ -1,0 +1,98 @@
+// The host's part: the lottery, reward and present scenes' wiring (what the scenes and prefabs hold).
+using System;
+using System.Reflection;
+using UnityEngine;
+
+public static partial class Conventions
+{
+	static partial void RegisterLottery()
+	{
+		Scenes["Lottery"] = new[] { typeof(SeqLottery), typeof(SeqLotteryTutorial), typeof(LotteryCommonInterface) };
+		Scenes["Reward"] = new[] { typeof(SeqReward), typeof(SeqRewardTutorial), typeof(RewardCommonInterface) };
+		Scenes["Present"] = new[] { typeof(SeqPresent), typeof(SeqPresentTutorial) };
+
+		// The draw buttons, top icons and era rows are common buttons: a trigger that calls OnClickElem.
+		foreach (Type button in new[] { typeof(LotteryBtnNormal), typeof(LotteryBtnStoneTicket), typeof(LotteryBtnPayStone), typeof(LotteryBtnStone10),
+			typeof(LotteryBtnPremium), typeof(LotteryBtnStepup), typeof(LotteryBtnEditor), typeof(LotteryTopIconElem), typeof(LotteryEraElem) })
+			PrefabTypes[button.Name] = new[] { button, typeof(MapCommonButton) };
+		PrefabTypes["LotteryBtnTutorial"] = new[] { typeof(MapCommonButton) };
+		Wire<MapCommonButton>(button => EventDelegate.Add(button.GetComponent<UIEventTrigger>().onClick, new EventDelegate(button, "OnClickElem")));
+
+		// The lottery scene: the home button and the buttons its editor wiring names (cube purchase, rates, contents).
+		Wire<SeqLottery>(lottery =>
+		{
+			LotteryCommonInterface ui = lottery.GetComponent<LotteryCommonInterface>();
+			LotteryClick(LotteryChild(lottery.gameObject, "btnHome"), lottery, "OnClickGotoHome");
+			LotteryClick((GameObject)LotteryField(ui, "mGoBtnBuyEcube"), lottery, "OnClickBuyECube");
+			LotteryClick((GameObject)LotteryField(ui, "mGoBtnRate"), lottery, "OnClickLotteryRate");
+			LotteryClick((GameObject)LotteryField(ui, "mGoBtnContents"), lottery, "OnClickLotteryContents");
+		});
+		// The confirm dialogs sit in the slots PostWindow01..07 (ECube ones in 1 and 2, the others in 6 and 7).
+		Wire<LotteryCommonDialog>(dialog =>
+		{
+			GameObject[] slots = new GameObject[7];
+			for (int i = 0; i < slots.Length; i++)
+				slots[i] = LotteryChild(dialog.gameObject, string.Format("PostWindow{0:D2}", i + 1));
+			string[] dialogs = { "_dialogConfirmECube", "_dialogConfirmECubeWithWarn", "_dialogConfirmNormal", "_dialogConfirmWithWarn" };
+			int[] at = { 0, 1, 5, 6 };
+			for (int i = 0; i < dialogs.Length; i++)
+				slots[at[i]] = ((Component)LotteryField(dialog, dialogs[i])).gameObject;
+			LotterySet(dialog, "_goNullArr", slots);
+		});
+		Wire<LotteryDialogConfirm>(dialog => LotteryYesNo(dialog));
+		Wire<LotteryDialogConfirmECube>(dialog => LotteryYesNo(dialog));
+		Wire<LotteryDialogLackOf>(dialog => LotteryYesNo(dialog));
+		Wire<LotteryChoosePack>(pack =>
+		{
+			LotteryYesNo(pack);
+			LotteryClick(LotteryChild(pack.gameObject, "Button_Shuffle"), pack, "OnClickShuffle");
+		});
+		Wire<LotteryPromotionElemEra>(promo => LotteryClick(LotteryChild(promo.gameObject, "Btn_Reset"), promo, "OnClickReset"));
+
+		// The reward scene: its screen and skip buttons; each effect's animation is on its own object.
+		PrefabTypes["Null_CardGet"] = new[] { typeof(RewardEffectCardGet) };
+		Wire<RewardCommonInterface>(ui =>
+		{
+			SeqReward reward = ui.GetComponent<SeqReward>();
+			LotteryClick((GameObject)LotteryField(ui, "mGoScreenButton"), reward, "OnClickScreen");
+			LotteryClick((GameObject)LotteryField(ui, "mGoSkipButton"), reward, "OnClickSkip");
+		});
+		Wire<RewardEffectCardGet>(effect =>
+		{
+			RewardCommonAnim anim = effect.gameObject.AddComponent<RewardCommonAnim>();
+			LotterySet(anim, "mAnimCtr", effect.gameObject.AddComponent<Animation>());
+			LotterySet(effect, "_animCtrGachaEffect", anim);
+		});
+		Wire<PanelGetCardList>(list => LotteryClick(LotteryChild(list.gameObject, "Button_OK"), list, "OnTapOK"));
+	}
+
+	// A dialog's OK and cancel buttons, which call its OnClickYes and OnClickNo.
+	static void LotteryYesNo(MonoBehaviour dialog)
+	{
+		LotteryClick(LotteryChild(dialog.gameObject, "Button_OK"), dialog, "OnClickYes");
+		LotteryClick(LotteryChild(dialog.gameObject, "Button_Cancel"), dialog, "OnClickNo");
+	}
+
+	static GameObject LotteryChild(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform);
+		return child;
+	}
+
+	// A button whose click calls a method of the script, as the prefab's button would.
+	static void LotteryClick(GameObject button, MonoBehaviour target, string method)
+	{
+		EventDelegate.Add(button.GetComponent<UIButton>() != null ? button.GetComponent<UIButton>().onClick : button.AddComponent<UIButton>().onClick, new EventDelegate(target, method));
+	}
+
+	static object LotteryField(object target, string name)
+	{
+		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+	}
+
+	static void LotterySet(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+}
