@@ -7,9 +7,9 @@ public static partial class Conventions
 {
 	static partial void RegisterLottery()
 	{
-		Scenes["Lottery"] = new[] { typeof(SeqLottery), typeof(SeqLotteryTutorial), typeof(LotteryCommonInterface) };
-		Scenes["Reward"] = new[] { typeof(SeqReward), typeof(SeqRewardTutorial), typeof(RewardCommonInterface) };
-		Scenes["Present"] = new[] { typeof(SeqPresent), typeof(SeqPresentTutorial) };
+		Scenes["Lottery"] = new[] { typeof(SeqLottery), typeof(SeqLotteryTutorial), typeof(LotteryCommonInterface), typeof(ResourceManager) };
+		Scenes["Reward"] = new[] { typeof(SeqReward), typeof(SeqRewardTutorial), typeof(RewardCommonInterface), typeof(ResourceManager) };
+		Scenes["Present"] = new[] { typeof(SeqPresent), typeof(SeqPresentTutorial), typeof(ResourceManager) };
 
 		// The draw buttons, top icons and era rows are common buttons: a trigger that calls OnClickElem.
 		foreach (Type button in new[] { typeof(LotteryBtnNormal), typeof(LotteryBtnStoneTicket), typeof(LotteryBtnPayStone), typeof(LotteryBtnStone10),
@@ -48,6 +48,8 @@ public static partial class Conventions
 			LotteryClick(LotteryChild(pack.gameObject, "Button_Shuffle"), pack, "OnClickShuffle");
 		});
 		Wire<LotteryPromotionElemEra>(promo => LotteryClick(LotteryChild(promo.gameObject, "Btn_Reset"), promo, "OnClickReset"));
+		// The first-time guide picture (era and step-up guides) fades its window in with a tween.
+		Wire<PanelFirstDescTexture>(panel => panel._tween = panel._objTween.AddComponent<TweenAlpha>());
 
 		// The reward scene: its screen and skip buttons; each effect's animation is on its own object.
 		PrefabTypes["Null_CardGet"] = new[] { typeof(RewardEffectCardGet) };
@@ -64,6 +66,68 @@ public static partial class Conventions
 			LotterySet(effect, "_animCtrGachaEffect", anim);
 		});
 		Wire<PanelGetCardList>(list => LotteryClick(LotteryChild(list.gameObject, "Button_OK"), list, "OnTapOK"));
+
+		// The present scene: its buttons, and the list, a vertical scroll view whose endless grid holds the plates.
+		Wire<SeqPresent>(present =>
+		{
+			LotteryClick((GameObject)LotteryField(present, "_goBtnExit"), present, "OnClickExit");
+			LotteryClick((GameObject)LotteryField(present, "_goBtnSelectAll"), present, "OnClickRecvAll");
+			LotteryClick((GameObject)LotteryField(present, "_goBtnRecvSelected"), present, "OnClickRecvSelected");
+			UIButtonColor withoutCards = (UIButtonColor)LotteryField(present, "_btnSelectAllWithoutReve");
+			LotteryClick(withoutCards.gameObject, present, "OnClickRecvAllWithoutReve");
+			LotterySet(present, "_colSelectAllWithoutReve", withoutCards.gameObject.AddComponent<BoxCollider>());
+		});
+		// What the user owns (revenants, weapons, gold, cubes, gacha coins, memories) and the box's count, as labels.
+		Wire<PresentUserOwnInfo>(own =>
+		{
+			foreach (string part in new[] { "null_reve", "null_weapon", "null_money", "null_stone", "null_ring", "null_memory" })
+				LotteryChild(LotteryChild(own.gameObject, part), "Label").AddComponent<UILabel>();
+		});
+		Wire<PresentInfoTotal>(total => LotteryChild(total.gameObject, "LabelTotal").AddComponent<UILabel>());
+		Wire<PresentInfoList>(list =>
+		{
+			list.gameObject.AddComponent<UIPanel>();
+			list.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+			LotteryChild(list.gameObject, "Grid").AddComponent<UIEndlessGrid>();
+		});
+		// A row of the received-items window (AlignWindow): a left label and a centre holding two labels.
+		// The rows sit under the common dialog's items, beside its message label.
+		Wirings.Add(built =>
+		{
+			if (built.name != "InfoWindow" || built.transform.FindChild("Camera/Panel_Common/PostWindow01/Null_Items") != null)
+				return;
+			GameObject items = built;
+			foreach (string part in new[] { "Camera", "Panel_Common", "PostWindow01", "Null_Items" })
+				items = LotteryChild(items, part);
+			LotteryChild(items, "TxtMessage").AddComponent<UILabel>();
+		});
+		Wirings.Add(built =>
+		{
+			if (built.name != "Align")
+				return;
+			LotteryChild(built, "Label_Left").AddComponent<UILabel>();
+			GameObject centre = LotteryChild(built, "Null_Center");
+			LotteryChild(centre, "Label_Center").AddComponent<UILabel>();
+			LotteryChild(centre, "Label_Right").AddComponent<UILabel>();
+		});
+		// A plate: name, where it came from, icon, check marks, the plate itself (select) and its receive button.
+		PrefabTypes["PresentElem"] = new[] { typeof(PresentInfoItem) };
+		Wire<PresentInfoItem>(item =>
+		{
+			LotteryChild(item.gameObject, "LabelName").AddComponent<UILabel>();
+			LotteryChild(item.gameObject, "LabelGetPlace").AddComponent<UILabel>();
+			GameObject icon = LotteryChild(item.gameObject, "null_icon");
+			foreach (string sprite in new[] { "SpriteIcon", "SpriteCheck", "SpriteIcon_Check_active" })
+				LotteryChild(icon, sprite).AddComponent<UISprite>();
+			GameObject texture = LotteryChild(icon, "Texture");
+			texture.AddComponent<UITexture>();
+			texture.AddComponent<TextureController>();
+			LotteryChild(item.gameObject, "SpriteBg").AddComponent<UIEventTrigger>();
+			GameObject receive = LotteryChild(item.gameObject, "btn_green");
+			receive.AddComponent<UIEventTrigger>();
+			receive.AddComponent<UIButtonColor>();
+			receive.AddComponent<BoxCollider>();
+		});
 	}
 
 	// A dialog's OK and cancel buttons, which call its OnClickYes and OnClickNo.

@@ -77,7 +77,6 @@ namespace GameServer
 			UserState u = req.User;
 			int now = UserState.Now;
 			JsonArray list = new JsonArray();
-			JsonArray simple = new JsonArray();
 			foreach (JsonObject gacha in Gachas(req)) {
 				if (gacha["starttime"].I() > now || now >= gacha["endtime"].I()) continue;
 				JsonObject record = Record(u, gacha);
@@ -97,12 +96,23 @@ namespace GameServer
 				info.Remove("condition");
 				if (record["box"] != null) info["boxinfo"] = record["box"].DeepClone();
 				list.Add(info);
+			}
+			return Res.Ok().Set("gacha_list", list).Body(Res.GACHA_LIST, Res.REPLACE, SimpleList(req));
+		}
+
+		/// <summary>The gachas being held, whether each is open to this user, and what opens it.</summary>
+		public static JsonArray SimpleList(Req req)
+		{
+			int now = UserState.Now;
+			JsonArray simple = new JsonArray();
+			foreach (JsonObject gacha in Gachas(req)) {
+				if (gacha["starttime"].I() > now || now >= gacha["endtime"].I()) continue;
 				simple.Add(new JsonObject {
 					["gacha_id"] = gacha["gacha_id"].I(), ["type"] = gacha["type"].I(), ["kind"] = gacha["kind"].I(),
-					["name"] = gacha["name"].DeepClone(), ["open"] = Open(u, gacha), ["condition"] = gacha["condition"]?.DeepClone(),
+					["name"] = gacha["name"].DeepClone(), ["open"] = Open(req.User, gacha), ["condition"] = gacha["condition"]?.DeepClone(),
 				});
 			}
-			return Res.Ok().Set("gacha_list", list).Body(Res.GACHA_LIST, Res.REPLACE, simple);
+			return simple;
 		}
 
 		/// <summary>

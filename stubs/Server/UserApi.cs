@@ -59,7 +59,7 @@ namespace GameServer
 			u.sid = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
 			JsonArray bonus = DayChange(req);
 			return Res.Ok().Set("sid", u.sid).Set("uid", u.uid).Set("news", string.Empty)
-				.Set("login_bonus", bonus).Set("help_bonus", string.Empty).Set("offset_sec", 0)
+				.Set("login_bonus", bonus).Set("offset_sec", 0)
 				.Set("dungeon_event", new JsonArray()).Set("shop_msg", string.Empty);
 		}
 
@@ -137,11 +137,12 @@ namespace GameServer
 				.Body(Res.TMP_DATA, Res.REPLACE, u.TmpData())
 				.Body(Res.PLACE_LIST, Res.REPLACE, u.places.DeepClone())
 				.Body(Res.USER_PARAM, Res.REPLACE, new JsonObject { ["friend_offered"] = new JsonObject { ["cnt"] = u.offers.Count, ["validtime"] = UserState.Now + 3600 } })
-				.Body(Res.MISSION_LIST, Res.REPLACE, u.missions.DeepClone());
+				.Body(Res.MISSION_LIST, Res.REPLACE, u.missions.DeepClone())
+				.Body(Res.GACHA_LIST, Res.REPLACE, LotteryApi.SimpleList(req));
 			QuestApi.AddQuestLists(u, answer);
 			GreatBattleApi.AddData(req, answer);
 			return answer.Set("finished_quest", QuestApi.Finished(u)).Set("eventList", req.Master.Table("eventList"))
-				.Set("not_received_greatbattle_id", 0);
+				.Set("not_received_greatbattle_id", -1);
 		}
 
 		// A new day since the last login: counted like a login; the same day: nothing changed.
