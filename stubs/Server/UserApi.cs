@@ -65,12 +65,13 @@ namespace GameServer
 
 		/// <summary>
 		/// The first login of a day counts it and puts the day's login bonus into the present box;
-		/// the bonus is shown once (null on later logins of the same day).
+		/// the bonus is shown once (null on later logins of the same day). Days count from the end
+		/// of the tutorial (its last step logs in again).
 		/// </summary>
 		static JsonArray DayChange(Req req)
 		{
 			UserState u = req.User;
-			if (u.lastLoginDay == Today) {
+			if (u.lastLoginDay == Today || u.tutorial < TutorialFinished) {
 				return null;
 			}
 			u.lastLoginDay = Today;
