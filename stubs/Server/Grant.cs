@@ -39,7 +39,8 @@ namespace GameServer
 		{
 			return new JsonObject {
 				["idx"] = req.User.NewIdx(), ["id"] = cid, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1,
-				["ability_lv"] = new JsonArray(1), ["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
+				["ability_lv"] = new JsonArray(1, 0), ["mvpCount"] = 0,
+				["attacker_param"] = 100, ["rider_param"] = 100, ["shooter_param"] = 100, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
 			};
 		}
 

@@ -1,0 +1,132 @@
+// The host's part: the party and weapon scenes' wiring (party edit, cards, characters, weapons).
+using System;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Conventions
+{
+	static partial void RegisterParty()
+	{
+		// Both scenes hold the prefab cache and the weapon manager beside their sequence.
+		Scenes["Party"] = new[] { typeof(SeqParty), typeof(SeqPartyTutorial), typeof(ResourceManager), typeof(WeaponManager) };
+		Scenes["Weapon"] = new[] { typeof(SeqWeapon), typeof(SeqWeaponTutorial), typeof(ResourceManager), typeof(WeaponManager) };
+		// Prefabs named apart from their class.
+		PrefabTypes["CardSelectStatus"] = new[] { typeof(CardSelectState) };
+		PrefabTypes["SaleInformation"] = new[] { typeof(CardSaleInformation) };
+		PrefabTypes["Panel_PotentialAbilityList"] = new[] { typeof(PanelPotentialSelect) };
+		PrefabTypes["PotentialAbilityCardItem"] = new[] { typeof(CardPotentialInformation) };
+		PrefabTypes["Null_Rev_PotentialityAbility"] = new[] { typeof(PanelPotentialRelease) };
+		PrefabTypes["Null_ExpGauge"] = new[] { typeof(CardComposeGauge) };
+		PrefabTypes["Null_Rev_Compose"] = new[] { typeof(CardComposeEffect) };
+		PrefabTypes["RevenantChangeWindow"] = new[] { typeof(RevenantConfirmWindow) };
+		PrefabTypes["Null_Wep_products02"] = new[] { typeof(WeaponMakeEffect) };
+		PrefabTypes["Null_Wep_Ability_Slot_normal"] = new[] { typeof(WeaponMakeAbilitySlot) };
+		PrefabTypes["Null_Wep_Ability_Slot_rare"] = new[] { typeof(WeaponMakeAbilitySlot) };
+		// The party scene's four menu buttons.
+		Wire<SeqParty>(seq =>
+		{
+			seq._btnMenu = PartyMade<PartyMenuItem>(seq.gameObject, "_btnMenu", 4);
+			seq._fade = EngineHost.AddFilled<TweenAlpha>(seq._objFade);
+		});
+		Wire<SeqWeapon>(seq => seq._fade = EngineHost.AddFilled<TweenAlpha>(seq._objFade));
+		// The panels' own tweens: fades and slides.
+		Wire<PanelAutoEdit>(panel => panel._tweener = EngineHost.AddFilled<TweenScale>(panel.gameObject));
+		Wire<PanelCardCompose>(panel => panel._tween = EngineHost.AddFilled<TweenAlpha>(panel.gameObject));
+		Wire<PanelPotentialRelease>(panel => panel._tween = EngineHost.AddFilled<TweenAlpha>(panel.gameObject));
+		Wire<PanelWeaponMake>(panel => panel._tween = EngineHost.AddFilled<TweenPosition>(panel.gameObject));
+		Wire<RecipeListItem>(item => item._twAlpha = EngineHost.AddFilled<TweenAlpha>(item.gameObject));
+		Wire<CardDetail>(detail => detail._tweenPos = EngineHost.AddFilled<TweenPosition>(detail.gameObject));
+		// Nine decks of four places in the list's centred table, with a page mark for each.
+		Wire<PanelPartyList>(list =>
+		{
+			list._uiTable.transform.SetParent(list._scView.transform, false);
+			list._deck = new GameObject[9];
+			list._nullPartyItem = new GameObject[36];
+			for (int i = 0; i < 9; i++)
+			{
+				list._deck[i] = PartyChild(list._uiTable.gameObject, "_deck" + i);
+				for (int j = 0; j < 4; j++)
+					list._nullPartyItem[i * 4 + j] = PartyChild(list._deck[i], "_nullPartyItem" + j);
+			}
+			list._pageActive = PartyMade<UISprite>(list.gameObject, "_pageActive", 9);
+		});
+		// A character's two unique abilities and its matching with the three jobs.
+		Wire<CharaItem>(item =>
+		{
+			PartySlots(item, nameof(item._uniqueAbility), 2);
+			PartySlots(item, nameof(item._matchParam), 3);
+		});
+		// The card before and after a change, each with its four ability kinds.
+		Wire<RevenantConfirmWindow>(window =>
+		{
+			PartySlots(window, nameof(window._heroInfo), 2);
+			foreach (var hero in window._heroInfo)
+				PartySlots(hero, window.gameObject, nameof(hero._ability), 4);
+		});
+		// The tutorials drive the sequence and the party list their scene holds.
+		Wire<SeqPartyTutorial>(tutorial =>
+		{
+			var seq = tutorial.GetComponent<SeqParty>();
+			Object.DestroyImmediate(tutorial._seqParty.gameObject);
+			Object.DestroyImmediate(tutorial._panelPartyList.gameObject);
+			tutorial._seqParty = seq;
+			tutorial._panelPartyList = seq._panelPartyList;
+		});
+		Wire<SeqWeaponTutorial>(tutorial =>
+		{
+			Object.DestroyImmediate(tutorial._seqWeapon.gameObject);
+			tutorial._seqWeapon = tutorial.GetComponent<SeqWeapon>();
+		});
+	}
+
+	// A child object, made under a parent that is not yet active.
+	static GameObject PartyChild(GameObject parent, string name)
+	{
+		var child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	// The array field of owner gets count entries as the prefab holds them: each a child object, the
+	// component it names on a child, or a plain slot whose components and objects are children.
+	static void PartySlots(Component owner, string field, int count)
+	{
+		PartySlots(owner, owner.gameObject, field, count);
+	}
+
+	static void PartySlots(object owner, GameObject parent, string field, int count)
+	{
+		var info = owner.GetType().GetField(field);
+		var type = info.FieldType.GetElementType();
+		var slots = Array.CreateInstance(type, count);
+		for (int i = 0; i < count; i++)
+			slots.SetValue(PartySlot(parent, field + i, type), i);
+		info.SetValue(owner, slots);
+	}
+
+	static object PartySlot(GameObject parent, string name, Type type)
+	{
+		if (type == typeof(GameObject))
+			return PartyChild(parent, name);
+		if (typeof(Component).IsAssignableFrom(type))
+			return EngineHost.AddFilled(PartyChild(parent, name), type);
+		var slot = Activator.CreateInstance(type);
+		foreach (var each in type.GetFields())
+		{
+			if (each.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(each.FieldType))
+				each.SetValue(slot, PartySlot(parent, name + each.Name, each.FieldType));
+			else if (each.FieldType == typeof(string))
+				each.SetValue(slot, "");
+		}
+		return slot;
+	}
+
+	// count children carrying a T each, as the prefab's array holds them.
+	static T[] PartyMade<T>(GameObject parent, string name, int count) where T : Component
+	{
+		var made = new T[count];
+		for (int i = 0; i < count; i++)
+			made[i] = EngineHost.AddFilled<T>(PartyChild(parent, name + i));
+		return made;
+	}
+}
