@@ -137,10 +137,10 @@ namespace GameServer
 			});
 		}
 
-		// Five more places for one stone.
+		// Five more places for ten stones (the price the shop asks).
 		static JsonObject Extend(Req req, Action<UserState> extend)
 		{
-			if (!req.User.UseStones(1)) {
+			if (!req.User.UseStones(10)) {
 				return Res.Err(Res.ERR_NOT_ENOUGH);
 			}
 			extend(req.User);

@@ -1,0 +1,133 @@
+// The host's part: the shop, option and friend scenes' wiring (the objects their scripts look up by name).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static partial class Conventions
+{
+	static partial void RegisterShop()
+	{
+		Scenes["Friend"] = new[] { typeof(SeqFriend) };
+
+		// The shop scene: the banner list, the owned counts, the RM and VIP lists, the tabs and buttons.
+		Wire<SeqShop>(shop =>
+		{
+			GameObject root = shop.gameObject;
+			ShopParts(root, "shop/PanelScrollView/Grid", "shop/PanelArrow", "PanelOwnRevenant/LabelValue", "PanelOwnRM/LabelValue",
+				"PanelOwnVip/LabelValue", "PanelOwnECube/LabelValue", "btnExit", "btnGetRM", "anchor_buyEcubeList", "anchor_firstTips", "PanelItemDetail");
+			ShopAdd(root, "shop", typeof(ShopBannerScrollList));
+			ShopAdd(root, "shop/PanelScrollView/Grid", typeof(UIGrid));
+			ShopAdd(root, "shop/PanelArrow", typeof(GuideArrow));
+			ShopAdd(root, "shop/PanelScrollView", typeof(UIScrollView));
+			ShopAdd(root, "PanelOwnRevenant", typeof(ShopOwnRevenant));
+			ShopAdd(root, "PanelOwnRM", typeof(ShopOwnRM));
+			ShopAdd(root, "PanelOwnVip", typeof(ShopOwnVip));
+			ShopAdd(root, "PanelOwnECube", typeof(ShopOwnECube));
+			foreach (string list in new[] { "rm", "vip" })
+			{
+				ShopParts(root, list + "/Table");
+				ShopAdd(root, list + "/Table", typeof(UITable));
+				ShopAdd(root, list, typeof(ShopScrollViewRM));
+			}
+			ShopParts(root, "_shopTab/tabShop", "_shopTab/tabRM", "_shopTab/tabVip");
+		});
+		// The exchange dialogs: a window that slides in, with its buttons.
+		Wire<ShopConfirmExchange>(dialog => ShopWindow(dialog.gameObject, "Null_Buttons/Button_yes", "Null_Buttons/Button_no",
+			"Null_Price/Sprite_Icon", "Null_Price/Label_Price00", "Null_Price/Label_Price", "Null_Message/Label_Message"));
+		Wire<ShopResultExchange>(dialog => ShopWindow(dialog.gameObject, "Null_Buttons/Button_ok"));
+		PrefabTypes["ShopBannerScrollElem_00"] = new[] { typeof(ShopBannerScrollElem) };
+		Wire<ShopBannerScrollElem>(elem => ShopParts(elem.gameObject, "btnPrice/btn/LabelPrice", "btnInfo", "SpriteBg", "SpriteItem01", "SpriteBadge",
+			"param/Sprite_line", "param/LabelName", "param/bought_num", "LabelMessage"));
+		Wire<ShopElemItem>(elem => ShopParts(elem.gameObject, "btnPrice/RM/LabelPrice", "btnPrice/RM/LabelPrice_00", "btnPrice/RM/Sprite_icon", "btnPrice/State",
+			"LabelMessage", "category/LabelCategory", "param/LabelName", "param/bought_num/Label_01", "SpriteItem00", "SpriteBadge", "btnInfo"));
+		PrefabTypes["ShopItemDetail"] = new[] { typeof(ShopItemDetail) };
+		Wire<ShopItemDetail>(detail => ShopParts(detail.gameObject, "null_col", "SpriteClose", "null_/LabelMessage", "null_/LabelName",
+			"null_/null_icon/Obj_Sprite/SpriteIcon01", "null_/null_icon/Obj_Sprite/SpriteIcon02", "null_/null_icon/Obj_Texture/TextureIcon"));
+
+		// The web page dialog: its slide, the close, back and reload buttons.
+		PrefabTypes["Panel_Web"] = new[] { typeof(PanelWebDialog) };
+		Wire<PanelWebDialog>(dialog =>
+		{
+			ShopSet(dialog, "_panelTweener", dialog.transform.GetChild(0).gameObject.AddComponent<TweenScale>());
+			ShopClick(((GameObject)ShopGet(dialog, "_objClose")).AddComponent<UIEventTrigger>().onClick, dialog, "OnClickClose");
+			ShopClick(((UIButton)ShopGet(dialog, "_btnBack")).onClick, dialog, "OnClickBack");
+			ShopClick(((UIButton)ShopGet(dialog, "_btnReload")).onClick, dialog, "OnClickReload");
+		});
+
+		// The stone store: age confirmation, birthday drums, the pack list and its rows.
+		PrefabTypes["PanelShopAgeConfirmation_info"] = new[] { typeof(PanelShopConfirmAge) };
+		Wire<PanelShopConfirmAge>(panel =>
+		{
+			ShopParts(panel.gameObject, "PostWindow01/Null_Items/Null_Birthday_00/Input", "PostWindow01/Null_Items/Null_Buttons/Button_OK",
+				"PostWindow01/Null_Items/Null_Buttons/Button_Cancel");
+			ShopAdd(panel.gameObject, "PostWindow01", typeof(TweenScale));
+		});
+		PrefabTypes["PanelShopInputBirthday"] = new[] { typeof(PanelShopInputBirthday), typeof(CommonWindowAnimator) };
+		Wire<PanelShopInputBirthday>(panel =>
+		{
+			ShopParts(panel.gameObject, "Null/PostWindow01/Null_Items/Null_Buttons/Button_OK", "Null/PanelDrumYear/Grid", "Null/PanelDrumMonth/Grid");
+			ShopAdd(panel.gameObject, "Null/PanelDrumYear/Grid", typeof(UIGrid));
+			ShopAdd(panel.gameObject, "Null/PanelDrumMonth/Grid", typeof(UIGrid));
+		});
+		Wire<CommonWindowAnimator>(animator => ShopSet(animator, "_tweener", animator.gameObject.AddComponent<TweenScale>()));
+		Wire<PanelShopECubeList>(panel =>
+		{
+			ShopParts(panel.gameObject, "LabelValue", "null_window/PanelScrollViewBg/btnClose/SpriteClose", "null_window/PanelScrollViewBg/btnLaw",
+				"PanelBg/btnSpriteCol");
+			ShopAdd(panel.gameObject, "null_window", typeof(TweenScale));
+		});
+		Wire<ShopECubeElem>(elem => ShopParts(elem.gameObject, "Normal/LabelName", "Normal/null_extraInfo/LabelMessage", "Normal/null_Limit/Label_Limit",
+			"Normal/Label_TimeLimit", "Premium/LabelName", "Premium/null_extraInfo/LabelMessage", "Premium/null_condition/LabeInfo", "Premium/info_btn",
+			"Sprite_icon", "LabelPrice", "LabelBonus", "SpriteBadge", "Sprite_BadgeBG"));
+	}
+
+	// Named children (paths "a/b/c") that a scene or prefab holds; each is a placeholder that gets the components asked of it.
+	static void ShopParts(GameObject root, params string[] paths)
+	{
+		foreach (string path in paths)
+		{
+			Transform parent = root.transform;
+			foreach (string name in path.Split('/'))
+			{
+				Transform child = parent.Find(name);
+				if (child == null)
+				{
+					child = EngineHost.CreatePrefab(name).transform;
+					child.SetParent(parent, false);
+				}
+				parent = child;
+			}
+		}
+	}
+
+	static void ShopAdd(GameObject root, string path, Type component)
+	{
+		EngineHost.AddFilled(root.transform.Find(path).gameObject, component);
+	}
+
+	// An exchange dialog's "Window", which tweens in and out, with the item's view and the buttons.
+	static void ShopWindow(GameObject dialog, params string[] buttons)
+	{
+		ShopParts(dialog, "Window/Null_Item");
+		ShopAdd(dialog, "Window", typeof(TweenScale));
+		ShopAdd(dialog, "Window/Null_Item", typeof(ShopCommonItemView));
+		ShopParts(dialog.transform.Find("Window").gameObject, buttons);
+	}
+
+	static object ShopGet(object target, string field)
+	{
+		return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+	}
+
+	// A click that calls a method of the script, as the prefab's button or trigger would.
+	static void ShopClick(List<EventDelegate> onClick, MonoBehaviour target, string method)
+	{
+		onClick.Add(new EventDelegate(target, method));
+	}
+
+	static void ShopSet(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+}
