@@ -18,6 +18,13 @@ public static partial class Conventions
 		PrefabTypes["LotteryBtnTutorial"] = new[] { typeof(MapCommonButton) };
 		Wire<MapCommonButton>(button => EventDelegate.Add(button.GetComponent<UIEventTrigger>().onClick, new EventDelegate(button, "OnClickElem")));
 
+		// The draw buttons' places for three, two or one button.
+		Wire<LotteryGachaButtonManager>(manager =>
+		{
+			LotterySet(manager, "_trBtnPosArr3", LotteryParts<Transform>(LotteryChild(manager.gameObject, "null_btn3"), "btn", 3));
+			LotterySet(manager, "_trBtnPosArr2", LotteryParts<Transform>(LotteryChild(manager.gameObject, "null_btn2"), "btn", 2));
+			LotterySet(manager, "_trBtnPos1", LotteryChild(LotteryChild(manager.gameObject, "null_btn1"), "btn0").transform);
+		});
 		// The lottery scene: the home button and the buttons its editor wiring names (cube purchase, rates, contents).
 		Wire<SeqLottery>(lottery =>
 		{
@@ -48,6 +55,12 @@ public static partial class Conventions
 			LotteryClick(LotteryChild(pack.gameObject, "Button_Shuffle"), pack, "OnClickShuffle");
 		});
 		Wire<LotteryPromotionElemEra>(promo => LotteryClick(LotteryChild(promo.gameObject, "Btn_Reset"), promo, "OnClickReset"));
+		// An event gacha's promotion: a stand picture and a name plate for each of its three pickup slots.
+		Wire<LotteryPromotionElemEvent>(promo =>
+		{
+			LotterySet(promo, "_texCtrCardArr", LotteryParts<TextureController>(LotteryChild(promo.gameObject, "Chara illust"), "Texture_Chara", 3));
+			LotterySet(promo, "_viewRevenantSimpleArr", LotteryParts<LotteryPromoViewEventRevenantSimple>(promo.gameObject, "Chara name_", 3));
+		});
 		// The first-time guide picture (era and step-up guides) fades its window in with a tween.
 		Wire<PanelFirstDescTexture>(panel => panel._tween = panel._objTween.AddComponent<TweenAlpha>());
 
@@ -135,6 +148,18 @@ public static partial class Conventions
 	{
 		LotteryClick(LotteryChild(dialog.gameObject, "Button_OK"), dialog, "OnClickYes");
 		LotteryClick(LotteryChild(dialog.gameObject, "Button_Cancel"), dialog, "OnClickNo");
+	}
+
+	// count children each carrying a T (filled), as the prefab's array holds them.
+	static T[] LotteryParts<T>(GameObject parent, string name, int count) where T : Component
+	{
+		T[] parts = new T[count];
+		for (int i = 0; i < count; i++)
+		{
+			GameObject part = LotteryChild(parent, name + i);
+			parts[i] = typeof(T) == typeof(Transform) ? (T)(Component)part.transform : (T)EngineHost.AddFilled(part, typeof(T));
+		}
+		return parts;
 	}
 
 	static GameObject LotteryChild(GameObject parent, string name)
