@@ -63,6 +63,22 @@ public static partial class Conventions
 			foreach (var hero in window._heroInfo)
 				PartySlots(hero, window.gameObject, nameof(hero._ability), 4);
 		});
+		// A button for each sort, order and filter value the panel's table lists.
+		Wire<PanelSortCard>(panel =>
+		{
+			PartySlots(panel, nameof(panel._sortTypeBtn), 11);
+			PartySlots(panel, nameof(panel._sortOrderBtn), 2);
+			PartySlots(panel, nameof(panel._filterKindBtn), 3);
+			PartySlots(panel, nameof(panel._filterTypeBtn), 3);
+			PartySlots(panel, nameof(panel._filterRarityBtn), 6);
+			PartySlots(panel, nameof(panel._filterRoleBtn), 7);
+			PartySlots(panel, nameof(panel._filterAbilityBtn), 5);
+			PartySlots(panel, nameof(panel._filterAgeBtn), 8);
+			PartySlots(panel, nameof(panel._filterWeaponBtn), 6);
+			PartySlots(panel, nameof(panel._filterCoreBtn), 8);
+			PartySlots(panel, nameof(panel._filterBtlAbiBtn), 16);
+			PartySlots(panel, nameof(panel._filterBtlOtherBtn), 16);
+		});
 		// The tutorials drive the sequence and the party list their scene holds.
 		Wire<SeqPartyTutorial>(tutorial =>
 		{
