@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The start-up job (issue 9): logo, data check, title, terms, login, all data, the first scene after the title.
+[Collection("game")]
+public class StartUpTests
+{
+	const int ServerPort = 18480;
+
+	readonly GameFixture _game;
+
+	public StartUpTests(GameFixture game)
+	{
+		_game = game;
+	}
+
+	static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+	static bool AtStartUp { get { return Scene == "" || Scene == "DataCheck" || Scene == "TitleTop" || Scene == "Empty"; } }
+
+	/// <summary>
+	/// A step for any area's test: from wherever the game is, through the logo and the title (accepting the terms
+	/// on a new device) until the first scene after the title, logged in with all data loaded.
+	/// </summary>
+	public static void LogIn(GameFixture game)
+	{
+		if (!AtStartUp)
+			return;
+		TapUntil(game, "_evTrigger", () => Scene != "", "the logo to end");
+		TapTitle(game);
+		game.Until(() => Host.Find("_btnGameStart") != null || !AtStartUp, "the terms or the first scene");
+		if (Host.Find("_btnGameStart") != null)
+		{
+			Host.Frames(30); // the terms panel opens (a tap during its open tween is taken as it closes)
+			Host.Tap("_btnGameStart");
+		}
+		game.Until(() => !AtStartUp, "the first scene after the title");
+	}
+
+	// Taps the object until the game answers, as a user would (the logo and the title take a tap only when ready).
+	static void TapUntil(GameFixture game, string path, Func<bool> answered, string what)
+	{
+		game.Until(() =>
+		{
+			if (answered())
+				return true;
+			Host.Tap(path);
+			return false;
+		}, what);
+	}
+
+	// Once the title waits for a tap (its buttons shown, no message), taps it until it takes the tap.
+	static void TapTitle(GameFixture game)
+	{
+		game.Until(() => Scene == "TitleTop" && Host.Find("_btnTransfer") != null && Host.Find("_waitMessage") == null, "the title");
+		TapUntil(game, "_nullTouchScreen", () => Host.Find("_nullTouchScreen") == null, "the title to take the tap");
+	}
+
+	// The server stand-in's user, as it saved it.
+	JsonObject ServerUser()
+	{
+		return JsonNode.Parse(File.ReadAllText(Path.Combine(_game.DataRoot, "server", "user.json"))).AsObject();
+	}
+
+	// Changes the server's saved user and starts the server again on it.
+	void ChangeServerUser(string key, JsonNode value)
+	{
+		ServerStandIn.Stop();
+		JsonObject user = ServerUser();
+		user[key] = value;
+		File.WriteAllText(Path.Combine(_game.DataRoot, "server", "user.json"), user.ToJsonString());
+		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
+	}
+
+	// Back to the title through the game's own scene change (as its "return to title" paths do).
+	static void BackToTitle(GameFixture game)
+	{
+		game.Until(() =>
+		{
+			if (Scene != "TitleTop")
+				SequenceManager.ChangeSequence("TitleTop");
+			return Scene == "TitleTop";
+		}, "the title");
+	}
+
+	[Fact]
+	public void TheTitleLogsInAndShowsTheUsersFirstScene()
+	{
+		if (Scene != "")
+			BackToTitle(_game);
+		LogIn(_game);
+
+		JsonObject user = ServerUser();
+		var step = (TutorialManager.Step)(int)user["tutorial"];
+		_game.Until(() => Scene == TutorialManager.GetTutorialSeqName(step), "the scene of step " + step);
+		Assert.Equal((string)user["name"], DataManager.user.player.name);
+		Assert.Equal((int)user["lv"], DataManager.user.player.lv);
+		Assert.Equal((int)user["stoneGiven"] + (int)user["stonePay"], DataManager.user.player.eCube.Total);
+	}
+
+	[Fact]
+	public void ARefusedLoginShowsTheErrorWindowAndTheRetryLogsIn()
+	{
+		LogIn(_game);
+		BackToTitle(_game);
+		ChangeServerUser("banned", true);
+		TapTitle(_game);
+		_game.Until(() => Host.Find("SystemWindow/_btnOK") != null, "the error window");
+
+		ChangeServerUser("banned", false);
+		Host.Tap("SystemWindow/_btnOK");
+		LogIn(_game);
+	}
+}
