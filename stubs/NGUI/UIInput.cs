@@ -103,6 +103,15 @@ public class UIInput : MonoBehaviour
 		if (enabled) isSelected = true;
 	}
 
+	/// <summary>
+	/// The host's typing ends here: the text is submitted and the field loses the focus.
+	/// </summary>
+	void OnSubmit()
+	{
+		Submit();
+		isSelected = false;
+	}
+
 	void OnSelect(bool selected)
 	{
 		if (selected) UICamera.selectedObject = gameObject;
