@@ -9,6 +9,52 @@ public static partial class Conventions
 	static partial void RegisterShop()
 	{
 		Scenes["Friend"] = new[] { typeof(SeqFriend) };
+		Scenes["Option"] = new[] { typeof(SeqOption), typeof(OptionCommonInterface), typeof(OptionEffectIn) };
+
+		// The option scene: the panels' parent and the thirteen top buttons, each a trigger calling OnClickElem.
+		Wire<SeqOption>(option => ShopParts(option.gameObject, "null_panel"));
+		Wire<OptionTopButtonList>(list =>
+		{
+			OptionMainButton[] buttons = new OptionMainButton[13];
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				ShopParts(list.gameObject, "btn" + i.ToString("D2"));
+				buttons[i] = (OptionMainButton)EngineHost.AddFilled(list.transform.Find("btn" + i.ToString("D2")).gameObject, typeof(OptionMainButton));
+				ShopClick(buttons[i].gameObject.AddComponent<UIEventTrigger>().onClick, buttons[i], "OnClickElem");
+			}
+			ShopSet(list, "_btnArr", buttons);
+		});
+		// Config: the two push switches (toggles) with their ON/OFF labels, in a window that scales in.
+		Wire<PanelOptionConfig>(panel =>
+		{
+			ShopParts(panel.gameObject, "null_Config/null_push/pushAPCure/LabelON", "null_Config/null_push/pushAPCure/LabelOFF",
+				"null_Config/null_push/pushInfo/LabelON", "null_Config/null_push/pushInfo/LabelOFF");
+			foreach (string push in new[] { "pushAPCure", "pushInfo" })
+			{
+				ShopParts(panel.gameObject, "null_Config/null_push/" + push + "/btn/Sprite");
+				ShopAdd(panel.gameObject, "null_Config/null_push/" + push + "/btn", typeof(UIToggle));
+			}
+			ShopAdd(panel.gameObject, "null_Config", typeof(TweenScale));
+		});
+		// Transfer ID: the account ID with its copy button, the two password fields and the send button.
+		Wire<PanelOptionTransferID>(panel =>
+		{
+			ShopParts(panel.gameObject, "null_TransferID/null_transferID/inputForm/LabelID", "null_TransferID/null_transferID/btnCopy",
+				"null_TransferID/null_PasswordLimit/LabelPasswordLimit", "null_TransferID/btnSend");
+			ShopAdd(panel.gameObject, "null_TransferID/btnSend", typeof(BoxCollider));
+			foreach (string field in new[] { "null_TransferID/null_pass", "null_TransferID/null_passRe" })
+				ShopInput(panel.gameObject, field, "inputForm/LabelID");
+			ShopAdd(panel.gameObject, "null_TransferID/null_passRe", typeof(BoxCollider));
+		});
+		// Name edit: the two name fields and the send button, in a window that scales in.
+		Wire<PanelOptionEditName>(panel =>
+		{
+			ShopParts(panel.gameObject, "null_Edit/btnSend");
+			ShopAdd(panel.gameObject, "null_Edit", typeof(TweenScale));
+			ShopAdd(panel.gameObject, "null_Edit/btnSend", typeof(BoxCollider));
+			ShopInput(panel.gameObject, "null_Edit/null_playerName", "Label");
+			ShopInput(panel.gameObject, "null_Edit/null_heroName", "Label");
+		});
 
 		// The shop scene: the banner list, the owned counts, the RM and VIP lists, the tabs and buttons.
 		Wire<SeqShop>(shop =>
@@ -99,6 +145,14 @@ public static partial class Conventions
 				parent = child;
 			}
 		}
+	}
+
+	// A text field at path whose label (a child path) shows what is typed.
+	static void ShopInput(GameObject root, string path, string label)
+	{
+		ShopParts(root, path + "/" + label);
+		ShopAdd(root, path, typeof(UIInput));
+		root.transform.Find(path).GetComponent<UIInput>().label = root.transform.Find(path + "/" + label).GetComponent<UILabel>();
 	}
 
 	static void ShopAdd(GameObject root, string path, Type component)
