@@ -9,6 +9,9 @@ using Xunit;
 public class StartUpTests
 {
 	const int ServerPort = 18480;
+	// Frames run far faster than the game's worker threads (answers unpacked and parsed off the main thread),
+	// so waits through the data check and the login allow many frames; they end as soon as the game is there.
+	const int LoadingFrames = 100000;
 
 	readonly GameFixture _game;
 
@@ -31,13 +34,13 @@ public class StartUpTests
 			return;
 		TapUntil(game, "_evTrigger", () => Scene != "", "the logo to end");
 		TapTitle(game);
-		game.Until(() => Host.Find("_btnGameStart") != null || !AtStartUp, "the terms or the first scene");
+		game.Until(() => Host.Find("_btnGameStart") != null || !AtStartUp, "the terms or the first scene", LoadingFrames);
 		if (Host.Find("_btnGameStart") != null)
 		{
 			Host.Frames(30); // the terms panel opens (a tap during its open tween is taken as it closes)
 			Host.Tap("_btnGameStart");
 		}
-		game.Until(() => !AtStartUp, "the first scene after the title");
+		game.Until(() => !AtStartUp, "the first scene after the title", LoadingFrames);
 	}
 
 	// Taps the object until the game answers, as a user would (the logo and the title take a tap only when ready).
@@ -55,7 +58,7 @@ public class StartUpTests
 	// Once the title waits for a tap (its buttons shown, no message), taps it until it takes the tap.
 	static void TapTitle(GameFixture game)
 	{
-		game.Until(() => Scene == "TitleTop" && Host.Find("_btnTransfer") != null && Host.Find("_waitMessage") == null, "the title");
+		game.Until(() => Scene == "TitleTop" && Host.Find("_btnTransfer") != null && Host.Find("_waitMessage") == null, "the title", LoadingFrames);
 		TapUntil(game, "_nullTouchScreen", () => Host.Find("_nullTouchScreen") == null, "the title to take the tap");
 	}
 
@@ -95,7 +98,7 @@ public class StartUpTests
 
 		JsonObject user = ServerUser();
 		var step = (TutorialManager.Step)(int)user["tutorial"];
-		_game.Until(() => Scene == TutorialManager.GetTutorialSeqName(step), "the scene of step " + step);
+		_game.Until(() => Scene == TutorialManager.GetTutorialSeqName(step), "the scene of step " + step, LoadingFrames);
 		Assert.Equal((string)user["name"], DataManager.user.player.name);
 		Assert.Equal((int)user["lv"], DataManager.user.player.lv);
 		Assert.Equal((int)user["stoneGiven"] + (int)user["stonePay"], DataManager.user.player.eCube.Total);
@@ -108,7 +111,7 @@ public class StartUpTests
 		BackToTitle(_game);
 		ChangeServerUser("banned", true);
 		TapTitle(_game);
-		_game.Until(() => Host.Find("SystemWindow/_btnOK") != null, "the error window");
+		_game.Until(() => Host.Find("SystemWindow/_btnOK") != null, "the error window", LoadingFrames);
 
 		ChangeServerUser("banned", false);
 		Host.Tap("SystemWindow/_btnOK");
