@@ -33,6 +33,8 @@ public static partial class Conventions
 			LotteryClick((GameObject)LotteryField(ui, "mGoBtnBuyEcube"), lottery, "OnClickBuyECube");
 			LotteryClick((GameObject)LotteryField(ui, "mGoBtnRate"), lottery, "OnClickLotteryRate");
 			LotteryClick((GameObject)LotteryField(ui, "mGoBtnContents"), lottery, "OnClickLotteryContents");
+			// The era list sits in the era select's null, shown only there.
+			((Component)LotteryField(ui, "mEraScrollView")).transform.SetParent(((GameObject)LotteryField(ui, "mGoNullEraSelect")).transform);
 		});
 		// The confirm dialogs sit in the slots PostWindow01..07 (ECube ones in 1 and 2, the others in 6 and 7).
 		Wire<LotteryCommonDialog>(dialog =>
