@@ -1,0 +1,221 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The lottery, present box and login bonus jobs (issue 11): draws paid from the user's state and shown through
+// the reward scene, the era box and its reset, the login bonus landing in the present box and received from it.
+[Collection("game")]
+public class LotteryTests
+{
+	const int ServerPort = 18480;
+
+	readonly GameFixture _game;
+
+	public LotteryTests(GameFixture game)
+	{
+		_game = game;
+	}
+
+	static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+	string UserFile { get { return Path.Combine(_game.DataRoot, "server", "user.json"); } }
+
+	JsonObject ServerUser()
+	{
+		return JsonNode.Parse(File.ReadAllText(UserFile)).AsObject();
+	}
+
+	// The user past the tutorial as the test sets it on the server, logged in again so the game reads it, in the scene.
+	void Open(string scene, Action<JsonObject> set)
+	{
+		StartUpTests.LogIn(_game);
+		// Back at the title, and staying there (an answer still on its way may change the scene).
+		int still = 0;
+		_game.Until(() =>
+		{
+			if (Scene == "TitleTop")
+				return ++still > 60;
+			SequenceManager.ChangeSequence("TitleTop");
+			still = 0;
+			return false;
+		}, "the title");
+		ServerStandIn.Stop();
+		JsonObject user = ServerUser();
+		user["tutorial"] = 1024;
+		set(user);
+		File.WriteAllText(UserFile, user.ToJsonString());
+		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
+		StartUpTests.LogIn(_game);
+		_game.Until(() => Scene == "Map", "the map");
+		if (scene != "Map")
+		{
+			SequenceManager.ChangeSequence(scene);
+			_game.Until(() => Scene == scene, "the " + scene + " scene");
+		}
+	}
+
+	void OpenLottery(Action<JsonObject> set)
+	{
+		Open("Lottery", set);
+		_game.Until(() => Idle, "the lottery screen");
+	}
+
+	static bool Idle { get { return UnityEngine.Object.FindObjectOfType<SeqLottery>().IsEndFadeIn(); } }
+
+	// The normal gacha chosen from the top icons.
+	void ChooseNormal()
+	{
+		Host.Tap("mTopIconScrollView/02");
+		_game.Until(() => Idle && Host.Find("LotteryBtnNormal(Clone)") != null, "the normal gacha");
+	}
+
+	// The era gacha chosen from the era list, its first-time guide closed.
+	void ChooseEra()
+	{
+		Host.Tap("mTopIconScrollView/01");
+		_game.Until(() => Idle && Host.Find("mEraScrollView/00") != null, "the era list");
+		Host.Tap("mEraScrollView/00");
+		TapUntil(() => Idle && Host.Find("LotteryBtnStoneTicket(Clone)") != null && Host.Find("Panel_FirstDescTexture(Clone)") == null
+			&& DataManager.user.player.CheckClientFlag(USER_FLAGS.READ_LOTTERYSTORY_GUIDE), "the era gacha", "Panel_FirstDescTexture(Clone)/_evTrigger");
+	}
+
+	// Taps a draw button and its confirmation, then through the reward scene back to the lottery.
+	void Draw(string button, string dialog)
+	{
+		Host.Tap(button);
+		_game.Until(() => Host.Tap(dialog + "/Button_OK"), "the confirmation");
+		_game.Until(() => Scene == "Reward", "the reward scene");
+		TapUntil(() => Scene == "Lottery" && Idle, "the lottery again",
+			"mGoScreenButton", "Panel_GetCardList(Clone)/Button_OK", "_objBtnExit");
+	}
+
+	// Taps whichever of the objects is on screen, as a user would, until the condition holds.
+	void TapUntil(Func<bool> done, string what, params string[] paths)
+	{
+		_game.Until(() =>
+		{
+			if (done())
+				return true;
+			foreach (string path in paths)
+				Host.Tap(path);
+			return false;
+		}, what, 6000);
+	}
+
+	static int BoxLeft()
+	{
+		DispLotteryEraBoxContents box = new DispLotteryEraBoxContents();
+		box.Refresh(DataManager.lottery.gacha_list.First(g => g.gacha_id == 2));
+		return box._leftTotal;
+	}
+
+	static JsonObject[] MasterCards(int gachaId)
+	{
+		return JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "master", "gachainfo.json")))["gachainfo"]
+			.AsArray().First(g => (int)g["gacha_id"] == gachaId)["list"].AsArray()
+			.SelectMany(l => l["card_ary"].AsArray()).Select(c => c.AsObject()).ToArray();
+	}
+
+	[Fact]
+	public void ADrawPaysItsPriceAndTheDrawnCardJoinsTheUsersCards()
+	{
+		OpenLottery(user => user["items"]["11"] = 250);
+		ChooseNormal();
+		int cards = DataManager.user.player.card.Length;
+
+		Draw("null_btn2/btn0/LotteryBtnNormal(Clone)", "_dialogConfirmNormal");
+
+		Assert.Equal(50, DataManager.user.player.gachaPt);
+		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
+		int drawn = DataManager.user.player.card.Last().ID;
+		Assert.Contains(MasterCards(1), c => (int)c["id"] == drawn);
+		JsonObject user = ServerUser();
+		Assert.Equal(50, (int)user["items"]["11"]);
+		Assert.Equal(cards + 1, user["cards"].AsArray().Count);
+	}
+
+	[Fact]
+	public void TooFewStonesShowTheMessageAndTakeNothing()
+	{
+		OpenLottery(user =>
+		{
+			user["stoneGiven"] = 100;
+			user["items"]["15"] = 0;
+			user["finished"] = new JsonArray(new JsonObject { ["quest_id"] = 10010001, ["quest_type"] = 2 });
+		});
+		ChooseEra();
+
+		Host.Tap("null_btn2/btn1/LotteryBtnStoneTicket(Clone)");
+		_game.Until(() => Host.Find("InfoWindow(Clone)/_txtMessage")?.GetComponent<UILabel>().text == "Eキューブが足りません。", "the message");
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+
+		Assert.Equal(100, DataManager.user.player.ECubeTotal);
+		Assert.Equal(100, (int)ServerUser()["stoneGiven"]);
+	}
+
+	[Fact]
+	public void AnEraDrawTakesACardFromTheBoxWhichResetsOnce()
+	{
+		OpenLottery(user =>
+		{
+			user["items"]["15"] = 1;
+			user["gachas"] = new JsonObject();
+			user["finished"] = new JsonArray(new JsonObject { ["quest_id"] = 10010001, ["quest_type"] = 2 });
+		});
+		ChooseEra();
+		Assert.Equal(10, BoxLeft());
+
+		Draw("null_btn2/btn0/LotteryBtnStoneTicket(Clone)", "_dialogConfirmNormal");
+		Assert.Equal(0, LotteryUtil.GetTicketTotal());
+		Assert.Equal(9, BoxLeft());
+
+		ChooseEra();
+		Func<string> reset = () =>
+		{
+			Host.Tap("Btn_Reset");
+			_game.Until(() => Host.Tap("InfoWindow(Clone)/_buttonOK"), "the reset question");
+			_game.Until(() => Host.Find("InfoWindow(Clone)") == null && Host.Tap("LotteryChoosePack(Clone)/Button_OK"), "the packs");
+			_game.Until(() => Host.Find("InfoWindow(Clone)/_txtMessage") != null, "the reset's answer");
+			string answer = Host.Find("InfoWindow(Clone)/_txtMessage").GetComponent<UILabel>().text;
+			Host.Tap("InfoWindow(Clone)/_buttonOK");
+			_game.Until(() => Host.Find("InfoWindow(Clone)") == null && Idle, "the era gacha");
+			return answer;
+		};
+		Assert.StartsWith("ＢＯＸの枚数をリセットしました", reset());
+		Assert.Equal(10, BoxLeft());
+		Assert.Equal("今日はこれ以上リセットできません", reset());
+	}
+
+	[Fact]
+	public void TheLoginBonusLandsInThePresentBoxAndIsReceivedOneAndAll()
+	{
+		Open("Map", user =>
+		{
+			user["lastLoginDay"] = 0;
+			user["presents"] = new JsonArray();
+		});
+		Assert.NotNull(DataManager.session.login_bonus);
+		SequenceManager.ChangeSequence("Present");
+		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn(), "the present box");
+		Assert.NotNull(Host.Find("Grid/02/btn_green"));
+		int cards = DataManager.user.player.card.Length;
+		int coins = DataManager.user.player.gachaPt;
+		int stones = DataManager.user.player.ECubeTotal;
+
+		// The first plate is the bonus's card.
+		Host.Tap("Grid/00/btn_green");
+		_game.Until(() => Host.Tap("InfoWindow(Clone)/_buttonOK"), "what was received");
+		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
+		Assert.Equal(2, DataManager.user.player.presentCnt);
+
+		_game.Until(() => Host.Find("InfoWindow(Clone)") == null && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn(), "the list again");
+		Host.Tap("_goBtnSelectAll");
+		_game.Until(() => DataManager.user.player.presentCnt == 0, "the rest received");
+		Assert.Equal(coins + 400, DataManager.user.player.gachaPt);
+		Assert.Equal(stones + 50, DataManager.user.player.ECubeTotal);
+		Assert.Empty(ServerUser()["presents"].AsArray());
+	}
+}
