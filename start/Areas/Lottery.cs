@@ -82,6 +82,19 @@ public static partial class Conventions
 		});
 		Wire<PanelGetCardList>(list => LotteryClick(LotteryChild(list.gameObject, "Button_OK"), list, "OnTapOK"));
 
+		// The login bonus on the map: its title, the days' icons and the OK button.
+		Wire<PanelMapLoginBonus>(panel =>
+		{
+			GameObject title = LotteryChild(panel.gameObject, "null_title");
+			GameObject banner = LotteryChild(title, "Event_loginbanner");
+			banner.AddComponent<UITexture>();
+			banner.AddComponent<TextureController>();
+			LotteryChild(title, "SpriteTitle").AddComponent<UISprite>();
+			LotteryChild(title, "LabelMessage").AddComponent<UILabel>();
+			LotteryChild(panel.gameObject, "null_iconRoot");
+			LotteryClick(LotteryChild(panel.gameObject, "btnOK"), panel, "OnClickOK");
+		});
+
 		// The present scene: its buttons, and the list, a vertical scroll view whose endless grid holds the plates.
 		Wire<SeqPresent>(present =>
 		{

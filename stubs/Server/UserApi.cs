@@ -64,9 +64,10 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The first login of a day counts it and puts the day's login bonus into the present box;
-		/// the bonus is shown once (null on later logins of the same day). Days count from the end
-		/// of the tutorial (its last step logs in again).
+		/// The first login of a day counts it and puts the day's login bonus (the entry of the bonus's
+		/// calendar for this login count) into the present box; the calendar is shown once (null on
+		/// later logins of the same day). Days count from the end of the tutorial (its last step logs
+		/// in again).
 		/// </summary>
 		static JsonArray DayChange(Req req)
 		{
@@ -77,11 +78,10 @@ namespace GameServer
 			u.lastLoginDay = Today;
 			u.loginTotal++;
 			JsonObject bonus = req.Master.Table("loginBonus").AsObject();
-			JsonArray data = bonus["bonus_data"].AsArray();
-			foreach (JsonObject detail in data.OfType<JsonObject>()) {
-				Grant.Present(u, (string)bonus["bonus_text"], (JsonObject)detail.DeepClone());
-			}
-			bonus["continuous"] = u.loginTotal;
+			JsonArray days = bonus["bonus_data"].AsArray();
+			int day = (u.loginTotal - 1) % days.Count;
+			Grant.Present(u, (string)bonus["title"], (JsonObject)days[day].DeepClone());
+			bonus["continuous"] = day + 1;
 			return new JsonArray(bonus);
 		}
 

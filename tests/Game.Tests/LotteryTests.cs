@@ -189,26 +189,39 @@ public class LotteryTests
 		Assert.Equal("今日はこれ以上リセットできません", reset());
 	}
 
+	// A present as the server keeps it.
+	static JsonObject Present(long idx, int type, int id, int val)
+	{
+		return new JsonObject { ["idx"] = idx, ["title"] = "テスト", ["text"] = "テスト", ["name"] = "テスト",
+			["data"] = new JsonObject { ["type"] = type, ["id"] = id, ["val"] = val } };
+	}
+
 	[Fact]
-	public void TheLoginBonusLandsInThePresentBoxAndIsReceivedOneAndAll()
+	public void TheLoginBonusLandsInThePresentBoxAndPresentsAreReceivedOneAndAll()
 	{
 		Open("Map", user =>
 		{
 			user["lastLoginDay"] = 0;
-			user["presents"] = new JsonArray();
+			user["loginTotal"] = 0;
+			user["presents"] = new JsonArray(Present(900001, 4, 0, 50), Present(900002, 0, 1003, 1));
 		});
-		Assert.NotNull(DataManager.session.login_bonus);
+		GameLoginBonus bonus = DataManager.session.login_bonus.Single();
+		Assert.Equal(1, bonus.continuous);
 		SequenceManager.ChangeSequence("Present");
 		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn(), "the present box");
-		Assert.NotNull(Host.Find("Grid/02/btn_green"));
+		// The newest first: the day's bonus, the card, the stones.
+		PresentInfo[] presents = DataManager.user.player.presentList;
+		Assert.Equal(3, presents.Length);
+		Assert.Equal(bonus.bonus_data[0].id, presents.Last().data.id);
+		Assert.Equal(bonus.bonus_data[0].val, presents.Last().data.val);
 		int cards = DataManager.user.player.card.Length;
 		int coins = DataManager.user.player.gachaPt;
 		int stones = DataManager.user.player.ECubeTotal;
 
-		// The first plate is the bonus's card.
-		Host.Tap("Grid/00/btn_green");
+		Host.Tap("Grid/01/btn_green");
 		_game.Until(() => Host.Tap("InfoWindow(Clone)/_buttonOK"), "what was received");
 		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
+		Assert.Equal(1003, DataManager.user.player.card.Last().ID);
 		Assert.Equal(2, DataManager.user.player.presentCnt);
 
 		_game.Until(() => Host.Find("InfoWindow(Clone)") == null && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn(), "the list again");
