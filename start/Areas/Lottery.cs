@@ -12,8 +12,7 @@ public static partial class Conventions
 		Scenes["Present"] = new[] { typeof(SeqPresent), typeof(SeqPresentTutorial), typeof(ResourceManager) };
 
 		// The draw buttons, top icons and era rows are common buttons: a trigger that calls OnClickElem.
-		foreach (Type button in new[] { typeof(LotteryBtnNormal), typeof(LotteryBtnStoneTicket), typeof(LotteryBtnPayStone), typeof(LotteryBtnStone10),
-			typeof(LotteryBtnPremium), typeof(LotteryBtnStepup), typeof(LotteryBtnEditor), typeof(LotteryTopIconElem), typeof(LotteryEraElem) })
+		foreach (Type button in new[] { typeof(LotteryBtnNormal), typeof(LotteryBtnStoneTicket), typeof(LotteryBtnEditor), typeof(LotteryTopIconElem), typeof(LotteryEraElem) })
 			PrefabTypes[button.Name] = new[] { button, typeof(MapCommonButton) };
 		PrefabTypes["LotteryBtnTutorial"] = new[] { typeof(MapCommonButton) };
 		Wire<MapCommonButton>(button => EventDelegate.Add(button.GetComponent<UIEventTrigger>().onClick, new EventDelegate(button, "OnClickElem")));
@@ -118,8 +117,8 @@ public static partial class Conventions
 			list.gameObject.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
 			LotteryChild(list.gameObject, "Grid").AddComponent<UIEndlessGrid>();
 		});
-		// A row of the received-items window (AlignWindow): a left label and a centre holding two labels.
-		// The rows sit under the common dialog's items, beside its message label.
+		// The received-items window (AlignWindow) puts its rows under the common dialog's items, beside its message
+		// label; a row is a left label and a centre holding two labels.
 		Wirings.Add(built =>
 		{
 			if (built.name != "InfoWindow" || built.transform.FindChild("Camera/Panel_Common/PostWindow01/Null_Items") != null)
@@ -187,7 +186,7 @@ public static partial class Conventions
 	// A button whose click calls a method of the script, as the prefab's button would.
 	static void LotteryClick(GameObject button, MonoBehaviour target, string method)
 	{
-		EventDelegate.Add(button.GetComponent<UIButton>() != null ? button.GetComponent<UIButton>().onClick : button.AddComponent<UIButton>().onClick, new EventDelegate(target, method));
+		EventDelegate.Add((button.GetComponent<UIButton>() ?? button.AddComponent<UIButton>()).onClick, new EventDelegate(target, method));
 	}
 
 	static object LotteryField(object target, string name)
