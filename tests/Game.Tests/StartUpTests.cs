@@ -78,15 +78,21 @@ public class StartUpTests
 		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
 	}
 
-	// Back to the title through the game's own scene change (as its "return to title" paths do).
-	static void BackToTitle(GameFixture game)
+	/// <summary>
+	/// Back to the title through the game's own scene change (as its "return to title" paths do), staying there
+	/// (an answer still on its way may change the scene once more).
+	/// </summary>
+	public static void BackToTitle(GameFixture game)
 	{
+		int still = 0;
 		game.Until(() =>
 		{
-			if (Scene != "TitleTop")
-				SequenceManager.ChangeSequence("TitleTop");
-			return Scene == "TitleTop";
-		}, "the title");
+			if (Scene == "TitleTop")
+				return ++still > 60;
+			SequenceManager.ChangeSequence("TitleTop");
+			still = 0;
+			return false;
+		}, "the title", LoadingFrames);
 	}
 
 	[Fact]
