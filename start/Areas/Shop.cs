@@ -9,10 +9,10 @@ public static partial class Conventions
 	static partial void RegisterShop()
 	{
 		Scenes["Friend"] = new[] { typeof(SeqFriend) };
-		Scenes["Option"] = new[] { typeof(SeqOption), typeof(OptionCommonInterface), typeof(OptionEffectIn) };
+		Scenes["Option"] = new[] { typeof(SeqOption), typeof(OptionCommonInterface), typeof(OptionEffectIn), typeof(ResourceManager) };
 
 		// The option scene: the panels' parent and the thirteen top buttons, each a trigger calling OnClickElem.
-		Wire<SeqOption>(option => ShopParts(option.gameObject, "null_panel"));
+		Wire<SeqOption>(option => ShopParts(option.gameObject, "null_panel", "_panelFooter/null_RevenantAllLevel"));
 		Wire<OptionTopButtonList>(list =>
 		{
 			OptionMainButton[] buttons = new OptionMainButton[13];
@@ -35,6 +35,37 @@ public static partial class Conventions
 				ShopAdd(panel.gameObject, "null_Config/null_push/" + push + "/btn", typeof(UIToggle));
 			}
 			ShopAdd(panel.gameObject, "null_Config", typeof(TweenScale));
+		});
+		// Scenario replay: the category rows.
+		Wire<OptionScenarioTopCategoryElem>(elem => ShopParts(elem.gameObject, "Label", "btnBg/opt_gui_btn_00"));
+		// Revenant list: the centre anchor (with the hero quest panel), the sort panel, the character rows.
+		Wire<PanelOptionRevenant>(panel =>
+		{
+			ShopParts(panel.gameObject, "anchor_center/Panel_heroquest", "Panel_SortCard_opt");
+			ShopAdd(panel.gameObject, "Panel_SortCard_opt", typeof(PanelSortCard));
+		});
+		Wire<OptionRevenantCharElem>(elem => ShopParts(elem.gameObject, "SpriteBg"));
+		// Item list: the list under its sliding root, each row with its use button and its icon for the explanation.
+		Wire<PanelOptionItem>(panel =>
+		{
+			ShopParts(panel.gameObject, "null_scrollviewItem/ItemList");
+			ShopAdd(panel.gameObject, "null_scrollviewItem", typeof(TweenPosition));
+			ShopAdd(panel.gameObject, "null_scrollviewItem", typeof(OptionListRoot));
+			ShopAdd(panel.gameObject, "null_scrollviewItem/ItemList", typeof(OptionItemList));
+		});
+		Wire<OptionItemElem>(elem =>
+		{
+			ShopParts(elem.gameObject, "null_Limit/LabelLimit", "null_info/LabelName", "null_info/LabelOwnTotal", "btn_blue/Sprite/Label",
+				"null_icon/SpriteItemIcon", "null_icon/Texture");
+			ShopClick(elem.transform.Find("btn_blue").gameObject.AddComponent<UIEventTrigger>().onClick, elem, "OnClickUse");
+			ShopClick(elem.transform.Find("null_icon").gameObject.AddComponent<UIEventTrigger>().onClick, elem, "OnClickExplanation");
+		});
+		// Download-all: the gauge with its rate, the start/stop button.
+		Wire<PanelOptionDownloadAll>(panel =>
+		{
+			ShopParts(panel.gameObject, "null_DownloadAll/null_gauge/LabelInfo", "null_DownloadAll/btn/com_btn_blue/LabelName");
+			ShopAdd(panel.gameObject, "null_DownloadAll/null_gauge", typeof(UISlider));
+			ShopAdd(panel.gameObject, "null_DownloadAll/btn/com_btn_blue", typeof(UISprite));
 		});
 		// Transfer ID: the account ID with its copy button, the two password fields and the send button.
 		Wire<PanelOptionTransferID>(panel =>
