@@ -56,6 +56,9 @@ namespace UnityEngine
 		{
 			if (!m_gameObject.m_placeholder || m_destroyed || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)
 				|| type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+			// An object collides in 3D or in 2D, not both.
+			if ((typeof(Collider2D).IsAssignableFrom(type) && m_gameObject.GetComponents<Collider>().Length > 0)
+				|| (typeof(Collider).IsAssignableFrom(type) && m_gameObject.GetComponents<Collider2D>().Length > 0)) return null;
 			return EngineHost.AddFilled(m_gameObject, type, 0);
 		}
 
