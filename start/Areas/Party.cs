@@ -22,6 +22,7 @@ public static partial class Conventions
 		PrefabTypes["Null_Wep_products02"] = new[] { typeof(WeaponMakeEffect) };
 		PrefabTypes["Null_Wep_Ability_Slot_normal"] = new[] { typeof(WeaponMakeAbilitySlot) };
 		PrefabTypes["Null_Wep_Ability_Slot_rare"] = new[] { typeof(WeaponMakeAbilitySlot) };
+		PrefabTypes["LevelUpWindow"] = new[] { typeof(PanelLvUpChara) };
 		// The party scene's four menu buttons.
 		Wire<SeqParty>(seq =>
 		{
@@ -78,6 +79,33 @@ public static partial class Conventions
 			PartySlots(panel, nameof(panel._filterCoreBtn), 8);
 			PartySlots(panel, nameof(panel._filterBtlAbiBtn), 16);
 			PartySlots(panel, nameof(panel._filterBtlOtherBtn), 16);
+		});
+		// A card's three weapon slots.
+		Wire<PanelRevenantInfo>(panel =>
+		{
+			PartySlots(panel, nameof(panel._slotTxt), 3);
+			PartySlots(panel, nameof(panel._evTriggerSlot), 3);
+		});
+		// The compose effect shows up to ten materials and the time in two-digit hours and minutes.
+		Wire<CardComposeEffect>(effect =>
+		{
+			PartySlots(effect, nameof(effect._resourceIcon), 10);
+			PartySlots(effect, nameof(effect._timeMinSpr), 2);
+			PartySlots(effect, nameof(effect._timeHourSpr), 2);
+		});
+		// The level-up window: the card, each value and its gain, and a mark for each of four limit breaks.
+		Wire<PanelLvUpChara>(panel =>
+		{
+			PartySlots(panel, nameof(panel._revenantTex), 1);
+			PartySlots(panel, nameof(panel._textLevelNow), 2);
+			PartySlots(panel, nameof(panel._textLevelMax), 2);
+			PartySlots(panel, nameof(panel._textHp), 2);
+			PartySlots(panel, nameof(panel._textAtk), 2);
+			PartySlots(panel, nameof(panel._objGenkaiMark), 4);
+			PartySlots(panel, nameof(panel._objGenkaiEff), 4);
+			PartySlots(panel, nameof(panel._objGenkaiBase), 4);
+			foreach (var mark in panel._objGenkaiMark)
+				EngineHost.AddFilled<TweenScale>(mark);
 		});
 		// The tutorials drive the sequence and the party list their scene holds.
 		Wire<SeqPartyTutorial>(tutorial =>

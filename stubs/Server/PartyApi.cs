@@ -61,37 +61,53 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The materials (mt=idx ...) go into the base card (ba): 100 exp each, 100 money each; the
-		/// base levels up every 100 exp up to its max level.
+		/// The materials (mt=idx ...) go into the base card (ba) for lv * 100 money each. Each gives the
+		/// reinforce exp of its rarity and 1000 more for each level above 1, nine tenths of it when its job
+		/// differs; one of the base's own kind breaks its limit once more (five more levels). The exp
+		/// table of the base's exp type gives the new level; hp and atk grow with it toward the maximum.
 		/// </summary>
 		static JsonObject Compose(Req req)
 		{
 			UserState u = req.User;
 			JsonObject card = u.Find(u.cards, "idx", req.Long("ba"));
-			List<long> materials = req.Longs("mt").Where(m => m != req.Long("ba")).ToList();
-			if (card == null || materials.Any(m => u.Find(u.cards, "idx", m) == null)) {
+			List<JsonObject> materials = req.Longs("mt").Where(m => m != req.Long("ba")).Select(m => u.Find(u.cards, "idx", m)).ToList();
+			if (card == null || materials.Count == 0 || materials.Any(m => m == null || (bool)m["locked"])) {
 				return Res.Err(Res.ERR_API_WRONG_FORMAT);
 			}
-			if (u.Item(MONEY) < materials.Count * 100) {
+			int price = card["lv"].I() * 100 * materials.Count;
+			if (u.Item(MONEY) < price) {
 				return Res.Err(Res.ERR_NOT_ENOUGH);
 			}
-			u.AddItem(MONEY, -materials.Count * 100);
+			u.AddItem(MONEY, -price);
+			JsonObject hero = req.Master.Row("charainfo", "heroinfo", "cid", card["id"].I());
 			JsonArray removed = new JsonArray();
-			foreach (long m in materials) {
-				u.Remove(u.cards, "idx", m);
-				removed.Add(new JsonObject { ["idx"] = m });
+			int exp = card["exp"].I();
+			foreach (JsonObject m in materials) {
+				JsonObject mHero = req.Master.Row("charainfo", "heroinfo", "cid", m["id"].I());
+				JsonObject rein = req.Master.Rows("charainfo", "reinforceexp").FirstOrDefault(r => r["rarity"].I() == mHero["rarity"].I());
+				int add = (rein != null ? rein["reinforce_exp"].I() : 0) + (m["lv"].I() - 1) * 1000;
+				exp += mHero["job_type"].I() == hero["job_type"].I() ? add : add * 9 / 10;
+				if (m["id"].I() == card["id"].I() && card["limit_break"].I() < hero["limit_break"].I()) {
+					card["limit_break"] = card["limit_break"].I() + 1;
+					card["maxlv"] = card["maxlv"].I() + 5;
+				}
+				u.cards.Remove(m);
+				removed.Add(new JsonObject { ["idx"] = m["idx"].L() });
 			}
-			int exp = card["exp"].I() + materials.Count * 100;
-			int lv = card["lv"].I();
-			while (exp >= 100 && lv < card["maxlv"].I()) {
-				exp -= 100;
-				lv++;
-				card["hp"] = card["hp"].I() + 10;
-				card["atk"] = card["atk"].I() + 2;
-			}
+			JsonArray table = req.Master.Rows("charainfo", "exptable").First(t => t["exp_type"].I() == hero["exp_type"].I())["table"].AsArray();
+			int lv = 1;
+			while (lv - 1 < table.Count && table[lv - 1].I() <= exp) lv++;
+			lv = Math.Min(lv, card["maxlv"].I());
+			int from = lv > 1 ? table[lv - 2].I() : 0;
 			card["lv"] = lv;
 			card["exp"] = exp;
-			card["disp_exp"] = exp;
+			card["disp_exp"] = exp - from;
+			card["next_exp"] = lv - 1 < table.Count ? table[lv - 1].I() - from : 0;
+			int span = Math.Max(1, hero["maxlv"].I() - 1);
+			int grown = Math.Min(lv, hero["maxlv"].I()) - 1;
+			int breaks = card["limit_break"].I();
+			card["hp"] = hero["inihp"].I() + (hero["maxhp"].I() - hero["inihp"].I()) * grown / span + breaks * hero["limit_break_bonus_hp"].I();
+			card["atk"] = hero["iniap"].I() + (hero["maxap"].I() - hero["iniap"].I()) * grown / span + breaks * hero["limit_break_bonus_atk"].I();
 			JsonObject answer = Res.Ok().Body(Res.CARD_LIST, Res.REMOVE, removed)
 				.Body(Res.CARD_LIST, Res.OVERRIDE, new JsonArray(card.DeepClone()));
 			return u.AddStatus(answer).Set("result", "success");
