@@ -9,7 +9,7 @@ namespace GameServer
 {
 	internal static class PartyApi
 	{
-		const int MONEY = 10, STAMINA_DRINK = 14, STAMINA_DRINK10 = 17, SEARCH_TICKET = 18;
+		const int MONEY = 10, GACHA_COIN = 11, TOKEN_ITEM = 16, STAMINA_DRINK = 14, STAMINA_DRINK10 = 17, SEARCH_TICKET = 18;
 
 		public static void Register(Router r)
 		{
@@ -113,7 +113,8 @@ namespace GameServer
 			return u.AddStatus(answer).Set("result", "success");
 		}
 
-		// Sold cards or weapons leave the box and pay their sell price (sellPrice, sell_gold).
+		// Sold cards or weapons leave the box and pay their sell price (sellPrice, sell_gold); a card
+		// also pays its hero's rings (sell_ring for each limit break and one more) and points (sell_item_val).
 		static JsonObject Sell(Req req, JsonArray list, List<long> idxs, int type)
 		{
 			UserState u = req.User;
@@ -124,6 +125,11 @@ namespace GameServer
 				list.Remove(o);
 				JsonNode price = o["sellPrice"] ?? o["sell_gold"];
 				u.AddItem(MONEY, price != null ? price.I() : 100);
+				JsonObject hero = type == Res.CARD_LIST ? req.Master.Row("charainfo", "heroinfo", "cid", o["id"].I()) : null;
+				if (hero != null) {
+					u.AddItem(TOKEN_ITEM, hero["sell_ring"].I() * (o["limit_break"].I() + 1));
+					u.AddItem(GACHA_COIN, hero["sell_item_val"].I());
+				}
 				removed.Add(new JsonObject { ["idx"] = idx });
 			}
 			return u.AddStatus(Res.Ok().Body(type, Res.REMOVE, removed));
