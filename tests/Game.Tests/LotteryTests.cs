@@ -32,16 +32,7 @@ public class LotteryTests
 	void Open(string scene, Action<JsonObject> set)
 	{
 		StartUpTests.LogIn(_game);
-		// Back at the title, and staying there (an answer still on its way may change the scene).
-		int still = 0;
-		_game.Until(() =>
-		{
-			if (Scene == "TitleTop")
-				return ++still > 60;
-			SequenceManager.ChangeSequence("TitleTop");
-			still = 0;
-			return false;
-		}, "the title");
+		StartUpTests.BackToTitle(_game);
 		ServerStandIn.Stop();
 		JsonObject user = ServerUser();
 		user["tutorial"] = 1024;
