@@ -8,7 +8,77 @@ public static partial class Conventions
 {
 	static partial void RegisterShop()
 	{
-		Scenes["Friend"] = new[] { typeof(SeqFriend) };
+		Scenes["Friend"] = new[] { typeof(SeqFriend), typeof(Option.FriendCommonInterface), typeof(Option.FriendTopBtns), typeof(ResourceManager) };
+
+		// The friend scene: the three tabs (each a trigger, its collider and its background), back, sort, the info switch,
+		// the detail camera; each list panel's endless grid.
+		Wire<SeqFriend>(friend =>
+		{
+			GameObject root = friend.gameObject;
+			string[] tabs = { "btnManage", "btnNotice", "btnSearch" };
+			string[] handlers = { "OnClickFriendManage", "OnClickFriendNotice", "OnClickFriendSearch" };
+			NGUIButtonColorRecursive[] buttons = new NGUIButtonColorRecursive[3];
+			BoxCollider[] colliders = new BoxCollider[3];
+			UISprite[] backgrounds = new UISprite[3];
+			for (int i = 0; i < tabs.Length; i++)
+			{
+				ShopParts(root, tabs[i]);
+				GameObject tab = root.transform.Find(tabs[i]).gameObject;
+				buttons[i] = tab.AddComponent<NGUIButtonColorRecursive>();
+				colliders[i] = tab.AddComponent<BoxCollider>();
+				backgrounds[i] = tab.AddComponent<UISprite>();
+				ShopClick(tab.AddComponent<UIEventTrigger>().onClick, friend, handlers[i]);
+			}
+			ShopSet(friend, "_tabButtonArr", buttons);
+			ShopSet(friend, "_btnColArr", colliders);
+			ShopSet(friend, "_tabBGArr", backgrounds);
+			ShopParts(root, "btnBack", "btnSort", "btnChange", "DetailCard_Camera");
+			ShopClick(root.transform.Find("btnBack").gameObject.AddComponent<UIEventTrigger>().onClick, friend, "OnClickBack");
+			ShopClick(root.transform.Find("btnSort").gameObject.AddComponent<UIEventTrigger>().onClick, friend, "OnClickSort");
+			ShopClick(root.transform.Find("btnChange").gameObject.AddComponent<UIEventTrigger>().onClick, friend, "OnClickSwitchInfo");
+			ShopAdd(root, "DetailCard_Camera", typeof(Camera));
+		});
+		// Friend search: the ID field shows what is typed; the search button (a collider it switches) calls OnClickSearchButton.
+		Wire<Option.PanelFriendSearch>(panel =>
+		{
+			ShopParts(panel.gameObject, "_uiInputFriendID/Label");
+			UIInput input = panel.transform.Find("_uiInputFriendID").GetComponent<UIInput>();
+			input.label = panel.transform.Find("_uiInputFriendID/Label").GetComponent<UILabel>();
+			GameObject search = ((Component)ShopGet(panel, "_searchButton")).gameObject;
+			search.AddComponent<BoxCollider>();
+			ShopClick(search.AddComponent<UIEventTrigger>().onClick, panel, "OnClickSearchButton");
+		});
+		// The register confirmation: OK and Cancel, each a collider and a trigger.
+		Wire<FriendConfirmRegister>(dialog =>
+		{
+			string[] buttons = { "PostWindow01/Null_Buttons/Button_OK", "PostWindow01/Null_Buttons/Button_Cancel" };
+			string[] handlers = { "OnClickYes", "OnClickNo" };
+			BoxCollider[] colliders = new BoxCollider[2];
+			for (int i = 0; i < 2; i++)
+			{
+				ShopParts(dialog.gameObject, buttons[i]);
+				GameObject button = dialog.transform.Find(buttons[i]).gameObject;
+				colliders[i] = button.AddComponent<BoxCollider>();
+				ShopClick(button.AddComponent<UIEventTrigger>().onClick, dialog, handlers[i]);
+			}
+			ShopSet(dialog, "_btnColArr", colliders);
+		});
+		// A helper row (friend lists, register confirmation): its display parameters, a plain class its initializer sets.
+		// Its buttons: select and accept call OnClickElem, reject and remove OnClickNo, the face OnClickFace.
+		Wire<HelperInfoElem>(elem =>
+		{
+			ShopFillPlain(elem.gameObject, ShopGet(elem, "_displayParameters"));
+			string[] buttons = { "_goBtnSelectHelper", "_goBtnFriendAccept", "_goBtnFriendReject", "_goBtnFriendRemove" };
+			string[] handlers = { "OnClickElem", "OnClickElem", "OnClickNo", "OnClickNo" };
+			for (int i = 0; i < buttons.Length; i++)
+				ShopClick(((GameObject)ShopGet(elem, buttons[i])).AddComponent<UIEventTrigger>().onClick, elem, handlers[i]);
+			ShopClick(((Component)ShopGet(elem, "_texCtrFace")).gameObject.AddComponent<UIEventTrigger>().onClick, elem, "OnClickFace");
+		});
+		Wire<Option.PanelFriendListBase>(list =>
+		{
+			ShopParts(list.gameObject, "Grid");
+			ShopAdd(list.gameObject, "Grid", typeof(UIEndlessGrid));
+		});
 		Scenes["Option"] = new[] { typeof(SeqOption), typeof(OptionCommonInterface), typeof(OptionEffectIn), typeof(ResourceManager) };
 
 		// The option scene: the panels' parent and the thirteen top buttons, each a trigger calling OnClickElem.
@@ -198,6 +268,42 @@ public static partial class Conventions
 		ShopAdd(dialog, "Window", typeof(TweenScale));
 		ShopAdd(dialog, "Window/Null_Item", typeof(ShopCommonItemView));
 		ShopParts(dialog.transform.Find("Window").gameObject, buttons);
+	}
+
+	// The slots of a plain serializable object (and of the plain objects and arrays in it) get children, as the prefab holds them.
+	static void ShopFillPlain(GameObject go, object plain)
+	{
+		foreach (FieldInfo f in plain.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			Type t = f.FieldType;
+			object value = f.GetValue(plain);
+			if (t.IsArray && value != null)
+			{
+				Array slots = (Array)value;
+				for (int i = 0; i < slots.Length; i++)
+					if (slots.GetValue(i) == null)
+						slots.SetValue(ShopSlot(go, t.GetElementType(), f.Name + i), i);
+			}
+			else if (value == null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+				f.SetValue(plain, ShopSlot(go, t, f.Name));
+			else if (value != null && t.IsClass && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t))
+				ShopFillPlain(go, value);
+		}
+	}
+
+	static object ShopSlot(GameObject go, Type type, string name)
+	{
+		if (type != typeof(GameObject) && typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
+			return null;
+		ShopParts(go, name);
+		GameObject child = go.transform.Find(name).gameObject;
+		if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+		{
+			object plain = Activator.CreateInstance(type, true);
+			ShopFillPlain(child, plain);
+			return plain;
+		}
+		return type == typeof(GameObject) ? (object)child : child.GetComponent(type) ?? EngineHost.AddFilled(child, type);
 	}
 
 	static object ShopGet(object target, string field)

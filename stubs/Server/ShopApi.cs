@@ -1,6 +1,7 @@
 // Stand-in for the game server: the item shop, the stone store (answers unpaid: a purchase never adds
 // stones), friends (the other players are tables.json "players") and the ad campaign checks.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -98,9 +99,18 @@ namespace GameServer
 		////////////////////////////////////////////////////////////////
 		static JsonObject Friends(Req req, int[] uids)
 		{
-			JsonArray list = new JsonArray(req.Master.Table("players").AsArray().OfType<JsonObject>()
-				.Where(p => uids.Contains(p["uid"].I())).Select(p => p.DeepClone()).ToArray());
+			JsonArray list = new JsonArray(Players(req).Where(p => uids.Contains(p["uid"].I())).ToArray());
 			return new JsonObject { ["list"] = list, ["validtime"] = UserState.Now + 600 };
+		}
+
+		// The other players; each last played "idle" seconds ago.
+		static IEnumerable<JsonNode> Players(Req req)
+		{
+			foreach (JsonObject p in req.Master.Table("players").AsArray().OfType<JsonObject>()) {
+				JsonObject player = (JsonObject)p.DeepClone();
+				player["lasttime"] = UserState.Now - p["idle"].I();
+				yield return player;
+			}
 		}
 
 		// An offer to another player is taken at once; accepting an offer made to the user likewise.
@@ -139,9 +149,8 @@ namespace GameServer
 		static JsonObject Search(Req req)
 		{
 			long id = req.Long("oid");
-			JsonNode found = req.Master.Table("players").AsArray().OfType<JsonObject>()
-				.FirstOrDefault(p => p["open_id"].L() == id || p["uid"].I() == id);
-			return found == null ? Res.Err(Res.ERR_USER_NON_EXIST) : Res.Ok().Set("friend", found.DeepClone());
+			JsonNode found = Players(req).FirstOrDefault(p => p["open_id"].L() == id || p["uid"].I() == id);
+			return found == null ? Res.Err(Res.ERR_USER_NON_EXIST) : Res.Ok().Set("friend", found);
 		}
 	}
 }

@@ -86,7 +86,7 @@ namespace GameServer
 		}
 
 		// The new user starts with tables.json "newUser": stones, items, one character and card in
-		// party 1, the first places and quests open.
+		// party 1, the first places and quests open, the friend requests of other players ("offers").
 		static UserState NewUser(Req req, string uuid)
 		{
 			JsonObject t = req.Master.Tables["newUser"].AsObject();
@@ -99,6 +99,7 @@ namespace GameServer
 				weaponMax = t["weaponMax"].I(), friendMax = t["friendMax"].I(), optionFlag = t["optionFlag"].I(),
 				places = t["places"].DeepClone().AsArray(), quests = t["quests"].DeepClone().AsArray(),
 				missions = t["missions"].DeepClone().AsArray(),
+				offers = t["offers"].AsArray().Select(o => o.I()).ToList(),
 			};
 			foreach (var kv in t["items"].AsObject()) {
 				u.items[int.Parse(kv.Key)] = kv.Value.I();
