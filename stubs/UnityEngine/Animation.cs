@@ -22,14 +22,24 @@ namespace UnityEngine
 
 	public sealed class AnimationClip : Object
 	{
-		readonly AnimationEvent[] m_events = new AnimationEvent[0];
+		internal AnimationEvent[] m_events = new AnimationEvent[0];
 
 		public WrapMode wrapMode;
 
 		// Clip data is not loaded: every clip lasts the stand-in's fixed length.
 		public float length { get { return 1f; } }
 
-		public AnimationEvent[] events { get { return m_events; } }
+		public AnimationEvent[] events
+		{
+			get { return (AnimationEvent[])m_events.Clone(); }
+			set { m_events = value == null ? new AnimationEvent[0] : (AnimationEvent[])value.Clone(); }
+		}
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			Array.Resize(ref m_events, m_events.Length + 1);
+			m_events[m_events.Length - 1] = evt;
+		}
 
 		// Poses are not computed.
 		public void SampleAnimation(GameObject go, float time) { }
@@ -86,8 +96,10 @@ namespace UnityEngine
 		internal void Advance(float dt)
 		{
 			if (!m_enabled) return;
+			float from = m_time;
 			m_time += dt * speed;
 			float len = length;
+			SendEvents(from, m_time);
 			bool past = speed >= 0f ? m_time >= len : m_time <= 0f;
 			if (!past) return;
 			switch (EffectiveWrap)
@@ -107,6 +119,17 @@ namespace UnityEngine
 					m_time = 0f;
 					break;
 			}
+			// a loop's new round passes the events from its start again
+			if (m_enabled && (speed >= 0f ? m_time < from : m_time > from)) SendEvents(speed >= 0f ? -1f : len + 1f, m_time);
+		}
+
+		// The clip's events that playback passed going from one time to the other go to the object's scripts.
+		void SendEvents(float from, float to)
+		{
+			if (!clip) return;
+			foreach (AnimationEvent e in clip.m_events)
+				if (from < to ? from < e.time && e.time <= to : to <= e.time && e.time < from)
+					m_owner.gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

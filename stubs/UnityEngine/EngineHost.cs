@@ -110,8 +110,14 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in Object.AllFields(target.GetType()))
 			{
-				if (!Object.IsSerialized(f) || f.GetValue(target) != null) continue;
+				if (!Object.IsSerialized(f)) continue;
 				Type t = f.FieldType;
+				// The serializer makes each element of an array of a plain serializable class.
+				Array given = f.GetValue(target) as Array;
+				if (given != null && depth > 0 && IsPlain(t.GetElementType()))
+					for (int i = 0; i < given.Length; i++)
+						if (given.GetValue(i) == null) given.SetValue(Plain(go, t.GetElementType(), depth), i);
+				if (f.GetValue(target) != null) continue;
 				if (t == typeof(GameObject))
 				{
 					if (depth > 0) f.SetValue(target, Child(go, f.Name));
@@ -127,13 +133,20 @@ namespace UnityEngine
 				else if (t == typeof(string)) f.SetValue(target, "");
 				else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
 				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
-				else if (depth > 0 && t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-				{
-					object plain = Activator.CreateInstance(t, true);
-					Fill(go, plain, depth - 1);
-					f.SetValue(target, plain);
-				}
+				else if (depth > 0 && IsPlain(t)) f.SetValue(target, Plain(go, t, depth));
 			}
+		}
+
+		static bool IsPlain(Type t)
+		{
+			return t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+		}
+
+		static object Plain(GameObject go, Type t, int depth)
+		{
+			object plain = Activator.CreateInstance(t, true);
+			Fill(go, plain, depth - 1);
+			return plain;
 		}
 
 		static GameObject Child(GameObject parent, string name)
