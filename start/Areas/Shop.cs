@@ -147,6 +147,14 @@ public static partial class Conventions
 				ShopInput(panel.gameObject, field, "inputForm/LabelID");
 			ShopAdd(panel.gameObject, "null_TransferID/null_passRe", typeof(BoxCollider));
 		});
+		// The title's account transfer: its slide, the ID and password fields (each showing what is typed).
+		PrefabTypes["Panel_TransAccount"] = new[] { typeof(PanelTransAccount) };
+		Wire<PanelTransAccount>(panel =>
+		{
+			panel._tweenPanel = panel.gameObject.AddComponent<TweenScale>();
+			ShopInput(panel.gameObject, "_inputID", "Label");
+			ShopInput(panel.gameObject, "_inputPassword", "Label");
+		});
 		// Name edit: the two name fields and the send button, in a window that scales in.
 		Wire<PanelOptionEditName>(panel =>
 		{
@@ -252,7 +260,6 @@ public static partial class Conventions
 	static void ShopInput(GameObject root, string path, string label)
 	{
 		ShopParts(root, path + "/" + label);
-		ShopAdd(root, path, typeof(UIInput));
 		root.transform.Find(path).GetComponent<UIInput>().label = root.transform.Find(path + "/" + label).GetComponent<UILabel>();
 	}
 
