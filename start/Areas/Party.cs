@@ -29,7 +29,21 @@ public static partial class Conventions
 			seq._btnMenu = PartyMade<PartyMenuItem>(seq.gameObject, "_btnMenu", 4);
 			seq._fade = EngineHost.AddFilled<TweenAlpha>(seq._objFade);
 		});
-		Wire<SeqWeapon>(seq => seq._fade = EngineHost.AddFilled<TweenAlpha>(seq._objFade));
+		Wire<SeqWeapon>(seq =>
+		{
+			seq._btnMenu = PartyMade<PartyMenuItem>(seq.gameObject, "_btnMenu", 4);
+			seq._fade = EngineHost.AddFilled<TweenAlpha>(seq._objFade);
+		});
+		// The weapon sort panel: five sorts with a place each, two orders, and the kind, rarity and era filters.
+		Wire<PanelSortWeapon>(panel =>
+		{
+			PartySlots(panel, nameof(panel._sortTypeBtn), 5);
+			PartySlots(panel, nameof(panel._sortTypeTrans), 5);
+			PartySlots(panel, nameof(panel._sortOrderBtn), 2);
+			PartySlots(panel, nameof(panel._filterWeaponBtn), 6);
+			PartySlots(panel, nameof(panel._filterRarityBtn), 5);
+			PartySlots(panel, nameof(panel._filterAgeBtn), 7);
+		});
 		// The panels' own tweens: fades and slides.
 		Wire<PanelAutoEdit>(panel => panel._tweener = EngineHost.AddFilled<TweenScale>(panel.gameObject));
 		Wire<PanelCardCompose>(panel => panel._tween = EngineHost.AddFilled<TweenAlpha>(panel.gameObject));
@@ -107,6 +121,12 @@ public static partial class Conventions
 			foreach (var mark in panel._objGenkaiMark)
 				EngineHost.AddFilled<TweenScale>(mark);
 		});
+		// Weapon equip: the card's three weapon slots and its four ability kinds.
+		Wire<PanelWeaponEquip>(panel =>
+		{
+			PartySlots(panel, nameof(panel._equipWeapon), 3);
+			PartySlots(panel, nameof(panel._heroAbility), 4);
+		});
 		// The tutorials drive the sequence and the party list their scene holds.
 		Wire<SeqPartyTutorial>(tutorial =>
 		{
@@ -152,6 +172,8 @@ public static partial class Conventions
 	{
 		if (type == typeof(GameObject))
 			return PartyChild(parent, name);
+		if (type == typeof(Transform))
+			return PartyChild(parent, name).transform;
 		if (typeof(Component).IsAssignableFrom(type))
 			return EngineHost.AddFilled(PartyChild(parent, name), type);
 		var slot = Activator.CreateInstance(type);

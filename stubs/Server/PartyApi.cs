@@ -135,17 +135,22 @@ namespace GameServer
 			return u.AddStatus(Res.Ok().Body(type, Res.REMOVE, removed));
 		}
 
-		// A card's weapon slot takes the weapon's kind.
+		// A card's weapon slot takes the weapon (its kind and abilities) and becomes its main slot; the
+		// weapon leaves the box.
 		static JsonObject EquipWeapon(Req req)
 		{
-			JsonObject weapon = req.User.Find(req.User.weapons, "idx", req.Long("e_widx"));
+			UserState u = req.User;
+			JsonObject weapon = u.Find(u.weapons, "idx", req.Long("e_widx"));
+			JsonObject card = u.Find(u.cards, "idx", req.Long("cidx"));
 			int slot = req.Int("e_slot_idx");
-			return Change(req, req.User.cards, req.Long("cidx"), Res.CARD_LIST, c => {
-				JsonArray weapons = c["weapons"].AsArray();
-				if (weapon != null && slot >= 0 && slot < weapons.Count) {
-					weapons[slot]["wid"] = weapon["id"].I();
-				}
-			});
+			if (weapon == null || card == null || slot < 0 || slot >= card["weapons"].AsArray().Count) {
+				return Res.Err(Res.ERR_API_WRONG_FORMAT);
+			}
+			card["weapons"][slot] = new JsonObject { ["wid"] = weapon["id"].I(), ["abilities"] = weapon["abilities"].DeepClone() };
+			card["primary_widx"] = slot;
+			u.weapons.Remove(weapon);
+			return Res.Ok().Body(Res.CARD_LIST, Res.OVERRIDE, new JsonArray(card.DeepClone()))
+				.Body(Res.WEAPON_LIST, Res.REMOVE, new JsonArray(new JsonObject { ["idx"] = weapon["idx"].L() }));
 		}
 
 		static JsonObject UpgradePotential(Req req)
