@@ -202,7 +202,12 @@ public class AssetBundleManager : MonoBehaviour
 		{
 			return null;
 		}
-		return (loaded.obj != null && type.IsInstanceOfType(loaded.obj)) ? loaded.obj : null;
+		// A bundle holds its asset in more than one form (a face is a texture and a material).
+		if (loaded.obj != null && !type.IsInstanceOfType(loaded.obj) && type != typeof(UnityEngine.Object) && type != typeof(GameObject))
+		{
+			return Resources.Load(loaded.path.TrimEnd('/') + "/" + name, type);
+		}
+		return loaded.obj;
 	}
 
 	public T GetObject<T>(string name, string path) where T : UnityEngine.Object

@@ -1,0 +1,144 @@
+// The host's part: the battle scene's wiring (its managers, camera, battle prefabs and what they hold).
+using System;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Conventions
+{
+	static partial void RegisterBattle()
+	{
+		Scenes["Battle"] = new[] { typeof(BattleManager), typeof(SeqBattleTutorial), typeof(EnemyManager), typeof(PlayerManager),
+			typeof(InterfaceManager), typeof(GroundManager), typeof(CharacterManager), typeof(SummonManager), typeof(MusouManager),
+			typeof(RecordManager), typeof(BattleDramaManager), typeof(BattleSettingManager), typeof(BulletManager),
+			typeof(BattleTutorialManager), typeof(BattlePointManager), typeof(BattleEffectManager), typeof(ResourceManager), typeof(HitStop) };
+
+		// The battle prefabs whose names are not their class's.
+		PrefabTypes["Panel_SummonCutin_0"] = new[] { typeof(SummonCutIn) };
+		PrefabTypes["Panel_BossCutin"] = new[] { typeof(BossCutIn) };
+		PrefabTypes["Panel_AbilityCutin"] = new[] { typeof(AbilityCutIn) };
+		PrefabTypes["DeadCutin"] = new[] { typeof(DeadCutIn) };
+		PrefabTypes["Panel_EnemyInfoCutin"] = new[] { typeof(EnemyInfoCutIn) };
+		PrefabTypes["Panel_Roulette"] = new[] { typeof(Roulette) };
+		foreach (string gauge in new[] { "Rew", "Rev", "Enemy", "Boss", "Friend" })
+			PrefabTypes["StatusGauge_" + gauge] = new[] { typeof(StatusGauge) };
+
+		// Motion clips come through the loader Boot set (this runs when the first scene is built).
+		Func<string, Type, UnityEngine.Object> load = EngineHost.AssetLoader ?? LoadAsset;
+		EngineHost.AssetLoader = (path, type) =>
+		{
+			if (type == typeof(AnimationClip) && path.StartsWith(CharacterFactory.MotionPath))
+				return LoadMotionClip(path);
+			UnityEngine.Object asset = load(path, type);
+			// A character's model: its bones under one root child (which the shadow follows); the battle
+			// point's effect: its animation on its first child (which BattlePoint plays).
+			if (asset is GameObject && path.StartsWith(CharacterFactory.CharaPath))
+				BattleChild((GameObject)asset, "root");
+			if (asset is GameObject && path.EndsWith("/be_battle_point_special"))
+				BattleChild((GameObject)asset, "point").AddComponent<Animation>();
+			return asset;
+		};
+
+		// The scene's camera is an object of its own; the last hit is nobody until a hit lands.
+		Wire<BattleManager>(battle =>
+		{
+			var camera = new GameObject("Main Camera");
+			camera.transform.SetParent(battle.transform);
+			camera.AddComponent<Camera>();
+			EngineHost.AddFilled<CameraManager>(camera);
+		});
+		Wire<PlayerManager>(players =>
+		{
+			UnityEngine.Object.DestroyImmediate(players.LastHit.gameObject);
+			players.LastHit = null;
+		});
+
+		// The prefabs the interface instantiates for each gauge, and the slots the scene holds.
+		Wire<InterfaceManager>(ui =>
+		{
+			ui._objBalloon = BattlePrefab("Balloon", typeof(StatusBalloon));
+			ui._objTextDamage = BattlePrefab("TxtDamage", typeof(TxtDamage));
+			ui._objStatusMessage = BattlePrefab("StatusMessage", typeof(StatusMessage));
+			ui._objChainMessage = BattlePrefab("ChainMessage", typeof(ChainMessage));
+			BattleChild(ui._objExtraDescription, "Sprite").AddComponent<UISprite>();
+			BattleSet(ui, "_abilityPlates", BattleParts<AbilityPlate>(ui.gameObject, "AbilityPlate", 3));
+		});
+		Wire<PanelSummon>(panel => BattleSet(panel, "_nullCharas", BattleParts<Transform>(panel.gameObject, "Chara", 4).Select(t => t.gameObject).ToArray()));
+		Wire<SummonGauge>(gauge =>
+		{
+			BattleSet(gauge, "fullIcons", BattleParts<UISprite>(gauge.gameObject, "Full", 10));
+			UITexture[] faces = BattleParts<UITexture>(gauge.gameObject, "Chara", 10);
+			foreach (UITexture face in faces)
+				face.material = new Material((Shader)null);
+			BattleSet(gauge, "charaIcons", faces);
+			BattleSet(gauge, "effectIcons", BattleParts<UISprite>(gauge.gameObject, "Effect", 10));
+			BattleSet(gauge, "back", BattleParts<Transform>(gauge.gameObject, "Back", 10).Select(t => t.gameObject).ToArray());
+		});
+		// A summon icon's face copies its texture's material.
+		Wire<SummonIcon>(icon => icon._iconTexture.material = new Material((Shader)null));
+		// The roulette's twelve slots, 01 to 12, each with its icon and face.
+		Wire<Roulette>(roulette =>
+		{
+			Transform root = (Transform)BattleField(roulette, "iconRoot");
+			for (int i = 1; i <= 12; i++)
+			{
+				GameObject slot = BattleChild(root.gameObject, i.ToString("00"));
+				BattleChild(slot, "Icon").AddComponent<UISprite>();
+				BattleChild(slot, "Tex").AddComponent<UITexture>().material = new Material((Shader)null);
+			}
+		});
+	}
+
+	// Motion clips are blank art; the game's motion list names its attack clips (attack, shot, the extra
+	// ones: combos, rush hit, bite) and its skill clips, and those carry the hit, ExecActionEvent, at
+	// half their length, as the art would.
+	static UnityEngine.Object LoadMotionClip(string path)
+	{
+		string file = path.Substring(path.LastIndexOf('/') + 1);
+		string motion = file.Substring(file.IndexOf('-') + 3);
+		var clip = new AnimationClip { name = file };
+		daCharaMotion motions = DataManager.motionlist;
+		bool hit = motions != null && ((motions.charaMotion ?? new CharaMotionList[0]).Any(m => new[] { m._atk, m._shot, m._ex1, m._ex2, m._ex3 }.Contains(motion))
+			|| (motions.skillMotion ?? new SkillMotionList[0]).Any(m => m.motion != null && m.motion.Contains(motion)));
+		if (hit)
+			clip.AddEvent(new AnimationEvent { functionName = "ExecActionEvent", time = clip.length / 2f });
+		return clip;
+	}
+
+	// A prefab of one component, filled and wired as a loaded one.
+	static GameObject BattlePrefab(string name, Type component)
+	{
+		var prefab = EngineHost.CreatePrefab(name);
+		EngineHost.AddFilled(prefab, component);
+		Wire(prefab);
+		return prefab;
+	}
+
+	static GameObject BattleChild(GameObject parent, string name)
+	{
+		var child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	// count child objects carrying T (filled), as a scene's array of parts.
+	static T[] BattleParts<T>(GameObject parent, string name, int count) where T : Component
+	{
+		var parts = new T[count];
+		for (int i = 0; i < count; i++)
+		{
+			var child = BattleChild(parent, name + i);
+			parts[i] = typeof(T) == typeof(Transform) ? (T)(Component)child.transform : EngineHost.AddFilled<T>(child);
+		}
+		return parts;
+	}
+
+	static object BattleField(object target, string field)
+	{
+		return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+	}
+
+	static void BattleSet(object target, string field, object value)
+	{
+		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+	}
+}
