@@ -280,7 +280,7 @@ namespace GameServer
 			run["ability_status_list"] = new JsonArray();
 			run["ability_over"] = 0;
 			gb["cards"] = new JsonArray();
-			gb["earns"] = new JsonObject { ["treasure"] = new JsonArray(), ["moved"] = 0 };
+			gb["earns"] = new JsonObject { ["treasure"] = new JsonArray() };
 			gb.Remove("enemyHp");
 			if (difficulty < results.Count && results[difficulty]["result_rank"].I() < 0) {
 				results[difficulty]["result_rank"] = 0;
@@ -291,7 +291,7 @@ namespace GameServer
 		////////////////////////////////////////////////////////////////
 		// The board
 		////////////////////////////////////////////////////////////////
-		// One die, 1 to 6; the run's dice count goes down by one.
+		// One die, 1 to 4 (the faces the dice roll shows); the run's dice count goes down by one.
 		static JsonObject Dice(Req req)
 		{
 			JsonObject gb = State(req);
@@ -306,8 +306,7 @@ namespace GameServer
 				return Res.Err(ERR_SQUARES);
 			}
 			Add(gb["dice"].AsObject(), DiceId(req), -1);
-			run["bulging_eyes"] = 1 + Random.Shared.Next(6);
-			gb["earns"]["moved"] = gb["earns"]["moved"].I() + run["bulging_eyes"].I();
+			run["bulging_eyes"] = 1 + Random.Shared.Next(4);
 			return Data(req, Res.Ok());
 		}
 
@@ -347,13 +346,28 @@ namespace GameServer
 			return Data(req, answer.Body(Res.GREATBATTLE_CARD_LIST, Res.OVERRIDE, Cards(req, false)));
 		}
 
-		// The stopped square is kept; step is how far along the route the run is, in percent.
+		// The stopped square is kept; step is how far along the route (in squares from the start to the
+		// goal) the run has come, in percent.
 		static void Step(Req req, JsonObject square)
 		{
 			JsonObject run = Run(req);
 			run["squares_step"].AsArray().Add(new JsonObject { ["id"] = square["id"].I() });
-			int moved = Math.Min(State(req)["earns"]["moved"].I(), Squares(req).Count - 1);
-			run["step"] = square["next_ids"].AsArray().Count == 0 ? 100 : moved * 100 / Math.Max(1, Squares(req).Count - 1);
+			int done = Distance(req, Square(req, 1), square["id"].I());
+			int rest = Distance(req, square, 0);
+			run["step"] = Math.Max(run["step"].I(), done * 100 / Math.Max(1, done + rest));
+		}
+
+		// The fewest squares from one square to another (to a goal when the id is 0).
+		static int Distance(Req req, JsonObject from, int to)
+		{
+			List<JsonObject> ring = new List<JsonObject> { from };
+			for (int d = 0; ring.Count > 0 && d < 1000; d++) {
+				if (ring.Any(s => to == 0 ? s["next_ids"].AsArray().Count == 0 : s["id"].I() == to)) {
+					return d;
+				}
+				ring = ring.SelectMany(s => s["next_ids"].AsArray().Select(n => Square(req, n.I()))).Where(s => s != null).ToList();
+			}
+			return 0;
 		}
 
 		// The square's treasure (data/greatbattle.json "treasures") is given and kept for the result; token
@@ -453,9 +467,13 @@ namespace GameServer
 			return Data(req, Res.Ok());
 		}
 
-		// The battle set-up as the quest entry answers it, with the run's party and the square's enemies.
+		// The battle set-up as the quest entry answers it, with the run's party and the square's enemies,
+		// made stronger by the run's battle level (master "greatbattleCorrection").
 		static JsonObject QuestInfo(Req req, JsonObject square)
 		{
+			JsonObject correction = req.Master.Rows("greatbattleinfo", "greatbattleCorrection")
+				.FirstOrDefault(c => c["correction_id"].I() == Setting(req)["correction_id"].I())?["corrections"].AsArray().OfType<JsonObject>()
+				.FirstOrDefault(c => c["lv"].I() == Run(req)["battle_lv_current"].I());
 			UserState u = req.User;
 			JsonArray party = Run(req)["party"].AsArray();
 			List<long> heroes = party.Select(m => m["hero"].L()).Where(x => x > 0).ToList();
@@ -473,6 +491,7 @@ namespace GameServer
 				["id"] = square["quest_id"].I(), ["eneset"] = eneset.ToJsonString(), ["hero"] = hero.ToJsonString(),
 				["live"] = charas.ToJsonString(), ["timestamp"] = UserState.Now.ToString(),
 				["stamina"] = 0, ["waveMax"] = eneset["wave"].AsArray().Count, ["partyIdx"] = 0,
+				["rule"] = new JsonObject { ["strength_hp"] = correction?["hp"].GetValue<double>() ?? 1.0, ["strength_atk"] = correction?["atk"].GetValue<double>() ?? 1.0 },
 			};
 		}
 

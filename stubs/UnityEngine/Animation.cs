@@ -144,6 +144,9 @@ namespace UnityEngine
 
 		public WrapMode wrapMode;
 		public AnimationCullingType cullingType;
+		// The default clip plays by itself once the object is live, as the engine plays it on start.
+		public bool playAutomatically = true;
+		bool m_autoPlayed;
 
 		public AnimationClip clip
 		{
@@ -177,7 +180,7 @@ namespace UnityEngine
 		AnimationState State(string name)
 		{
 			AnimationState s = Find(name);
-			if (s == null && !m_hasClips) s = AddState(new AnimationClip { name = name }, name);
+			if (s == null && !m_hasClips) s = AddState(EngineHost.BlankClip(name), name);
 			return s;
 		}
 
@@ -269,6 +272,11 @@ namespace UnityEngine
 
 		internal void Advance(float dt)
 		{
+			if (!m_autoPlayed)
+			{
+				m_autoPlayed = true;
+				if (playAutomatically && m_clip && !isPlaying) Play();
+			}
 			foreach (AnimationState s in m_states.ToArray()) s.Advance(dt);
 			if (m_queue.Count > 0 && !isPlaying)
 			{

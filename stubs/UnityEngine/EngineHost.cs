@@ -17,6 +17,15 @@ namespace UnityEngine
 		// Called by Resources.Load(path, type); returns the asset or null.
 		public static Func<string, Type, Object> AssetLoader;
 
+		// Makes the clip that an Animation without clips (one the host built in place of a prefab's) answers a
+		// name with; clip data is not loaded, so the host may give it the events its art would carry.
+		public static Func<string, AnimationClip> ClipMaker;
+
+		internal static AnimationClip BlankClip(string name)
+		{
+			return ClipMaker != null ? ClipMaker(name) : new AnimationClip { name = name };
+		}
+
 		// Where Debug.* writes.
 		public static TextWriter Log = Console.Out;
 

@@ -1,5 +1,5 @@
 // Stand-in for the game engine (UnityEngine): no physics world; colliders are value holders, ray casts
-// hit nothing, layers get numbers by name.
+// hit the box colliders of the live objects, layers get numbers by name.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -54,16 +54,58 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		// Every layer but "Ignore Raycast".
+		const int DefaultRaycastLayers = ~(1 << 2);
+
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
-			hitInfo = default(RaycastHit);
-			return false;
+			return Raycast(ray, out hitInfo, float.MaxValue, DefaultRaycastLayers);
 		}
 
+		// The nearest enabled box collider of a live object on the masked layers that the ray meets.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = default(RaycastHit);
-			return false;
+			bool hit = false;
+			foreach (GameObject go in EngineHost.SceneObjects())
+			{
+				if (!go.IsLive || (layerMask & (1 << go.layer)) == 0) continue;
+				foreach (Component c in go.m_components)
+				{
+					BoxCollider box = c as BoxCollider;
+					float distance;
+					if ((object)box == null || !box.enabled || !Meets(box, ray, out distance) || distance > maxDistance) continue;
+					if (hit && distance >= hitInfo.distance) continue;
+					hit = true;
+					hitInfo = new RaycastHit { collider = box, distance = distance, point = ray.origin + ray.direction * distance };
+				}
+			}
+			return hit;
+		}
+
+		// The ray in the box's own space against its extent (slabs), from the ray's origin forward.
+		static bool Meets(BoxCollider box, Ray ray, out float distance)
+		{
+			Transform t = box.transform;
+			Vector3 o = t.InverseTransformPoint(ray.origin);
+			Vector3 d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
+			Vector3 min = box.center - box.size * 0.5f, max = box.center + box.size * 0.5f;
+			float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, mins = { min.x, min.y, min.z }, maxs = { max.x, max.y, max.z };
+			float near = 0f, far = float.MaxValue;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Mathf.Abs(ds[i]) < 1e-6f)
+				{
+					if (os[i] < mins[i] || os[i] > maxs[i]) { distance = 0f; return false; }
+					continue;
+				}
+				float a = (mins[i] - os[i]) / ds[i], b = (maxs[i] - os[i]) / ds[i];
+				near = Mathf.Max(near, Mathf.Min(a, b));
+				far = Mathf.Min(far, Mathf.Max(a, b));
+			}
+			// the distance is along the ray in the world, which the box's scale may stretch
+			distance = (t.TransformPoint(o + d * near) - ray.origin).magnitude;
+			return near <= far;
 		}
 	}
 
