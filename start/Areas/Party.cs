@@ -18,6 +18,7 @@ public static partial class Conventions
 		PrefabTypes["Null_Rev_PotentialityAbility"] = new[] { typeof(PanelPotentialRelease) };
 		PrefabTypes["Null_ExpGauge"] = new[] { typeof(CardComposeGauge) };
 		PrefabTypes["Null_Rev_Compose"] = new[] { typeof(CardComposeEffect) };
+		PrefabTypes["PotentialAbilityReleaseWindow"] = new[] { typeof(PotentialReleaseWindow) };
 		PrefabTypes["RevenantChangeWindow"] = new[] { typeof(RevenantConfirmWindow) };
 		PrefabTypes["Null_Wep_products02"] = new[] { typeof(WeaponMakeEffect) };
 		PrefabTypes["Null_Wep_Ability_Slot_normal"] = new[] { typeof(WeaponMakeAbilitySlot) };
@@ -127,6 +128,18 @@ public static partial class Conventions
 			PartySlots(panel, nameof(panel._equipWeapon), 3);
 			PartySlots(panel, nameof(panel._heroAbility), 4);
 		});
+		// The owned cores shown by kind.
+		Wire<SimpleOwnedCoreList>(list => PartySlots(list, nameof(list._cores), 8));
+		// Potentials: a card's three slots, the release window's ability before and after and its
+		// needed, colour and almighty cores, and the release effect's two modes.
+		Wire<CardPotentialInformation>(info => PartySlots(info, nameof(info._potentials), 3));
+		Wire<CardPotentialListBox>(box => PartySlots(box, nameof(box._potentialInfo), 3));
+		Wire<PotentialReleaseWindow>(window =>
+		{
+			PartySlots(window, nameof(window._abilities), 2);
+			PartySlots(window, nameof(window._cores), 3);
+		});
+		Wire<PanelPotentialRelease>(panel => PartySlots(panel, nameof(panel._abilityInfo), 2));
 		// The tutorials drive the sequence and the party list their scene holds.
 		Wire<SeqPartyTutorial>(tutorial =>
 		{

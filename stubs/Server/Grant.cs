@@ -1,5 +1,5 @@
 // Stand-in for the game server: gives the user a reward (an ItemDetail {type, id, val}: card,
-// character, item, stone, weapon) and adds the body node that shows the change to the game.
+// character, item, stone, weapon, core) and adds the body node that shows the change to the game.
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -7,7 +7,7 @@ namespace GameServer
 	internal static class Grant
 	{
 		// The game's TreasureKind numbers.
-		public const int CARD = 0, ITEM = 3, STONE = 4, CHARA = 7, WEAPON = 8;
+		public const int CARD = 0, ITEM = 3, STONE = 4, CHARA = 7, WEAPON = 8, POTENTIAL_ITEM = 14;
 
 		public static JsonObject Detail(int type, int id, int val)
 		{
@@ -89,6 +89,12 @@ namespace GameServer
 					added.Add(weapon.DeepClone());
 				}
 				answer.Body(Res.WEAPON_LIST, Res.APPEND, added);
+				break;
+			}
+			case POTENTIAL_ITEM: {
+				int cnt;
+				u.cores[id] = (u.cores.TryGetValue(id, out cnt) ? cnt : 0) + val;
+				answer.Body(Res.USER_CORE_DATA, Res.OVERRIDE, new JsonArray(new JsonObject { ["id"] = id, ["cnt"] = u.cores[id] }));
 				break;
 			}
 			case STONE:

@@ -153,15 +153,50 @@ namespace GameServer
 				.Body(Res.WEAPON_LIST, Res.REMOVE, new JsonArray(new JsonObject { ["idx"] = weapon["idx"].L() }));
 		}
 
+		/// <summary>
+		/// Potential slot pidx of a card rises upgrade_cnt levels (the first one releases it), up to its
+		/// max level. The cores sent (upgrade_data: [{id, cnt}]) must be the slot's colour or almighty
+		/// ones, as many as it asks (unlock_item_cnt, or upgrade_item_cnt a level), and the money too.
+		/// </summary>
 		static JsonObject UpgradePotential(Req req)
 		{
+			UserState u = req.User;
+			JsonObject card = u.Find(u.cards, "idx", req.Long("cidx"));
 			int slot = req.Int("pidx");
 			int count = Math.Max(1, req.Int("upgrade_cnt"));
-			return Change(req, req.User.cards, req.Long("cidx"), Res.CARD_LIST, c => {
-				JsonArray lv = c["potentialLv"].AsArray();
-				while (lv.Count <= slot) lv.Add(0);
-				lv[slot] = lv[slot].I() + count;
+			JsonObject hero = card != null ? req.Master.Row("charainfo", "heroinfo", "cid", card["id"].I()) : null;
+			JsonArray list = hero != null ? hero["potentialDataList"] as JsonArray : null;
+			if (list == null || slot < 0 || slot >= list.Count) {
+				return Res.Err(Res.ERR_API_WRONG_FORMAT);
+			}
+			JsonObject pd = list[slot].AsObject();
+			JsonArray lvs = card["potentialLv"].AsArray();
+			while (lvs.Count <= slot) lvs.Add(0);
+			int lv = lvs[slot].I();
+			if (pd["ability_id"].I() <= 0 || (lv == 0 && count != 1) || lv + count > pd["max_lv"].I()) {
+				return Res.Err(Res.ERR_API_WRONG_FORMAT);
+			}
+			int needCores = lv == 0 ? pd["unlock_item_cnt"].I() : pd["upgrade_item_cnt"].I() * count;
+			int needMoney = lv == 0 ? pd["unlock_gold_cnt"].I() : pd["upgrade_gold_cnt"].I() * count;
+			JsonArray used = JsonNode.Parse(req.Str("upgrade_data") ?? "[]").AsArray();
+			bool coresFit = used.Sum(c => c["cnt"].I()) == needCores && used.All(c => {
+				int id = c["id"].I(), owned;
+				bool kind = id == pd["color_id"].I() || req.Master.Rows("charainfo", "potentialiteminfo").Any(p => p["id"].I() == id && p["type"].I() == 3);
+				return kind && u.cores.TryGetValue(id, out owned) && owned >= c["cnt"].I();
 			});
+			if (!coresFit || u.Item(MONEY) < needMoney) {
+				return Res.Err(Res.ERR_NOT_ENOUGH);
+			}
+			u.AddItem(MONEY, -needMoney);
+			JsonArray changed = new JsonArray();
+			foreach (JsonNode c in used) {
+				u.cores[c["id"].I()] -= c["cnt"].I();
+				changed.Add(new JsonObject { ["id"] = c["id"].I(), ["cnt"] = u.cores[c["id"].I()] });
+			}
+			lvs[slot] = lv + count;
+			JsonObject answer = Res.Ok().Body(Res.CARD_LIST, Res.OVERRIDE, new JsonArray(card.DeepClone()))
+				.Body(Res.USER_CORE_DATA, Res.OVERRIDE, changed);
+			return u.AddStatus(answer);
 		}
 
 		// Five more places for ten stones (the price the shop asks).

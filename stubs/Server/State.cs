@@ -29,6 +29,8 @@ namespace GameServer
 		public int stoneGiven;
 		public int stonePay;
 		public Dictionary<int, int> items = new Dictionary<int, int>();
+		// Potential items (cores) by id.
+		public Dictionary<int, int> cores = new Dictionary<int, int>();
 		public int staminaMax;
 		public int stmRefillTime;
 		public int searchMax;
@@ -160,6 +162,15 @@ namespace GameServer
 			JsonArray list = new JsonArray();
 			foreach (KeyValuePair<int, int> kv in items) {
 				list.Add(new JsonObject { ["item_id"] = kv.Key, ["cnt"] = kv.Value });
+			}
+			return list;
+		}
+
+		public JsonArray CoreList()
+		{
+			JsonArray list = new JsonArray();
+			foreach (KeyValuePair<int, int> kv in cores) {
+				list.Add(new JsonObject { ["id"] = kv.Key, ["cnt"] = kv.Value });
 			}
 			return list;
 		}

@@ -140,6 +140,7 @@ namespace GameServer
 				.Body(Res.PLACE_LIST, Res.REPLACE, u.places.DeepClone())
 				.Body(Res.USER_PARAM, Res.REPLACE, new JsonObject { ["friend_offered"] = new JsonObject { ["cnt"] = u.offers.Count, ["validtime"] = UserState.Now + 3600 } })
 				.Body(Res.MISSION_LIST, Res.REPLACE, u.missions.DeepClone())
+				.Body(Res.USER_CORE_DATA, Res.REPLACE, u.CoreList())
 				.Body(Res.GACHA_LIST, Res.REPLACE, LotteryApi.SimpleList(req));
 			QuestApi.AddQuestLists(u, answer);
 			GreatBattleApi.AddData(req, answer);
