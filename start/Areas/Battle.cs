@@ -73,6 +73,17 @@ public static partial class Conventions
 			BattleSet(gauge, "effectIcons", BattleParts<UISprite>(gauge.gameObject, "Effect", 10));
 			BattleSet(gauge, "back", BattleParts<Transform>(gauge.gameObject, "Back", 10).Select(t => t.gameObject).ToArray());
 		});
+		// The result's three bonus slots (on, off, title, tween, rank) and a place per party member for its exp.
+		Wire<PanelResult>(result =>
+		{
+			result._bonusObjectOn = BattleParts<Transform>(result.gameObject, "BonusOn", 3).Select(t => t.gameObject).ToArray();
+			result._bonusObjectOff = BattleParts<Transform>(result.gameObject, "BonusOff", 3).Select(t => t.gameObject).ToArray();
+			result._bonusTitle = BattleParts<UILabel>(result.gameObject, "BonusTitle", 3);
+			result._bonusTweener = BattleParts<TweenScale>(result.gameObject, "BonusTween", 3);
+			result._bonusRank = BattleParts<UISprite>(result.gameObject, "BonusRank", 3);
+			result._nullCardListItem = BattleParts<Transform>(result.gameObject, "CardListItem", 4).Select(t => t.gameObject).ToArray();
+			result._nullCardExp = BattleParts<Transform>(result.gameObject, "CardExp", 4).Select(t => t.gameObject).ToArray();
+		});
 		// A summon icon's face copies its texture's material.
 		Wire<SummonIcon>(icon => icon._iconTexture.material = new Material((Shader)null));
 		// The roulette's twelve slots, 01 to 12, each with its icon and face.

@@ -23,10 +23,17 @@ namespace GameServer
 				_master[Path.GetFileNameWithoutExtension(file)] = JsonNode.Parse(System.IO.File.ReadAllText(file)).AsObject();
 			}
 			Tables = JsonNode.Parse(System.IO.File.ReadAllText(Path.Combine(dataDir, "tables.json"))).AsObject();
-			// An area's own tables (data/AREA.json) join the shared ones.
+			// An area's own tables (data/AREA.json) join the shared ones; a table both hold by name joins entry by entry.
 			foreach (string file in Directory.GetFiles(dataDir, "*.json").Where(f => Path.GetFileName(f) != "tables.json").OrderBy(f => f)) {
 				foreach (KeyValuePair<string, JsonNode> table in JsonNode.Parse(System.IO.File.ReadAllText(file)).AsObject().ToList()) {
-					Tables[table.Key] = table.Value.DeepClone();
+					JsonObject shared = Tables[table.Key] as JsonObject;
+					if (shared != null && table.Value is JsonObject) {
+						foreach (KeyValuePair<string, JsonNode> entry in table.Value.AsObject().ToList()) {
+							shared[entry.Key] = entry.Value.DeepClone();
+						}
+					} else {
+						Tables[table.Key] = table.Value.DeepClone();
+					}
 				}
 			}
 		}

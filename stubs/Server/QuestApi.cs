@@ -44,11 +44,14 @@ namespace GameServer
 		////////////////////////////////////////////////////////////////
 		// Quest lists
 		////////////////////////////////////////////////////////////////
-		/// <summary>The open quests (QuestCurrent) as the main, character and other quest lists.</summary>
+		/// <summary>
+		/// The open quests (QuestCurrent) as the main, character and other quest lists; the main list holds
+		/// the main quests not yet cleared, the next one first.
+		/// </summary>
 		public static void AddQuestLists(UserState u, JsonObject answer)
 		{
 			IEnumerable<JsonObject> quests = u.quests.OfType<JsonObject>();
-			answer.Body(Res.MAIN_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() == Main)))
+			answer.Body(Res.MAIN_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() == Main && q["win_cnt"].I() == 0)))
 				.Body(Res.CHARA_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() == HeroChara)))
 				.Body(Res.OTHER_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() != Main && q["type"].I() != HeroChara)));
 		}
@@ -179,6 +182,7 @@ namespace GameServer
 						}
 					}
 				}
+				earns["treasure"] = Drops(req, digest, answer);
 				answer.Set("result_rank", 3);
 				CountMissions(req, answer);
 				UserApi.TutorialQuestWon(req, qid, answer);
@@ -186,6 +190,23 @@ namespace GameServer
 			u.AddStatus(answer);
 			AddQuestLists(u, answer);
 			return answer.Set("earns", earns).Set("finished_quest", Finished(u));
+		}
+
+		// One drop for each treasure the battle carried home (a "t" per treasure's owner): the quest's
+		// drop list in turn, or a little money when it has none.
+		static JsonArray Drops(Req req, JsonObject digest, JsonObject answer)
+		{
+			JsonArray drops = new JsonArray();
+			JsonArray list = digest?["drop_item_list"] is JsonArray lists && lists.Count > 0 ? lists[0]["drop_item_ary"] as JsonArray : null;
+			int count = req.Args.ContainsKey("t") ? req.Args["t"].Count : 0;
+			for (int i = 0; i < count; i++) {
+				JsonObject detail = list != null && list.Count > 0
+					? Grant.Detail(list[i % list.Count]["drop_type"].I(), list[i % list.Count]["drop_id"].I(), 1)
+					: Grant.Detail(Grant.ITEM, 10, 100);
+				Grant.Give(req, answer, (JsonObject)detail.DeepClone());
+				drops.Add(detail);
+			}
+			return drops;
 		}
 
 		// Quest-clearing missions (category 0) count a win; one that reaches its number is finished.
