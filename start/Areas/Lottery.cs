@@ -32,6 +32,8 @@ public static partial class Conventions
 			LotteryClick((GameObject)LotteryField(ui, "mGoBtnBuyEcube"), lottery, "OnClickBuyECube");
 			LotteryClick((GameObject)LotteryField(ui, "mGoBtnRate"), lottery, "OnClickLotteryRate");
 			LotteryClick((GameObject)LotteryField(ui, "mGoBtnContents"), lottery, "OnClickLotteryContents");
+			// The scene's UI camera, which places an event gacha's web view buttons.
+			LotteryChild(lottery.gameObject, "UI_Camera").AddComponent<Camera>();
 			// The era list sits in the era select's null, shown only there.
 			((Component)LotteryField(ui, "mEraScrollView")).transform.SetParent(((GameObject)LotteryField(ui, "mGoNullEraSelect")).transform);
 		});
