@@ -35,6 +35,18 @@ public static partial class Conventions
 			OnClick(window._btnOK.gameObject, window, "Execute");
 			OnClick(window._btnCancel.gameObject, window, "Cancel");
 		});
+		// The tutorial's dialog panel over a scene: its four sprites (with their
+		// objects and screen corners) that frame an open area, and the tap and pointer animations.
+		PrefabTypes["Panel_Tutorial"] = new[] { typeof(PanelTutorialDialog) };
+		Wire<PanelTutorialDialog>(panel =>
+		{
+			panel._touchBlockSpr = Children<UISlicedSprite>(panel.gameObject, "_touchBlockSpr", 4);
+			panel._objTouchBlock = System.Array.ConvertAll(panel._touchBlockSpr, sprite => sprite.gameObject);
+			panel._screenPosTrans = System.Array.ConvertAll(Children<UIWidget>(panel.gameObject, "_screenPosTrans", 4), corner => corner.transform);
+		});
+		// The tutorial battle's skip button asks the battle's interface to skip.
+		PrefabTypes["TutorialSkipButton"] = new[] { typeof(TutorialSkip) };
+		Wire<TutorialSkip>(skip => skip._skip.functionName = "OnSkipButton");
 		// The intro scene: a texture for each of its fifteen pictures (_resources) and the hero's stand.
 		Wire<SeqIntro>(intro =>
 		{
