@@ -467,7 +467,8 @@ namespace GameServer
 			return Data(req, Res.Ok());
 		}
 
-		// The battle set-up as the quest entry answers it, with the run's party and the square's enemies,
+		// The battle set-up as the quest entry answers it, with the run's party and the square's enemies
+		// (data/greatbattle.json "enesets" by the square's enemy_id, the square's cid fighting),
 		// made stronger by the run's battle level (master "greatbattleCorrection").
 		static JsonObject QuestInfo(Req req, JsonObject square)
 		{
@@ -483,7 +484,7 @@ namespace GameServer
 			JsonArray hero = new JsonArray(
 				new JsonObject { ["type"] = Res.CARD_LIST, ["proc"] = Res.OVERRIDE, ["data"] = cards },
 				new JsonObject { ["type"] = Res.CHARACTER_LIST, ["proc"] = Res.OVERRIDE, ["data"] = charas });
-			JsonObject eneset = (req.Master.Tables["enesets"]["greatbattle" + square["enemy_id"].I()] ?? req.Master.Tables["enesets"]["default"]).DeepClone().AsObject();
+			JsonObject eneset = (Table["enesets"][square["enemy_id"].I().ToString()] ?? req.Master.Tables["enesets"]["default"]).DeepClone().AsObject();
 			foreach (JsonObject enemy in eneset["wave"].AsArray().SelectMany(w => w["enemy"].AsArray()).OfType<JsonObject>()) {
 				enemy["eneid"] = square["cid"].I() != 0 ? square["cid"].I() : enemy["eneid"].I();
 			}
