@@ -1,0 +1,75 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The quest and battle job (issue 10): a quest entered as the party select sends it, fought through BattleManager
+// to its result, the result scene showing what the server paid, and back to the map.
+[Collection("game")]
+public class BattleTests
+{
+	const int ServerPort = 18480;
+	const int Quest = 10020001;
+
+	readonly GameFixture _game;
+
+	public BattleTests(GameFixture game)
+	{
+		_game = game;
+	}
+
+	static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+	string UserFile { get { return Path.Combine(_game.DataRoot, "server", "user.json"); } }
+
+	JsonObject ServerUser()
+	{
+		return JsonNode.Parse(File.ReadAllText(UserFile)).AsObject();
+	}
+
+	static JsonObject QuestOf(JsonObject user)
+	{
+		return user["quests"].AsArray().OfType<JsonObject>().FirstOrDefault(q => (int)q["id"] == Quest);
+	}
+
+	// The user past the tutorial with the quest open (as the tutorial's wins leave it), logged in again, on the map.
+	void OpenMap()
+	{
+		StartUpTests.LogIn(_game);
+		StartUpTests.BackToTitle(_game);
+		ServerStandIn.Stop();
+		JsonObject user = ServerUser();
+		user["tutorial"] = 1024;
+		if (QuestOf(user) == null)
+			user["quests"].AsArray().Add(new JsonObject { ["id"] = Quest, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+		File.WriteAllText(UserFile, user.ToJsonString());
+		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
+		StartUpTests.LogIn(_game);
+		_game.Until(() => Scene == "Map", "the map");
+	}
+
+	[Fact]
+	public void AWonBattleSendsItsResultAndTheResultShowsThePayOut()
+	{
+		OpenMap();
+		JsonObject before = ServerUser();
+
+		DP_RESULT? entry = null;
+		DataManager.accessor.EntryQuest((result, message) => entry = result, Quest);
+		_game.Until(() => entry != null, "the quest's entry");
+		Assert.Equal(DP_RESULT.OK, entry);
+		SequenceManager.ChangeSequence("Battle");
+		_game.Until(() => Scene == "Battle" && BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle", 10000);
+		PlayerManager.Instance.SetAutoPlay(true);
+		_game.Until(() => Scene == "BattleResult" && Host.Find("_userExpNum") != null, "the win's result", 30000);
+		Assert.Equal("＋50", Host.Find("_userExpNum").GetComponent<UILabel>().text);
+		_game.Until(() => Scene == "Map", "the map again", 10000);
+
+		JsonObject after = ServerUser();
+		Assert.Equal(1, (int)QuestOf(after)["win_cnt"]);
+		Assert.NotEqual(((int)before["lv"], (int)before["exp"]), ((int)after["lv"], (int)after["exp"]));
+		Assert.Equal(((int)after["lv"], (int)after["exp"]), (DataManager.user.player.lv, DataManager.user.player.exp));
+		Assert.True((int)after["items"]["14"] > (int)before["items"]["14"], "the treasure's drop (a stamina drink) is paid");
+	}
+}
