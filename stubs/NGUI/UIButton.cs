@@ -232,19 +232,20 @@ public class UIButtonOffset : MonoBehaviour
 /// </summary>
 public class UIButtonMessage : MonoBehaviour
 {
-	GameObject mTarget;
+	// Kept across Instantiate as a prefab's link (typed Object so the host fills no stand-in for it).
+	[SerializeField] Object mTarget;
 
 	/// <summary>
 	/// The object that gets the message; this object unless set.
 	/// </summary>
-	public GameObject target { get { return mTarget; } set { mTarget = value; } }
+	public GameObject target { get { return mTarget as GameObject; } set { mTarget = value; } }
 
 	public string functionName;
 
 	void OnClick()
 	{
 		if (!enabled || string.IsNullOrEmpty(functionName)) return;
-		GameObject go = mTarget != null ? mTarget : gameObject;
+		GameObject go = target != null ? target : gameObject;
 		go.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -40,12 +40,13 @@ public abstract class UITweener : MonoBehaviour
 
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-	GameObject mEventReceiver;
+	// Kept across Instantiate as a prefab's link (typed Object so the host fills no stand-in for it).
+	[SerializeField] Object mEventReceiver;
 
 	/// <summary>
 	/// The object that receives the message named by callWhenFinished, with this tweener.
 	/// </summary>
-	public GameObject eventReceiver { get { return mEventReceiver; } set { mEventReceiver = value; } }
+	public GameObject eventReceiver { get { return mEventReceiver as GameObject; } set { mEventReceiver = value; } }
 
 	public string callWhenFinished;
 
