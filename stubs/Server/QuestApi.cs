@@ -10,7 +10,7 @@ namespace GameServer
 	internal static class QuestApi
 	{
 		// The game's QuestType numbers used here.
-		const int HeroChara = 0, Main = 2;
+		const int HeroChara = 0, Main = 2, LiveChara = 9;
 		const int Win = 1;
 
 		public static void Register(Router r)
@@ -46,14 +46,15 @@ namespace GameServer
 		////////////////////////////////////////////////////////////////
 		/// <summary>
 		/// The open quests (QuestCurrent) as the main, character and other quest lists; the main list holds
-		/// the main quests not yet cleared, the next one first.
+		/// the main quests not yet cleared, the next one first; the character list the heroes' and partners' stories.
 		/// </summary>
 		public static void AddQuestLists(UserState u, JsonObject answer)
 		{
 			IEnumerable<JsonObject> quests = u.quests.OfType<JsonObject>();
+			Func<JsonObject, bool> chara = q => q["type"].I() == HeroChara || q["type"].I() == LiveChara;
 			answer.Body(Res.MAIN_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() == Main && q["win_cnt"].I() == 0)))
-				.Body(Res.CHARA_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() == HeroChara)))
-				.Body(Res.OTHER_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() != Main && q["type"].I() != HeroChara)));
+				.Body(Res.CHARA_QUEST_LIST, Res.REPLACE, List(quests.Where(chara)))
+				.Body(Res.OTHER_QUEST_LIST, Res.REPLACE, List(quests.Where(q => q["type"].I() != Main && !chara(q))));
 		}
 
 		static JsonArray List(IEnumerable<JsonObject> items)
