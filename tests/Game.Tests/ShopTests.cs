@@ -85,8 +85,8 @@ public class ShopTests
 	{
 		Open("Shop", user => { user["stoneGiven"] = stones; user["stonePay"] = 0; });
 		// The first visit's guide, then the banner list.
-		Until(() => Host.Tap("InfoWindow(Clone)/_buttonOK") || Host.Find("Elem02Rev/btnPrice") != null, "the shop");
-		Until(() => Host.Find("InfoWindow(Clone)") == null && Host.Find("Elem02Rev/btnPrice") != null, "the banner list");
+		Until(() => Host.Tap("InfoWindow(Clone)/_buttonOK") || Host.Find("Elem03Rev/btnPrice") != null, "the shop");
+		Until(() => Host.Find("InfoWindow(Clone)") == null && Host.Find("Elem03Rev/btnPrice") != null, "the banner list");
 	}
 
 	[Fact]
@@ -97,7 +97,7 @@ public class ShopTests
 
 		TapForMessage("Elem00Sale/btnPrice");
 		Until(() => DataManager.user.player.ECubeTotal == 19, "the goods' price paid");
-		TapForMessage("Elem02Rev/btnPrice");
+		TapForMessage("Elem03Rev/btnPrice");
 		TapForMessage("InfoWindow(Clone)/_buttonOK");
 		JsonObject user = ServerUser();
 		Assert.Equal(9, (int)user["stoneGiven"]);
@@ -105,7 +105,7 @@ public class ShopTests
 		Assert.Equal((int)before["cardMax"] + 5, (int)user["cardMax"]);
 		Assert.Equal((int)user["cardMax"], DataManager.user.player.cardMax);
 
-		Assert.Equal(Message.Get(Message.GameInfo.ShopWarningLackofECubeWeapon), TapForMessage("Elem03Weap/btnPrice"));
+		Assert.Equal(Message.Get(Message.GameInfo.ShopWarningLackofECubeWeapon), TapForMessage("Elem04Weap/btnPrice"));
 		Assert.Equal((int)before["weaponMax"], (int)ServerUser()["weaponMax"]);
 		Assert.Equal(9, DataManager.user.player.ECubeTotal);
 	}
