@@ -12,7 +12,7 @@ public class GameFixture : IDisposable
 
 	public GameFixture()
 	{
-		Host.Boot(DataRoot, 18480);
+		Host.Boot(DataRoot, 0);
 	}
 
 	public void Dispose()
