@@ -12,7 +12,8 @@ using Xunit;
 [Collection("game")]
 public class ShopTests
 {
-	const int ServerPort = 18480;
+	// The port the game's HTTP goes to (the fixture's server stand-in), for starting the stand-in again on it.
+	static int ServerPort { get { return new Uri(Environment.GetEnvironmentVariable("http_proxy")).Port; } }
 
 	readonly GameFixture _game;
 
