@@ -35,7 +35,6 @@ namespace GameServer
 			r.Api("/subjugation/list", req => Res.Ok().Body(Res.SUBJUGATION_LIST, Res.REPLACE, req.Master.Table("subjugationList")));
 			r.Api("/subjugation/entry", req => Entry(req, req.Int("s_id"), "subjugation"));
 			r.Api("/subjugation/result", req => Result(req, req.User.playQuest));
-			r.Api("/fortune/normal", Fortune);
 			r.Api("/user/help", Helpers);
 			r.Api("/user/continue", Continue);
 			r.Api("/user/recover_ap", RecoverAP);
@@ -92,9 +91,9 @@ namespace GameServer
 		// Entry and result
 		////////////////////////////////////////////////////////////////
 		/// <summary>
-		/// Pays the stamina and answers the battle set-up: "questInfo" with the enemy set, the
-		/// party's cards and characters (as JSON text the game hashes) and a time stamp, and the
-		/// quest's drama when it has one.
+		/// Pays the stamina (in the city, area 1, search tickets) and answers the battle set-up:
+		/// "questInfo" with the enemy set, the party's cards and characters (as JSON text the game
+		/// hashes) and a time stamp, and the quest's drama when it has one.
 		/// </summary>
 		static JsonObject Entry(Req req, int id, string mode)
 		{
@@ -105,7 +104,12 @@ namespace GameServer
 				cost = digest["stamina"].I();
 			}
 			int recover = req.Master.Get("const")["stamina_recover"].I();
-			if (!u.UseStamina(cost, recover)) {
+			if (digest != null && digest["area_id"].I() == 1) {
+				if (u.searchPt < cost) {
+					return Res.Err(Res.ERR_USER_NOT_ENOUGH_STAMINA);
+				}
+				u.searchPt -= cost;
+			} else if (!u.UseStamina(cost, recover)) {
 				return Res.Err(Res.ERR_USER_NOT_ENOUGH_STAMINA);
 			}
 			u.playQuest = id;
@@ -236,7 +240,7 @@ namespace GameServer
 		}
 
 		////////////////////////////////////////////////////////////////
-		// Raid, fortune
+		// Raid
 		////////////////////////////////////////////////////////////////
 		// Keys of the raid's kind open it for a day.
 		static JsonObject RaidUnlock(Req req)
@@ -263,15 +267,6 @@ namespace GameServer
 			u.skipPt -= num;
 			req.Args["res"] = new List<string> { Win.ToString() };
 			return Result(req, req.Int("rid"));
-		}
-
-		// Today's fortune: a small amount of money.
-		static JsonObject Fortune(Req req)
-		{
-			JsonObject reward = Grant.Detail(Grant.ITEM, 10, 100);
-			JsonObject answer = Res.Ok();
-			Grant.Give(req, answer, reward);
-			return answer.Set("quest_reward", reward.DeepClone());
 		}
 
 		////////////////////////////////////////////////////////////////

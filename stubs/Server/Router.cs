@@ -85,6 +85,7 @@ namespace GameServer
 			DataApi.Register(this);
 			UserApi.Register(this);
 			QuestApi.Register(this);
+			MapApi.Register(this);
 			LotteryApi.Register(this);
 			PartyApi.Register(this);
 			ShopApi.Register(this);
