@@ -106,7 +106,12 @@ public static partial class Conventions
 			}
 			ShopAdd(panel.gameObject, "null_Config", typeof(TweenScale));
 		});
-		// Scenario replay: the category rows.
+		// Scenario replay: the category list's close button, the category rows.
+		Wire<OptionScenarioTopCategoryList>(list =>
+		{
+			ShopParts(list.gameObject, "Button_Close");
+			ShopClick(list.transform.Find("Button_Close").gameObject.AddComponent<UIEventTrigger>().onClick, list, "OnClickScreen");
+		});
 		Wire<OptionScenarioTopCategoryElem>(elem => ShopParts(elem.gameObject, "Label", "btnBg/opt_gui_btn_00"));
 		// Revenant list: the centre anchor (with the hero quest panel), the sort panel, the character rows.
 		Wire<PanelOptionRevenant>(panel =>
