@@ -10,8 +10,6 @@ using Xunit;
 [Collection("game")]
 public class LotteryTests
 {
-	const int ServerPort = 18480;
-
 	readonly GameFixture _game;
 
 	public LotteryTests(GameFixture game)
@@ -38,7 +36,8 @@ public class LotteryTests
 		user["tutorial"] = 1024;
 		set(user);
 		File.WriteAllText(UserFile, user.ToJsonString());
-		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
+		// Started again on a free port, which the game's HTTP is pointed at.
+		Environment.SetEnvironmentVariable("http_proxy", ServerStandIn.Start(0, Path.Combine(_game.DataRoot, "server")));
 		StartUpTests.LogIn(_game);
 		_game.Until(() => Scene == "Map", "the map");
 		if (scene != "Map")
