@@ -14,6 +14,8 @@ namespace GameServer
 		// The game's TreasureKind.greatbattle_item, MasterData.ItemType, AbilityStatus and BattleResult.Win.
 		const int GREATBATTLE_ITEM = 15, TOKEN_ITEM = 1, AVAILABLE = 1, USING = 2, WIN = 1, ABILITY_MAX = 3;
 		const int MONEY = 10, GACHA_COIN = 11;
+		// The game's tutorial step once the tutorial is over.
+		const int TutorialFinished = 1024;
 		const int ERR_CARD_COST_OVER = 317, ERR_EVENT_FINISHED = 3703, ERR_NOT_DICE = 3705, ERR_CONDITION = 3706,
 			ERR_NO_USER_DATA = 3707, ERR_DUPLICATE_HERO = 3708, ERR_DECK_COST_OVER = 3709, ERR_ENTRY = 3710,
 			ERR_NO_PARTY_IDX = 3711, ERR_NO_LEADER = 3713, ERR_BATTLE_LV = 3716, ERR_SQUARES = 3717, ERR_LACK_ITEM = 3722;
@@ -163,8 +165,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The run on login: while the event is open the day's dice are given once, and the run, dice and
-		/// items are sent.
+		/// The run on login: while the event is open the day's dice are given once (to a user past the
+		/// tutorial), and the run, dice and items are sent.
 		/// </summary>
 		public static void AddData(Req req, JsonObject answer)
 		{
@@ -173,7 +175,7 @@ namespace GameServer
 			}
 			JsonObject gb = State(req);
 			int today = (UserState.Now + 9 * 3600) / 86400;
-			if (gb["diceDay"].I() != today) {
+			if (gb["diceDay"].I() != today && req.User.tutorial >= TutorialFinished) {
 				gb["diceDay"] = today;
 				Add(gb["dice"].AsObject(), DiceId(req), Table["dailyDice"].I());
 				gb["run"]["dice_get_num"] = Table["dailyDice"].I();

@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The great battle job (issue 15): the briefing, the party check and level choice, the board from its master data
+// (dice, empty, treasure, token, item and dice squares, the branch, the enemy's square), a party the server
+// refuses, retiring and the result screens, and what lands in the user's state.
+[Collection("game")]
+public class GreatBattleTests
+{
+	const int ServerPort = 18480;
+
+	readonly GameFixture _game;
+
+	public GreatBattleTests(GameFixture game)
+	{
+		_game = game;
+	}
+
+	static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+	string UserFile { get { return Path.Combine(_game.DataRoot, "server", "user.json"); } }
+
+	// The server stand-in's user as it saved it last (read again while it is being written).
+	JsonObject ServerUser()
+	{
+		for (int tries = 0; ; tries++)
+		{
+			try
+			{
+				return JsonNode.Parse(File.ReadAllText(UserFile)).AsObject();
+			}
+			catch (System.Text.Json.JsonException) when (tries < 100)
+			{
+				System.Threading.Thread.Sleep(10);
+			}
+		}
+	}
+
+	JsonObject Run { get { return ServerUser()["greatBattle"]["run"].AsObject(); } }
+
+	void Until(Func<bool> condition, string what)
+	{
+		_game.Until(() => { CloseGuide(); return condition(); }, what, 100000);
+	}
+
+	// A first-time guide or a notice over the screen (the map's login bonus, dice, tickets) is read and closed, as a
+	// user does.
+	static void CloseGuide()
+	{
+		if (Time.frameCount % 20 != 0)
+			return;
+		Host.Tap("Panel_FirstDescTexture(Clone)/_evTrigger");
+		Host.Tap("Panel_Map_LoginBonus(Clone)/btnOK");
+		Host.Tap("HomeGreatBattleDialog(Clone)/btnOK");
+		// a notice (a window with OK alone)
+		if (Host.Find("InfoWindow(Clone)/_buttonCancel") == null)
+			Host.Tap("InfoWindow(Clone)/_buttonOK");
+	}
+
+	// Taps until the game answers (a screen takes taps once it waits for them).
+	void TapUntil(string path, Func<bool> answered, string what)
+	{
+		Until(() =>
+		{
+			if (answered())
+				return true;
+			if (Time.frameCount % 30 == 0)
+				Host.Tap(path);
+			return false;
+		}, what);
+	}
+
+	// The user past the tutorial and new to the event, logged in again (the day's dice are given), on the map's
+	// great battle screen.
+	void OpenBriefing()
+	{
+		StartUpTests.LogIn(_game);
+		StartUpTests.BackToTitle(_game);
+		ServerStandIn.Stop();
+		JsonObject user = ServerUser();
+		user["tutorial"] = 1024;
+		user.Remove("greatBattle");
+		File.WriteAllText(UserFile, user.ToJsonString());
+		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
+		StartUpTests.LogIn(_game);
+		Until(() => Scene == "Map", "the map");
+		// the tutorial's dramas are over for a user past it (the login cut it short)
+		DataManager.drama = null;
+		SeqMap._currentMapType = MapType.GreatBattle;
+		SequenceManager.ChangeSequence("Map");
+		Until(() => Host.Find("Panel_GbtElem(Clone)") != null && Host.Find("Panel_FirstDescTexture(Clone)") == null, "the briefing");
+	}
+
+	static bool DiceReady
+	{
+		get
+		{
+			var board = UnityEngine.Object.FindObjectOfType<SeqGreatBattle>();
+			return SeqGreatBattle.IsTouchEnable(board) && Host.Find("_diceButton") != null && Host.Find("Panel_FirstDescTexture(Clone)") == null
+				&& Host.Find("GreatBattle_GetItem(Clone)") == null;
+		}
+	}
+
+	// One roll: the piece goes on to the next square (every square of the board stops it) and the server is told.
+	int Roll()
+	{
+		Until(() => DiceReady, "the dice");
+		int steps = Run["squares_step"].AsArray().Count;
+		Host.Tap("_diceButton");
+		Until(() => Run["squares_step"].AsArray().Count > steps || Host.Find("GreatBattle_GetItem(Clone)") != null || Run["squares_current"].GetValue<int>() == 8, "the next square");
+		return Run["squares_current"].GetValue<int>();
+	}
+
+	[Fact]
+	public void TheBoardIsPlayedFromTheBriefingThroughItsSquaresToTheResult()
+	{
+		OpenBriefing();
+		int money = DataManager.user.player.money;
+		TapUntil("Panel_GbtElem(Clone)", () => Host.Find("_btnStart") != null, "the party select");
+		Host.Tap("_btnPartyCheck");
+		Host.Frames(5);
+		Host.Tap("_btnOK");
+		Host.Frames(5);
+		Host.Tap("_btnStart");
+		Until(() => Host.Find("_btnYes") != null, "the battle level");
+		Host.Tap("_btnYes");
+		Until(() => Scene == "GreatBattle" && DiceReady, "the board");
+		Assert.Equal(1, Run["squares_current"].GetValue<int>());
+
+		// An empty square, a treasure (money), a token event (points and a token reward), an item event, a dice square.
+		Assert.Equal(2, Roll());
+		Assert.Equal(3, Roll());
+		Until(() => DataManager.user.player.money == money + 500, "the treasure's money");
+		Assert.Equal(4, Roll());
+		Until(() => Host.Find("GreatBattle_GetItem(Clone)") != null, "the token reward");
+		Host.Tap("GreatBattle_GetItem(Clone)");
+		Until(() => DataManager.user.player.money == money + 1500, "the token reward's money");
+		Assert.Equal(25, ServerUser()["greatBattle"]["items"]["1"].GetValue<int>());
+		Assert.Equal(5, Roll());
+		Assert.Equal(9001, Run["ability_id_list"][0].GetValue<int>());
+		int dice = ServerUser()["greatBattle"]["dice"]["1"].GetValue<int>();
+		Assert.Equal(6, Roll());
+		Assert.Equal(dice - 1 + 2, ServerUser()["greatBattle"]["dice"]["1"].GetValue<int>());
+		Assert.Equal(7, Roll());
+
+		// The branch waits for a square to be touched; the first way leads to the enemy's square and its encounter.
+		Until(() => DiceReady, "the dice");
+		Host.Tap("_diceButton");
+		Until(() => Host.Find("Square/_selectable(Clone)") != null, "the branch's ways");
+		Vector3 way = Camera.main.WorldToScreenPoint(Host.Find("Square/_selectable(Clone)").transform.position);
+		FingerGestures.SimulateTap(new Vector2(way.x, way.y));
+		Until(() => Run["squares_current"].GetValue<int>() == 8, "the enemy's square");
+		Until(() => Host.Find("_infoView/_enemyScoreLabel").GetComponent<UILabel>().text.Length > 0, "the encounter");
+
+		// A party without a leader is refused by the server.
+		DP_RESULT refused = DP_RESULT.OK;
+		var deck = DataManager.user.player.deck.getDeckStatus(1);
+		DataManager.accessor.postGreatBattleParties(deck, (result, res) => refused = res);
+		Until(() => refused != DP_RESULT.OK, "the party's answer");
+		Assert.Equal(DP_RESULT.ERR_GBBATTLE_DECK_NO_LEADER, refused);
+
+		// Retiring ends the run: the result shows the treasure and the way come, pays and goes back to the briefing.
+		Host.Tap("_retireButton");
+		Until(() => Host.Find("GreatBattle_Dialog_Menu(Clone)/_btn2") != null, "the menu");
+		Host.Tap("GreatBattle_Dialog_Menu(Clone)/_btn2");
+		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the retire question");
+		Host.Frames(30);
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+		Until(() => Host.Find("PhaseTreasure/Panel_TreasureBox/_labelItemName") != null, "the treasures");
+		Until(() => Host.Find("PhaseUser/_moneyLabel") != null && Host.Find("PhaseUser/_moneyLabel").GetComponent<UILabel>().text.Length > 0, "the user's result");
+		Assert.Equal("+" + 6 * 100, Host.Find("PhaseUser/_moneyLabel").GetComponent<UILabel>().text);
+		Until(() => { Host.Tap("_btnScreen"); return Scene == "Map"; }, "the map");
+		Assert.Equal(-1, Run["difficulty_current"].GetValue<int>());
+		Assert.Equal(money + 1500 + 600, ServerUser()["items"]["10"].GetValue<int>());
+	}
+}
