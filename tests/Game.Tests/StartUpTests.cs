@@ -8,7 +8,6 @@ using Xunit;
 [Collection("game")]
 public class StartUpTests
 {
-	const int ServerPort = 18480;
 	// Frames run far faster than the game's worker threads (answers unpacked and parsed off the main thread),
 	// so waits through the data check and the login allow many frames; they end as soon as the game is there.
 	const int LoadingFrames = 100000;
@@ -75,7 +74,7 @@ public class StartUpTests
 		JsonObject user = ServerUser();
 		user[key] = value;
 		File.WriteAllText(Path.Combine(_game.DataRoot, "server", "user.json"), user.ToJsonString());
-		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
+		Environment.SetEnvironmentVariable("http_proxy", ServerStandIn.Start(0, Path.Combine(_game.DataRoot, "server")));
 	}
 
 	/// <summary>
