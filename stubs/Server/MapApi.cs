@@ -1,4 +1,5 @@
-// Stand-in for the game server: the map's own answers (the city's fortune telling).
+// Stand-in for the game server: the map's own answers (the city's fortune telling, the raids and the keys
+// that open them).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -13,6 +14,48 @@ namespace GameServer
 		public static void Register(Router r)
 		{
 			r.Api("/fortune/normal", Fortune);
+			r.Api("/raid/list", Raids);
+			r.Api("/raid/get_data", Raids);
+			r.Api("/raid/unlock", RaidUnlock);
+		}
+
+		/// <summary>
+		/// The raids (data/map.json "raidList"), each with the opening the user's keys gave it while it lasts,
+		/// and those openings.
+		/// </summary>
+		static JsonObject Raids(Req req)
+		{
+			UserState u = req.User;
+			JsonArray raids = req.Master.Table("raidList").AsArray();
+			JsonArray unlocks = new JsonArray();
+			foreach (JsonObject raid in raids.OfType<JsonObject>()) {
+				int end;
+				if (u.raidUnlocks.TryGetValue(raid["raid_id"].I(), out end) && UserState.Now < end) {
+					raid["unlock_data"] = new JsonObject { ["start"] = end - raid["key_time"].I(), ["end"] = end };
+					unlocks.Add(new JsonObject { ["raid_id"] = raid["raid_id"].I(), ["unlock_limit"] = end });
+				}
+			}
+			return Res.Ok().Body(Res.RAID_LIST, Res.REPLACE, raids).Body(Res.RAID_UNLOCK, Res.REPLACE, unlocks);
+		}
+
+		/// <summary>The raid's keys (key kind and count asked for) open it for its key time.</summary>
+		static JsonObject RaidUnlock(Req req)
+		{
+			UserState u = req.User;
+			int key = req.Int("key");
+			int num = req.Int("num");
+			JsonObject raid = req.Master.Table("raidList").AsArray().OfType<JsonObject>().FirstOrDefault(r => r["raid_id"].I() == req.Int("rid"));
+			if (raid == null) {
+				return Res.Err(Res.ERR_EVENT_NOT_FOUND);
+			}
+			if (num < raid["key_num"].I() || u.Item(key) < num) {
+				return Res.Err(Res.ERR_NOT_ENOUGH);
+			}
+			u.AddItem(key, -num);
+			int end = UserState.Now + raid["key_time"].I();
+			u.raidUnlocks[raid["raid_id"].I()] = end;
+			JsonObject unlock = new JsonObject { ["key_num"] = u.Item(key), ["start"] = UserState.Now, ["end"] = end, ["next_start"] = 0 };
+			return u.AddStatus(Raids(req)).Set("unlock_data", unlock);
 		}
 
 		/// <summary>

@@ -23,9 +23,6 @@ namespace GameServer
 			r.Api("/quest/finished_conditions", req => Res.Ok().Set("finishedConditions", Digest(req, req.Int("qid"))?["conditions"]?.DeepClone() ?? new JsonArray()));
 			r.Api("/quest/drama", QuestDramas);
 			r.Api("/quest/skip", req => Res.Ok());
-			r.Api("/raid/list", req => Res.Ok().Body(Res.RAID_LIST, Res.REPLACE, req.Master.Table("raidList")));
-			r.Api("/raid/get_data", req => Res.Ok().Body(Res.RAID_LIST, Res.OVERRIDE, new JsonArray(req.Master.Table("raidList").AsArray().Where(x => x["raid_id"].I() == req.Int("rid")).Select(x => x.DeepClone()).ToArray())));
-			r.Api("/raid/unlock", RaidUnlock);
 			r.Api("/raid/entry", req => Entry(req, req.Int("rid"), "raid"));
 			r.Api("/raid/result", req => Result(req, req.User.playQuest));
 			r.Api("/raid/skipEntry", RaidSkip);
@@ -242,20 +239,6 @@ namespace GameServer
 		////////////////////////////////////////////////////////////////
 		// Raid
 		////////////////////////////////////////////////////////////////
-		// Keys of the raid's kind open it for a day.
-		static JsonObject RaidUnlock(Req req)
-		{
-			UserState u = req.User;
-			int key = req.Int("key");
-			int num = req.Int("num");
-			if (u.Item(key) < num) {
-				return Res.Err(Res.ERR_NOT_ENOUGH);
-			}
-			u.AddItem(key, -num);
-			JsonObject unlock = new JsonObject { ["key_num"] = u.Item(key), ["start"] = UserState.Now, ["end"] = UserState.Now + 86400, ["next_start"] = 0 };
-			return u.AddStatus(Res.Ok()).Set("unlock_data", unlock);
-		}
-
 		// A skip spends skip points and counts as a won raid.
 		static JsonObject RaidSkip(Req req)
 		{

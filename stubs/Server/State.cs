@@ -65,6 +65,8 @@ namespace GameServer
 		// Per gacha id: draws, step-up steps, an era gacha's box.
 		public JsonObject gachas = new JsonObject();
 		public Dictionary<string, int> incentives = new Dictionary<string, int>();
+		// Raids opened with keys: raid id -> the end of the opening.
+		public Dictionary<int, int> raidUnlocks = new Dictionary<int, int>();
 		public string account;
 		public string password;
 		public int pass_validtime;
