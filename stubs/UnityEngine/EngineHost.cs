@@ -79,6 +79,12 @@ namespace UnityEngine
 			}
 		}
 
+		// Requests the game has sent that have not been answered yet.
+		public static int PendingRequests
+		{
+			get { lock (s_requests) return s_requests.FindAll(w => !w.isDone).Count; }
+		}
+
 		public static void PressKey(KeyCode key)
 		{
 			s_keysPressed.Add(key);

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +26,27 @@ public class GameFixture : IDisposable
 	public void Until(Func<bool> condition, string what, int maxFrames = 3000)
 	{
 		Assert.True(Host.RunUntil(condition, maxFrames), "waited for " + what + "\n" + Host.Screen());
+	}
+
+	string ServerDir { get { return Path.Combine(DataRoot, "server"); } }
+
+	// The server stand-in's user, as it saved it.
+	public JsonObject ServerUser()
+	{
+		return JsonNode.Parse(File.ReadAllText(Path.Combine(ServerDir, "user.json"))).AsObject();
+	}
+
+	// Sets the server's user up for a test: once the game's requests are answered, the server starts again on
+	// its address with the user changed.
+	public void EditServerUser(Action<JsonObject> edit)
+	{
+		Until(() => EngineHost.PendingRequests == 0, "the game's requests answered");
+		int port = new Uri(Environment.GetEnvironmentVariable("http_proxy")).Port;
+		ServerStandIn.Stop();
+		JsonObject user = ServerUser();
+		edit(user);
+		File.WriteAllText(Path.Combine(ServerDir, "user.json"), user.ToJsonString());
+		ServerStandIn.Start(port, ServerDir);
 	}
 }
 
