@@ -31,14 +31,14 @@ namespace GameServer
 			foreach (JsonObject raid in raids.OfType<JsonObject>()) {
 				int end;
 				if (u.raidUnlocks.TryGetValue(raid["raid_id"].I(), out end) && UserState.Now < end) {
-					raid["unlock_data"] = new JsonObject { ["start"] = end - raid["key_time"].I(), ["end"] = end };
+					raid["unlock_data"] = new JsonObject { ["start"] = end - raid["key_time"].I() * 60, ["end"] = end };
 					unlocks.Add(new JsonObject { ["raid_id"] = raid["raid_id"].I(), ["unlock_limit"] = end });
 				}
 			}
 			return Res.Ok().Body(Res.RAID_LIST, Res.REPLACE, raids).Body(Res.RAID_UNLOCK, Res.REPLACE, unlocks);
 		}
 
-		/// <summary>The raid's keys (key kind and count asked for) open it for its key time.</summary>
+		/// <summary>The raid's keys (key kind and count asked for) open it for its key time (minutes a key).</summary>
 		static JsonObject RaidUnlock(Req req)
 		{
 			UserState u = req.User;
@@ -52,9 +52,9 @@ namespace GameServer
 				return Res.Err(Res.ERR_NOT_ENOUGH);
 			}
 			u.AddItem(key, -num);
-			int end = UserState.Now + raid["key_time"].I();
+			int end = UserState.Now + num * raid["key_time"].I() * 60;
 			u.raidUnlocks[raid["raid_id"].I()] = end;
-			JsonObject unlock = new JsonObject { ["key_num"] = u.Item(key), ["start"] = UserState.Now, ["end"] = end, ["next_start"] = 0 };
+			JsonObject unlock = new JsonObject { ["key_num"] = num, ["start"] = UserState.Now, ["end"] = end, ["next_start"] = 0 };
 			return u.AddStatus(Raids(req)).Set("unlock_data", unlock);
 		}
 
