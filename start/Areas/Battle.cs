@@ -84,6 +84,18 @@ public static partial class Conventions
 			result._nullCardListItem = BattleParts<Transform>(result.gameObject, "CardListItem", 4).Select(t => t.gameObject).ToArray();
 			result._nullCardExp = BattleParts<Transform>(result.gameObject, "CardExp", 4).Select(t => t.gameObject).ToArray();
 		});
+		// A quest list's row: a tap on it (and on its info button) calls the row's handlers, as the prefab's triggers do.
+		Wire<MapQuestListElem>(elem =>
+		{
+			BattleClick(elem.gameObject, elem, "OnClickElem");
+			BattleClick(BattleChild(elem.gameObject, "info_btn"), elem, "OnClickDetail");
+		});
+		// The quest list's scroll view carries its helper that moves it to the chosen row.
+		Wire<PastMapQuestScrollView>(view =>
+		{
+			var helper = EngineHost.AddFilled<MapScrollViewAuxilary>(view.gameObject);
+			BattleSet(helper, "_scrollView", view.GetComponents<UIScrollView>().First());
+		});
 		// A summon icon's face copies its texture's material.
 		Wire<SummonIcon>(icon => icon._iconTexture.material = new Material((Shader)null));
 		// The roulette's twelve slots, 01 to 12, each with its icon and face.
@@ -141,6 +153,12 @@ public static partial class Conventions
 			parts[i] = typeof(T) == typeof(Transform) ? (T)(Component)child.transform : EngineHost.AddFilled<T>(child);
 		}
 		return parts;
+	}
+
+	static void BattleClick(GameObject button, MonoBehaviour target, string method)
+	{
+		UIEventTrigger trigger = button.GetComponents<UIEventTrigger>().FirstOrDefault() ?? button.AddComponent<UIEventTrigger>();
+		trigger.onClick.Add(new EventDelegate(target, method));
 	}
 
 	static object BattleField(object target, string field)
