@@ -12,8 +12,6 @@ using Xunit;
 [Collection("game")]
 public class GreatBattleTests
 {
-	const int ServerPort = 18480;
-
 	readonly GameFixture _game;
 
 	public GreatBattleTests(GameFixture game)
@@ -86,7 +84,7 @@ public class GreatBattleTests
 		user["tutorial"] = 1024;
 		user.Remove("greatBattle");
 		File.WriteAllText(UserFile, user.ToJsonString());
-		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
+		Environment.SetEnvironmentVariable("http_proxy", ServerStandIn.Start(0, Path.Combine(_game.DataRoot, "server")));
 		StartUpTests.LogIn(_game);
 		Until(() => Scene == "Map", "the map");
 		// the tutorial's dramas are over for a user past it (the login cut it short)
