@@ -1,5 +1,5 @@
 // Stand-in for the game server: the map's own answers (the city's fortune telling, the raids and the keys
-// that open them).
+// that open them, the chain stories' progress and the conditions of their next chapter).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -17,6 +17,45 @@ namespace GameServer
 			r.Api("/raid/list", Raids);
 			r.Api("/raid/get_data", Raids);
 			r.Api("/raid/unlock", RaidUnlock);
+			r.Api("/quest/finished_conditions", FinishedConditions);
+		}
+
+		/// <summary>
+		/// Each chain story's progress (the master chainstoryinfo): how many of its episode's quests the user
+		/// has cleared.
+		/// </summary>
+		public static void AddChainStories(Req req, JsonObject answer)
+		{
+			JsonArray progress = new JsonArray();
+			foreach (JsonObject story in req.Master.Rows("chainstoryinfo", "chainstoryinfo")) {
+				JsonObject episodes = req.Master.Rows("episodeinfo", "episodeinfo")
+					.FirstOrDefault(e => e["id"].I() == story["story_id"].I() && e["type"].I() == story["type"].I());
+				JsonArray quests = episodes?["episode"]?[0]?["quest"] as JsonArray ?? new JsonArray();
+				int cleared = quests.Count(q => req.User.finished.OfType<JsonObject>().Any(f => f["quest_id"].I() == q.I()));
+				progress.Add(new JsonObject { ["story_id"] = story["story_id"].I(), ["clear_cnt"] = cleared });
+			}
+			answer.Body(Res.CHAINSTORY_INFO, Res.REPLACE, progress);
+		}
+
+		/// <summary>
+		/// The conditions of a quest (its digest's "conditions") the user has met: a quest cleared, a
+		/// character owned at the level asked for.
+		/// </summary>
+		static JsonObject FinishedConditions(Req req)
+		{
+			UserState u = req.User;
+			JsonObject digest = req.Master.Get("questdigest")["questdigest"].AsArray().OfType<JsonArray>()
+				.SelectMany(list => list.OfType<JsonObject>()).FirstOrDefault(q => q["quest_id"].I() == req.Int("qid"));
+			JsonArray met = new JsonArray();
+			foreach (JsonObject cond in (digest?["conditions"] as JsonArray ?? new JsonArray()).OfType<JsonObject>()) {
+				bool done = cond["type"].I() == 0
+					? u.finished.OfType<JsonObject>().Any(f => f["quest_id"].I() == cond["id"].I())
+					: u.charas.OfType<JsonObject>().Any(c => c["id"].I() == cond["id"].I() && c["lv"].I() >= cond["val"].I());
+				if (done) {
+					met.Add(cond.DeepClone());
+				}
+			}
+			return Res.Ok().Set("finishedConditions", met);
 		}
 
 		/// <summary>

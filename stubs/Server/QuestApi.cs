@@ -20,7 +20,6 @@ namespace GameServer
 			r.Api("/quest/entry_drama_quest", req => Entry(req, req.Int("qid"), "quest"));
 			r.Api("/quest/result_battle_quest", req => Result(req, req.Int("qid")));
 			r.Api("/quest/result_drama_quest", req => Result(req, req.Int("qid")));
-			r.Api("/quest/finished_conditions", req => Res.Ok().Set("finishedConditions", Digest(req, req.Int("qid"))?["conditions"]?.DeepClone() ?? new JsonArray()));
 			r.Api("/quest/drama", QuestDramas);
 			r.Api("/quest/skip", req => Res.Ok());
 			r.Api("/raid/entry", req => Entry(req, req.Int("rid"), "raid"));
@@ -191,6 +190,7 @@ namespace GameServer
 			}
 			u.AddStatus(answer);
 			AddQuestLists(u, answer);
+			MapApi.AddChainStories(req, answer);
 			return answer.Set("earns", earns).Set("finished_quest", Finished(u));
 		}
 

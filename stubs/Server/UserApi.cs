@@ -143,6 +143,7 @@ namespace GameServer
 				.Body(Res.USER_CORE_DATA, Res.REPLACE, u.CoreList())
 				.Body(Res.GACHA_LIST, Res.REPLACE, LotteryApi.SimpleList(req));
 			QuestApi.AddQuestLists(u, answer);
+			MapApi.AddChainStories(req, answer);
 			GreatBattleApi.AddData(req, answer);
 			return answer.Set("finished_quest", QuestApi.Finished(u)).Set("eventList", req.Master.Table("eventList"))
 				.Set("not_received_greatbattle_id", -1);
@@ -287,6 +288,7 @@ namespace GameServer
 		{
 			JsonObject answer = Res.Ok().Set("eventList", req.Master.Table("eventList")).Set("nextUpdateTime", UserState.Now + 3600);
 			QuestApi.AddQuestLists(req.User, answer);
+			MapApi.AddChainStories(req, answer);
 			return answer;
 		}
 
