@@ -90,6 +90,13 @@ public static partial class Conventions
 			BattleClick(elem.gameObject, elem, "OnClickElem");
 			BattleClick(BattleChild(elem.gameObject, "info_btn"), elem, "OnClickDetail");
 		});
+		// The party select's decide, back and party edit buttons.
+		Wire<PanelMapPartySelect>(panel =>
+		{
+			BattleClick(BattleChild(panel.gameObject, "btnDecide"), panel, "OnClickDecide");
+			BattleClick(BattleChild(panel.gameObject, "btnExit"), panel, "OnClickExit");
+			BattleClick(BattleChild(panel.gameObject, "btnPartyConfig"), panel, "OnClickPartyConfig");
+		});
 		// The quest list's scroll view carries its helper that moves it to the chosen row.
 		Wire<PastMapQuestScrollView>(view =>
 		{
