@@ -80,6 +80,21 @@ public static class Host
 		return true;
 	}
 
+	// A finger's tap through the touch gestures, on the object's point on screen (the screen's centre when no path is given).
+	public static bool Touch(string path)
+	{
+		Vector3 point = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
+		if (path != null)
+		{
+			var go = Find(path);
+			if (go == null || Camera.main == null)
+				return false;
+			point = Camera.main.WorldToScreenPoint(go.transform.position);
+		}
+		FingerGestures.SimulateTap(new Vector2(point.x, point.y));
+		return true;
+	}
+
 	public static bool Type(string path, string text)
 	{
 		var go = Find(path);

@@ -1,6 +1,6 @@
 // The host's part: boots the engine stand-in on the first scene, pumps frames, reads a script of user actions.
 // usage: Start [--data DIR] [--port N] [SCRIPT]   (the script is read from stdin when no file is given)
-// script lines: tap PATH | type PATH TEXT | key escape | wait N | show   (# starts a comment)
+// script lines: tap PATH | touch [PATH] | type PATH TEXT | key escape | wait N | show   (# starts a comment)
 using System;
 using System.IO;
 using UnityEngine;
@@ -34,6 +34,7 @@ public static class Program
 			switch (words[0])
 			{
 				case "tap": done = Host.Tap(words[1]); Host.Frames(1); break;
+				case "touch": done = Host.Touch(words.Length > 1 ? words[1] : null); Host.Frames(1); break;
 				case "type": done = Host.Type(words[1], words.Length > 2 ? words[2] : ""); Host.Frames(1); break;
 				case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Host.Frames(1); break;
 				case "wait": Host.Frames(int.Parse(words[1])); break;

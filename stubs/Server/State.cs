@@ -220,7 +220,9 @@ namespace GameServer
 		public void Save()
 		{
 			if (User != null) {
-				File.WriteAllText(_file, JsonSerializer.Serialize(User, Options));
+				// Written whole, then put in place, so a reader never sees half a file.
+				File.WriteAllText(_file + ".tmp", JsonSerializer.Serialize(User, Options));
+				File.Move(_file + ".tmp", _file, true);
 			}
 		}
 	}

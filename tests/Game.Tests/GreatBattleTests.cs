@@ -21,22 +21,9 @@ public class GreatBattleTests
 
 	static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
-	string UserFile { get { return Path.Combine(_game.DataRoot, "server", "user.json"); } }
-
-	// The server stand-in's user as it saved it last (read again while it is being written).
 	JsonObject ServerUser()
 	{
-		for (int tries = 0; ; tries++)
-		{
-			try
-			{
-				return JsonNode.Parse(File.ReadAllText(UserFile)).AsObject();
-			}
-			catch (System.Text.Json.JsonException) when (tries < 100)
-			{
-				System.Threading.Thread.Sleep(10);
-			}
-		}
+		return _game.ServerUser();
 	}
 
 	JsonObject Run { get { return ServerUser()["greatBattle"]["run"].AsObject(); } }
@@ -79,12 +66,11 @@ public class GreatBattleTests
 	{
 		StartUpTests.LogIn(_game);
 		StartUpTests.BackToTitle(_game);
-		ServerStandIn.Stop();
-		JsonObject user = ServerUser();
-		user["tutorial"] = 1024;
-		user.Remove("greatBattle");
-		File.WriteAllText(UserFile, user.ToJsonString());
-		Environment.SetEnvironmentVariable("http_proxy", ServerStandIn.Start(0, Path.Combine(_game.DataRoot, "server")));
+		_game.EditServerUser(user =>
+		{
+			user["tutorial"] = 1024;
+			user.Remove("greatBattle");
+		});
 		StartUpTests.LogIn(_game);
 		Until(() => Scene == "Map", "the map");
 		// the tutorial's dramas are over for a user past it (the login cut it short)

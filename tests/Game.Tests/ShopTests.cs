@@ -12,9 +12,6 @@ using Xunit;
 [Collection("game")]
 public class ShopTests
 {
-	// The port the game's HTTP goes to (the fixture's server stand-in), for starting the stand-in again on it.
-	static int ServerPort { get { return new Uri(Environment.GetEnvironmentVariable("http_proxy")).Port; } }
-
 	readonly GameFixture _game;
 
 	public ShopTests(GameFixture game)
@@ -30,11 +27,9 @@ public class ShopTests
 		_game.Until(condition, what, 100000);
 	}
 
-	string UserFile { get { return Path.Combine(_game.DataRoot, "server", "user.json"); } }
-
 	JsonObject ServerUser()
 	{
-		return JsonNode.Parse(File.ReadAllText(UserFile)).AsObject();
+		return _game.ServerUser();
 	}
 
 	// The user past the tutorial as the test sets it on the server, logged in again so the game reads it, in the scene.
@@ -42,12 +37,11 @@ public class ShopTests
 	{
 		StartUpTests.LogIn(_game);
 		StartUpTests.BackToTitle(_game);
-		ServerStandIn.Stop();
-		JsonObject user = ServerUser();
-		user["tutorial"] = 1024;
-		set(user);
-		File.WriteAllText(UserFile, user.ToJsonString());
-		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
+		_game.EditServerUser(user =>
+		{
+			user["tutorial"] = 1024;
+			set(user);
+		});
 		StartUpTests.LogIn(_game);
 		Until(() => Scene == "Map", "the map");
 		SequenceManager.ChangeSequence(scene);
