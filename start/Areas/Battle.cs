@@ -90,6 +90,27 @@ public static partial class Conventions
 			BattleClick(elem.gameObject, elem, "OnClickElem");
 			BattleClick(BattleChild(elem.gameObject, "info_btn"), elem, "OnClickDetail");
 		});
+		// The battle's auto, speed and pause buttons; the pause window's resume and give-up buttons.
+		Wire<PanelBattleGUI>(gui =>
+		{
+			BattleClick(gui._autoButton, gui, "OnAutoPlayButton");
+			BattleClick(gui._fastButton, gui, "OnFastPlayButton");
+			BattleClick(gui._pauseButton, gui, "OnPauseButton");
+		});
+		Wire<PauseInfo>(pause =>
+		{
+			BattleClick(BattleChild(pause.gameObject, "btnResume"), pause, "OnResume");
+			BattleClick(BattleChild(pause.gameObject, "btnRetire"), pause, "OnRetire");
+		});
+		// A quest's detail (its prefab named apart from its class): the close and recommend buttons.
+		PrefabTypes["Panel_Quest_SelectInfo"] = new[] { typeof(MapQuestDetail) };
+		Wire<MapQuestDetail>(detail =>
+		{
+			BattleClick(BattleChild(detail.gameObject, "btnClose"), detail, "OnClickClose");
+			BattleClick(BattleChild(detail.gameObject, "btnRecommend"), detail, "OnClickRecommend");
+		});
+		// The three bonus condition labels a quest's detail and party select show.
+		Wire<MapQuestBonusCondition>(bonus => BattleSet(bonus, "_labelSRankConditionArr", BattleParts<UILabel>(bonus.gameObject, "Condition", 3)));
 		// The party select's decide, back and party edit buttons.
 		Wire<PanelMapPartySelect>(panel =>
 		{
