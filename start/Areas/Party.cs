@@ -140,6 +140,13 @@ public static partial class Conventions
 			PartySlots(window, nameof(window._cores), 3);
 		});
 		Wire<PanelPotentialRelease>(panel => PartySlots(panel, nameof(panel._abilityInfo), 2));
+		// A material's state shows on its locked cover; a character's on its status tag.
+		Wire<CardComposeIcon>(icon => icon._stateTxt.transform.SetParent(icon._objLocked.transform, false));
+		Wire<CharaItem>(item =>
+		{
+			item._statusTag.transform.SetParent(item._objStatusTag.transform, false);
+			item._statusTagTxt.transform.SetParent(item._objStatusTag.transform, false);
+		});
 		// The tutorials drive the sequence and the party list their scene holds.
 		Wire<SeqPartyTutorial>(tutorial =>
 		{
