@@ -63,12 +63,18 @@ public static class Host
 		return string.Join("/", names);
 	}
 
-	// The active object at that path, or else the first active one whose path ends with it.
+	// The active object at that path, or else the first active one whose path ends with it; PATH#N is the N-th
+	// of the objects that fit (from 1), for rows of one name.
 	public static GameObject Find(string path)
 	{
+		int nth = 1;
+		int mark = path.LastIndexOf('#');
+		if (mark > 0 && int.TryParse(path.Substring(mark + 1), out nth))
+			path = path.Substring(0, mark);
 		var objects = ActiveObjects().ToList();
-		return objects.FirstOrDefault(o => PathOf(o) == path)
-			?? objects.FirstOrDefault(o => PathOf(o).EndsWith("/" + path));
+		var exact = objects.Where(o => PathOf(o) == path).ToList();
+		var fitting = exact.Count > 0 ? exact : objects.Where(o => PathOf(o).EndsWith("/" + path)).ToList();
+		return nth >= 1 && nth <= fitting.Count ? fitting[nth - 1] : null;
 	}
 
 	public static bool Tap(string path)
@@ -118,7 +124,7 @@ public static class Host
 		if (trigger != null && trigger.onClick.Count > 0)
 			return true;
 		var button = Get<UIButton>(go);
-		return button != null && button.onClick.Count > 0;
+		return button != null && button.onClick.Count > 0 || Get<UIToggle>(go) != null;
 	}
 
 	// What is on screen: the active objects with their labels' texts, and what can be tapped.
