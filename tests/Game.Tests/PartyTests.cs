@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -26,11 +25,9 @@ public class PartyTests
 		_game.Until(condition, what, 100000);
 	}
 
-	string UserFile { get { return Path.Combine(_game.DataRoot, "server", "user.json"); } }
-
 	JsonObject ServerUser()
 	{
-		return JsonNode.Parse(File.ReadAllText(UserFile)).AsObject();
+		return _game.ServerUser();
 	}
 
 	// The user past the tutorial, with the leader alone in the deck, 3000 money and no rings, and the characters,
@@ -39,22 +36,21 @@ public class PartyTests
 	{
 		StartUpTests.LogIn(_game);
 		StartUpTests.BackToTitle(_game);
-		ServerStandIn.Stop();
-		JsonObject user = ServerUser();
-		user["tutorial"] = 1024;
-		user["costMax"] = 30;
-		user["items"]["10"] = 3000;
-		user["items"]["16"] = 0;
-		user["cards"] = new JsonArray(user["cards"][0].DeepClone());
-		user["charas"] = new JsonArray(user["charas"][0].DeepClone());
-		user["weapons"] = new JsonArray();
-		user["cores"] = new JsonObject();
-		JsonArray party = user["deck"]["deck0"]["party"].AsArray();
-		for (int i = 0; i < party.Count; i++)
-			party[i] = new JsonObject { ["live"] = i == 0 ? user["charas"][0]["idx"].DeepClone() : -1, ["hero"] = i == 0 ? user["cards"][0]["idx"].DeepClone() : -1 };
-		set(user);
-		File.WriteAllText(UserFile, user.ToJsonString());
-		Environment.SetEnvironmentVariable("http_proxy", ServerStandIn.Start(0, Path.Combine(_game.DataRoot, "server")));
+		_game.EditServerUser(user =>
+		{
+			user["tutorial"] = 1024;
+			user["costMax"] = 30;
+			user["items"]["10"] = 3000;
+			user["items"]["16"] = 0;
+			user["cards"] = new JsonArray(user["cards"][0].DeepClone());
+			user["charas"] = new JsonArray(user["charas"][0].DeepClone());
+			user["weapons"] = new JsonArray();
+			user["cores"] = new JsonObject();
+			JsonArray party = user["deck"]["deck0"]["party"].AsArray();
+			for (int i = 0; i < party.Count; i++)
+				party[i] = new JsonObject { ["live"] = i == 0 ? user["charas"][0]["idx"].DeepClone() : -1, ["hero"] = i == 0 ? user["cards"][0]["idx"].DeepClone() : -1 };
+			set(user);
+		});
 		StartUpTests.LogIn(_game);
 		Until(() => Scene == "Map", "the map");
 		SeqParty._mode = mode;
