@@ -111,12 +111,13 @@ public static partial class Conventions
 		});
 		// The three bonus condition labels a quest's detail and party select show.
 		Wire<MapQuestBonusCondition>(bonus => BattleSet(bonus, "_labelSRankConditionArr", BattleParts<UILabel>(bonus.gameObject, "Condition", 3)));
-		// The party select's decide, back and party edit buttons.
+		// The party select's decide, back and party edit buttons, its three bonus condition labels.
 		Wire<PanelMapPartySelect>(panel =>
 		{
 			BattleClick(BattleChild(panel.gameObject, "btnDecide"), panel, "OnClickDecide");
 			BattleClick(BattleChild(panel.gameObject, "btnExit"), panel, "OnClickExit");
 			BattleClick(BattleChild(panel.gameObject, "btnPartyConfig"), panel, "OnClickPartyConfig");
+			BattleSet(panel, "_labelBattleBonusConditions", BattleParts<UILabel>(panel.gameObject, "BonusCondition", 3));
 		});
 		// The quest list's scroll view carries its helper that moves it to the chosen row.
 		Wire<PastMapQuestScrollView>(view =>
