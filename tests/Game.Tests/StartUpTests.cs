@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -61,22 +60,6 @@ public class StartUpTests
 		TapUntil(game, "_nullTouchScreen", () => Host.Find("_nullTouchScreen") == null, "the title to take the tap");
 	}
 
-	// The server stand-in's user, as it saved it.
-	JsonObject ServerUser()
-	{
-		return JsonNode.Parse(File.ReadAllText(Path.Combine(_game.DataRoot, "server", "user.json"))).AsObject();
-	}
-
-	// Changes the server's saved user and starts the server again on it.
-	void ChangeServerUser(string key, JsonNode value)
-	{
-		ServerStandIn.Stop();
-		JsonObject user = ServerUser();
-		user[key] = value;
-		File.WriteAllText(Path.Combine(_game.DataRoot, "server", "user.json"), user.ToJsonString());
-		Environment.SetEnvironmentVariable("http_proxy", ServerStandIn.Start(0, Path.Combine(_game.DataRoot, "server")));
-	}
-
 	/// <summary>
 	/// Back to the title through the game's own scene change (as its "return to title" paths do), staying there
 	/// (an answer still on its way may change the scene once more).
@@ -101,7 +84,7 @@ public class StartUpTests
 			BackToTitle(_game);
 		LogIn(_game);
 
-		JsonObject user = ServerUser();
+		JsonObject user = _game.ServerUser();
 		var step = (TutorialManager.Step)(int)user["tutorial"];
 		_game.Until(() => Scene == TutorialManager.GetTutorialSeqName(step), "the scene of step " + step, LoadingFrames);
 		Assert.Equal((string)user["name"], DataManager.user.player.name);
@@ -114,11 +97,11 @@ public class StartUpTests
 	{
 		LogIn(_game);
 		BackToTitle(_game);
-		ChangeServerUser("banned", true);
+		_game.EditServerUser(user => user["banned"] = true);
 		TapTitle(_game);
 		_game.Until(() => Host.Find("SystemWindow/_btnOK") != null, "the error window", LoadingFrames);
 
-		ChangeServerUser("banned", false);
+		_game.EditServerUser(user => user["banned"] = false);
 		Host.Tap("SystemWindow/_btnOK");
 		LogIn(_game);
 	}
