@@ -84,11 +84,13 @@ public static partial class Conventions
 			result._nullCardListItem = BattleParts<Transform>(result.gameObject, "CardListItem", 4).Select(t => t.gameObject).ToArray();
 			result._nullCardExp = BattleParts<Transform>(result.gameObject, "CardExp", 4).Select(t => t.gameObject).ToArray();
 		});
-		// A quest list's row: a tap on it (and on its info button) calls the row's handlers, as the prefab's triggers do.
+		// A quest list's row: a tap on it (and on its info button) calls the row's handlers, as the prefab's triggers
+		// do; its chapter progress pips.
 		Wire<MapQuestListElem>(elem =>
 		{
 			BattleClick(elem.gameObject, elem, "OnClickElem");
 			BattleClick(BattleChild(elem.gameObject, "info_btn"), elem, "OnClickDetail");
+			BattleSet(elem, "_progress", BattleParts<UISprite>(elem.gameObject, "Sprite_quest_progress_", 5));
 		});
 		// The battle's auto, speed and pause buttons; the pause window's resume and give-up buttons.
 		Wire<PanelBattleGUI>(gui =>
