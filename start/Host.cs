@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -82,6 +83,9 @@ public static class Host
 		var go = Find(path);
 		if (go == null)
 			return false;
+		// as a finger's tap: pressed, released, then the click
+		UICamera.Notify(go, "OnPress", true);
+		UICamera.Notify(go, "OnPress", false);
 		UICamera.Notify(go, "OnClick", null);
 		return true;
 	}
@@ -118,13 +122,29 @@ public static class Host
 		return go.GetComponents<T>().FirstOrDefault();
 	}
 
+	static readonly Dictionary<Type, bool> _takesTaps = new Dictionary<Type, bool>();
+
+	// A script of the game's own that answers a press or a click.
+	static bool TakesTaps(Type type)
+	{
+		bool takes;
+		if (!_takesTaps.TryGetValue(type, out takes))
+		{
+			const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			takes = type.Assembly == typeof(AppInit).Assembly && (type.GetMethod("OnClick", all) != null || type.GetMethod("OnPress", all) != null);
+			_takesTaps[type] = takes;
+		}
+		return takes;
+	}
+
 	static bool IsTappable(GameObject go)
 	{
 		var trigger = Get<UIEventTrigger>(go);
-		if (trigger != null && trigger.onClick.Count > 0)
+		if (trigger != null && (trigger.onClick.Count > 0 || trigger.onPress.Count > 0 || trigger.onRelease.Count > 0))
 			return true;
 		var button = Get<UIButton>(go);
-		return button != null && button.onClick.Count > 0 || Get<UIToggle>(go) != null;
+		return button != null && button.onClick.Count > 0 || Get<UIToggle>(go) != null
+			|| go.GetComponents<MonoBehaviour>().Any(script => TakesTaps(script.GetType()));
 	}
 
 	// What is on screen: the active objects with their labels' texts, and what can be tapped.
