@@ -104,6 +104,9 @@ public static partial class Conventions
 			BattleClick(BattleChild(pause.gameObject, "btnResume"), pause, "OnResume");
 			BattleClick(BattleChild(pause.gameObject, "btnRetire"), pause, "OnRetire");
 		});
+		// Too little AP: the recovery list's use buttons and its close button.
+		Wire<MapQuestCureAPElem>(elem => BattleClick(BattleChild(elem.gameObject, "btnUse"), elem, "OnClickUse"));
+		Wire<MapQuestCureAPScrollView>(list => BattleClick(BattleChild(list.gameObject, "btnClose"), list, "OnClickClose"));
 		// A quest's detail (its prefab named apart from its class): the close and recommend buttons.
 		PrefabTypes["Panel_Quest_SelectInfo"] = new[] { typeof(MapQuestDetail) };
 		Wire<MapQuestDetail>(detail =>
