@@ -19,25 +19,16 @@ public class LotteryTests
 
 	static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
-	string UserFile { get { return Path.Combine(_game.DataRoot, "server", "user.json"); } }
-
-	JsonObject ServerUser()
-	{
-		return JsonNode.Parse(File.ReadAllText(UserFile)).AsObject();
-	}
-
 	// The user past the tutorial as the test sets it on the server, logged in again so the game reads it, in the scene.
 	void Open(string scene, Action<JsonObject> set)
 	{
 		StartUpTests.LogIn(_game);
 		StartUpTests.BackToTitle(_game);
-		ServerStandIn.Stop();
-		JsonObject user = ServerUser();
-		user["tutorial"] = 1024;
-		set(user);
-		File.WriteAllText(UserFile, user.ToJsonString());
-		// Started again on a free port, which the game's HTTP is pointed at.
-		Environment.SetEnvironmentVariable("http_proxy", ServerStandIn.Start(0, Path.Combine(_game.DataRoot, "server")));
+		_game.EditServerUser(user =>
+		{
+			user["tutorial"] = 1024;
+			set(user);
+		});
 		StartUpTests.LogIn(_game);
 		_game.Until(() => Scene == "Map", "the map");
 		if (scene != "Map")
@@ -122,7 +113,7 @@ public class LotteryTests
 		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
 		int drawn = DataManager.user.player.card.Last().ID;
 		Assert.Contains(MasterCards(1), c => (int)c["id"] == drawn);
-		JsonObject user = ServerUser();
+		JsonObject user = _game.ServerUser();
 		Assert.Equal(50, (int)user["items"]["11"]);
 		Assert.Equal(cards + 1, user["cards"].AsArray().Count);
 	}
@@ -143,7 +134,7 @@ public class LotteryTests
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
 
 		Assert.Equal(100, DataManager.user.player.ECubeTotal);
-		Assert.Equal(100, (int)ServerUser()["stoneGiven"]);
+		Assert.Equal(100, (int)_game.ServerUser()["stoneGiven"]);
 	}
 
 	[Fact]
@@ -219,6 +210,6 @@ public class LotteryTests
 		_game.Until(() => DataManager.user.player.presentCnt == 0, "the rest received");
 		Assert.Equal(coins + 400, DataManager.user.player.gachaPt);
 		Assert.Equal(stones + 50, DataManager.user.player.ECubeTotal);
-		Assert.Empty(ServerUser()["presents"].AsArray());
+		Assert.Empty(_game.ServerUser()["presents"].AsArray());
 	}
 }
