@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine.SceneManagement;
@@ -9,7 +8,6 @@ using Xunit;
 [Collection("game")]
 public class BattleTests
 {
-	const int ServerPort = 18480;
 	const int Quest = 10020001;
 
 	readonly GameFixture _game;
@@ -21,13 +19,6 @@ public class BattleTests
 
 	static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
-	string UserFile { get { return Path.Combine(_game.DataRoot, "server", "user.json"); } }
-
-	JsonObject ServerUser()
-	{
-		return JsonNode.Parse(File.ReadAllText(UserFile)).AsObject();
-	}
-
 	static JsonObject QuestOf(JsonObject user)
 	{
 		return user["quests"].AsArray().OfType<JsonObject>().FirstOrDefault(q => (int)q["id"] == Quest);
@@ -38,13 +29,12 @@ public class BattleTests
 	{
 		StartUpTests.LogIn(_game);
 		StartUpTests.BackToTitle(_game);
-		ServerStandIn.Stop();
-		JsonObject user = ServerUser();
-		user["tutorial"] = 1024;
-		if (QuestOf(user) == null)
-			user["quests"].AsArray().Add(new JsonObject { ["id"] = Quest, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
-		File.WriteAllText(UserFile, user.ToJsonString());
-		ServerStandIn.Start(ServerPort, Path.Combine(_game.DataRoot, "server"));
+		_game.EditServerUser(user =>
+		{
+			user["tutorial"] = 1024;
+			if (QuestOf(user) == null)
+				user["quests"].AsArray().Add(new JsonObject { ["id"] = Quest, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+		});
 		StartUpTests.LogIn(_game);
 		_game.Until(() => Scene == "Map", "the map");
 	}
@@ -53,7 +43,7 @@ public class BattleTests
 	public void AWonBattleSendsItsResultAndTheResultShowsThePayOut()
 	{
 		OpenMap();
-		JsonObject before = ServerUser();
+		JsonObject before = _game.ServerUser();
 
 		DP_RESULT? entry = null;
 		DataManager.accessor.EntryQuest((result, message) => entry = result, Quest);
@@ -66,7 +56,7 @@ public class BattleTests
 		Assert.Equal("＋50", Host.Find("_userExpNum").GetComponent<UILabel>().text);
 		_game.Until(() => Scene == "Map", "the map again", 10000);
 
-		JsonObject after = ServerUser();
+		JsonObject after = _game.ServerUser();
 		Assert.Equal(1, (int)QuestOf(after)["win_cnt"]);
 		Assert.NotEqual(((int)before["lv"], (int)before["exp"]), ((int)after["lv"], (int)after["exp"]));
 		Assert.Equal(((int)after["lv"], (int)after["exp"]), (DataManager.user.player.lv, DataManager.user.player.exp));
