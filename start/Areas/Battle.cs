@@ -29,10 +29,15 @@ public static partial class Conventions
 			if (type == typeof(AnimationClip) && path.StartsWith(CharacterFactory.MotionPath))
 				return LoadMotionClip(path);
 			UnityEngine.Object asset = load(path, type);
-			// A character's model: its bones under one root child (which the shadow follows); the battle
-			// point's effect: its animation on its first child (which BattlePoint plays).
+			// A character's model: its bones under one root child (which the shadow follows), with the
+			// hands' weapon nodes; the battle point's effect: its animation on its first child (which
+			// BattlePoint plays).
 			if (asset is GameObject && path.StartsWith(CharacterFactory.CharaPath))
-				BattleChild((GameObject)asset, "root");
+			{
+				GameObject bones = BattleChild((GameObject)asset, "root");
+				BattleChild(bones, "r_weapon_pos");
+				BattleChild(bones, "l_weapon_pos");
+			}
 			if (asset is GameObject && path.EndsWith("/be_battle_point_special"))
 				BattleChild((GameObject)asset, "point").AddComponent<Animation>();
 			return asset;
@@ -51,6 +56,9 @@ public static partial class Conventions
 			UnityEngine.Object.DestroyImmediate(players.LastHit.gameObject);
 			players.LastHit = null;
 		});
+
+		// A character's prefab carries its shadow.
+		Wire<CharacterManager>(characters => BattleChild(characters.CharaPrefab, "shadow_chara"));
 
 		// The prefabs the interface instantiates for each gauge, and the slots the scene holds.
 		Wire<InterfaceManager>(ui =>
