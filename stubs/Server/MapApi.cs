@@ -1,5 +1,5 @@
-// Stand-in for the game server: the map's own answers (the city's fortune telling, the raids and the keys
-// that open them, the chain stories' progress and the conditions of their next chapter).
+// Stand-in for the game server: the map's own answers (the city's fortune telling, the raids, the keys
+// that open them, their battles and skips, the chain stories' progress and the conditions of their next chapter).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -10,6 +10,8 @@ namespace GameServer
 	{
 		// The fortune teller (character 11) reads a fortune for three search tickets.
 		const int FortuneTeller = 11, FortuneTickets = 3;
+		// The best rank (QuestCurrent.Rank.S) a won raid difficulty shows.
+		const int RankS = 3;
 
 		public static void Register(Router r)
 		{
@@ -17,6 +19,9 @@ namespace GameServer
 			r.Api("/raid/list", Raids);
 			r.Api("/raid/get_data", Raids);
 			r.Api("/raid/unlock", RaidUnlock);
+			r.Api("/raid/entry", RaidEntry);
+			r.Api("/raid/result", RaidResult);
+			r.Api("/raid/skipEntry", RaidSkip);
 			r.Api("/quest/finished_conditions", FinishedConditions);
 		}
 
@@ -68,6 +73,14 @@ namespace GameServer
 			JsonArray raids = req.Master.Table("raidList").AsArray();
 			JsonArray unlocks = new JsonArray();
 			foreach (JsonObject raid in raids.OfType<JsonObject>()) {
+				foreach (JsonObject level in (raid["eneset_list"] as JsonArray ?? new JsonArray()).OfType<JsonObject>()) {
+					int wins;
+					if (u.raidWins.TryGetValue(RaidLevel(raid["raid_id"].I(), level["difficulty"].I()), out wins)) {
+						level["win_cnt"] = wins;
+						level["result_rank"] = RankS;
+						level["max_result_rank"] = RankS;
+					}
+				}
 				int end;
 				if (u.raidUnlocks.TryGetValue(raid["raid_id"].I(), out end) && UserState.Now < end) {
 					raid["unlock_data"] = new JsonObject { ["start"] = end - raid["key_time"].I() * 60, ["end"] = end };
@@ -95,6 +108,73 @@ namespace GameServer
 			u.raidUnlocks[raid["raid_id"].I()] = end;
 			JsonObject unlock = new JsonObject { ["key_num"] = num, ["start"] = UserState.Now, ["end"] = end, ["next_start"] = 0 };
 			return u.AddStatus(Raids(req)).Set("unlock_data", unlock);
+		}
+
+		// A raid's difficulty as the user's state keeps its wins.
+		static string RaidLevel(int raid, int difficulty)
+		{
+			return raid + "/" + difficulty;
+		}
+
+		/// <summary>A raid's battle at a difficulty (kept for its result), for the difficulty's stamina.</summary>
+		static JsonObject RaidEntry(Req req)
+		{
+			if (!PayRaid(req, req.Int("rid"), req.Int("df"))) {
+				return Res.Err(Res.ERR_USER_NOT_ENOUGH_STAMINA);
+			}
+			req.User.playDifficulty = req.Int("df");
+			return QuestApi.Entry(req, req.Int("rid"), "raid");
+		}
+
+		// The stamina of a raid's difficulty (its eneset's "stamina"), paid.
+		static bool PayRaid(Req req, int raid, int difficulty)
+		{
+			JsonObject level = req.Master.Table("raidList").AsArray().OfType<JsonObject>()
+				.Where(r => r["raid_id"].I() == raid).SelectMany(r => r["eneset_list"].AsArray().OfType<JsonObject>())
+				.FirstOrDefault(e => e["difficulty"].I() == difficulty);
+			int cost = level != null ? level["stamina"].I() : 0;
+			return req.User.UseStamina(cost, req.Master.Get("const")["stamina_recover"].I());
+		}
+
+		/// <summary>A raid's result as a quest's; a win counts for the raid's difficulty.</summary>
+		static JsonObject RaidResult(Req req)
+		{
+			int raid = req.User.playQuest;
+			if (req.Int("res") == QuestApi.Win) {
+				RaidWon(req.User, raid, req.User.playDifficulty);
+			}
+			return QuestApi.Result(req, raid);
+		}
+
+		static void RaidWon(UserState u, int raid, int difficulty)
+		{
+			int wins;
+			u.raidWins.TryGetValue(RaidLevel(raid, difficulty), out wins);
+			u.raidWins[RaidLevel(raid, difficulty)] = wins + 1;
+		}
+
+		/// <summary>
+		/// A skip (a difficulty the user has won before, the raid list's best rank) spends skip points and the
+		/// difficulty's stamina and counts as a won raid.
+		/// </summary>
+		static JsonObject RaidSkip(Req req)
+		{
+			UserState u = req.User;
+			int raid = req.Int("rid"), difficulty = req.Int("df");
+			int num = Math.Max(1, req.Int("num"));
+			if (!u.raidWins.ContainsKey(RaidLevel(raid, difficulty))) {
+				return Res.Err(Res.ERR_RAID_SKIP_MIN_RANK);
+			}
+			if (u.skipPt < num) {
+				return Res.Err(Res.ERR_USER_ENOUGH_SKIP_PT);
+			}
+			if (!PayRaid(req, raid, difficulty)) {
+				return Res.Err(Res.ERR_USER_NOT_ENOUGH_STAMINA);
+			}
+			u.skipPt -= num;
+			RaidWon(u, raid, difficulty);
+			req.Args["res"] = new System.Collections.Generic.List<string> { QuestApi.Win.ToString() };
+			return QuestApi.Result(req, raid);
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the game server: quests, dramas and battles (quest, raid, daily battle, subjugation,
+// Stand-in for the game server: quests, dramas and battles (quest, daily battle, subjugation; raids in MapApi,
 // fortune), the helpers, continue and stamina recovery. A win pays out and opens the next quests.
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ namespace GameServer
 	{
 		// The game's QuestType numbers used here.
 		const int HeroChara = 0, Main = 2, LiveChara = 9;
-		const int Win = 1;
+		internal const int Win = 1;
 
 		public static void Register(Router r)
 		{
@@ -22,9 +22,6 @@ namespace GameServer
 			r.Api("/quest/result_drama_quest", req => Result(req, req.Int("qid")));
 			r.Api("/quest/drama", QuestDramas);
 			r.Api("/quest/skip", req => Res.Ok());
-			r.Api("/raid/entry", req => Entry(req, req.Int("rid"), "raid"));
-			r.Api("/raid/result", req => Result(req, req.User.playQuest));
-			r.Api("/raid/skipEntry", RaidSkip);
 			r.Api("/daily_battle/get", req => Res.Ok().Body(Res.DAILY_BATTLE_LIST, Res.REPLACE, req.Master.Table("dailyBattleList")));
 			r.Api("/daily_battle/entry", req => Entry(req, req.Int("id"), "daily"));
 			r.Api("/daily_battle/result", req => Result(req, req.User.playQuest));
@@ -91,7 +88,7 @@ namespace GameServer
 		/// "questInfo" with the enemy set, the party's cards and characters (as JSON text the game
 		/// hashes) and a time stamp, and the quest's drama when it has one.
 		/// </summary>
-		static JsonObject Entry(Req req, int id, string mode)
+		internal static JsonObject Entry(Req req, int id, string mode)
 		{
 			UserState u = req.User;
 			int cost = 0;
@@ -144,7 +141,7 @@ namespace GameServer
 		/// quest cleared and opens the quests that follow it (tables.json "questOpen"). A loss only
 		/// ends the play.
 		/// </summary>
-		static JsonObject Result(Req req, int qid)
+		internal static JsonObject Result(Req req, int qid)
 		{
 			UserState u = req.User;
 			int res = req.Int("res");
@@ -234,22 +231,6 @@ namespace GameServer
 				list.Add(new JsonObject { ["chapter"] = 1, ["drama"] = drama.DeepClone() });
 			}
 			return Res.Ok().Set("drama_list", list);
-		}
-
-		////////////////////////////////////////////////////////////////
-		// Raid
-		////////////////////////////////////////////////////////////////
-		// A skip spends skip points and counts as a won raid.
-		static JsonObject RaidSkip(Req req)
-		{
-			UserState u = req.User;
-			int num = Math.Max(1, req.Int("num"));
-			if (u.skipPt < num) {
-				return Res.Err(Res.ERR_NOT_ENOUGH);
-			}
-			u.skipPt -= num;
-			req.Args["res"] = new List<string> { Win.ToString() };
-			return Result(req, req.Int("rid"));
 		}
 
 		////////////////////////////////////////////////////////////////

@@ -21,7 +21,9 @@ namespace GameServer
 		public const int ERR_USER_EXPIRED_PASSWORD = 115;
 		public const int ERR_USER_FINISH_INCENTIVE = 116;
 		public const int ERR_USER_OVER_WEAPON_MAXLIMIT = 118;
+		public const int ERR_USER_ENOUGH_SKIP_PT = 122;
 		public const int ERR_NOT_ENOUGH = 104;
+		public const int ERR_RAID_SKIP_MIN_RANK = 612;
 		public const int ERR_PURCHASE_INVALID_DATA = 3006;
 		public const int ERR_EVENT_NOT_FOUND = 3401;
 

@@ -67,6 +67,8 @@ namespace GameServer
 		public Dictionary<string, int> incentives = new Dictionary<string, int>();
 		// Raids opened with keys: raid id -> the end of the opening.
 		public Dictionary<int, int> raidUnlocks = new Dictionary<int, int>();
+		// Raids won: "raid/difficulty" -> wins (a won difficulty can be skipped).
+		public Dictionary<string, int> raidWins = new Dictionary<string, int>();
 		public string account;
 		public string password;
 		public int pass_validtime;
@@ -74,6 +76,8 @@ namespace GameServer
 		// The battle or drama entered last and not yet reported (quest id, mode, stamina paid).
 		public int playQuest;
 		public string playMode;
+		// The raid difficulty entered last.
+		public int playDifficulty;
 
 		public static int Now { get { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
 
