@@ -115,8 +115,22 @@ public static partial class Conventions
 		{ "Shader/", typeof(Shader) },
 	};
 
-	// A prefab path ".../Panel_X" gets the component PanelX when that class exists, else an empty object.
+	// Assets an area makes or finishes itself (motion clips, models with their parts); the first that answers wins.
+	static readonly List<Func<string, Type, UnityEngine.Object>> AssetMakers = new List<Func<string, Type, UnityEngine.Object>>();
+
 	public static UnityEngine.Object LoadAsset(string path, Type type)
+	{
+		foreach (var maker in AssetMakers)
+		{
+			var asset = maker(path, type);
+			if (asset != null)
+				return asset;
+		}
+		return DefaultAsset(path, type);
+	}
+
+	// A prefab path ".../Panel_X" gets the component PanelX when that class exists, else an empty object.
+	static UnityEngine.Object DefaultAsset(string path, Type type)
 	{
 		if (type == typeof(UnityEngine.Object))
 		{

@@ -22,26 +22,27 @@ public static partial class Conventions
 		foreach (string gauge in new[] { "Rew", "Rev", "Enemy", "Boss", "Friend" })
 			PrefabTypes["StatusGauge_" + gauge] = new[] { typeof(StatusGauge) };
 
-		// Motion clips come through the loader Boot set (this runs when the first scene is built).
-		Func<string, Type, UnityEngine.Object> load = EngineHost.AssetLoader ?? LoadAsset;
-		EngineHost.AssetLoader = (path, type) =>
+		// Motion clips, and a character's model with its parts: its bones under one root child (which the shadow
+		// follows), with the hands' weapon nodes; the battle point's effect: its animation on its first child
+		// (which BattlePoint plays).
+		AssetMakers.Add((path, type) =>
 		{
 			if (type == typeof(AnimationClip) && path.StartsWith(CharacterFactory.MotionPath))
 				return LoadMotionClip(path);
-			UnityEngine.Object asset = load(path, type);
-			// A character's model: its bones under one root child (which the shadow follows), with the
-			// hands' weapon nodes; the battle point's effect: its animation on its first child (which
-			// BattlePoint plays).
-			if (asset is GameObject && path.StartsWith(CharacterFactory.CharaPath))
+			bool model = path.StartsWith(CharacterFactory.CharaPath), point = path.EndsWith("/be_battle_point_special");
+			if (!model && !point)
+				return null;
+			UnityEngine.Object asset = DefaultAsset(path, type);
+			if (asset is GameObject && model)
 			{
 				GameObject bones = BattleChild((GameObject)asset, "root");
 				BattleChild(bones, "r_weapon_pos");
 				BattleChild(bones, "l_weapon_pos");
 			}
-			if (asset is GameObject && path.EndsWith("/be_battle_point_special"))
+			if (asset is GameObject && point)
 				BattleChild((GameObject)asset, "point").AddComponent<Animation>();
 			return asset;
-		};
+		});
 
 		// The scene's camera is an object of its own; the last hit is nobody until a hit lands.
 		Wire<BattleManager>(battle =>

@@ -145,11 +145,10 @@ public static partial class Conventions
 			Part(parts._goal, "gbt_tile_boss_rings_a");
 		});
 		// A square's item vanishing (Effect_WC/Animation/GreatBattle/...) tells the square's effect it finished.
-		Func<string, Type, UnityEngine.Object> load = EngineHost.AssetLoader ?? LoadAsset;
-		EngineHost.AssetLoader = (path, type) =>
+		AssetMakers.Add((path, type) =>
 			type == typeof(AnimationClip) && path.StartsWith("Effect_WC/Animation/GreatBattle/")
 				? EffectClip(path.Substring(path.LastIndexOf('/') + 1), "OnSquareEffectFinished")
-				: load(path, type);
+				: null);
 
 		// The piece's jump (the board's motion gbt_human_move_jump01) carries its action event at half way.
 		Func<string, AnimationClip> clips = EngineHost.ClipMaker;
