@@ -105,4 +105,35 @@ public class StartUpTests
 		Host.Tap("SystemWindow/_btnOK");
 		LogIn(_game);
 	}
+
+	// The tutorial's name entry (issue 14): a blank name is refused by the game's own check before anything is
+	// sent; a name given is sent with the step and the tutorial moves on.
+	[Fact]
+	public void TheNameEntryRefusesABlankNameAndTakesAGivenOne()
+	{
+		LogIn(_game);
+		BackToTitle(_game);
+		_game.EditServerUser(user => user["tutorial"] = (int)TutorialManager.Step.NameEntry);
+		LogIn(_game);
+		_game.Until(() => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the question whether to skip the name", LoadingFrames);
+		Host.Tap("InfoWindow(Clone)/_buttonCancel");
+		_game.Until(() => Host.Find("_decideName") != null, "the name entry");
+
+		Host.Type("_inputName", "\u3000");
+		Host.Tap("_decideName");
+		_game.Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the refusal");
+		Assert.Contains("使用できません", Host.Screen());
+		Assert.Equal((int)TutorialManager.Step.NameEntry, (int)_game.ServerUser()["tutorial"]);
+
+		Host.Frames(10); // the message opens
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+		Host.Frames(10);
+		Host.Type("_inputName", "ハルト");
+		Host.Tap("_decideName");
+		_game.Until(() => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the name to confirm");
+		Host.Frames(10);
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+		_game.Until(() => DataManager.user.player.tutorial == (int)TutorialManager.Step.End_A, "the next step", LoadingFrames);
+		Assert.Equal("ハルト", (string)_game.ServerUser()["name"]);
+	}
 }
