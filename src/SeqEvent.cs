@@ -382,12 +382,12 @@ public class SeqEvent : MonoBehaviour
 		QuestDigest digest = _questDigest;
 		if( digest != null )
 		{
-			// Only the last chapter of a Main or hero (nothing) quest triggers the clear effect.
+			// Only the last chapter of a Main or hero quest triggers the clear effect.
 			// Every other case falls through to the map or tutorial.
 			if( _chapterIdx >= digest.chapter_cnt )
 			{
 				if( digest.type == QuestType.Main ||
-					digest.type == QuestType.None )
+					digest.type == QuestType.HeroChara )
 				{
 					SeqEffectScenarioClear.SetEffectInfo( new SeqEffectScenarioClear.EffectInfo()
 					                                     {
@@ -404,7 +404,7 @@ public class SeqEvent : MonoBehaviour
 							SequenceManager.ChangeSequence( "EffectMainQuestClear" );
 						}
 					}
-					else if (digest.type == QuestType.None)
+					else if (digest.type == QuestType.HeroChara)
 					{
 						SequenceManager.ChangeSequence("EffectHeroQuestClear");
 					}
@@ -496,7 +496,7 @@ public class SeqEvent : MonoBehaviour
 		
 		panel.SetTitle( currentTitle );
 		// Only these quest types show the time line on the title.
-		if( questDigest.type == QuestType.None
+		if( questDigest.type == QuestType.HeroChara
 		   || questDigest.type == QuestType.Main
 		   || questDigest.type == QuestType.Chain
 		   || questDigest.type == QuestType.ChainCollabo

@@ -478,7 +478,7 @@ public class daQuest
 			QuestCurrent questCurrent = array[i];
 			if (questCurrent != null)
 			{
-				if (questCurrent.type == QuestType.LiveChara || questCurrent.type == QuestType.None)
+				if (questCurrent.type == QuestType.LiveChara || questCurrent.type == QuestType.HeroChara)
 				{
 					int id = questCurrent.id;
 					// Owner ids are looked up once per quest and kept until ClearProgress.

@@ -1,0 +1,419 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The map's screens and the stories (issue 14 parts 1-2): home's banners and missions, the past's places and quests,
+// the search's partners and fortune telling, time drive's pages, the chain story, the daily battle, subjugation and
+// raids (key, battle, skip), a drama played in the Event scene and the story's clear effects; each job from its
+// screen to the server's answer.
+[Collection("game")]
+public class MapTests
+{
+	readonly GameFixture _game;
+
+	public MapTests(GameFixture game)
+	{
+		_game = game;
+	}
+
+	static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+	JsonObject ServerUser()
+	{
+		return _game.ServerUser();
+	}
+
+	static JsonObject QuestOf(JsonObject user, int id)
+	{
+		return user["quests"].AsArray().OfType<JsonObject>().FirstOrDefault(q => (int)q["id"] == id);
+	}
+
+	static string Label(string path)
+	{
+		GameObject go = Host.Find(path);
+		return go != null ? go.GetComponent<UILabel>().text : null;
+	}
+
+	static object Field(object target, string name)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (f != null)
+				return f.GetValue(target);
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+
+	// A user past the tutorial (its first chapter's quests cleared): the main story's next battle, a free quest, the
+	// fortune teller's quest and the chain story open; the city's four places and the past town; a finished mission,
+	// a raid key, search and skip tickets, the partners ナギサ and シンゴ.
+	static void PastTheTutorial(JsonObject user)
+	{
+		user["tutorial"] = 1024;
+		var quests = new JsonArray();
+		var finished = new JsonArray();
+		foreach (int id in new[] { 10010001, 10010002, 10010003, 10010801 })
+		{
+			quests.Add(new JsonObject { ["id"] = id, ["type"] = 2, ["win_cnt"] = 1, ["stepNow"] = 0, ["result_rank"] = 3 });
+			finished.Add(new JsonObject { ["quest_id"] = id, ["quest_type"] = 2 });
+		}
+		foreach (var (id, type) in new[] { (10020001, 2), (40010001, 4), (90110001, 9), (20010001, 1) })
+			quests.Add(new JsonObject { ["id"] = id, ["type"] = type, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+		user["quests"] = quests;
+		user["finished"] = finished;
+		user["places"] = new JsonArray(
+			new JsonObject { ["area_id"] = 1, ["place_id"] = new JsonArray(1, 2, 3, 4) },
+			new JsonObject { ["area_id"] = 11, ["place_id"] = new JsonArray(1) });
+		foreach (JsonObject mission in user["missions"].AsArray().OfType<JsonObject>())
+		{
+			bool done = (int)mission["mission_id"] == 1;
+			mission["num"] = done ? 1 : 0;
+			mission["status"] = done ? 2 : 1;
+		}
+		user["items"]["200001"] = 1;
+		user["searchPt"] = user["searchMax"].GetValue<int>();
+		user["skipPt"] = user["skipMax"].GetValue<int>();
+		user["stmRefillTime"] = 0;
+		user["raidUnlocks"] = new JsonObject();
+		user["raidWins"] = new JsonObject();
+		JsonArray charas = user["charas"].AsArray();
+		charas.Remove(charas.OfType<JsonObject>().FirstOrDefault(c => (int)c["id"] == 11));
+		foreach (int id in new[] { 2, 3 })
+		{
+			if (charas.OfType<JsonObject>().Any(c => (int)c["id"] == id))
+				continue;
+			long idx = (long)user["nextIdx"];
+			user["nextIdx"] = idx + 1;
+			charas.Add(new JsonObject
+			{
+				["idx"] = idx, ["id"] = id, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
+				["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
+			});
+		}
+	}
+
+	// The user past the tutorial (and as the test sets it up), logged in again, on the map's home with its notices read.
+	void OpenMap(Action<JsonObject> edit = null)
+	{
+		StartUpTests.LogIn(_game);
+		StartUpTests.BackToTitle(_game);
+		_game.EditServerUser(user =>
+		{
+			PastTheTutorial(user);
+			edit?.Invoke(user);
+		});
+		StartUpTests.LogIn(_game);
+		// the tutorial's dramas are over for a user past it (the login cut it short)
+		DataManager.drama = null;
+		Until(() => Scene == "Map" && Host.Find("Panel_Home(Clone)") != null, "the map's home");
+		Settle();
+	}
+
+	// Waits, reading and closing what comes over the screen (first-time guides, notices with OK alone, effects that
+	// wait for a touch), as a user does.
+	void Until(Func<bool> condition, string what, int frames = 30000)
+	{
+		_game.Until(() => { CloseNotice(); return condition(); }, what, frames);
+	}
+
+	static bool CloseNotice()
+	{
+		if (Time.frameCount % 20 != 0)
+			return false;
+		if (Host.Find("InfoWindow(Clone)/_buttonCancel") == null && Host.Tap("InfoWindow(Clone)/_buttonOK"))
+			return true;
+		foreach (string path in new[] { "Panel_FirstDescTexture(Clone)/_evTrigger", "Panel_Map_LoginBonus(Clone)/btnOK",
+			"HomeGreatBattleDialog(Clone)/btnOK", "btnScreen", "Fade_BG" })
+		{
+			if (Host.Tap(path))
+				return true;
+		}
+		return false;
+	}
+
+	// Until nothing has come over the screen for a while.
+	void Settle()
+	{
+		int quiet = 0;
+		_game.Until(() =>
+		{
+			if (Time.frameCount % 20 != 0)
+				return false;
+			quiet = CloseNotice() ? 0 : quiet + 20;
+			return quiet >= 300;
+		}, "the notices read", 30000);
+	}
+
+	// Taps until the game answers (a screen takes taps once it waits for them).
+	void TapUntil(string path, Func<bool> answered, string what)
+	{
+		Until(() =>
+		{
+			if (answered())
+				return true;
+			if (Time.frameCount % 30 == 0)
+				Host.Tap(path);
+			return false;
+		}, what);
+	}
+
+	// A drama: its title touched away, each line's dialog tapped on until the condition holds; the lines read.
+	List<string> PlayDrama(Func<bool> until)
+	{
+		var lines = new List<string>();
+		Until(() =>
+		{
+			string line = Label("_nameLabel") + ": " + Label("_messageLabel");
+			if (!string.IsNullOrEmpty(Label("_messageLabel")) && !lines.Contains(line))
+				lines.Add(line);
+			if (Time.frameCount % 30 == 0)
+			{
+				Host.Tap("TouchScreen");
+				Host.Tap("_dialogCollider");
+			}
+			return until();
+		}, "the drama to its end");
+		return lines;
+	}
+
+	void OpenTimeDrive()
+	{
+		TapUntil("btnTimeDrive", () => Host.Find("Panel_TimeDrive(Clone)") != null, "time drive");
+		Settle();
+	}
+
+	// An event of time drive's event page (01 the raid, 02 the subjugation, 03 the daily battle).
+	void OpenEvent(string row, string screen)
+	{
+		OpenTimeDrive();
+		Host.Tap("btnEvent");
+		Host.Frames(100);
+		TapUntil("_eventScrollView/Grid/" + row, () => Host.Find(screen) != null, screen);
+		Settle();
+	}
+
+	void OpenSearch()
+	{
+		TapUntil("mGoMainEfParentForCity", () => Host.Find("Panel_Search(Clone)") != null, "the search");
+		Settle();
+	}
+
+	// A difficulty, then a helper: the party select.
+	void ChooseHelper(string difficulty)
+	{
+		TapUntil(difficulty, () => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
+		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper", () => PartyStep() == "SelectParty", "the party select");
+	}
+
+	// The step of the screen's helper and party select.
+	static string PartyStep()
+	{
+		var step = UnityEngine.Object.FindObjectOfType<SeqSubMapSelectHelperAndParty>();
+		return step != null ? Field(Field(step, "_stateMachine"), "_currentKey").ToString() : null;
+	}
+
+	// The party decided: the event's entry is sent and its battle begins.
+	void Decide()
+	{
+		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Battle", "the battle");
+	}
+
+	[Fact]
+	public void HomeShowsTheServersBannersAndMissionsAndAFinishedMissionPaysItsReward()
+	{
+		OpenMap();
+		Assert.NotEmpty(DataManager.gameinfo.banner);
+		Assert.NotNull(Host.Find("Panel_Home(Clone)/_newsScrollView/elem00"));
+		Assert.Equal("1", Label("mDialyMissionIcon/_labelLeftMission"));
+		int stones = (int)ServerUser()["stoneGiven"];
+
+		TapUntil("mDialyMissionIcon", () => Host.Find("tabNormalMission") != null, "the missions");
+		TapUntil("tabNormalMission", () => Host.Find("_scrollViewMissionNormal/elem000/_spriteBg") != null, "the normal missions");
+		Host.Tap("_scrollViewMissionNormal/elem000/_spriteBg");
+		_game.Until(() => (Label("InfoWindow(Clone)/_txtMessage") ?? "").Contains("プレゼントボックス"), "the reward's notice");
+		Assert.Equal(stones + 5, (int)ServerUser()["stoneGiven"]);
+		Assert.Equal(3, (int)ServerUser()["missions"].AsArray().OfType<JsonObject>().First(m => (int)m["mission_id"] == 1)["status"]);
+	}
+
+	[Fact]
+	public void ThePastShowsItsPlacesAndAPlacesQuests()
+	{
+		OpenMap();
+		OpenTimeDrive();
+		TapUntil("_eraScrollView/Grid/01", () => Host.Find("Panel_PastMap") != null, "the past");
+		Settle();
+		Assert.Equal("城下町", Label("mSelectPlaceScrollView/_uitable/elem00/_labelPlaceName"));
+
+		TapUntil("null_main/btnRoot", () => Label("_uiTable/elem00/_labelQuestTitle") != null, "the place's quests");
+		Assert.Equal("商店街の異変", Label("_uiTable/elem00/_labelQuestTitle"));
+		Assert.Equal("5", Label("_uiTable/elem00/_labelAp"));
+	}
+
+	[Fact]
+	public void AnUnknownPartnersDramaPlaysAndThePartnerJoins()
+	{
+		OpenMap();
+		OpenSearch();
+		// the partner not yet met, among those the list shows
+		var search = UnityEngine.Object.FindObjectOfType<SeqSearch>();
+		var partners = (List<DispSearchSelectPartner>)Field(Host.Find("_partnerScrollView").GetComponent<SearchSelectPartnerScrollView>(), "_diInfoList");
+		int unknown = partners.FindIndex(p => p._type == DispSearchSelectPartner.Type.Unknown);
+		Assert.Equal(11, partners[unknown]._cid);
+		TapUntil("_partnerScrollView/elem" + unknown.ToString("00"), () => Field(search, "_selectedPartner") == partners[unknown], "the partner chosen");
+		TapUntil("mPartnerDetail/btnDecide", () => Label("mPlaceDetail/_labelQuestName") == "公園の占い師", "the partner's place");
+
+		TapUntil("_nullBtnGo", () => Scene == "Event", "the drama");
+		List<string> lines = PlayDrama(() => Scene == "Map");
+		Assert.Contains(lines, line => line.StartsWith("ナギサ: 公園に、よく当たる占い師がいるんだって。"));
+		Until(() => ServerUser()["charas"].AsArray().OfType<JsonObject>().Any(c => (int)c["id"] == 11), "the partner joined");
+		Assert.Equal(1, (int)QuestOf(ServerUser(), 90110001)["win_cnt"]);
+		Assert.NotNull(DataManager.user.player.GetCharaInfoByID(11));
+	}
+
+	[Fact]
+	public void FortuneTellingTakesThreeTicketsAndGivesTheFortunesReward()
+	{
+		// the fortune teller met
+		OpenMap(user =>
+		{
+			QuestOf(user, 90110001)["win_cnt"] = 1;
+			long idx = (long)user["nextIdx"];
+			user["nextIdx"] = idx + 1;
+			user["charas"].AsArray().Add(new JsonObject
+			{
+				["idx"] = idx, ["id"] = 11, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
+				["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
+			});
+		});
+		OpenSearch();
+		JsonObject before = ServerUser();
+
+		TapUntil("_colBtnFortuneTelling", () => Host.Find("null_btn_yes") != null, "the fortune teller's question");
+		TapUntil("null_btn_yes", () => Host.Find("DramaWindow(Clone)") != null, "the fortune teller");
+		List<string> lines = PlayDrama(() => Host.Find("DramaWindow(Clone)") == null);
+		Assert.Contains(lines, line => line.StartsWith("ミコト: 今日の運勢は"));
+		JsonObject after = ServerUser();
+		Assert.Equal((int)before["searchPt"] - 3, (int)after["searchPt"]);
+		Assert.True(after["presents"].AsArray().Count > before["presents"].AsArray().Count || (int)after["stoneGiven"] > (int)before["stoneGiven"]
+			|| new[] { "10", "14" }.Any(id => (int?)after["items"][id] > ((int?)before["items"][id] ?? 0)), "the fortune's reward is given");
+		// fewer than three tickets left: the fortune teller takes no more
+		Settle();
+		Assert.False(Host.Find("_colBtnFortuneTelling").GetComponent<Collider>().enabled);
+	}
+
+	[Fact]
+	public void AChainStorysDramaChapterOpensItsNextChapter()
+	{
+		OpenMap();
+		OpenTimeDrive();
+		Host.Tap("btnChainStory");
+		Host.Frames(100);
+		TapUntil("_chainstoryScrollView/Grid/00", () => Host.Find("Panel_ChainStory(Clone)") != null, "the chain story");
+		Settle();
+		TapUntil("_chainQuestScrollView/_table/00", () => Host.Find("_buttonOK") != null, "the chapter's question");
+		TapUntil("_buttonOK", () => Scene == "Event", "the chapter's drama");
+		PlayDrama(() => Scene == "Map");
+		Until(() => QuestOf(ServerUser(), 20010002) != null, "the next chapter open");
+		Assert.Equal(1, (int)QuestOf(ServerUser(), 20010001)["win_cnt"]);
+		Until(() => Host.Find("Panel_ChainStory(Clone)") != null, "the chain story again");
+	}
+
+	[Fact]
+	public void TheDailyBattlesDifficultyEntersItsBattle()
+	{
+		OpenMap();
+		OpenEvent("03", "Panel_DailyBattle(Clone)");
+		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
+		Decide();
+		Assert.Equal("daily", (string)ServerUser()["playMode"]);
+	}
+
+	[Fact]
+	public void TheSubjugationsDifficultyEntersItsBattle()
+	{
+		OpenMap();
+		OpenEvent("02", "Panel_Subjugation(Clone)");
+		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
+		Decide();
+		Assert.Equal("subjugation", (string)ServerUser()["playMode"]);
+	}
+
+	[Fact]
+	public void ALockedRaidOpensWithAKey()
+	{
+		OpenMap();
+		TapUntil("_raidBookIcon/_btn", () => Host.Find("Panel_RaidBook(Clone)") != null, "the raid book");
+		Settle();
+		Host.Tap("btnAll");
+		Host.Frames(60);
+		TapUntil("PageAll/_grid/02", () => Host.Find("Panel_Raid(Clone)") != null, "the locked raid");
+		Settle();
+		TapUntil("Btn_Lock", () => Host.Find("Button_OK") != null, "the key's question");
+		Host.Tap("Button_OK");
+		Until(() => ServerUser()["raidUnlocks"].AsObject().ContainsKey("2"), "the raid opened");
+		Assert.Equal(0, (int)ServerUser()["items"]["200001"]);
+	}
+
+	[Fact]
+	public void AWonRaidDifficultyIsSkippedAndARaidsBattleIsEntered()
+	{
+		// AP for the skip (10) and the next difficulty's battle (20)
+		OpenMap(user =>
+		{
+			user["raidWins"] = new JsonObject { ["1/0"] = 1 };
+			user["clientFlag"] = (long)user["clientFlag"] | (long)USER_FLAGS.READ_RAID_SKIP_GUIDE;
+			user["staminaMax"] = 30;
+		});
+		OpenEvent("01", "Panel_Raid(Clone)");
+		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
+		TapUntil("mPanelPartySelect/_btnSkip/btnSkip", () => Host.Find("Panel_Quest_SkipInfo(Clone)/btnOK") != null, "the skip's question");
+		Assert.Equal("2", Label("Panel_Quest_SkipInfo(Clone)/_NextTicket"));
+		TapUntil("Panel_Quest_SkipInfo(Clone)/btnOK", () => Scene == "BattleResult", "the skip's result");
+		Assert.Equal(2, (int)ServerUser()["skipPt"]);
+		Assert.Equal(2, (int)ServerUser()["raidWins"]["1/0"]);
+
+		Until(() => Scene == "Map" && Host.Find("Panel_Raid(Clone)") != null, "the raid again");
+		Settle();
+		ChooseHelper("_difficultScrollView/elem01/_btnColSelect");
+		Decide();
+		Assert.Equal("raid", (string)ServerUser()["playMode"]);
+		Assert.Equal(1, (int)ServerUser()["playDifficulty"]);
+	}
+
+	[Fact]
+	public void TheMainStorysDramaPlaysAndTheStorysClearEffectFollows()
+	{
+		OpenMap(user =>
+		{
+			JsonObject battle = QuestOf(user, 10020001);
+			battle["win_cnt"] = 1;
+			battle["result_rank"] = 3;
+			user["finished"].AsArray().Add(new JsonObject { ["quest_id"] = 10020001, ["quest_type"] = 2 });
+			user["quests"].AsArray().Add(new JsonObject { ["id"] = 10020002, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+		});
+		OpenSearch();
+		TapUntil("_mainQuestElem/_cmnBtn", () => Label("mPlaceDetail/_labelQuestName") == "商店街の夜明け", "the main story's place");
+		TapUntil("_nullBtnGo", () => Scene == "Event", "the drama");
+		Until(() => Label("_txtDramaTitle") == "商店街の夜明け", "the drama's title");
+		PlayDrama(() => Scene == "EffectMainQuestClear");
+		Until(() => Label("_storyProgressNow") == "6", "the story's progress");
+		Assert.Equal("商店街の夜明け", Label("null_elem03/Mode1/_title"));
+		Assert.Equal(1, (int)QuestOf(ServerUser(), 10020002)["win_cnt"]);
+		TapUntil("btnScreen", () => Scene == "Map", "the map");
+	}
+
+	[Fact]
+	public void TheMainMenuOpensAndItsItemGoesToItsScene()
+	{
+		OpenMap();
+		TapUntil("PanelMenuBtn/Menu_Tab", () => MapCommonInterface._mainMenu.IsEndOpen(), "the menu open");
+		Host.Tap("menuItem/menuItem_04");
+		Until(() => Scene == "Lottery", "the lottery");
+	}
+}
