@@ -211,6 +211,26 @@ namespace GameServer
 				}
 			}
 			u.tutorial = u.tutorial >= TutorialEnd ? TutorialFinished : u.tutorial + 1;
+			OpenPlaces(req, answer);
+		}
+
+		// The places of the quests open to the user open with them (a quest's digest names its area and place), as the
+		// tutorial's steps move on to the past town's quests.
+		static void OpenPlaces(Req req, JsonObject answer)
+		{
+			UserState u = req.User;
+			int opened = 0;
+			foreach (JsonObject quest in req.Master.Get("questdigest")["questdigest"].AsArray().SelectMany(list => list.AsArray().OfType<JsonObject>())) {
+				if (u.Find(u.quests, "id", quest["quest_id"].L()) == null) continue;
+				JsonObject area = u.Find(u.places, "area_id", quest["area_id"].L());
+				if (area == null) u.places.Add(area = new JsonObject { ["area_id"] = quest["area_id"].I(), ["place_id"] = new JsonArray() });
+				JsonArray places = area["place_id"].AsArray();
+				if (!places.Any(p => p.I() == quest["place_id"].I())) {
+					places.Add(quest["place_id"].I());
+					opened++;
+				}
+			}
+			if (opened > 0) answer.Body(Res.PLACE_LIST, Res.REPLACE, u.places.DeepClone());
 		}
 
 		static JsonObject Rename(Req req)
