@@ -110,6 +110,7 @@ public static partial class Conventions
 	static readonly Dictionary<string, Type> ArtFolders = new Dictionary<string, Type>
 	{
 		{ "/Animation/", typeof(AnimationClip) },
+		{ "Motion/", typeof(AnimationClip) },
 		{ "/Texture/", typeof(Texture2D) },
 		{ "/Materials/", typeof(Material) },
 		{ "Shader/", typeof(Shader) },
@@ -129,9 +130,14 @@ public static partial class Conventions
 		return DefaultAsset(path, type);
 	}
 
-	// A prefab path ".../Panel_X" gets the component PanelX when that class exists, else an empty object.
+	// A text resource the game holds; a prefab path ".../Panel_X" gets the component PanelX when that class exists,
+	// else an empty object.
 	static UnityEngine.Object DefaultAsset(string path, Type type)
 	{
+		// The game's text resources (src/Resources/PATH.txt, copied beside the program).
+		string text = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
+		if ((type == typeof(UnityEngine.Object) || type == typeof(TextAsset)) && System.IO.File.Exists(text))
+			return new TextAsset(System.IO.File.ReadAllText(text));
 		if (type == typeof(UnityEngine.Object))
 		{
 			foreach (var folder in ArtFolders)
