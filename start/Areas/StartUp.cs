@@ -47,6 +47,10 @@ public static partial class Conventions
 		// The tutorial battle's skip button asks the battle's interface to skip.
 		PrefabTypes["TutorialSkipButton"] = new[] { typeof(TutorialSkip) };
 		Wire<TutorialSkip>(skip => skip._skip.functionName = "OnSkipButton");
+		// What the tutorial battle's lessons point at: a press on a character's summon panel selects it (and
+		// starts its hold and flick), a press on the musou gauge starts its hold and flick, as their prefabs' triggers do.
+		Wire<PanelSummonChara>(panel => OnPress(panel.gameObject, panel, "OnSelect"));
+		Wire<MusouGauge>(gauge => OnPress(gauge.gameObject, gauge, "OnMusou"));
 		// The intro scene: a texture for each of its fifteen pictures (_resources) and the hero's stand.
 		Wire<SeqIntro>(intro =>
 		{
@@ -85,5 +89,11 @@ public static partial class Conventions
 	static void OnClick(GameObject button, MonoBehaviour target, string method)
 	{
 		button.GetComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
+	}
+
+	// An object whose press calls a method of the script, as the prefab's event trigger would.
+	static void OnPress(GameObject target, MonoBehaviour receiver, string method)
+	{
+		target.AddComponent<UIEventTrigger>().onPress.Add(new EventDelegate(receiver, method));
 	}
 }
