@@ -60,7 +60,7 @@ public class PartyTests
 	}
 
 	// A copy of the user's first card (or character) as another one of master id, with an index of its own; a
-	// card has its hero's first hp, attack and sell price.
+	// card has its hero's first hp, attack, sell price and weapon.
 	static long Add(JsonObject user, string list, int id)
 	{
 		long idx = (long)user["nextIdx"];
@@ -74,6 +74,8 @@ public class PartyTests
 			copy["hp"] = hero.inihp;
 			copy["atk"] = hero.iniap;
 			copy["sellPrice"] = hero.sell_item_val;
+			copy["main_weapon_id"] = hero.main_weapon_id;
+			copy["weapons"][0]["wid"] = hero.main_weapon_id;
 		}
 		user[list].AsArray().Add(copy);
 		return idx;
@@ -285,14 +287,14 @@ public class PartyTests
 	public void AWeaponIsEquippedMadeMainLockedAndSold()
 	{
 		long sword = 0, bow = 0;
-		Open("Weapon", u => { sword = Weapon(u, 102); bow = Weapon(u, 201); });
+		Open("Weapon", u => { sword = Weapon(u, 10200); bow = Weapon(u, 20100); });
 		long card = (long)ServerUser()["cards"][0]["idx"];
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.EquipWeapon(cb, card, sword, 1)));
 		CardInfo info = DataManager.user.player.GetCardInfoByIndex(card);
-		Assert.Equal(102, info.main_weapon);
+		Assert.Equal(10200, info.main_weapon);
 		Assert.Null(DataManager.user.player.GetWeapon(sword));
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.ChangeMainWeapon(cb, card, 0)));
-		Assert.Equal(101, DataManager.user.player.GetCardInfoByIndex(card).main_weapon);
+		Assert.Equal(10100, DataManager.user.player.GetCardInfoByIndex(card).main_weapon);
 
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.WeaponLock(cb, bow, true)));
 		Call(cb => DataManager.accessor.SellWeapon(cb, new[] { bow }));
