@@ -93,6 +93,8 @@ public static partial class Conventions
 			result._nullCardListItem = BattleParts<Transform>(result.gameObject, "CardListItem", 4).Select(t => t.gameObject).ToArray();
 			result._nullCardExp = BattleParts<Transform>(result.gameObject, "CardExp", 4).Select(t => t.gameObject).ToArray();
 		});
+		// A hero's exp on the result: the digits of the exp it gained.
+		Wire<PanelResultExp>(exp => exp._numSpr = BattleParts<UISprite>(exp.gameObject, "Num", 4));
 		// A quest list's row: a tap on it (and on its info button) calls the row's handlers, as the prefab's triggers
 		// do; its chapter progress pips.
 		Wire<MapQuestListElem>(elem =>

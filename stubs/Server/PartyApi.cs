@@ -94,6 +94,19 @@ namespace GameServer
 				u.cards.Remove(m);
 				removed.Add(new JsonObject { ["idx"] = m["idx"].L() });
 			}
+			SetExp(req, card, exp);
+			JsonObject answer = Res.Ok().Body(Res.CARD_LIST, Res.REMOVE, removed)
+				.Body(Res.CARD_LIST, Res.OVERRIDE, new JsonArray(card.DeepClone()));
+			return u.AddStatus(answer).Set("result", "success");
+		}
+
+		/// <summary>
+		/// The card's exp is exp: the exp table of its hero's exp type gives its level (up to its maxlv);
+		/// hp and atk grow with the level toward the hero's maximum.
+		/// </summary>
+		internal static void SetExp(Req req, JsonObject card, int exp)
+		{
+			JsonObject hero = req.Master.Row("charainfo", "heroinfo", "cid", card["id"].I());
 			JsonArray table = req.Master.Rows("charainfo", "exptable").First(t => t["exp_type"].I() == hero["exp_type"].I())["table"].AsArray();
 			int lv = 1;
 			while (lv - 1 < table.Count && table[lv - 1].I() <= exp) lv++;
@@ -108,9 +121,6 @@ namespace GameServer
 			int breaks = card["limit_break"].I();
 			card["hp"] = hero["inihp"].I() + (hero["maxhp"].I() - hero["inihp"].I()) * grown / span + breaks * hero["limit_break_bonus_hp"].I();
 			card["atk"] = hero["iniap"].I() + (hero["maxap"].I() - hero["iniap"].I()) * grown / span + breaks * hero["limit_break_bonus_atk"].I();
-			JsonObject answer = Res.Ok().Body(Res.CARD_LIST, Res.REMOVE, removed)
-				.Body(Res.CARD_LIST, Res.OVERRIDE, new JsonArray(card.DeepClone()));
-			return u.AddStatus(answer).Set("result", "success");
 		}
 
 		// Sold cards or weapons leave the box and pay their sell price (sellPrice, sell_gold); a card

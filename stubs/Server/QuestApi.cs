@@ -107,6 +107,7 @@ namespace GameServer
 			}
 			u.playQuest = id;
 			u.playMode = mode;
+			u.playParty = req.Int("pt");
 
 			JsonObject answer = Res.Ok().Body(Res.USER_DATA, Res.OVERRIDE, u.Player());
 			JsonNode drama = req.Master.Tables["dramas"][id.ToString()];
@@ -137,9 +138,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A win (res 1, or an OK drama) pays the quest's exp and money and its reward once, marks the
-		/// quest cleared and opens the quests that follow it (tables.json "questOpen"). A loss only
-		/// ends the play.
+		/// A win (res 1, or an OK drama) pays the quest's exp (to the user and the party's heroes), money
+		/// and its reward once, marks the quest cleared and opens the quests that follow it (tables.json
+		/// "questOpen"). A loss only ends the play.
 		/// </summary>
 		internal static JsonObject Result(Req req, int qid)
 		{
@@ -157,6 +158,7 @@ namespace GameServer
 				u.AddItem(10, gold);
 				earns["exp"] = exp;
 				earns["gold"] = gold;
+				earns["chara_exp"] = CardExp(req, exp, answer);
 				JsonObject current = u.Find(u.quests, "id", qid);
 				bool first = current == null || current["win_cnt"].I() == 0;
 				if (current != null) {
@@ -189,6 +191,23 @@ namespace GameServer
 			AddQuestLists(u, answer);
 			MapApi.AddChainStories(req, answer);
 			return answer.Set("earns", earns).Set("finished_quest", Finished(u));
+		}
+
+		// Each hero of the party entered gets the quest's exp times the bonus the battle gave it for how it
+		// fought (eb0, eb1 ... in the party's order); its exp table sets its level.
+		static JsonArray CardExp(Req req, int exp, JsonObject answer)
+		{
+			UserState u = req.User;
+			JsonArray party = u.deck["deck" + u.playParty]?["party"] as JsonArray ?? new JsonArray();
+			JsonArray gained = new JsonArray(), cards = new JsonArray();
+			foreach (JsonObject card in party.Select(m => u.Find(u.cards, "idx", m["hero"].L())).Where(c => c != null)) {
+				int add = exp * req.Int("eb" + gained.Count, 1);
+				PartyApi.SetExp(req, card, card["exp"].I() + add);
+				gained.Add(add);
+				cards.Add(card.DeepClone());
+			}
+			answer.Body(Res.CARD_LIST, Res.OVERRIDE, cards);
+			return gained;
 		}
 
 		// One drop for each treasure the battle carried home (a "t" per treasure's owner): the quest's

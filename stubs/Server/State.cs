@@ -73,9 +73,10 @@ namespace GameServer
 		public string password;
 		public int pass_validtime;
 		public string noahID;
-		// The battle or drama entered last and not yet reported (quest id, mode, stamina paid).
+		// The battle or drama entered last and not yet reported (quest id, mode, party).
 		public int playQuest;
 		public string playMode;
+		public int playParty;
 		// The raid difficulty entered last.
 		public int playDifficulty;
 

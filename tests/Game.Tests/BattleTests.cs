@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 // The quest and battle job (issue 10): a quest entered as the party select sends it, fought through BattleManager
-// to its result, the result scene showing what the server paid, and back to the map.
+// to its result, the result scene showing what the server paid (the heroes' exp, the user's), and back to the map.
 [Collection("game")]
 public class BattleTests
 {
@@ -22,6 +22,11 @@ public class BattleTests
 	static JsonObject QuestOf(JsonObject user)
 	{
 		return user["quests"].AsArray().OfType<JsonObject>().FirstOrDefault(q => (int)q["id"] == Quest);
+	}
+
+	static JsonObject Card(JsonObject user, long idx)
+	{
+		return user["cards"].AsArray().OfType<JsonObject>().First(c => (long)c["idx"] == idx);
 	}
 
 	// The user past the tutorial with the quest open (as the tutorial's wins leave it), logged in again, on the map.
@@ -52,12 +57,25 @@ public class BattleTests
 		SequenceManager.ChangeSequence("Battle");
 		_game.Until(() => Scene == "Battle" && BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle", 10000);
 		PlayerManager.Instance.SetAutoPlay(true);
-		_game.Until(() => Scene == "BattleResult" && Host.Find("_userExpNum") != null, "the win's result", 30000);
+		// The heroes' exp first (a level-up's window closed with a touch), then the user's.
+		_game.Until(() => Scene == "BattleResult" && Host.Find("CardExp_0") != null, "the heroes' exp", 30000);
+		_game.Until(() =>
+		{
+			if (LevelUpWindow.IsShow() && UnityEngine.Time.frameCount % 30 == 0)
+				FingerGestures.SimulateTap(UnityEngine.Vector2.zero);
+			return Host.Find("_userExpNum") != null && Host.Find("_userExpNum").GetComponent<UILabel>().text.Length > 0;
+		}, "the win's result", 30000);
 		Assert.Equal("＋50", Host.Find("_userExpNum").GetComponent<UILabel>().text);
 		_game.Until(() => Scene == "Map", "the map again", 10000);
 
 		JsonObject after = _game.ServerUser();
-		Assert.Equal(1, (int)QuestOf(after)["win_cnt"]);
+		Assert.Equal((int)QuestOf(before)["win_cnt"] + 1, (int)QuestOf(after)["win_cnt"]);
+		foreach (JsonNode member in after["deck"]["deck" + (int)after["playParty"]]["party"].AsArray().Where(m => (long)m["hero"] > 0))
+		{
+			JsonObject card = Card(after, (long)member["hero"]);
+			Assert.True((int)card["exp"] > (int)Card(before, (long)member["hero"])["exp"], "the hero's exp is paid");
+			Assert.Equal(((int)card["lv"], (int)card["exp"]), (DataManager.user.player.GetCardInfoByIndex((long)member["hero"]).lv, DataManager.user.player.GetCardInfoByIndex((long)member["hero"]).exp));
+		}
 		Assert.NotEqual(((int)before["lv"], (int)before["exp"]), ((int)after["lv"], (int)after["exp"]));
 		Assert.Equal(((int)after["lv"], (int)after["exp"]), (DataManager.user.player.lv, DataManager.user.player.exp));
 		Assert.True((int)after["items"]["14"] > (int)before["items"]["14"], "the treasure's drop (a stamina drink) is paid");
