@@ -141,6 +141,16 @@ public static partial class Conventions
 			var helper = EngineHost.AddFilled<MapScrollViewAuxilary>(view.gameObject);
 			BattleSet(helper, "_scrollView", view.GetComponents<UIScrollView>().First());
 		});
+		// A summon cut-in's additive layer has its material, which the cut-in copies.
+		Wire<SummonCutIn>(cutIn => cutIn._charaTexAdd.material = new Material((Shader)null));
+		// A lost battle's continue panel: its tween, its yes (continue for E cubes) and no buttons.
+		Wire<PanelResultLose>(lose =>
+		{
+			GameObject panel = (GameObject)BattleField(lose, "_nullContinuePanel");
+			BattleSet(lose, "_tweenerContinuePanel", panel.AddComponent<TweenScale>());
+			BattleClick(BattleChild(panel, "btnOK"), lose, "OnContinueOK");
+			BattleClick(BattleChild(panel, "btnCancel"), lose, "OnContinueCancel");
+		});
 		// A summon icon's face copies its texture's material.
 		Wire<SummonIcon>(icon => icon._iconTexture.material = new Material((Shader)null));
 		// The roulette's twelve slots, 01 to 12, each with its icon and face.

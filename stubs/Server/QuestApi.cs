@@ -140,7 +140,7 @@ namespace GameServer
 		/// <summary>
 		/// A win (res 1, or an OK drama) pays the quest's exp (to the user and the party's heroes), money
 		/// and its reward once, marks the quest cleared and opens the quests that follow it (tables.json
-		/// "questOpen"). A loss only ends the play.
+		/// "questOpen"). A loss gives back seven tenths of the stamina paid, as the game tells the user.
 		/// </summary>
 		internal static JsonObject Result(Req req, int qid)
 		{
@@ -186,6 +186,11 @@ namespace GameServer
 				answer.Set("result_rank", 3);
 				CountMissions(req, answer);
 				UserApi.TutorialQuestWon(req, qid, answer);
+			} else {
+				JsonObject digest = Digest(req, qid);
+				if (digest != null && digest["area_id"].I() != 1) {
+					u.stmRefillTime -= digest["stamina"].I() * 7 / 10 * req.Master.Get("const")["stamina_recover"].I();
+				}
 			}
 			u.AddStatus(answer);
 			AddQuestLists(u, answer);

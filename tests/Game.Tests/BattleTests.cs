@@ -30,7 +30,7 @@ public class BattleTests
 	}
 
 	// The user past the tutorial with the quest open (as the tutorial's wins leave it), logged in again, on the map.
-	void OpenMap()
+	void OpenMap(System.Action<JsonObject> edit = null)
 	{
 		StartUpTests.LogIn(_game);
 		StartUpTests.BackToTitle(_game);
@@ -39,6 +39,7 @@ public class BattleTests
 			user["tutorial"] = 1024;
 			if (QuestOf(user) == null)
 				user["quests"].AsArray().Add(new JsonObject { ["id"] = Quest, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+			edit?.Invoke(user);
 		});
 		StartUpTests.LogIn(_game);
 		_game.Until(() => Scene == "Map", "the map");
@@ -79,5 +80,40 @@ public class BattleTests
 		Assert.NotEqual(((int)before["lv"], (int)before["exp"]), ((int)after["lv"], (int)after["exp"]));
 		Assert.Equal(((int)after["lv"], (int)after["exp"]), (DataManager.user.player.lv, DataManager.user.player.exp));
 		Assert.True((int)after["items"]["14"] > (int)before["items"]["14"], "the treasure's drop (a stamina drink) is paid");
+	}
+
+	// A lost battle (its heroes too weak to stand) shows the lose panel; declining to continue and giving up reports
+	// the loss: nothing is paid, and seven tenths of the AP come back.
+	[Fact]
+	public void ALostBattleIsGivenUpFromTheLosePanelAndGivesBackAP()
+	{
+		OpenMap(user =>
+		{
+			foreach (JsonObject card in user["cards"].AsArray().OfType<JsonObject>())
+			{
+				card["hp"] = 1;
+				card["atk"] = 1;
+			}
+		});
+		DP_RESULT? entry = null;
+		DataManager.accessor.EntryQuest((result, message) => entry = result, Quest);
+		_game.Until(() => entry != null, "the quest's entry");
+		JsonObject entered = _game.ServerUser();
+		SequenceManager.ChangeSequence("Battle");
+		_game.Until(() => Host.Find("_nullContinuePanel/btnCancel") != null, "the lose panel", 30000);
+		Host.Tap("_nullContinuePanel/btnCancel");
+		_game.Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the give-up question");
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+		_game.Until(() =>
+		{
+			Host.Tap("InfoWindow(Clone)/_buttonOK");
+			return Scene == "Map";
+		}, "the map again", 10000);
+
+		JsonObject after = _game.ServerUser();
+		Assert.Equal((int)QuestOf(entered)["win_cnt"], (int)QuestOf(after)["win_cnt"]);
+		Assert.Equal((int)entered["exp"], (int)after["exp"]);
+		int recover = DataManager.config.stamina_recover;
+		Assert.Equal((int)entered["stmRefillTime"] - 5 * 7 / 10 * recover, (int)after["stmRefillTime"]);
 	}
 }
