@@ -8,7 +8,8 @@ using Xunit;
 
 // The great battle job (issue 15): the briefing, the party check and level choice, the board from its master data
 // (dice, empty, treasure, token, item and dice squares, the branch, the enemy's square), a party the server
-// refuses, retiring and the result screens, and what lands in the user's state.
+// refuses, the battle won, the HP square and the goal, retiring and the result screens, and what lands in the
+// user's state.
 [Collection("game")]
 public class GreatBattleTests
 {
@@ -94,9 +95,9 @@ public class GreatBattleTests
 	int Roll()
 	{
 		Until(() => DiceReady, "the dice");
-		int steps = Run["squares_step"].AsArray().Count;
+		int from = Run["squares_current"].GetValue<int>();
 		Host.Tap("_diceButton");
-		Until(() => Run["squares_step"].AsArray().Count > steps || Host.Find("GreatBattle_GetItem(Clone)") != null || Run["squares_current"].GetValue<int>() == 8, "the next square");
+		Until(() => Run["squares_current"].GetValue<int>() != from, "the next square");
 		return Run["squares_current"].GetValue<int>();
 	}
 
@@ -148,18 +149,44 @@ public class GreatBattleTests
 		Until(() => refused != DP_RESULT.OK, "the party's answer");
 		Assert.Equal(DP_RESULT.ERR_GBBATTLE_DECK_NO_LEADER, refused);
 
-		// Retiring ends the run: the result shows the treasure and the way come, pays and goes back to the briefing.
+		// The battle, with the item chosen and fought on auto, is won: the square is stepped on, its points given and
+		// the item used up. The HP square heals the party; the goal ends the run (its clear waits for a touch), pays
+		// the way come and the main rewards and opens the next difficulty.
+		Host.Tap("_infoView/_btnStart");
+		Until(() => Host.Find("GreatBattle_Item_Menu(Clone)/_btnOK") != null, "the items");
+		Host.Tap("GreatBattle_Item_Menu(Clone)/_btnButton1");
+		Host.Tap("GreatBattle_Item_Menu(Clone)/_btnOK");
+		Until(() => Scene == "Battle" && BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle");
+		PlayerManager.Instance.SetAutoPlay(true);
+		Until(() => Scene == "GreatBattle" && Run["squares_step"].AsArray().Any(s => s["id"].GetValue<int>() == 8), "the win");
+		Assert.Empty(Run["ability_id_list"].AsArray());
+		Assert.Equal(55, ServerUser()["greatBattle"]["items"]["1"].GetValue<int>());
+		Assert.Equal(9, Roll());
+		JsonObject hero = ServerUser()["greatBattle"]["cards"].AsArray().OfType<JsonObject>().First(c => c["idx"].GetValue<long>() == Run["party"][0]["hero"].GetValue<long>());
+		Assert.Equal(DataManager.user.player.GetCardInfoByIndex(hero["idx"].GetValue<long>()).HP, hero["hp_current"].GetValue<int>());
+		Roll();
+		Until(() => { FingerGestures.SimulateTap(new Vector2(Screen.width / 2, Screen.height / 2)); return Scene == "Map"; }, "the map");
+		Assert.Equal(1, Run["goal_cnt"].GetValue<int>());
+		Assert.Equal(1, Run["difficulty_max"].GetValue<int>());
+		Assert.Equal(1, ServerUser()["greatBattle"]["results"][0]["result_rank"].GetValue<int>());
+		Assert.Equal(money + 1500 + 8 * 100 + 1000, ServerUser()["items"]["10"].GetValue<int>());
+
+		// Retiring ends a run at once: the result shows the way come, pays and goes back to the briefing.
+		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("_btnStart") != null, "the next difficulty's party select");
+		Host.Tap("_btnStart");
+		Until(() => Host.Find("_btnYes") != null, "the battle level");
+		Host.Tap("_btnYes");
+		Until(() => Scene == "GreatBattle" && DiceReady, "the board");
+		Assert.Equal(1, Run["difficulty_current"].GetValue<int>());
 		Host.Tap("_retireButton");
 		Until(() => Host.Find("GreatBattle_Dialog_Menu(Clone)/_btn2") != null, "the menu");
 		Host.Tap("GreatBattle_Dialog_Menu(Clone)/_btn2");
 		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the retire question");
 		Host.Frames(30);
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
-		Until(() => Host.Find("PhaseTreasure/Panel_TreasureBox/_labelItemName") != null, "the treasures");
 		Until(() => Host.Find("PhaseUser/_moneyLabel") != null && Host.Find("PhaseUser/_moneyLabel").GetComponent<UILabel>().text.Length > 0, "the user's result");
-		Assert.Equal("+" + 6 * 100, Host.Find("PhaseUser/_moneyLabel").GetComponent<UILabel>().text);
+		Assert.Equal("+0", Host.Find("PhaseUser/_moneyLabel").GetComponent<UILabel>().text);
 		Until(() => { Host.Tap("_btnScreen"); return Scene == "Map"; }, "the map");
 		Assert.Equal(-1, Run["difficulty_current"].GetValue<int>());
-		Assert.Equal(money + 1500 + 600, ServerUser()["items"]["10"].GetValue<int>());
 	}
 }
