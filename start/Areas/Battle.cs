@@ -115,8 +115,21 @@ public static partial class Conventions
 			BattleClick(BattleChild(pause.gameObject, "btnResume"), pause, "OnResume");
 			BattleClick(BattleChild(pause.gameObject, "btnRetire"), pause, "OnRetire");
 		});
-		// Too little AP: the recovery list's use buttons and its close button.
-		Wire<MapQuestCureAPElem>(elem => BattleClick(BattleChild(elem.gameObject, "btnUse"), elem, "OnClickUse"));
+		// Too little AP: a recovery row's parts (name, owned, needed, icon, use button, mask) found by its own editor
+		// set-up (Reset), which also binds the use button; the list's close button.
+		Wire<MapQuestCureAPElem>(elem =>
+		{
+			GameObject row = elem.gameObject;
+			BattleChild(row, "LabelName").AddComponent<UILabel>();
+			BattleChild(row, "LabelOwn").AddComponent<UILabel>();
+			BattleChild(BattleChild(row, "null_need"), "LabelNeed").AddComponent<UILabel>();
+			BattleChild(BattleChild(row, "null_icon"), "SpriteItem").AddComponent<UISprite>();
+			GameObject use = BattleChild(row, "btnUse");
+			use.AddComponent<BoxCollider>();
+			use.AddComponent<UIEventTrigger>();
+			BattleChild(row, "null_mask");
+			elem.GetType().GetMethod("Reset", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(elem, null);
+		});
 		Wire<MapQuestCureAPScrollView>(list => BattleClick(BattleChild(list.gameObject, "btnClose"), list, "OnClickClose"));
 		// A quest's detail (its prefab named apart from its class): the close and recommend buttons.
 		PrefabTypes["Panel_Quest_SelectInfo"] = new[] { typeof(MapQuestDetail) };

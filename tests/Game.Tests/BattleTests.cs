@@ -116,4 +116,32 @@ public class BattleTests
 		int recover = DataManager.config.stamina_recover;
 		Assert.Equal((int)entered["stmRefillTime"] - 5 * 7 / 10 * recover, (int)after["stmRefillTime"]);
 	}
+
+	// Too little AP for a quest: the check before the battle offers the recovery list; a stamina drink used there
+	// fills the AP on the server, and the quest may be played.
+	[Fact]
+	public void TooLittleAPIsRecoveredWithADrinkBeforeTheQuest()
+	{
+		OpenMap(user =>
+		{
+			user["stmRefillTime"] = (int)(System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 18 * 480);
+			user["items"]["14"] = 2;
+		});
+		Assert.Equal(2, DataManager.user.player.staminaNow);
+		var check = Host.Find("Map").AddComponent<SeqSubMapQuestValidation>();
+		check.ProcEnter(5, null, null);
+		_game.Until(() =>
+		{
+			check.UpdateOutside();
+			if (UnityEngine.Time.frameCount % 20 == 0)
+			{
+				Host.Tap("btnUse#2");
+				Host.Tap("InfoWindow(Clone)/_buttonOK");
+			}
+			return check.IsEnd();
+		}, "the quest allowed", 3000);
+
+		Assert.Equal(1, (int)_game.ServerUser()["items"]["14"]);
+		Assert.Equal(DataManager.user.player.staminaMax, DataManager.user.player.staminaNow);
+	}
 }
