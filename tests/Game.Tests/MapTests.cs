@@ -409,6 +409,34 @@ public class MapTests
 	}
 
 	[Fact]
+	public void AHeroQuestFromTimeDrivePlaysItsDramaAndBattleAndTheHeroQuestsClearEffectFollows()
+	{
+		OpenMap(user => user["quests"].AsArray().Add(new JsonObject { ["id"] = 31001001, ["type"] = 0, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 }));
+		OpenTimeDrive();
+		Host.Tap("btnBondQuest");
+		Host.Frames(100);
+		TapUntil("_uiGrid/00", () => Host.Find("TDBondQuestConfirm(Clone)") != null, "the hero quest's question");
+		TapUntil("TDBondQuestConfirm(Clone)/btnYes", () => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
+		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper", () => PartyStep() == "SelectParty", "the party select");
+		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Event", "the drama");
+		PlayDrama(() => Scene == "Battle");
+		Until(() => BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle");
+		PlayerManager.Instance.SetAutoPlay(true);
+		// the helper's friend request declined, the result's level-ups touched away
+		Until(() =>
+		{
+			if (Time.frameCount % 30 == 0 && !Host.Tap("InfoWindow(Clone)/_buttonCancel") && Scene == "BattleResult")
+				FingerGestures.SimulateTap(Vector2.zero);
+			return Scene == "Event";
+		}, "the ending's drama");
+		Assert.Contains("見習い剣士: 守れた……。もう見習いとは呼ばせない。", PlayDrama(() => Scene == "EffectHeroQuestClear"));
+		Until(() => Label("rev_name/LabelName") == "見習い剣士" && Label("null_elem00/Mode1/_title") == "見習いの誓い", "the hero's clear effect");
+		TapUntil("btnScreen", () => Scene == "Map", "the map");
+		Assert.Equal(1, (int)QuestOf(ServerUser(), 31001001)["win_cnt"]);
+		Until(() => Host.Find("Panel_TimeDrive(Clone)/_seqsubBondQuest/_bondQuestScrollView/_uiGrid/00") != null, "the hero quests again");
+	}
+
+	[Fact]
 	public void TheMainMenuOpensAndItsItemGoesToItsScene()
 	{
 		OpenMap();
