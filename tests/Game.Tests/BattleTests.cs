@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine.SceneManagement;
@@ -60,14 +61,16 @@ public class BattleTests
 		PlayerManager.Instance.SetAutoPlay(true);
 		// The heroes' exp first (a level-up's window closed with a touch), then the user's.
 		_game.Until(() => Scene == "BattleResult" && Host.Find("CardExp_0") != null, "the heroes' exp", 30000);
-		_game.Until(() =>
+		// A level-up's window (a hero's, or the user's rank, with its first-time guide) is closed with a touch.
+		Func<Func<bool>, Func<bool>> closingLevelUps = done => () =>
 		{
-			if (LevelUpWindow.IsShow() && UnityEngine.Time.frameCount % 30 == 0)
+			if (UnityEngine.Time.frameCount % 30 == 0 && !Host.Tap("Panel_FirstDescTexture(Clone)/_evTrigger"))
 				FingerGestures.SimulateTap(UnityEngine.Vector2.zero);
-			return Host.Find("_userExpNum") != null && Host.Find("_userExpNum").GetComponent<UILabel>().text.Length > 0;
-		}, "the win's result", 30000);
+			return done();
+		};
+		_game.Until(closingLevelUps(() => Host.Find("_userExpNum") != null && Host.Find("_userExpNum").GetComponent<UILabel>().text.Length > 0), "the win's result", 30000);
 		Assert.Equal("＋50", Host.Find("_userExpNum").GetComponent<UILabel>().text);
-		_game.Until(() => Scene == "Map", "the map again", 10000);
+		_game.Until(closingLevelUps(() => Scene == "Map"), "the map again", 10000);
 
 		JsonObject after = _game.ServerUser();
 		Assert.Equal((int)QuestOf(before)["win_cnt"] + 1, (int)QuestOf(after)["win_cnt"]);
@@ -124,6 +127,7 @@ public class BattleTests
 	{
 		OpenMap(user =>
 		{
+			user["staminaMax"] = 20;
 			user["stmRefillTime"] = (int)(System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 18 * 480);
 			user["items"]["14"] = 2;
 		});
