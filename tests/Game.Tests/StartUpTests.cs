@@ -136,4 +136,22 @@ public class StartUpTests
 		_game.Until(() => DataManager.user.player.tutorial == (int)TutorialManager.Step.End_A, "the next step", LoadingFrames);
 		Assert.Equal("ハルト", (string)_game.ServerUser()["name"]);
 	}
+
+	// The tutorial's last step (issue 14): the guide's last talk read, the map is free and the server holds the
+	// tutorial as finished.
+	[Fact]
+	public void TheTutorialsLastTalkFreesTheMap()
+	{
+		LogIn(_game);
+		BackToTitle(_game);
+		_game.EditServerUser(user => user["tutorial"] = (int)TutorialManager.Step.TutorialEnd);
+		LogIn(_game);
+		_game.Until(() =>
+		{
+			if (UnityEngine.Time.frameCount % 20 == 0)
+				Host.Tap("_dialogCollider");
+			return Scene == "Map" && !SequenceManager.IsTutorial();
+		}, "the free map", LoadingFrames);
+		Assert.True((int)_game.ServerUser()["tutorial"] > (int)TutorialManager.Step.TutorialEnd);
+	}
 }
