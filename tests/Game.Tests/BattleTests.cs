@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameFixture;
 
 // The quest and battle job (issue 10): a quest entered as the party select sends it, fought through BattleManager
 // to its result, the result scene showing what the server paid (the heroes' exp, the user's), and back to the map.
@@ -18,8 +18,6 @@ public class BattleTests
 		_game = game;
 	}
 
-	static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
 	static JsonObject QuestOf(JsonObject user)
 	{
 		return user["quests"].AsArray().OfType<JsonObject>().FirstOrDefault(q => (int)q["id"] == Quest);
@@ -33,16 +31,12 @@ public class BattleTests
 	// The user past the tutorial with the quest open (as the tutorial's wins leave it), logged in again, on the map.
 	void OpenMap(System.Action<JsonObject> edit = null)
 	{
-		StartUpTests.LogIn(_game);
-		StartUpTests.BackToTitle(_game);
-		_game.EditServerUser(user =>
+		_game.LogInPastTheTutorial(user =>
 		{
-			user["tutorial"] = 1024;
 			if (QuestOf(user) == null)
 				user["quests"].AsArray().Add(new JsonObject { ["id"] = Quest, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
 			edit?.Invoke(user);
 		});
-		StartUpTests.LogIn(_game);
 		_game.Until(() => Scene == "Map", "the map");
 	}
 

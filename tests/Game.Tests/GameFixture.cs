@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -26,6 +27,21 @@ public class GameFixture : IDisposable
 	public void Until(Func<bool> condition, string what, int maxFrames = 3000)
 	{
 		Assert.True(Host.RunUntil(condition, maxFrames), "waited for " + what + "\n" + Host.Screen());
+	}
+
+	public static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+	// The user past the tutorial, as the test sets it on the server, logged in again so the game reads it.
+	public void LogInPastTheTutorial(Action<JsonObject> edit)
+	{
+		StartUpTests.LogIn(this);
+		StartUpTests.BackToTitle(this);
+		EditServerUser(user =>
+		{
+			user["tutorial"] = 1024;
+			edit?.Invoke(user);
+		});
+		StartUpTests.LogIn(this);
 	}
 
 	string ServerDir { get { return Path.Combine(DataRoot, "server"); } }

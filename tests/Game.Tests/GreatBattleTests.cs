@@ -3,8 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameFixture;
 
 // The great battle job (issue 15): the briefing, the party check and level choice, the board from its master data
 // (dice, empty, treasure, token, item and dice squares, the branch, the enemy's square), a party the server
@@ -20,14 +20,7 @@ public class GreatBattleTests
 		_game = game;
 	}
 
-	static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
-	JsonObject ServerUser()
-	{
-		return _game.ServerUser();
-	}
-
-	JsonObject Run { get { return ServerUser()["greatBattle"]["run"].AsObject(); } }
+	JsonObject Run { get { return _game.ServerUser()["greatBattle"]["run"].AsObject(); } }
 
 	void Until(Func<bool> condition, string what)
 	{
@@ -65,14 +58,10 @@ public class GreatBattleTests
 	// great battle screen.
 	void OpenBriefing()
 	{
-		StartUpTests.LogIn(_game);
-		StartUpTests.BackToTitle(_game);
-		_game.EditServerUser(user =>
+		_game.LogInPastTheTutorial(user =>
 		{
-			user["tutorial"] = 1024;
 			user.Remove("greatBattle");
 		});
-		StartUpTests.LogIn(_game);
 		Until(() => Scene == "Map", "the map");
 		// the tutorial's dramas are over for a user past it (the login cut it short)
 		DataManager.drama = null;
@@ -125,12 +114,12 @@ public class GreatBattleTests
 		Until(() => Host.Find("GreatBattle_GetItem(Clone)") != null, "the token reward");
 		Host.Tap("GreatBattle_GetItem(Clone)");
 		Until(() => DataManager.user.player.money == money + 1500, "the token reward's money");
-		Assert.Equal(25, ServerUser()["greatBattle"]["items"]["1"].GetValue<int>());
+		Assert.Equal(25, _game.ServerUser()["greatBattle"]["items"]["1"].GetValue<int>());
 		Assert.Equal(5, Roll());
 		Assert.Equal(9001, Run["ability_id_list"][0].GetValue<int>());
-		int dice = ServerUser()["greatBattle"]["dice"]["1"].GetValue<int>();
+		int dice = _game.ServerUser()["greatBattle"]["dice"]["1"].GetValue<int>();
 		Assert.Equal(6, Roll());
-		Assert.Equal(dice - 1 + 2, ServerUser()["greatBattle"]["dice"]["1"].GetValue<int>());
+		Assert.Equal(dice - 1 + 2, _game.ServerUser()["greatBattle"]["dice"]["1"].GetValue<int>());
 		Assert.Equal(7, Roll());
 
 		// The branch waits for a square to be touched; the first way leads to the enemy's square and its encounter.
@@ -160,16 +149,16 @@ public class GreatBattleTests
 		PlayerManager.Instance.SetAutoPlay(true);
 		Until(() => Scene == "GreatBattle" && Run["squares_step"].AsArray().Any(s => s["id"].GetValue<int>() == 8), "the win");
 		Assert.Empty(Run["ability_id_list"].AsArray());
-		Assert.Equal(55, ServerUser()["greatBattle"]["items"]["1"].GetValue<int>());
+		Assert.Equal(55, _game.ServerUser()["greatBattle"]["items"]["1"].GetValue<int>());
 		Assert.Equal(9, Roll());
-		JsonObject hero = ServerUser()["greatBattle"]["cards"].AsArray().OfType<JsonObject>().First(c => c["idx"].GetValue<long>() == Run["party"][0]["hero"].GetValue<long>());
+		JsonObject hero = _game.ServerUser()["greatBattle"]["cards"].AsArray().OfType<JsonObject>().First(c => c["idx"].GetValue<long>() == Run["party"][0]["hero"].GetValue<long>());
 		Assert.Equal(DataManager.user.player.GetCardInfoByIndex(hero["idx"].GetValue<long>()).HP, hero["hp_current"].GetValue<int>());
 		Roll();
 		Until(() => { FingerGestures.SimulateTap(new Vector2(Screen.width / 2, Screen.height / 2)); return Scene == "Map"; }, "the map");
 		Assert.Equal(1, Run["goal_cnt"].GetValue<int>());
 		Assert.Equal(1, Run["difficulty_max"].GetValue<int>());
-		Assert.Equal(1, ServerUser()["greatBattle"]["results"][0]["result_rank"].GetValue<int>());
-		Assert.Equal(money + 1500 + 8 * 100 + 1000, ServerUser()["items"]["10"].GetValue<int>());
+		Assert.Equal(1, _game.ServerUser()["greatBattle"]["results"][0]["result_rank"].GetValue<int>());
+		Assert.Equal(money + 1500 + 8 * 100 + 1000, _game.ServerUser()["items"]["10"].GetValue<int>());
 
 		// Retiring ends a run at once: the result shows the way come, pays and goes back to the briefing.
 		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("_btnStart") != null, "the next difficulty's party select");

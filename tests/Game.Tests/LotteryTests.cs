@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameFixture;
 
 // The lottery, present box and login bonus jobs (issue 11): draws paid from the user's state and shown through
 // the reward scene, the era box and its reset, the login bonus landing in the present box and received from it.
@@ -17,19 +17,13 @@ public class LotteryTests
 		_game = game;
 	}
 
-	static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
 	// The user past the tutorial as the test sets it on the server, logged in again so the game reads it, in the scene.
 	void Open(string scene, Action<JsonObject> set)
 	{
-		StartUpTests.LogIn(_game);
-		StartUpTests.BackToTitle(_game);
-		_game.EditServerUser(user =>
+		_game.LogInPastTheTutorial(user =>
 		{
-			user["tutorial"] = 1024;
 			set(user);
 		});
-		StartUpTests.LogIn(_game);
 		_game.Until(() => Scene == "Map", "the map");
 		if (scene != "Map")
 		{

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameFixture;
 
 // The map's screens and the stories (issue 14 parts 1-2): home's banners and missions, the past's places and quests,
 // the search's partners and fortune telling, time drive's pages, the chain story, the daily battle, subjugation and
@@ -19,13 +19,6 @@ public class MapTests
 	public MapTests(GameFixture game)
 	{
 		_game = game;
-	}
-
-	static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
-	JsonObject ServerUser()
-	{
-		return _game.ServerUser();
 	}
 
 	static JsonObject QuestOf(JsonObject user, int id)
@@ -55,7 +48,6 @@ public class MapTests
 	// a raid key, search and skip tickets, the partners ナギサ and シンゴ.
 	static void PastTheTutorial(JsonObject user)
 	{
-		user["tutorial"] = 1024;
 		var quests = new JsonArray();
 		var finished = new JsonArray();
 		foreach (int id in new[] { 10010001, 10010002, 10010003, 10010801 })
@@ -101,14 +93,11 @@ public class MapTests
 	// The user past the tutorial (and as the test sets it up), logged in again, on the map's home with its notices read.
 	void OpenMap(Action<JsonObject> edit = null)
 	{
-		StartUpTests.LogIn(_game);
-		StartUpTests.BackToTitle(_game);
-		_game.EditServerUser(user =>
+		_game.LogInPastTheTutorial(user =>
 		{
 			PastTheTutorial(user);
 			edit?.Invoke(user);
 		});
-		StartUpTests.LogIn(_game);
 		// the tutorial's dramas are over for a user past it (the login cut it short)
 		DataManager.drama = null;
 		Until(() => Scene == "Map" && Host.Find("Panel_Home(Clone)") != null, "the map's home");
@@ -231,14 +220,14 @@ public class MapTests
 		Assert.NotEmpty(DataManager.gameinfo.banner);
 		Assert.NotNull(Host.Find("Panel_Home(Clone)/_newsScrollView/elem00"));
 		Assert.Equal("1", Label("mDialyMissionIcon/_labelLeftMission"));
-		int stones = (int)ServerUser()["stoneGiven"];
+		int stones = (int)_game.ServerUser()["stoneGiven"];
 
 		TapUntil("mDialyMissionIcon", () => Host.Find("tabNormalMission") != null, "the missions");
 		TapUntil("tabNormalMission", () => Host.Find("_scrollViewMissionNormal/elem000/_spriteBg") != null, "the normal missions");
 		Host.Tap("_scrollViewMissionNormal/elem000/_spriteBg");
 		_game.Until(() => (Label("InfoWindow(Clone)/_txtMessage") ?? "").Contains("プレゼントボックス"), "the reward's notice");
-		Assert.Equal(stones + 5, (int)ServerUser()["stoneGiven"]);
-		Assert.Equal(3, (int)ServerUser()["missions"].AsArray().OfType<JsonObject>().First(m => (int)m["mission_id"] == 1)["status"]);
+		Assert.Equal(stones + 5, (int)_game.ServerUser()["stoneGiven"]);
+		Assert.Equal(3, (int)_game.ServerUser()["missions"].AsArray().OfType<JsonObject>().First(m => (int)m["mission_id"] == 1)["status"]);
 	}
 
 	[Fact]
@@ -271,8 +260,8 @@ public class MapTests
 		TapUntil("_nullBtnGo", () => Scene == "Event", "the drama");
 		List<string> lines = PlayDrama(() => Scene == "Map");
 		Assert.Contains(lines, line => line.StartsWith("ナギサ: 公園に、よく当たる占い師がいるんだって。"));
-		Until(() => ServerUser()["charas"].AsArray().OfType<JsonObject>().Any(c => (int)c["id"] == 11), "the partner joined");
-		Assert.Equal(1, (int)QuestOf(ServerUser(), 90110001)["win_cnt"]);
+		Until(() => _game.ServerUser()["charas"].AsArray().OfType<JsonObject>().Any(c => (int)c["id"] == 11), "the partner joined");
+		Assert.Equal(1, (int)QuestOf(_game.ServerUser(), 90110001)["win_cnt"]);
 		Assert.NotNull(DataManager.user.player.GetCharaInfoByID(11));
 	}
 
@@ -292,13 +281,13 @@ public class MapTests
 			});
 		});
 		OpenSearch();
-		JsonObject before = ServerUser();
+		JsonObject before = _game.ServerUser();
 
 		TapUntil("_colBtnFortuneTelling", () => Host.Find("null_btn_yes") != null, "the fortune teller's question");
 		TapUntil("null_btn_yes", () => Host.Find("DramaWindow(Clone)") != null, "the fortune teller");
 		List<string> lines = PlayDrama(() => Host.Find("DramaWindow(Clone)") == null);
 		Assert.Contains(lines, line => line.StartsWith("ミコト: 今日の運勢は"));
-		JsonObject after = ServerUser();
+		JsonObject after = _game.ServerUser();
 		Assert.Equal((int)before["searchPt"] - 3, (int)after["searchPt"]);
 		Assert.True(after["presents"].AsArray().Count > before["presents"].AsArray().Count || (int)after["stoneGiven"] > (int)before["stoneGiven"]
 			|| new[] { "10", "14" }.Any(id => (int?)after["items"][id] > ((int?)before["items"][id] ?? 0)), "the fortune's reward is given");
@@ -319,8 +308,8 @@ public class MapTests
 		TapUntil("_chainQuestScrollView/_table/00", () => Host.Find("_buttonOK") != null, "the chapter's question");
 		TapUntil("_buttonOK", () => Scene == "Event", "the chapter's drama");
 		PlayDrama(() => Scene == "Map");
-		Until(() => QuestOf(ServerUser(), 20010002) != null, "the next chapter open");
-		Assert.Equal(1, (int)QuestOf(ServerUser(), 20010001)["win_cnt"]);
+		Until(() => QuestOf(_game.ServerUser(), 20010002) != null, "the next chapter open");
+		Assert.Equal(1, (int)QuestOf(_game.ServerUser(), 20010001)["win_cnt"]);
 		Until(() => Host.Find("Panel_ChainStory(Clone)") != null, "the chain story again");
 	}
 
@@ -331,7 +320,7 @@ public class MapTests
 		OpenEvent("03", "Panel_DailyBattle(Clone)");
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
 		Decide();
-		Assert.Equal("daily", (string)ServerUser()["playMode"]);
+		Assert.Equal("daily", (string)_game.ServerUser()["playMode"]);
 	}
 
 	[Fact]
@@ -341,7 +330,7 @@ public class MapTests
 		OpenEvent("02", "Panel_Subjugation(Clone)");
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
 		Decide();
-		Assert.Equal("subjugation", (string)ServerUser()["playMode"]);
+		Assert.Equal("subjugation", (string)_game.ServerUser()["playMode"]);
 	}
 
 	[Fact]
@@ -356,8 +345,8 @@ public class MapTests
 		Settle();
 		TapUntil("Btn_Lock", () => Host.Find("Button_OK") != null, "the key's question");
 		Host.Tap("Button_OK");
-		Until(() => ServerUser()["raidUnlocks"].AsObject().ContainsKey("2"), "the raid opened");
-		Assert.Equal(0, (int)ServerUser()["items"]["200001"]);
+		Until(() => _game.ServerUser()["raidUnlocks"].AsObject().ContainsKey("2"), "the raid opened");
+		Assert.Equal(0, (int)_game.ServerUser()["items"]["200001"]);
 	}
 
 	[Fact]
@@ -375,15 +364,15 @@ public class MapTests
 		TapUntil("mPanelPartySelect/_btnSkip/btnSkip", () => Host.Find("Panel_Quest_SkipInfo(Clone)/btnOK") != null, "the skip's question");
 		Assert.Equal("2", Label("Panel_Quest_SkipInfo(Clone)/_NextTicket"));
 		TapUntil("Panel_Quest_SkipInfo(Clone)/btnOK", () => Scene == "BattleResult", "the skip's result");
-		Assert.Equal(2, (int)ServerUser()["skipPt"]);
-		Assert.Equal(2, (int)ServerUser()["raidWins"]["1/0"]);
+		Assert.Equal(2, (int)_game.ServerUser()["skipPt"]);
+		Assert.Equal(2, (int)_game.ServerUser()["raidWins"]["1/0"]);
 
 		Until(() => Scene == "Map" && Host.Find("Panel_Raid(Clone)") != null, "the raid again");
 		Settle();
 		ChooseHelper("_difficultScrollView/elem01/_btnColSelect");
 		Decide();
-		Assert.Equal("raid", (string)ServerUser()["playMode"]);
-		Assert.Equal(1, (int)ServerUser()["playDifficulty"]);
+		Assert.Equal("raid", (string)_game.ServerUser()["playMode"]);
+		Assert.Equal(1, (int)_game.ServerUser()["playDifficulty"]);
 	}
 
 	[Fact]
@@ -404,7 +393,7 @@ public class MapTests
 		PlayDrama(() => Scene == "EffectMainQuestClear");
 		Until(() => Label("_storyProgressNow") == "6", "the story's progress");
 		Assert.Equal("商店街の夜明け", Label("null_elem03/Mode1/_title"));
-		Assert.Equal(1, (int)QuestOf(ServerUser(), 10020002)["win_cnt"]);
+		Assert.Equal(1, (int)QuestOf(_game.ServerUser(), 10020002)["win_cnt"]);
 		TapUntil("btnScreen", () => Scene == "Map", "the map");
 	}
 
@@ -432,7 +421,7 @@ public class MapTests
 		Assert.Contains("見習い剣士: 守れた……。もう見習いとは呼ばせない。", PlayDrama(() => Scene == "EffectHeroQuestClear"));
 		Until(() => Label("rev_name/LabelName") == "見習い剣士" && Label("null_elem00/Mode1/_title") == "見習いの誓い", "the hero's clear effect");
 		TapUntil("btnScreen", () => Scene == "Map", "the map");
-		Assert.Equal(1, (int)QuestOf(ServerUser(), 31001001)["win_cnt"]);
+		Assert.Equal(1, (int)QuestOf(_game.ServerUser(), 31001001)["win_cnt"]);
 		Until(() => Host.Find("Panel_TimeDrive(Clone)/_seqsubBondQuest/_bondQuestScrollView/_uiGrid/00") != null, "the hero quests again");
 	}
 

@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameFixture;
 
 // The party, card growth and weapon jobs (issue 12): decks edited and kept, incomplete decks refused, the card
 // list sorted and filtered, the deck filled by auto edit, cards composed, locked, sold and their potentials
@@ -18,27 +18,17 @@ public class PartyTests
 		_game = game;
 	}
 
-	static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
 	void Until(Func<bool> condition, string what)
 	{
 		_game.Until(condition, what, 100000);
-	}
-
-	JsonObject ServerUser()
-	{
-		return _game.ServerUser();
 	}
 
 	// The user past the tutorial, with the leader alone in the deck, 3000 money and no rings, and the characters,
 	// cards, weapons and cores the test gives, logged in again, in the scene (the party scene in the mode given).
 	void Open(string scene, Action<JsonObject> set, SeqParty.Mode mode = SeqParty.Mode.Party)
 	{
-		StartUpTests.LogIn(_game);
-		StartUpTests.BackToTitle(_game);
-		_game.EditServerUser(user =>
+		_game.LogInPastTheTutorial(user =>
 		{
-			user["tutorial"] = 1024;
 			user["costMax"] = 30;
 			user["items"]["10"] = 3000;
 			user["items"]["16"] = 0;
@@ -51,7 +41,6 @@ public class PartyTests
 				party[i] = new JsonObject { ["live"] = i == 0 ? user["charas"][0]["idx"].DeepClone() : -1, ["hero"] = i == 0 ? user["cards"][0]["idx"].DeepClone() : -1 };
 			set(user);
 		});
-		StartUpTests.LogIn(_game);
 		Until(() => Scene == "Map", "the map");
 		SeqParty._mode = mode;
 		SequenceManager.ChangeSequence(scene);
@@ -149,7 +138,7 @@ public class PartyTests
 		Host.Tap("_btnBack");
 		Until(() => Scene == "Map", "the map after saving");
 
-		JsonNode slot = ServerUser()["deck"]["deck0"]["party"][1];
+		JsonNode slot = _game.ServerUser()["deck"]["deck0"]["party"][1];
 		Assert.Equal(chara, (long)slot["live"]);
 		Assert.Equal(card, (long)slot["hero"]);
 		SequenceManager.ChangeSequence("Party");
@@ -182,7 +171,7 @@ public class PartyTests
 		Assert.Equal(Message.Get(message), Text("SystemWindow/_message"));
 		Host.Tap("SystemWindow/_btnCancel");
 		Until(PartyReady, "the decks again");
-		Assert.Equal(saved.ToJsonString(), ServerUser()["deck"].ToJsonString());
+		Assert.Equal(saved.ToJsonString(), _game.ServerUser()["deck"].ToJsonString());
 	}
 
 	[Fact]
@@ -226,7 +215,7 @@ public class PartyTests
 		Host.Tap("_btnBack");
 		Until(() => Scene == "Map", "the map after saving");
 
-		JsonArray party = ServerUser()["deck"]["deck0"]["party"].AsArray();
+		JsonArray party = _game.ServerUser()["deck"]["deck0"]["party"].AsArray();
 		Assert.Equal(3, party.Count(m => (long)m["live"] > 0 && (long)m["hero"] > 0));
 		Assert.Equal(3, party.Select(m => (long)m["hero"]).Where(h => h > 0).Distinct().Count());
 	}
@@ -236,10 +225,10 @@ public class PartyTests
 	{
 		long material = 0;
 		Open("Party", u => material = Add(u, "cards", 2075), SeqParty.Mode.Compose);
-		long baseIdx = (long)ServerUser()["cards"][0]["idx"];
+		long baseIdx = (long)_game.ServerUser()["cards"][0]["idx"];
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.execCompose(cb, baseIdx, new[] { material }, new[] { 2075 })));
 
-		JsonObject user = ServerUser();
+		JsonObject user = _game.ServerUser();
 		Assert.Null(Find(user, "cards", material));
 		Assert.Equal(5, (int)Find(user, "cards", baseIdx)["lv"]); // 1200 exp of a rarity 3 across jobs: 1080
 		Assert.Equal(2900, (int)user["items"]["10"]);
@@ -248,7 +237,7 @@ public class PartyTests
 		long second = 0;
 		Open("Party", u => { second = Add(u, "cards", 1002); u["items"]["10"] = 100; }, SeqParty.Mode.Compose);
 		Assert.NotEqual(DP_RESULT.OK, Call(cb => DataManager.accessor.execCompose(cb, baseIdx, new[] { second }, new[] { 1002 })));
-		Assert.NotNull(Find(ServerUser(), "cards", second));
+		Assert.NotNull(Find(_game.ServerUser(), "cards", second));
 	}
 
 	[Fact]
@@ -256,11 +245,11 @@ public class PartyTests
 	{
 		long kept = 0, sold = 0;
 		Open("Party", u => { kept = Add(u, "cards", 1002); sold = Add(u, "cards", 2002); }, SeqParty.Mode.SellOnly);
-		JsonObject before = ServerUser();
+		JsonObject before = _game.ServerUser();
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.CardLock(cb, kept, true)));
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.SellCard(cb, new[] { kept, sold })));
 
-		JsonObject user = ServerUser();
+		JsonObject user = _game.ServerUser();
 		Assert.True((bool)Find(user, "cards", kept)["locked"]);
 		Assert.Null(Find(user, "cards", sold));
 		Assert.Equal(3000 + (int)Find(before, "cards", sold)["sellPrice"], (int)user["items"]["10"]);
@@ -271,7 +260,7 @@ public class PartyTests
 	public void APotentialIsReleasedForItsCoresAndMoney()
 	{
 		Open("Party", u => u["cores"] = new JsonObject { ["1"] = 1 }, SeqParty.Mode.Potential);
-		long card = (long)ServerUser()["cards"][0]["idx"];
+		long card = (long)_game.ServerUser()["cards"][0]["idx"];
 		PotentialReleaseParam release = new PotentialReleaseParam { heroIdx = card, slotIdx = 0, upgrade_num = 1, json = "[{\"id\":1,\"cnt\":1}]" };
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.UpgradePotential(cb, release)));
 		Assert.Equal(1, DataManager.user.player.GetCardInfoByIndex(card).GetPotentialLv(0));
@@ -280,7 +269,7 @@ public class PartyTests
 
 		// No core left: the next level is refused and nothing changes.
 		Assert.NotEqual(DP_RESULT.OK, Call(cb => DataManager.accessor.UpgradePotential(cb, release)));
-		Assert.Equal(1, (int)Find(ServerUser(), "cards", card)["potentialLv"][0]);
+		Assert.Equal(1, (int)Find(_game.ServerUser(), "cards", card)["potentialLv"][0]);
 	}
 
 	[Fact]
@@ -288,7 +277,7 @@ public class PartyTests
 	{
 		long sword = 0, bow = 0;
 		Open("Weapon", u => { sword = Weapon(u, 10200); bow = Weapon(u, 20100); });
-		long card = (long)ServerUser()["cards"][0]["idx"];
+		long card = (long)_game.ServerUser()["cards"][0]["idx"];
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.EquipWeapon(cb, card, sword, 1)));
 		CardInfo info = DataManager.user.player.GetCardInfoByIndex(card);
 		Assert.Equal(10200, info.main_weapon);
@@ -298,10 +287,10 @@ public class PartyTests
 
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.WeaponLock(cb, bow, true)));
 		Call(cb => DataManager.accessor.SellWeapon(cb, new[] { bow }));
-		Assert.NotNull(Find(ServerUser(), "weapons", bow));
+		Assert.NotNull(Find(_game.ServerUser(), "weapons", bow));
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.WeaponLock(cb, bow, false)));
 		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.SellWeapon(cb, new[] { bow })));
-		Assert.Null(Find(ServerUser(), "weapons", bow));
-		Assert.Equal(3100, (int)ServerUser()["items"]["10"]);
+		Assert.Null(Find(_game.ServerUser(), "weapons", bow));
+		Assert.Equal(3100, (int)_game.ServerUser()["items"]["10"]);
 	}
 }

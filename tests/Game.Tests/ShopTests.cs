@@ -3,8 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameFixture;
 
 // The shop, option and friend jobs (issue 13): goods bought and boxes extended with stones, stones asked of a store
 // that takes no payment, the name and the push switch kept, the transfer password, friends found, asked, accepted,
@@ -19,30 +19,19 @@ public class ShopTests
 		_game = game;
 	}
 
-	static string Scene { get { return SceneManager.GetActiveScene().name; } }
-
 	// Frames run far faster than the server's answers arrive, so a wait allows many; it ends as soon as the game is there.
 	void Until(Func<bool> condition, string what)
 	{
 		_game.Until(condition, what, 100000);
 	}
 
-	JsonObject ServerUser()
-	{
-		return _game.ServerUser();
-	}
-
 	// The user past the tutorial as the test sets it on the server, logged in again so the game reads it, in the scene.
 	void Open(string scene, Action<JsonObject> set)
 	{
-		StartUpTests.LogIn(_game);
-		StartUpTests.BackToTitle(_game);
-		_game.EditServerUser(user =>
+		_game.LogInPastTheTutorial(user =>
 		{
-			user["tutorial"] = 1024;
 			set(user);
 		});
-		StartUpTests.LogIn(_game);
 		Until(() => Scene == "Map", "the map");
 		SequenceManager.ChangeSequence(scene);
 		Until(() => Scene == scene, "the " + scene + " scene");
@@ -88,20 +77,20 @@ public class ShopTests
 	public void GoodsAndBoxExtensionsArePaidInStonesAndTooFewStonesAreRefused()
 	{
 		OpenShop(24);
-		JsonObject before = ServerUser();
+		JsonObject before = _game.ServerUser();
 
 		TapForMessage("Elem00Sale/btnPrice");
 		Until(() => DataManager.user.player.ECubeTotal == 19, "the goods' price paid");
 		TapForMessage("Elem03Rev/btnPrice");
 		TapForMessage("InfoWindow(Clone)/_buttonOK");
-		JsonObject user = ServerUser();
+		JsonObject user = _game.ServerUser();
 		Assert.Equal(9, (int)user["stoneGiven"]);
 		Assert.Equal((int)before["items"]["14"] + 1, (int)user["items"]["14"]);
 		Assert.Equal((int)before["cardMax"] + 5, (int)user["cardMax"]);
 		Assert.Equal((int)user["cardMax"], DataManager.user.player.cardMax);
 
 		Assert.Equal(Message.Get(Message.GameInfo.ShopWarningLackofECubeWeapon), TapForMessage("Elem04Weap/btnPrice"));
-		Assert.Equal((int)before["weaponMax"], (int)ServerUser()["weaponMax"]);
+		Assert.Equal((int)before["weaponMax"], (int)_game.ServerUser()["weaponMax"]);
 		Assert.Equal(9, DataManager.user.player.ECubeTotal);
 	}
 
@@ -131,7 +120,7 @@ public class ShopTests
 		}, "the purchase to end");
 
 		Assert.Equal("購入できませんでした", answer);
-		JsonObject user = ServerUser();
+		JsonObject user = _game.ServerUser();
 		Assert.Equal(1990, (int)user["year"]);
 		Assert.Equal(10, (int)user["stoneGiven"] + (int)user["stonePay"]);
 		Assert.False(DataManager.user.player.IsNeedRegisterBirthday());
@@ -164,7 +153,7 @@ public class ShopTests
 		Host.Frames(2);
 		TypeInto("null_Edit/null_playerName", "ゆうしゃ");
 		TapForMessage("null_Edit/btnSend");
-		Assert.Equal("ゆうしゃ", (string)ServerUser()["name"]);
+		Assert.Equal("ゆうしゃ", (string)_game.ServerUser()["name"]);
 		Assert.Equal("ゆうしゃ", DataManager.user.player.name);
 
 		Host.Frames(2);
@@ -172,7 +161,7 @@ public class ShopTests
 		OpenOption("btn02", "pushAPCure/btn");
 		Host.Tap("pushAPCure/btn");
 		TapUntil("_cmnExit", () => Host.Find("pushAPCure/btn") == null, "the config to close");
-		Until(() => ((int)ServerUser()["optionFlag"] & (int)OPTION_FLAGS.NOTIFY_FULL_RECOVER) != 0, "the switch kept on the server");
+		Until(() => ((int)_game.ServerUser()["optionFlag"] & (int)OPTION_FLAGS.NOTIFY_FULL_RECOVER) != 0, "the switch kept on the server");
 		Assert.Equal(1, PlayerPrefs.GetInt("PushRecover"));
 	}
 
@@ -185,8 +174,8 @@ public class ShopTests
 		Until(() => Text("null_passRe/inputForm/LabelID") == "確認のため再入力してください", "the second field");
 		TypeInto("null_TransferID/null_passRe", "abc123");
 		TapForMessage("null_TransferID/btnSend");
-		string account = (string)ServerUser()["account"];
-		Assert.Equal("abc123", (string)ServerUser()["password"]);
+		string account = (string)_game.ServerUser()["account"];
+		Assert.Equal("abc123", (string)_game.ServerUser()["password"]);
 
 		DP_RESULT? wrong = null, right = null, again = null;
 		DataManager.accessor.transAccount(res => wrong = res, account, "xyz789");
@@ -213,18 +202,18 @@ public class ShopTests
 		TapUntil("_searchButton", () => Host.Find(register) != null, "the player found");
 		Assert.Equal("ハルカ", Text("FriendConfirmRegister(Clone)/_goNull/HelperInfoElem(Clone)/_labelCharaName"));
 		Assert.Equal("このプレイヤーにフレンド申請を送りました", TapForMessage(register));
-		Assert.Contains(500001, ServerUser()["friends"].AsArray().Select(f => (int)f));
+		Assert.Contains(500001, _game.ServerUser()["friends"].AsArray().Select(f => (int)f));
 
 		TapUntil("btnNotice", () => Text("Grid/00/_labelCharaName") == "ミオ", "the requests");
 		TapForMessage("Grid/00/_goBtnFriendAccept");
 		Until(() => Text("Grid/00/_labelCharaName") == "ユウト", "the other request");
 		TapForMessage("Grid/00/_goBtnFriendReject");
-		Until(() => ServerUser()["offers"].AsArray().Count == 0, "the requests answered");
-		Assert.Equal(new[] { 500001, 500003 }, ServerUser()["friends"].AsArray().Select(f => (int)f).OrderBy(f => f));
+		Until(() => _game.ServerUser()["offers"].AsArray().Count == 0, "the requests answered");
+		Assert.Equal(new[] { 500001, 500003 }, _game.ServerUser()["friends"].AsArray().Select(f => (int)f).OrderBy(f => f));
 
 		TapUntil("btnManage", () => Host.Find("_panelManage/_friendList/Grid/00/_goBtnFriendRemove") != null, "the friends");
 		TapForMessage("_panelManage/_friendList/Grid/00/_goBtnFriendRemove");
 		Until(() => DataManager.user.player.friendCnt == 1, "a friend removed");
-		Assert.Equal(new[] { 500001 }, ServerUser()["friends"].AsArray().Select(f => (int)f));
+		Assert.Equal(new[] { 500001 }, _game.ServerUser()["friends"].AsArray().Select(f => (int)f));
 	}
 }

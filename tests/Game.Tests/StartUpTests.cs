@@ -1,7 +1,7 @@
 using System;
 using System.Text.Json.Nodes;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameFixture;
 
 // The start-up job (issue 9): logo, data check, title, terms, login, all data, the first scene after the title.
 [Collection("game")]
@@ -17,8 +17,6 @@ public class StartUpTests
 	{
 		_game = game;
 	}
-
-	static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
 	static bool AtStartUp { get { return Scene == "" || Scene == "DataCheck" || Scene == "TitleTop" || Scene == "Empty"; } }
 
