@@ -68,10 +68,13 @@ public static class Host
 	// of the objects that fit (from 1), for rows of one name.
 	public static GameObject Find(string path)
 	{
-		int nth = 1;
+		int nth = 1, n;
 		int mark = path.LastIndexOf('#');
-		if (mark > 0 && int.TryParse(path.Substring(mark + 1), out nth))
+		if (mark > 0 && int.TryParse(path.Substring(mark + 1), out n))
+		{
+			nth = n;
 			path = path.Substring(0, mark);
+		}
 		var objects = ActiveObjects().ToList();
 		var exact = objects.Where(o => PathOf(o) == path).ToList();
 		var fitting = exact.Count > 0 ? exact : objects.Where(o => PathOf(o).EndsWith("/" + path)).ToList();
@@ -93,15 +96,41 @@ public static class Host
 	// A finger's tap through the touch gestures, on the object's point on screen (the screen's centre when no path is given).
 	public static bool Touch(string path)
 	{
-		Vector3 point = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
-		if (path != null)
-		{
-			var go = Find(path);
-			if (go == null || Camera.main == null)
-				return false;
-			point = Camera.main.WorldToScreenPoint(go.transform.position);
-		}
-		FingerGestures.SimulateTap(new Vector2(point.x, point.y));
+		Vector2 point;
+		if (!ScreenPoint(path, out point))
+			return false;
+		FingerGestures.SimulateTap(point);
+		return true;
+	}
+
+	// A finger's drag through the touch gestures, from the object's point on screen (or the screen's centre) by dx, dy
+	// pixels; an object that takes presses is pressed first and released after, as a finger on it would.
+	public static bool Drag(string path, float dx, float dy)
+	{
+		Vector2 point;
+		if (!ScreenPoint(path, out point))
+			return false;
+		var go = path == null ? null : Find(path);
+		bool presses = go != null && IsTappable(go);
+		if (presses)
+			UICamera.Notify(go, "OnPress", true);
+		FingerGestures.SimulateDrag(point, point + new Vector2(dx, dy));
+		if (presses)
+			UICamera.Notify(go, "OnPress", false);
+		return true;
+	}
+
+	// The object's point on screen through the main camera, or the screen's centre when no path is given.
+	static bool ScreenPoint(string path, out Vector2 point)
+	{
+		point = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+		if (path == null)
+			return true;
+		var go = Find(path);
+		if (go == null || Camera.main == null)
+			return false;
+		Vector3 screen = Camera.main.WorldToScreenPoint(go.transform.position);
+		point = new Vector2(screen.x, screen.y);
 		return true;
 	}
 

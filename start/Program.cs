@@ -1,6 +1,6 @@
 // The host's part: boots the engine stand-in on the first scene, pumps frames, reads a script of user actions.
 // usage: Start [--data DIR] [--port N] [SCRIPT]   (the script is read from stdin when no file is given)
-// script lines: tap PATH | touch [PATH] | type PATH TEXT | key escape | wait N | show   (# starts a comment)
+// script lines: tap PATH | touch [PATH] | drag [PATH] DX DY | type PATH TEXT | key escape | wait N | show   (# starts a comment)
 using System;
 using System.IO;
 using UnityEngine;
@@ -34,7 +34,8 @@ public static class Program
 			switch (words[0])
 			{
 				case "tap": done = Host.Tap(words[1]); Host.Frames(1); break;
-				case "touch": done = Host.Touch(words.Length > 1 ? words[1] : null); Host.Frames(1); break;
+				case "touch": done = Host.Touch(words.Length > 1 ? line.Substring(words[0].Length).Trim() : null); Host.Frames(1); break;
+				case "drag": done = Drag(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); Host.Frames(1); break;
 				case "type": done = Host.Type(words[1], words.Length > 2 ? words[2] : ""); Host.Frames(1); break;
 				case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Host.Frames(1); break;
 				case "wait": Host.Frames(int.Parse(words[1])); break;
@@ -50,5 +51,14 @@ public static class Program
 		EngineHost.Quit();
 		ServerStandIn.Stop();
 		return 0;
+	}
+
+	// drag [PATH] DX DY: the path (which may hold spaces) is what comes before the last two numbers.
+	static bool Drag(string[] words)
+	{
+		if (words.Length < 3)
+			return false;
+		string path = words.Length > 3 ? string.Join(" ", words, 1, words.Length - 3) : null;
+		return Host.Drag(path, float.Parse(words[words.Length - 2]), float.Parse(words[words.Length - 1]));
 	}
 }

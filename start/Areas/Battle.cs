@@ -44,10 +44,11 @@ public static partial class Conventions
 			return asset;
 		});
 
-		// The scene's camera is an object of its own; the last hit is nobody until a hit lands.
+		// The scene's camera is an object of its own, the scene's main camera; the last hit is nobody until a hit lands.
 		Wire<BattleManager>(battle =>
 		{
 			var camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
 			camera.transform.SetParent(battle.transform);
 			camera.AddComponent<Camera>();
 			EngineHost.AddFilled<CameraManager>(camera);
