@@ -97,9 +97,10 @@ public static partial class Conventions
 		// A hero's exp on the result: the digits of the exp it gained.
 		Wire<PanelResultExp>(exp => exp._numSpr = BattleParts<UISprite>(exp.gameObject, "Num", 4));
 		// A quest list's row: a tap on it (and on its info button) calls the row's handlers, as the prefab's triggers
-		// do; its chapter progress pips.
+		// do; its chapter progress pips. The row's collider is what the tutorial's pointer frames.
 		Wire<MapQuestListElem>(elem =>
 		{
+			elem.gameObject.AddComponent<BoxCollider>();
 			BattleClick(elem.gameObject, elem, "OnClickElem");
 			BattleClick(BattleChild(elem.gameObject, "info_btn"), elem, "OnClickDetail");
 			BattleSet(elem, "_progress", BattleParts<UISprite>(elem.gameObject, "Sprite_quest_progress_", 5));

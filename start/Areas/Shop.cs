@@ -64,7 +64,8 @@ public static partial class Conventions
 			ShopSet(dialog, "_btnColArr", colliders);
 		});
 		// A helper row (friend lists, register confirmation): its display parameters, a plain class its initializer sets.
-		// Its buttons: select and accept call OnClickElem, reject and remove OnClickNo, the face OnClickFace.
+		// Its buttons: select and accept call OnClickElem, reject and remove OnClickNo, the face OnClickFace; the select
+		// button's collider is what the tutorial's pointer frames.
 		Wire<HelperInfoElem>(elem =>
 		{
 			ShopFillPlain(elem.gameObject, ShopGet(elem, "_displayParameters"));
@@ -73,6 +74,7 @@ public static partial class Conventions
 			for (int i = 0; i < buttons.Length; i++)
 				ShopClick(((GameObject)ShopGet(elem, buttons[i])).AddComponent<UIEventTrigger>().onClick, elem, handlers[i]);
 			ShopClick(((Component)ShopGet(elem, "_texCtrFace")).gameObject.AddComponent<UIEventTrigger>().onClick, elem, "OnClickFace");
+			((GameObject)ShopGet(elem, "_goBtnSelectHelper")).AddComponent<BoxCollider>();
 		});
 		Wire<Option.PanelFriendListBase>(list =>
 		{
