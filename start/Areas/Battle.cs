@@ -23,7 +23,8 @@ public static partial class Conventions
 			PrefabTypes["StatusGauge_" + gauge] = new[] { typeof(StatusGauge) };
 
 		// Motion clips, and a character's model with its parts: its bones under one root child (which the shadow
-		// follows), with the hands' weapon nodes; the battle point's effect: its animation on its first child
+		// follows), with the hands' weapon nodes, and its skinned mesh with the bounds of a body (the game sizes
+		// an enemy's capsule from their height); the battle point's effect: its animation on its first child
 		// (which BattlePoint plays).
 		AssetMakers.Add((path, type) =>
 		{
@@ -38,6 +39,7 @@ public static partial class Conventions
 				GameObject bones = BattleChild((GameObject)asset, "root");
 				BattleChild(bones, "r_weapon_pos");
 				BattleChild(bones, "l_weapon_pos");
+				BattleChild((GameObject)asset, "mesh").AddComponent<SkinnedMeshRenderer>().bounds = new Bounds(new Vector3(0f, 0.85f, 0f), new Vector3(0.8f, 1.7f, 0.8f));
 			}
 			if (asset is GameObject && point)
 				BattleChild((GameObject)asset, "point").AddComponent<Animation>();

@@ -1,5 +1,5 @@
 // Stand-in for the game engine (UnityEngine): no physics world; colliders are value holders, ray casts
-// hit the box colliders of the live objects, layers get numbers by name.
+// hit the box and capsule colliders of the live objects, layers get numbers by name.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -62,7 +62,7 @@ namespace UnityEngine
 			return Raycast(ray, out hitInfo, float.MaxValue, DefaultRaycastLayers);
 		}
 
-		// The nearest enabled box collider of a live object on the masked layers that the ray meets.
+		// The nearest enabled box or capsule collider of a live object on the masked layers that the ray meets.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = default(RaycastHit);
@@ -73,11 +73,14 @@ namespace UnityEngine
 				foreach (Component c in go.m_components)
 				{
 					BoxCollider box = c as BoxCollider;
+					CapsuleCollider capsule = c as CapsuleCollider;
+					Collider collider = (Collider)box ?? capsule;
 					float distance;
-					if ((object)box == null || !box.enabled || !Meets(box, ray, out distance) || distance > maxDistance) continue;
+					if ((object)collider == null || !collider.enabled) continue;
+					if (!((object)box != null ? Meets(box, ray, out distance) : Meets(capsule, ray, out distance)) || distance > maxDistance) continue;
 					if (hit && distance >= hitInfo.distance) continue;
 					hit = true;
-					hitInfo = new RaycastHit { collider = box, distance = distance, point = ray.origin + ray.direction * distance };
+					hitInfo = new RaycastHit { collider = collider, distance = distance, point = ray.origin + ray.direction * distance };
 				}
 			}
 			return hit;
@@ -106,6 +109,39 @@ namespace UnityEngine
 			// the distance is along the ray in the world, which the box's scale may stretch
 			distance = (t.TransformPoint(o + d * near) - ray.origin).magnitude;
 			return near <= far;
+		}
+
+		// The ray in the capsule's own space (upright, along y) against its segment swept by the radius: the
+		// nearest of the side and the two end spheres, from the ray's origin forward.
+		static bool Meets(CapsuleCollider capsule, Ray ray, out float distance)
+		{
+			Transform t = capsule.transform;
+			Vector3 o = t.InverseTransformPoint(ray.origin);
+			Vector3 d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
+			float r = capsule.radius, half = Mathf.Max(capsule.height * 0.5f - r, 0f);
+			Vector3 a = capsule.center - Vector3.up * half, b = capsule.center + Vector3.up * half;
+			float best = float.MaxValue;
+			// the side: the ray's part across the y axis through the centre, within the segment
+			float qa = d.x * d.x + d.z * d.z, qb = (o.x - a.x) * d.x + (o.z - a.z) * d.z;
+			float qc = (o.x - a.x) * (o.x - a.x) + (o.z - a.z) * (o.z - a.z) - r * r;
+			if (qa > 1e-12f && qb * qb - qa * qc >= 0f)
+			{
+				float s = (-qb - Mathf.Sqrt(qb * qb - qa * qc)) / qa;
+				if (s < 0f) s = (-qb + Mathf.Sqrt(qb * qb - qa * qc)) / qa;
+				float y = o.y + d.y * s;
+				if (s >= 0f && y >= a.y && y <= b.y) best = s;
+			}
+			foreach (Vector3 end in new[] { a, b })
+			{
+				Vector3 oc = o - end;
+				float sa = Vector3.Dot(d, d), sb = Vector3.Dot(oc, d), sc = Vector3.Dot(oc, oc) - r * r;
+				if (sa < 1e-12f || sb * sb - sa * sc < 0f) continue;
+				float s = (-sb - Mathf.Sqrt(sb * sb - sa * sc)) / sa;
+				if (s < 0f) s = (-sb + Mathf.Sqrt(sb * sb - sa * sc)) / sa;
+				if (s >= 0f) best = Mathf.Min(best, s);
+			}
+			distance = best < float.MaxValue ? (t.TransformPoint(o + d * best) - ray.origin).magnitude : 0f;
+			return best < float.MaxValue;
 		}
 	}
 
