@@ -233,7 +233,7 @@ public class DragMarker : MonoBehaviour {
 		if(SingletonMonoBehaviour<BattleTutorialManager>.Instance.IsTouchDisable) return;
 
 		if(Singleton<BattleOptionManager>.Instance.TouchStop){
-			SingletonMonoBehaviour<BattleManager>.Instance.PauseGame( true );
+			SingletonMonoBehaviour<BattleManager>.Instance.PauseGame( true, false );
 		}
 
 		string tag = null;
@@ -364,7 +364,7 @@ public class DragMarker : MonoBehaviour {
 		if(SingletonMonoBehaviour<BattleTutorialManager>.Instance.IsTouchDisable) return;
 
 		if(Singleton<BattleOptionManager>.Instance.TouchStop){
-			SingletonMonoBehaviour<BattleManager>.Instance.PauseGame( true );
+			SingletonMonoBehaviour<BattleManager>.Instance.PauseGame( true, false );
 		}
 
 		if( _skipTouch ) return;

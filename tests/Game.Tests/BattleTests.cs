@@ -114,6 +114,27 @@ public class BattleTests
 		Assert.Equal((int)entered["stmRefillTime"] - 5 * 7 / 10 * recover, (int)after["stmRefillTime"]);
 	}
 
+	// With the touch stop option on (its default), a finger on the battlefield pauses the battle and lifting it
+	// lets the battle go on.
+	[Fact]
+	public void ATouchOnTheFieldPausesTheBattleUntilTheFingerLifts()
+	{
+		OpenMap();
+		DP_RESULT? entry = null;
+		DataManager.accessor.EntryQuest((result, message) => entry = result, Quest);
+		_game.Until(() => entry != null, "the quest's entry");
+		SequenceManager.ChangeSequence("Battle");
+		_game.Until(() => Scene == "Battle" && BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle", 10000);
+		_game.Until(() => !EnemyManager.Instance.IsWaveInterval(), "the first wave");
+		Host.Frames(2); // the field takes touches from the frame after the battle begins
+
+		var point = new UnityEngine.Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 3f);
+		FingerGestures.SimulateDown(point);
+		Assert.True(PauseManager.IsPause);
+		FingerGestures.SimulateUp(point);
+		Assert.False(PauseManager.IsPause);
+	}
+
 	// Too little AP for a quest: the check before the battle offers the recovery list; a stamina drink used there
 	// fills the AP on the server, and the quest may be played.
 	[Fact]
