@@ -49,6 +49,8 @@ public static partial class Conventions
 				slots[at[i]] = ((Component)LotteryField(dialog, dialogs[i])).gameObject;
 			LotterySet(dialog, "_goNullArr", slots);
 		});
+		// The rate list's close button (its editor wiring finds it by name).
+		Wire<LotteryRateScrollView>(view => LotteryClick(LotteryChild(view.gameObject, "btnClose"), view, "OnClickCancel"));
 		Wire<LotteryDialogConfirm>(dialog => LotteryYesNo(dialog));
 		Wire<LotteryDialogConfirmECube>(dialog => LotteryYesNo(dialog));
 		Wire<LotteryDialogLackOf>(dialog => LotteryYesNo(dialog));
