@@ -119,7 +119,8 @@ namespace GameServer
 		/// Pays the button's price (stones, tickets or gacha coins) and draws its number of cards from
 		/// the gacha's master data: by the lists' rates (a step-up step's own lists where the master
 		/// has them), or, for an era gacha, from what is left in the box. Cards past the card limit
-		/// go to the present box and are listed apart. A step-up button moves to its next step.
+		/// go to the present box and are listed apart (as cards, and as what was sent there). A step-up
+		/// button moves to its next step.
 		/// </summary>
 		static JsonObject Lot(Req req)
 		{
@@ -156,6 +157,7 @@ namespace GameServer
 
 			JsonObject answer = Res.Ok();
 			JsonArray presentCards = new JsonArray();
+			JsonArray presents = new JsonArray();
 			foreach (JsonObject card in drawn) {
 				if (u.cards.Count < u.cardMax) {
 					Grant.Give(req, answer, Grant.Detail(Grant.CARD, card["id"].I(), 1));
@@ -167,13 +169,14 @@ namespace GameServer
 					["lv"] = 1, ["hp"] = hero?["inihp"].I() ?? 1, ["atk"] = hero?["iniap"].I() ?? 1,
 				});
 				Grant.Present(u, (string)gacha["name"], Grant.Detail(Grant.CARD, card["id"].I(), 1));
+				presents.Add(Grant.Detail(Grant.CARD, card["id"].I(), 1));
 			}
 			record["draws"] = record["draws"].I() + 1;
 			if (steps != null) {
 				record["steps"][slot.ToString()] = step + 1;
 			}
 			if (presentCards.Count > 0) {
-				answer.Set("present_card_list", presentCards).Body(Res.TMP_DATA, Res.REPLACE, u.TmpData());
+				answer.Set("present_card_list", presentCards).Set("present_list", presents).Body(Res.TMP_DATA, Res.REPLACE, u.TmpData());
 			}
 			return u.AddStatus(answer);
 		}

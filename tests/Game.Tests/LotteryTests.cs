@@ -6,7 +6,8 @@ using Xunit;
 using static GameFixture;
 
 // The lottery, present box and login bonus jobs (issue 11): draws paid from the user's state and shown through
-// the reward scene, the era box and its reset, the login bonus landing in the present box and received from it.
+// the reward scene, the era box and its reset, the login bonus landing in the present box and received from it;
+// cards past a full card box sent to the present box (issue 23).
 [Collection("game")]
 public class LotteryTests
 {
@@ -205,5 +206,30 @@ public class LotteryTests
 		Assert.Equal(coins + 400, DataManager.user.player.gachaPt);
 		Assert.Equal(stones + 50, DataManager.user.player.ECubeTotal);
 		Assert.Empty(_game.ServerUser()["presents"].AsArray());
+	}
+
+	[Fact]
+	public void ADrawPastAFullCardBoxSendsTheCardToThePresentBoxAndSaysSo()
+	{
+		OpenLottery(user =>
+		{
+			user["items"]["11"] = 200;
+			user["cardMax"] = user["cards"].AsArray().Count;
+			user["presents"] = new JsonArray();
+		});
+		ChooseNormal();
+		int cards = DataManager.user.player.card.Length;
+
+		Host.Tap("null_btn2/btn0/LotteryBtnNormal(Clone)");
+		_game.Until(() => Host.Tap("_dialogConfirmWithWarn/Button_OK"), "the confirmation");
+		_game.Until(() => Scene == "Reward", "the reward scene");
+		TapUntil(() => Scene == "Lottery" && Host.Find("InfoWindow(Clone)/_txtMessage") != null, "the message",
+			"mGoScreenButton", "Panel_GetCardList(Clone)/Button_OK", "_objBtnExit");
+		Assert.StartsWith("以下をプレゼントBOXに送りました", Host.Find("InfoWindow(Clone)/_txtMessage").GetComponent<UILabel>().text);
+		int sent = (int)_game.ServerUser()["presents"].AsArray().Single()["data"]["id"];
+		Assert.Equal(DataManager.hero.get(sent).name, Host.Find("Align(Clone)/Label_Left").GetComponent<UILabel>().text);
+		Assert.Equal(cards, DataManager.user.player.card.Length);
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+		_game.EditServerUser(user => user["cardMax"] = 100);
 	}
 }
