@@ -70,6 +70,9 @@ namespace GameServer
 					card["is_new"] = u.Find(u.cards, "id", id) == null;
 					u.cards.Add(card);
 					added.Add(card.DeepClone());
+					// A new card whose id has a meeting drama (tables "cardDramas") brings it, for the reward scene to play.
+					JsonNode drama = req.Master.Tables["cardDramas"]?[id.ToString()];
+					if ((bool)card["is_new"] && drama != null) added[added.Count - 1]["drama"] = drama.DeepClone();
 				}
 				answer.Body(Res.CARD_LIST, Res.APPEND, added);
 				break;

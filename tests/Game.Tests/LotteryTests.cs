@@ -7,7 +7,7 @@ using static GameFixture;
 
 // The lottery, present box and login bonus jobs (issue 11): draws paid from the user's state and shown through
 // the reward scene, the era box and its reset, the login bonus landing in the present box and received from it;
-// cards past a full card box sent to the present box (issue 23).
+// cards past a full card box sent to the present box, and a new card's meeting drama (issue 23).
 [Collection("game")]
 public class LotteryTests
 {
@@ -231,5 +231,28 @@ public class LotteryTests
 		Assert.Equal(cards, DataManager.user.player.card.Length);
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
 		_game.EditServerUser(user => user["cardMax"] = 100);
+	}
+
+	[Fact]
+	public void ANewCardWithAMeetingDramaLeadsFromThePresentBoxIntoTheRewardSceneWhichPlaysIt()
+	{
+		Open("Map", user =>
+		{
+			JsonArray cards = user["cards"].AsArray();
+			foreach (JsonNode card in cards.Where(c => (int)c["id"] == 3001).ToList())
+				cards.Remove(card);
+			user["presents"] = new JsonArray(Present(900003, 0, 3001, 1));
+		});
+		SequenceManager.ChangeSequence("Present");
+		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn(), "the present box");
+
+		Host.Tap("_goBtnSelectAll");
+		_game.Until(() => Scene == "Reward", "the reward scene");
+		TapUntil(() => Host.Find("Null_Dialog_R/Drama_Dialog(Clone)/_messageLabel")?.GetComponent<UILabel>().text.StartsWith("時の彼方から") == true,
+			"the card's drama", "mGoScreenButton");
+		TapUntil(() => Scene == "Present" && Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the present box again", "_dialogCollider", "_objBtnExit");
+		Assert.Equal(3001, DataManager.user.player.card.Last().ID);
+		Assert.Empty(_game.ServerUser()["presents"].AsArray());
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
 	}
 }
