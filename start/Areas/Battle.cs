@@ -135,6 +135,28 @@ public static partial class Conventions
 			elem.GetType().GetMethod("Reset", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(elem, null);
 		});
 		Wire<MapQuestCureAPScrollView>(list => BattleClick(BattleChild(list.gameObject, "btnClose"), list, "OnClickClose"));
+		// A full card or weapon box (and the present box's limit): the three-button warning, its window (tween,
+		// backdrop, table of message and buttons) found by its own editor set-up, which binds Button0-2 too; the
+		// fade behind it.
+		Wire<MapQuestInvalidDialog>(dialog =>
+		{
+			BattleChild(dialog.gameObject, "Fade").AddComponent<UISprite>();
+			GameObject window = BattleChild(dialog.gameObject, "PostWindow01");
+			window.AddComponent<TweenScale>();
+			BattleChild(window, "Base").AddComponent<UISprite>();
+			GameObject table = BattleChild(window, "table");
+			table.AddComponent<UITable>();
+			BattleChild(table, "TxtMessage").AddComponent<UILabel>();
+			GameObject buttons = BattleChild(table, "Null_Buttons");
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject button = BattleChild(buttons, "Button" + i);
+				button.AddComponent<BoxCollider>();
+				button.AddComponent<UIEventTrigger>();
+				BattleChild(button, "Label").AddComponent<UILabel>();
+			}
+			dialog.GetType().GetMethod("Reset", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(dialog, null);
+		});
 		// A quest's detail (its prefab named apart from its class): the close and recommend buttons.
 		PrefabTypes["Panel_Quest_SelectInfo"] = new[] { typeof(MapQuestDetail) };
 		Wire<MapQuestDetail>(detail =>
