@@ -77,8 +77,8 @@ namespace GameServer
 					int wins;
 					if (u.raidWins.TryGetValue(RaidLevel(raid["raid_id"].I(), level["difficulty"].I()), out wins)) {
 						level["win_cnt"] = wins;
-						level["result_rank"] = RankS;
-						level["max_result_rank"] = RankS;
+						level["result_rank"] = u.raidWins.TryGetValue(RaidLevel(raid["raid_id"].I(), level["difficulty"].I()) + "/rank", out int rank) ? rank : RankS;
+						level["max_result_rank"] = level["result_rank"].I();
 					}
 				}
 				int end;

@@ -12,6 +12,12 @@ namespace GameServer
 		// The game's QuestType numbers used here.
 		const int HeroChara = 0, Main = 2, LiveChara = 9;
 		internal const int Win = 1;
+		// The gacha points a battle's energy makes, by its rank (QuestCurrent.Rank C, B, A, S), as PanelResult
+		// shows them.
+		const int RankS = 3;
+		static readonly float[] RankRates = { 1.0f, 1.3f, 1.6f, 2.0f };
+		// A continue's price in stones, as the lose panel shows and checks it.
+		const int ContinueStones = 10;
 
 		public static void Register(Router r)
 		{
@@ -140,7 +146,10 @@ namespace GameServer
 		/// <summary>
 		/// A win (res 1, or an OK drama) pays the quest's exp (to the user and the party's heroes), money
 		/// and its reward once, marks the quest cleared and opens the quests that follow it (tables.json
-		/// "questOpen"). A loss gives back seven tenths of the stamina paid, as the game tells the user.
+		/// "questOpen"). A battle's rank is the number of bonus conditions met (rb0-rb2: none C, all three S;
+		/// a drama or a skip sends none and is S), the best kept; its energy (bp) times the rank's rate turns
+		/// into gacha points.
+		/// A loss gives back seven tenths of the stamina paid, as the game tells the user.
 		/// </summary>
 		internal static JsonObject Result(Req req, int qid)
 		{
@@ -154,8 +163,14 @@ namespace GameServer
 				int stamina = digest != null ? digest["stamina"].I() : 5;
 				int exp = stamina * 10;
 				int gold = stamina * 50;
+				bool battle = req.Args.ContainsKey("rb0");
+				int rank = battle ? req.Int("rb0") + req.Int("rb1") + req.Int("rb2") : RankS;
 				u.AddExp(exp);
 				u.AddItem(10, gold);
+				u.AddItem(11, (int)(req.Int("bp") * RankRates[rank]));
+				if (battle) {
+					earns["bonus"] = new JsonObject { ["rb0"] = req.Int("rb0") == 1, ["rb1"] = req.Int("rb1") == 1, ["rb2"] = req.Int("rb2") == 1 };
+				}
 				earns["exp"] = exp;
 				earns["gold"] = gold;
 				earns["chara_exp"] = CardExp(req, exp, answer);
@@ -163,7 +178,7 @@ namespace GameServer
 				bool first = current == null || current["win_cnt"].I() == 0;
 				if (current != null) {
 					current["win_cnt"] = current["win_cnt"].I() + 1;
-					current["result_rank"] = 3;
+					current["result_rank"] = Math.Max(current["result_rank"].I(), rank);
 				}
 				if (first) {
 					JsonNode reward = req.Master.Tables["questReward"][qid.ToString()];
@@ -183,7 +198,12 @@ namespace GameServer
 					}
 				}
 				earns["treasure"] = Drops(req, digest, answer);
-				answer.Set("result_rank", 3);
+				answer.Set("result_rank", rank);
+				// A raid's best rank, by its difficulty, beside its wins ("raid/difficulty/rank"), for the raid list.
+				if (battle && u.playMode == "raid") {
+					string best = qid + "/" + u.playDifficulty + "/rank";
+					u.raidWins[best] = Math.Max(u.raidWins.GetValueOrDefault(best, -1), rank);
+				}
 				CountMissions(req, answer);
 				UserApi.TutorialQuestWon(req, qid, answer);
 			} else {
@@ -266,10 +286,11 @@ namespace GameServer
 			return Res.Ok().Body(Res.HELP_LIST, Res.REPLACE, list);
 		}
 
-		// Continuing a battle costs one stone, or a stamina drink by type.
+		// Continuing a battle costs ten stones (PanelResultLose), or a stamina drink by type.
 		static JsonObject Continue(Req req)
 		{
-			if (!Pay(req.User, req.Int("type"))) {
+			bool paid = req.Int("type") == 0 ? req.User.UseStones(ContinueStones) : Pay(req.User, req.Int("type"));
+			if (!paid) {
 				return Res.Err(Res.ERR_NOT_ENOUGH);
 			}
 			return req.User.AddStatus(Res.Ok());
