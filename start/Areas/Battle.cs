@@ -114,10 +114,21 @@ public static partial class Conventions
 			BattleClick(gui._fastButton, gui, "OnFastPlayButton");
 			BattleClick(gui._pauseButton, gui, "OnPauseButton");
 		});
+		// The pause menu's slots (the party's four and the helper's, under its root), its switch between status and
+		// abilities, its option and bonus buttons; the bonus window's condition rows.
 		Wire<PauseInfo>(pause =>
 		{
 			BattleClick(BattleChild(pause.gameObject, "btnResume"), pause, "OnResume");
 			BattleClick(BattleChild(pause.gameObject, "btnRetire"), pause, "OnRetire");
+			pause._playerInfo = Enumerable.Range(0, 4).Select(i => PauseSlot(BattleChild(pause.gameObject, "PlayerInfo" + i))).ToArray();
+			pause._helperInfo = PauseSlot(BattleChild((GameObject)BattleField(pause, "_helperInfoRoot"), "HelperInfo"));
+			BattleClick(BattleChild(pause.gameObject, "btnSwitch"), pause, "OnSwitch");
+			BattleClick((GameObject)BattleField(pause, "_buttonOption"), pause, "OnOption");
+			var bonus = (BonusBalloonWindow)BattleField(pause, "_bonus");
+			BattleClick((GameObject)BattleField(pause, "_buttonBonus"), bonus, "SetBonusInfo");
+			BattleSet(bonus, "_bonusTitle", BattleParts<UILabel>(bonus.gameObject, "BonusTitle", 3));
+			bonus._conditionInfo = Enumerable.Range(0, 3).Select(i => (BonusBalloonWindow.ConditionInfo)BattlePlain(BattleChild(bonus.gameObject, "Condition" + i),
+				new BonusBalloonWindow.ConditionInfo())).ToArray();
 		});
 		// Too little AP: a recovery row's parts (name, owned, needed, icon, use button, mask) found by its own editor
 		// set-up (Reset), which also binds the use button; the list's close button.
@@ -157,18 +168,49 @@ public static partial class Conventions
 			}
 			dialog.GetType().GetMethod("Reset", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(dialog, null);
 		});
-		// A quest's detail (its prefab named apart from its class): the close and recommend buttons.
+		// A quest's detail (its prefab named apart from its class): the close button; the recommend button in the
+		// recommended heroes' group, which with the abilities' group shows only for a quest that recommends abilities.
 		PrefabTypes["Panel_Quest_SelectInfo"] = new[] { typeof(MapQuestDetail) };
 		Wire<MapQuestDetail>(detail =>
 		{
 			BattleClick(BattleChild(detail.gameObject, "btnClose"), detail, "OnClickClose");
-			BattleClick(BattleChild(detail.gameObject, "btnRecommend"), detail, "OnClickRecommend");
+			GameObject heroes = BattleChild(detail.gameObject, "null_Revenant");
+			BattleClick(BattleChild(heroes, "btnRecommend"), detail, "OnClickRecommend");
+			BattleSet(detail, "_goNullRecommendAbiArr", new[] { heroes, BattleChild(detail.gameObject, "null_Ability") });
+		});
+		// The recommended heroes' window: its close, party and lottery buttons; a title row of its list (a plate and
+		// the label the window writes, its second child).
+		Wire<RecommendWindow>(window =>
+		{
+			BattleClick(BattleChild(window.gameObject, "btnClose"), window, "OnTapClose");
+			BattleClick(BattleChild(window.gameObject, "btnParty"), window, "OnTapPartyBtn");
+			BattleClick(BattleChild(window.gameObject, "btnGacha"), window, "OnTapGachaBtn");
+		});
+		Wirings.Add(title =>
+		{
+			if (title.name != "RecommendTitle")
+				return;
+			BattleChild(title, "Sprite").AddComponent<UISprite>();
+			BattleChild(title, "Label").AddComponent<UILabel>();
+		});
+		// Short of stones: the three windows (use, buy, too few), of which the dialog shows one.
+		Wire<MapCommonDialog>(dialog => BattleSet(dialog, "_goNullArr", new[] { "_dialogUseECube", "_dialogBuyECube", "_dialogShortECube" }
+			.Select(f => ((Component)BattleField(dialog, f)).gameObject).ToArray()));
+		// The helper select's sort, status/ability switch and exit buttons.
+		Wire<PanelHelperSelect>(panel =>
+		{
+			BattleClick(BattleChild(panel.gameObject, "btnSort"), panel, "OnClickSort");
+			BattleClick(BattleChild(panel.gameObject, "ChangeButton"), panel, "OnClickSwitchInfo");
+			BattleClick(BattleChild(panel.gameObject, "btnExit"), panel, "OnClickExit");
 		});
 		// The three bonus condition labels a quest's detail and party select show.
 		Wire<MapQuestBonusCondition>(bonus => BattleSet(bonus, "_labelSRankConditionArr", BattleParts<UILabel>(bonus.gameObject, "Condition", 3)));
-		// The party select's decide, back and party edit buttons, its three bonus condition labels.
+		// The party select's decide, back and party edit buttons, its arrows to the other parties, its three bonus
+		// condition labels.
 		Wire<PanelMapPartySelect>(panel =>
 		{
+			BattleClick(((Component)BattleField(panel, "_spriteArrowL")).gameObject, panel, "OnClickL");
+			BattleClick(((Component)BattleField(panel, "_spriteArrowR")).gameObject, panel, "OnClickR");
 			BattleClick(BattleChild(panel.gameObject, "btnDecide"), panel, "OnClickDecide");
 			BattleClick(BattleChild(panel.gameObject, "btnExit"), panel, "OnClickExit");
 			BattleClick(BattleChild(panel.gameObject, "btnPartyConfig"), panel, "OnClickPartyConfig");
@@ -228,6 +270,30 @@ public static partial class Conventions
 		EngineHost.AddFilled(prefab, component);
 		Wire(prefab);
 		return prefab;
+	}
+
+	// A character's slot of the pause menu: its parts, five summon cost icons (two points each), three cover abilities.
+	static PauseInfo.CharacterInfo PauseSlot(GameObject slot)
+	{
+		return (PauseInfo.CharacterInfo)BattlePlain(slot, new PauseInfo.CharacterInfo
+		{
+			sprSummonCost = BattleParts<UISprite>(slot, "SummonCost", 5),
+			sprAbilityIcon = BattleParts<UISprite>(slot, "AbilityIcon", 3),
+			labelAbilityText = BattleParts<UILabel>(slot, "AbilityText", 3),
+		});
+	}
+
+	// A plain part of a prefab: its empty serialized objects become children of the slot, each named as its field.
+	static object BattlePlain(GameObject slot, object plain)
+	{
+		foreach (System.Reflection.FieldInfo f in plain.GetType().GetFields())
+		{
+			if (f.IsNotSerialized || f.GetValue(plain) != null)
+				continue;
+			GameObject part = BattleChild(slot, f.Name);
+			f.SetValue(plain, f.FieldType == typeof(GameObject) ? part : f.FieldType == typeof(Transform) ? part.transform : (object)EngineHost.AddFilled(part, f.FieldType));
+		}
+		return plain;
 	}
 
 	static GameObject BattleChild(GameObject parent, string name)
