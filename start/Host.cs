@@ -81,15 +81,31 @@ public static class Host
 		return nth >= 1 && nth <= fitting.Count ? fitting[nth - 1] : null;
 	}
 
+	// A finger's tap: pressed, lifted, then the click. A press that the object's own parts hear (a hold's timer, a
+	// list item's) is lifted in the next frame, after their update has seen it, so the tap stays a tap.
 	public static bool Tap(string path)
 	{
 		var go = Find(path);
-		if (go == null)
+		if (go == null || !Pressable(go))
 			return false;
-		// as a finger's tap: pressed, released, then the click
 		UICamera.Notify(go, "OnPress", true);
+		if (HearsPress(go))
+			EngineHost.Frame();
 		UICamera.Notify(go, "OnPress", false);
 		UICamera.Notify(go, "OnClick", null);
+		return true;
+	}
+
+	// A finger held on the object for the frames, then lifted; no click follows, as what a hold opens lies over the
+	// object by then.
+	public static bool Hold(string path, int frames)
+	{
+		var go = Find(path);
+		if (go == null || !Pressable(go))
+			return false;
+		UICamera.Notify(go, "OnPress", true);
+		Frames(frames);
+		UICamera.Notify(go, "OnPress", false);
 		return true;
 	}
 
@@ -166,6 +182,13 @@ public static class Host
 		return takes;
 	}
 
+	static bool HearsPress(GameObject go)
+	{
+		var trigger = Get<UIEventTrigger>(go);
+		return trigger != null && (trigger.onPress.Count > 0 || trigger.onRelease.Count > 0)
+			|| go.GetComponents<MonoBehaviour>().Any(script => TakesTaps(script.GetType()) && script.GetType().GetMethod("OnPress", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+	}
+
 	static bool IsTappable(GameObject go)
 	{
 		var trigger = Get<UIEventTrigger>(go);
@@ -174,6 +197,16 @@ public static class Host
 		var button = Get<UIButton>(go);
 		return button != null && button.onClick.Count > 0 || Get<UIToggle>(go) != null
 			|| go.GetComponents<MonoBehaviour>().Any(script => TakesTaps(script.GetType()));
+	}
+
+	// A finger cannot press what the game has switched off: an object whose colliders are all off, or whose button
+	// says it is not enabled (the prefab's collider would be off; a placeholder without one switches the button off).
+	static bool Pressable(GameObject go)
+	{
+		var colliders = go.GetComponents<Collider>();
+		if (colliders.Length > 0 && !colliders.Any(c => c.enabled))
+			return false;
+		return go.GetComponents<UIButtonColor>().All(button => button.isEnabled);
 	}
 
 	// What is on screen: the active objects with their labels' texts, and what can be tapped.
@@ -186,7 +219,7 @@ public static class Host
 			var label = Get<UILabel>(go);
 			if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
 				text.AppendLine("  " + PathOf(go) + ": " + label.text.Replace("\n", " / "));
-			else if (IsTappable(go))
+			else if (IsTappable(go) && Pressable(go))
 				text.AppendLine("  [tap] " + PathOf(go));
 			else if (Get<UIInput>(go) != null)
 				text.AppendLine("  [type] " + PathOf(go));

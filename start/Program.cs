@@ -1,6 +1,6 @@
 // The host's part: boots the engine stand-in on the first scene, pumps frames, reads a script of user actions.
 // usage: Start [--data DIR] [--port N] [SCRIPT]   (the script is read from stdin when no file is given)
-// script lines: tap PATH | touch [PATH] | drag [PATH] DX DY | type PATH TEXT | key escape | wait N | show   (# starts a comment)
+// script lines: tap PATH | hold PATH N | touch [PATH] | drag [PATH] DX DY | type PATH TEXT | key escape | wait N | show   (# starts a comment)
 using System;
 using System.IO;
 using UnityEngine;
@@ -33,7 +33,8 @@ public static class Program
 			bool done = true;
 			switch (words[0])
 			{
-				case "tap": done = Host.Tap(words[1]); Host.Frames(1); break;
+				case "tap": done = Host.Tap(line.Substring(words[0].Length).Trim()); Host.Frames(1); break;
+				case "hold": done = Hold(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); break;
 				case "touch": done = Host.Touch(words.Length > 1 ? line.Substring(words[0].Length).Trim() : null); Host.Frames(1); break;
 				case "drag": done = Drag(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)); Host.Frames(1); break;
 				case "type": done = Host.Type(words[1], words.Length > 2 ? words[2] : ""); Host.Frames(1); break;
@@ -51,6 +52,15 @@ public static class Program
 		EngineHost.Quit();
 		ServerStandIn.Stop();
 		return 0;
+	}
+
+	// hold PATH N: the path (which may hold spaces) is what comes before the number of frames.
+	static bool Hold(string[] words)
+	{
+		int frames;
+		if (words.Length < 3 || !int.TryParse(words[words.Length - 1], out frames))
+			return false;
+		return Host.Hold(string.Join(" ", words, 1, words.Length - 2), frames);
 	}
 
 	// drag [PATH] DX DY: the path (which may hold spaces) is what comes before the last two numbers.
