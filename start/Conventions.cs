@@ -55,6 +55,12 @@ public static partial class Conventions
 		RegisterShop();
 		RegisterMap();
 		RegisterGreatBattle();
+		// The battle's UI cameras carry the library's UICamera, as the scene's do, so they show the UI in pixels.
+		Wire<CameraManager>(cameras =>
+		{
+			cameras._guiCamera.gameObject.AddComponent<UICamera>();
+			cameras._abilityGuiCamera.gameObject.AddComponent<UICamera>();
+		});
 	}
 
 	// Runs the wiring on every T in the built object (inactive ones too).

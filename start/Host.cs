@@ -88,11 +88,10 @@ public static class Host
 		var go = Find(path);
 		if (go == null || !Pressable(go))
 			return false;
-		UICamera.Notify(go, "OnPress", true);
+		UICamera.Press(go);
 		if (HearsPress(go))
 			EngineHost.Frame();
-		UICamera.Notify(go, "OnPress", false);
-		UICamera.Notify(go, "OnClick", null);
+		UICamera.Release(true);
 		return true;
 	}
 
@@ -103,51 +102,65 @@ public static class Host
 		var go = Find(path);
 		if (go == null || !Pressable(go))
 			return false;
-		UICamera.Notify(go, "OnPress", true);
+		UICamera.Press(go);
 		Frames(frames);
-		UICamera.Notify(go, "OnPress", false);
+		UICamera.Release(false);
 		return true;
 	}
 
 	// A finger's tap through the touch gestures, on the object's point on screen (the screen's centre when no path is given).
 	public static bool Touch(string path)
 	{
-		Vector2 point;
-		if (!ScreenPoint(path, out point))
+		var go = path == null ? null : Find(path);
+		if (path != null && go == null)
 			return false;
-		FingerGestures.SimulateTap(point);
+		FingerGestures.SimulateTap(ScreenPoint(go));
 		return true;
 	}
 
-	// A finger's drag through the touch gestures, from the object's point on screen (or the screen's centre) by dx, dy
-	// pixels; an object that takes presses is pressed first and released after, as a finger on it would.
+	// A finger's drag from the object's point on screen (or the screen's centre) by dx, dy pixels, in four moves a
+	// frame apart: NGUI's press and drag reach the object it starts on (and the scroll view it lies in), and the
+	// touch gestures follow the same finger.
 	public static bool Drag(string path, float dx, float dy)
 	{
-		Vector2 point;
-		if (!ScreenPoint(path, out point))
-			return false;
 		var go = path == null ? null : Find(path);
-		bool presses = go != null && IsTappable(go);
-		if (presses)
-			UICamera.Notify(go, "OnPress", true);
-		FingerGestures.SimulateDrag(point, point + new Vector2(dx, dy));
-		if (presses)
-			UICamera.Notify(go, "OnPress", false);
+		if (path != null && (go == null || !Pressable(go)))
+			return false;
+		const int moves = 4;
+		Vector2 point = ScreenPoint(go), step = new Vector2(dx / moves, dy / moves);
+		if (go != null)
+			UICamera.Press(go);
+		FingerGestures.SimulateDown(point);
+		for (int i = 0; i < moves; i++)
+		{
+			EngineHost.Frame();
+			point = point + step;
+			FingerGestures.SimulateMove(point);
+			UICamera.Drag(step);
+		}
+		FingerGestures.SimulateUp(point);
+		UICamera.Release(true);
 		return true;
 	}
 
-	// The object's point on screen through the main camera, or the screen's centre when no path is given.
-	static bool ScreenPoint(string path, out Vector2 point)
+	// The object's point on screen: a UI object's through the UI's camera (without one, the UI's pixels counted from
+	// the screen's middle), another's through the main camera; the screen's middle when no object is given.
+	static Vector2 ScreenPoint(GameObject go)
 	{
-		point = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
-		if (path == null)
-			return true;
-		var go = Find(path);
-		if (go == null || Camera.main == null)
-			return false;
-		Vector3 screen = Camera.main.WorldToScreenPoint(go.transform.position);
-		point = new Vector2(screen.x, screen.y);
-		return true;
+		var middle = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+		if (go == null)
+			return middle;
+		Vector3 p = go.transform.position;
+		bool ui = false;
+		for (var t = go.transform; t != null && !ui; t = t.parent)
+			ui = t.GetComponents<UIRect>().Length > 0;
+		Camera camera = ui || Camera.main == null
+			? UnityEngine.Object.FindObjectsOfType<UICamera>().SelectMany(c => c.GetComponents<Camera>()).FirstOrDefault(c => c.enabled)
+			: Camera.main;
+		if (camera == null)
+			return middle + new Vector2(p.x, p.y);
+		Vector3 screen = camera.WorldToScreenPoint(p);
+		return new Vector2(screen.x, screen.y);
 	}
 
 	public static bool Type(string path, string text)

@@ -1,8 +1,11 @@
-// Stand-in for the UI library (NGUI): UICamera, which hands touches to objects as messages (OnClick, OnPress, OnSelect ...).
+// Stand-in for the UI library (NGUI): UICamera, which hands touches to objects as messages (OnClick, OnPress, OnDrag,
+// OnSelect ...).
 using UnityEngine;
 
 /// <summary>
-/// Nothing is ray-cast here: the host names the object it touches and calls Notify.
+/// Nothing is ray-cast here: the host names the object it touches, and Press, Drag and Release hand it a finger as
+/// the library would. The UI's root is not scaled in the stand-in, so the UI's world is in screen pixels; a camera
+/// that carries this part shows it so (the screen's height spans as many units).
 /// </summary>
 public class UICamera : MonoBehaviour
 {
@@ -62,6 +65,60 @@ public class UICamera : MonoBehaviour
 	public bool stickyTooltip = true;
 
 	static readonly MouseOrTouch mTouch = new MouseOrTouch();
+
+	// The finger the host holds down: the object under it, the scroll view that object lies in, and whether it moved.
+	static GameObject mDown;
+	static UIScrollView mDownView;
+	static bool mMoved;
+
+	void Awake()
+	{
+		foreach (Camera cam in GetComponents<Camera>()) cam.orthographicSize = Screen.height * 0.5f;
+	}
+
+	/// <summary>
+	/// A finger goes down on the object: it is told OnPress(true), and so is the scroll view it lies in (as the
+	/// drag-scroll part that a scroll view's items carry hands on).
+	/// </summary>
+	public static void Press(GameObject go)
+	{
+		mDown = go;
+		mMoved = false;
+		mDownView = UIScrollView.Above(go);
+		Notify(go, "OnPress", true);
+		if (mDownView != null) mDownView.Press(true);
+	}
+
+	/// <summary>
+	/// The finger moves by delta pixels: the first move starts a drag (OnDragStart), each one is an OnDrag(delta).
+	/// </summary>
+	public static void Drag(Vector2 delta)
+	{
+		if (mDown == null) return;
+		if (!mMoved) {
+			mMoved = true;
+			Notify(mDown, "OnDragStart", null);
+		}
+		Notify(mDown, "OnDrag", delta);
+		if (mDownView != null) mDownView.Drag(delta);
+	}
+
+	/// <summary>
+	/// The finger lifts: a drag ends (OnDragEnd), the press ends (OnPress(false)), and a finger that did not move
+	/// clicks when asked to.
+	/// </summary>
+	public static void Release(bool click)
+	{
+		GameObject go = mDown;
+		UIScrollView view = mDownView;
+		mDown = null;
+		mDownView = null;
+		if (go == null) return;
+		if (mMoved) Notify(go, "OnDragEnd", null);
+		Notify(go, "OnPress", false);
+		if (view != null) view.Press(false);
+		if (click && !mMoved) Notify(go, "OnClick", null);
+	}
 
 	/// <summary>
 	/// Delivers an event message to the object as a touch on it would: funcName is "OnClick",

@@ -25,8 +25,18 @@ public class UIProgressBar : MonoBehaviour
 	public float alpha { get { return mAlpha; } set { mAlpha = value; } }
 }
 
+/// <summary>
+/// A slider: a finger on its thumb drags the value along the bar (the widget it sits on), from 0 at the left end to
+/// 1 at the right.
+/// </summary>
 public class UISlider : UIProgressBar
 {
+	void OnDrag(Vector2 delta)
+	{
+		UIWidget bar = GetComponent<UIWidget>();
+		float length = bar == null ? 0f : bar.width * bar.cachedTransform.lossyScale.x;
+		if (enabled && length > 0f) value += delta.x / length;
+	}
 }
 
 /// <summary>

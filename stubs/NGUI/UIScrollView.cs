@@ -1,9 +1,11 @@
-// Stand-in for the UI library (NGUI): UIScrollView, UIDragObject and UICenterOnChild; content moves at once, without momentum or springs.
+// Stand-in for the UI library (NGUI): UIScrollView, UIDragObject and UICenterOnChild, as the game uses them. A scroll
+// view's content follows a finger's drag, is put back inside the view when the finger lets go, and the centring part
+// under it then picks its child; every move happens at once, with no glide after the finger.
 using UnityEngine;
 
 /// <summary>
-/// Scrolls its children inside the panel on the same object: moving the content shifts the panel's
-/// clip offset the other way, so the view stays where it is.
+/// Shows its children through the clip of the panel on the same object. To scroll, this object moves and the clip
+/// offset moves back by as much, so the window stays put while the content passes under it.
 /// </summary>
 [RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
@@ -23,30 +25,29 @@ public class UIScrollView : MonoBehaviour
 	public UIProgressBar verticalScrollBar;
 
 	/// <summary>
-	/// Called when the content comes to rest after a drag.
+	/// Told when the content has come to rest after a finger let it go.
 	/// </summary>
 	public OnDragNotification onStoppedMoving;
 
-	protected Transform mTrans;
 	protected UIPanel mPanel;
-	protected Bounds mBounds;
 	protected bool mCalculatedBounds = false;
 	protected bool mShouldMove = false;
-	bool mIgnoreCallbacks = false;
+	Bounds mContent;
+	bool mDragged = false;
+	bool mSettingBars = false;
 
-	public UIPanel panel { get { Init(); return mPanel; } }
+	public UIPanel panel { get { FindPanel(); return mPanel; } }
 
 	/// <summary>
-	/// Bounds of the content, in the scroll view's space.
+	/// Where the content's widgets lie, in this object's space; measured again after InvalidateBounds.
 	/// </summary>
 	public virtual Bounds bounds {
 		get {
 			if (!mCalculatedBounds) {
-				Init();
+				mContent = NGUIMath.CalculateRelativeWidgetBounds(transform, transform);
 				mCalculatedBounds = true;
-				mBounds = NGUIMath.CalculateRelativeWidgetBounds(mTrans, mTrans);
 			}
-			return mBounds;
+			return mContent;
 		}
 	}
 
@@ -54,120 +55,114 @@ public class UIScrollView : MonoBehaviour
 
 	public bool canMoveVertically { get { return movement == Movement.Vertical || movement == Movement.Unrestricted; } }
 
-	public virtual bool shouldMoveHorizontally {
-		get {
-			float size = bounds.size.x;
-			if (mPanel.clipping == UIDrawCall.Clipping.SoftClip) size += mPanel.clipSoftness.x * 2f;
-			return Mathf.RoundToInt(size - mPanel.GetViewSize().x) > 0;
-		}
-	}
+	public virtual bool shouldMoveHorizontally { get { return Overflows(bounds.size.x, panel.GetViewSize().x, panel.clipSoftness.x); } }
 
-	public virtual bool shouldMoveVertically {
-		get {
-			float size = bounds.size.y;
-			if (mPanel.clipping == UIDrawCall.Clipping.SoftClip) size += mPanel.clipSoftness.y * 2f;
-			return Mathf.RoundToInt(size - mPanel.GetViewSize().y) > 0;
-		}
-	}
+	public virtual bool shouldMoveVertically { get { return Overflows(bounds.size.y, panel.GetViewSize().y, panel.clipSoftness.y); } }
 
 	/// <summary>
-	/// Whether the content is larger than the view in a direction it can move in.
+	/// The content is larger than the window along a way it may move.
 	/// </summary>
-	protected virtual bool shouldMove {
-		get { return (canMoveHorizontally && shouldMoveHorizontally) || (canMoveVertically && shouldMoveVertically); }
+	protected virtual bool shouldMove { get { return canMoveHorizontally && shouldMoveHorizontally || canMoveVertically && shouldMoveVertically; } }
+
+	// Soft edges show a little less of the window, so content that fills it to the edges overflows too.
+	bool Overflows(float content, float view, float softness)
+	{
+		if (mPanel.clipping == UIDrawCall.Clipping.SoftClip) content += softness * 2f;
+		return Mathf.RoundToInt(content - view) > 0;
 	}
 
-	protected virtual void Awake() { Init(); }
+	protected virtual void Awake() { FindPanel(); }
 
 	/// <summary>
-	/// Finds the panel; also done on first use, for a scroll view that has not woken yet.
+	/// The scroll view the object lies in (itself or above), looked for without making one.
 	/// </summary>
-	void Init()
+	internal static UIScrollView Above(GameObject go)
+	{
+		for (Transform t = go != null ? go.transform : null; t != null; t = t.parent) {
+			UIScrollView[] found = t.GetComponents<UIScrollView>();
+			if (found.Length > 0) return found[0];
+		}
+		return null;
+	}
+
+	// The panel is also looked for on first use, as the game may scroll a view that has not woken yet.
+	void FindPanel()
 	{
 		if (mPanel != null) return;
-		mTrans = transform;
-		mPanel = GetComponent<UIPanel>();
-		if (mPanel == null) mPanel = gameObject.AddComponent<UIPanel>();
+		mPanel = GetComponent<UIPanel>() ?? gameObject.AddComponent<UIPanel>();
 		if (mPanel.clipping == UIDrawCall.Clipping.None) mPanel.clipping = UIDrawCall.Clipping.ConstrainButDontClip;
 	}
 
 	protected virtual void Start()
 	{
-		if (horizontalScrollBar != null) EventDelegate.Add(horizontalScrollBar.onChange, OnScrollBar);
-		if (verticalScrollBar != null) EventDelegate.Add(verticalScrollBar.onChange, OnScrollBar);
+		if (horizontalScrollBar != null) EventDelegate.Add(horizontalScrollBar.onChange, FollowBars);
+		if (verticalScrollBar != null) EventDelegate.Add(verticalScrollBar.onChange, FollowBars);
 		UpdateScrollbars(true);
 	}
 
-	void OnScrollBar()
+	// A bar moved by hand scrolls the content to the same place.
+	void FollowBars()
 	{
-		if (mIgnoreCallbacks) return;
-		mIgnoreCallbacks = true;
-		float x = horizontalScrollBar != null ? horizontalScrollBar.value : 0f;
-		float y = verticalScrollBar != null ? verticalScrollBar.value : 0f;
-		SetDragAmount(x, y);
-		mIgnoreCallbacks = false;
+		if (mSettingBars) return;
+		ScrollTo(horizontalScrollBar != null ? horizontalScrollBar.value : 0f, verticalScrollBar != null ? verticalScrollBar.value : 0f);
 	}
 
 	public void InvalidateBounds() { mCalculatedBounds = false; }
 
 	/// <summary>
-	/// There is no spring: content moves at once.
+	/// Nothing glides here, so there is nothing to stop.
 	/// </summary>
 	public void DisableSpring() { }
 
+	/// <summary>
+	/// Moves the content back inside the window where it has left it; true when it had to move.
+	/// </summary>
 	public bool RestrictWithinBounds(bool instant)
 	{
-		Init();
 		Bounds b = bounds;
-		Vector3 constraint = mPanel.CalculateConstrainOffset(b.min, b.max);
-		if (!canMoveHorizontally) constraint.x = 0f;
-		if (!canMoveVertically) constraint.y = 0f;
-		if (constraint.sqrMagnitude <= 0.1f) return false;
-		MoveRelative(constraint);
+		Vector3 back = panel.CalculateConstrainOffset(b.min, b.max);
+		if (!canMoveHorizontally) back.x = 0f;
+		if (!canMoveVertically) back.y = 0f;
+		if (back.sqrMagnitude <= 0.1f) return false;
+		MoveRelative(back);
 		return true;
 	}
 
 	/// <summary>
-	/// Moves the content by the offset, in the scroll view's parent space.
+	/// Moves the content by the offset (in the space of this object's parent).
 	/// </summary>
 	public virtual void MoveRelative(Vector3 relative)
 	{
-		Init();
-		mTrans.localPosition += relative;
-		Vector2 co = mPanel.clipOffset;
-		co.x -= relative.x;
-		co.y -= relative.y;
-		mPanel.clipOffset = co;
+		FindPanel();
+		transform.localPosition += relative;
+		mPanel.clipOffset = mPanel.clipOffset - new Vector2(relative.x, relative.y);
 		UpdateScrollbars(false);
 	}
 
 	/// <summary>
-	/// Scrolls to a place given from 0 to 1: x from the left edge to the right, y from the top to the
-	/// bottom.
+	/// Scrolls so that the window sits at x of the way from the content's left to its right edge and y of the way
+	/// from its top to its bottom.
 	/// </summary>
-	void SetDragAmount(float x, float y)
+	void ScrollTo(float x, float y)
 	{
-		Init();
 		Bounds b = bounds;
-		if (b.min.x == b.max.x || b.min.y == b.max.y) return;
-		Vector4 clip = mPanel.finalClipRegion;
-		float hx = clip.z * 0.5f, hy = clip.w * 0.5f;
-		Vector2 soft = mPanel.clipping == UIDrawCall.Clipping.SoftClip ? mPanel.clipSoftness : Vector2.zero;
-		float cx = Mathf.Lerp(b.min.x + hx - soft.x, b.max.x - hx + soft.x, x);
-		float cy = Mathf.Lerp(b.max.y - hy + soft.y, b.min.y + hy - soft.y, y);
-		Vector3 rel = Vector3.zero;
-		if (canMoveHorizontally) rel.x = clip.x - cx;
-		if (canMoveVertically) rel.y = clip.y - cy;
-		MoveRelative(rel);
+		if (b.size.x == 0f || b.size.y == 0f) return;
+		Vector4 window = panel.finalClipRegion;
+		Vector2 edge = new Vector2(window.z, window.w) * 0.5f;
+		if (mPanel.clipping == UIDrawCall.Clipping.SoftClip) edge -= mPanel.clipSoftness;
+		Vector3 by = Vector3.zero;
+		if (canMoveHorizontally) by.x = window.x - Mathf.Lerp(b.min.x + edge.x, b.max.x - edge.x, x);
+		if (canMoveVertically) by.y = window.y - Mathf.Lerp(b.max.y - edge.y, b.min.y + edge.y, y);
+		MoveRelative(by);
 	}
 
 	/// <summary>
-	/// Scrolls back to the top-left of the content.
+	/// Back to the content's top-left corner, measured anew.
 	/// </summary>
 	public void ResetPosition()
 	{
 		mCalculatedBounds = false;
-		SetDragAmount(0f, 0f);
+		ScrollTo(0f, 0f);
 	}
 
 	public void UpdateScrollbars() { UpdateScrollbars(true); }
@@ -175,47 +170,72 @@ public class UIScrollView : MonoBehaviour
 	public virtual void UpdateScrollbars(bool recalculateBounds)
 	{
 		if (mPanel == null) return;
-		if (horizontalScrollBar == null && verticalScrollBar == null) {
-			if (recalculateBounds) mCalculatedBounds = false;
-			return;
-		}
-		if (recalculateBounds) {
-			mCalculatedBounds = false;
-			mShouldMove = shouldMove;
-		}
+		if (recalculateBounds) mCalculatedBounds = false;
+		if (horizontalScrollBar == null && verticalScrollBar == null) return;
+		if (recalculateBounds) mShouldMove = shouldMove;
 		Bounds b = bounds;
-		Vector4 clip = mPanel.finalClipRegion;
+		Vector4 window = mPanel.finalClipRegion;
 		Vector2 soft = mPanel.clipping == UIDrawCall.Clipping.SoftClip ? mPanel.clipSoftness : Vector2.zero;
-		if (horizontalScrollBar != null && b.max.x > b.min.x) {
-			float half = clip.z * 0.5f - soft.x;
-			UpdateScrollbars(horizontalScrollBar, clip.x - half - b.min.x, b.max.x - (clip.x + half), b.size.x, half * 2f, false);
+		if (horizontalScrollBar != null && b.size.x > 0f) {
+			float half = window.z * 0.5f - soft.x;
+			UpdateScrollbars(horizontalScrollBar, window.x - half - b.min.x, b.max.x - window.x - half, b.size.x, half * 2f, false);
 		}
-		if (verticalScrollBar != null && b.max.y > b.min.y) {
-			float half = clip.w * 0.5f - soft.y;
-			UpdateScrollbars(verticalScrollBar, clip.y - half - b.min.y, b.max.y - (clip.y + half), b.size.y, half * 2f, true);
+		if (verticalScrollBar != null && b.size.y > 0f) {
+			float half = window.w * 0.5f - soft.y;
+			UpdateScrollbars(verticalScrollBar, window.y - half - b.min.y, b.max.y - window.y - half, b.size.y, half * 2f, true);
 		}
 	}
 
 	/// <summary>
-	/// Sets a scroll bar from how much content lies before (contentMin) and after (contentMax) the
-	/// view; inverted bars count from the far end (top for vertical ones).
+	/// Sets a bar from how much content is out of sight before the window (contentMin) and after it (contentMax);
+	/// an inverted bar counts from the far end, as a vertical one counts from the top.
 	/// </summary>
 	protected virtual void UpdateScrollbars(UIProgressBar slider, float contentMin, float contentMax, float contentSize, float viewSize, bool inverted)
 	{
 		if (slider == null) return;
-		bool ignore = mIgnoreCallbacks;
-		mIgnoreCallbacks = true;
-		float hidden = Mathf.Max(contentMin, 0f) + Mathf.Max(contentMax, 0f);
-		float val = hidden > 0.001f ? Mathf.Max(inverted ? contentMax : contentMin, 0f) / hidden : 0f;
-		slider.value = val;
-		UIScrollBar sb = slider as UIScrollBar;
-		if (sb != null) sb.barSize = contentSize > 0f ? Mathf.Clamp01(viewSize / contentSize) : 1f;
-		mIgnoreCallbacks = ignore;
+		float before = Mathf.Max(contentMin, 0f), after = Mathf.Max(contentMax, 0f);
+		mSettingBars = true;
+		slider.value = before + after > 0.001f ? (inverted ? after : before) / (before + after) : 0f;
+		UIScrollBar bar = slider as UIScrollBar;
+		if (bar != null) bar.barSize = contentSize > 0f ? Mathf.Clamp01(viewSize / contentSize) : 1f;
+		mSettingBars = false;
+	}
+
+	/// <summary>
+	/// A finger on the content (or on a part inside it) goes down (the content is measured anew) or lets go. Letting go after a drag puts the
+	/// content back inside the window, has the centring parts under it pick their child, and says it has stopped.
+	/// </summary>
+	internal void Press(bool pressed)
+	{
+		if (pressed) {
+			// the content may have changed since it was last measured
+			mCalculatedBounds = false;
+			mDragged = false;
+			return;
+		}
+		if (!mDragged) return;
+		mDragged = false;
+		RestrictWithinBounds(true);
+		foreach (UICenterOnChild center in GetComponentsInChildren<UICenterOnChild>()) center.Recenter();
+		if (onStoppedMoving != null) onStoppedMoving();
+	}
+
+	/// <summary>
+	/// The finger moved by delta pixels: the content follows along the ways it may move (the UI's world is in
+	/// pixels here, see UICamera).
+	/// </summary>
+	internal void Drag(Vector2 delta)
+	{
+		if (!enabled || !shouldMove) return;
+		mDragged = true;
+		Vector3 scale = transform.parent != null ? transform.parent.lossyScale : Vector3.one;
+		Vector3 by = new Vector3(canMoveHorizontally ? delta.x / scale.x : 0f, canMoveVertically ? delta.y / scale.y : 0f, 0f);
+		MoveRelative(by);
 	}
 }
 
 /// <summary>
-/// Moves a target by drags; the host does not drag, so only the moves the game asks for happen.
+/// Moves a target about inside a panel; the game moves it by its own calls.
 /// </summary>
 public class UIDragObject : MonoBehaviour
 {
@@ -232,46 +252,37 @@ public class UIDragObject : MonoBehaviour
 	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
 
 	/// <summary>
-	/// Drag movement per axis; 0 locks an axis.
+	/// How much of a move each axis takes; 0 holds an axis still.
 	/// </summary>
 	protected Vector3 scale = new Vector3(1f, 1f, 0f);
 
 	/// <summary>
-	/// The target's bounds in the panel's space.
+	/// The target's extent in the panel's space.
 	/// </summary>
 	protected Bounds mBounds;
 
 	protected void UpdateBounds()
 	{
-		if (panelRegion == null && target != null) panelRegion = NGUITools.FindInParents<UIPanel>(target.parent != null ? target.parent.gameObject : null);
-		if (panelRegion == null) return;
-		mBounds = NGUIMath.CalculateRelativeWidgetBounds(panelRegion.cachedTransform, target);
+		if (panelRegion == null && target != null && target.parent != null) panelRegion = NGUITools.FindInParents<UIPanel>(target.parent.gameObject);
+		if (panelRegion != null) mBounds = NGUIMath.CalculateRelativeWidgetBounds(panelRegion.cachedTransform, target);
 	}
 
-	/// <summary>
-	/// Moves the target by a world-space offset.
-	/// </summary>
-	protected void Move(Vector3 worldDelta)
-	{
-		target.position += worldDelta;
-	}
+	protected void Move(Vector3 worldDelta) { target.position += worldDelta; }
 
 	/// <summary>
-	/// Stops any movement left from a drag and settles the target on whole units.
+	/// Nothing glides on; the target is set on whole units.
 	/// </summary>
 	public void CancelMovement()
 	{
 		if (target == null) return;
-		Vector3 pos = target.localPosition;
-		pos.x = Mathf.RoundToInt(pos.x);
-		pos.y = Mathf.RoundToInt(pos.y);
-		pos.z = Mathf.RoundToInt(pos.z);
-		target.localPosition = pos;
+		Vector3 p = target.localPosition;
+		target.localPosition = new Vector3(Mathf.RoundToInt(p.x), Mathf.RoundToInt(p.y), Mathf.RoundToInt(p.z));
 	}
 }
 
 /// <summary>
-/// Centres the scroll view above it on one of this object's children.
+/// Puts one of this object's children in the middle of the scroll view above it: the one nearest the middle when it
+/// recentres (as when it comes on, or a drag has let go), or the one the game names.
 /// </summary>
 public class UICenterOnChild : MonoBehaviour
 {
@@ -279,10 +290,10 @@ public class UICenterOnChild : MonoBehaviour
 
 	public OnCenterCallback onCenter;
 
-	GameObject mCenteredObject;
+	GameObject mCentered;
 	bool mStarted = false;
 
-	public GameObject centeredObject { get { return mCenteredObject; } }
+	public GameObject centeredObject { get { return mCentered; } }
 
 	void Start()
 	{
@@ -295,54 +306,39 @@ public class UICenterOnChild : MonoBehaviour
 		if (mStarted) Recenter();
 	}
 
-	UIScrollView scrollView { get { return NGUITools.FindInParents<UIScrollView>(gameObject); } }
-
-	static Vector3 Center(UIPanel panel)
-	{
-		Vector3[] corners = panel.worldCorners;
-		return (corners[0] + corners[2]) * 0.5f;
-	}
-
-	/// <summary>
-	/// Centres on the active child nearest the middle of the view.
-	/// </summary>
 	public void Recenter()
 	{
-		UIScrollView sv = scrollView;
-		if (sv == null || sv.panel == null) return;
-		Vector3 center = Center(sv.panel);
-		Transform closest = null;
-		float best = float.MaxValue;
-		Transform trans = transform;
-		for (int i = 0; i < trans.childCount; ++i) {
-			Transform t = trans.GetChild(i);
-			if (!t.gameObject.activeInHierarchy) continue;
-			float d = (t.position - center).sqrMagnitude;
-			if (d < best) {
-				best = d;
-				closest = t;
-			}
+		UIScrollView view = UIScrollView.Above(gameObject);
+		if (view == null) return;
+		Vector3 middle = Middle(view);
+		Transform nearest = null;
+		foreach (Transform child in transform) {
+			if (child.gameObject.activeInHierarchy && (nearest == null || (child.position - middle).sqrMagnitude < (nearest.position - middle).sqrMagnitude))
+				nearest = child;
 		}
-		if (closest != null) CenterOn(sv, closest, center);
+		if (nearest != null) Center(view, nearest);
 	}
 
 	public void CenterOn(Transform target)
 	{
-		UIScrollView sv = scrollView;
-		if (sv == null || sv.panel == null) return;
-		CenterOn(sv, target, Center(sv.panel));
+		UIScrollView view = UIScrollView.Above(gameObject);
+		if (view != null && target != null) Center(view, target);
 	}
 
-	void CenterOn(UIScrollView sv, Transform target, Vector3 center)
+	// The window's middle, in the world.
+	static Vector3 Middle(UIScrollView view)
 	{
-		if (target == null) return;
-		Transform panelTrans = sv.panel.cachedTransform;
-		Vector3 offset = panelTrans.InverseTransformPoint(target.position) - panelTrans.InverseTransformPoint(center);
-		if (!sv.canMoveHorizontally) offset.x = 0f;
-		if (!sv.canMoveVertically) offset.y = 0f;
-		offset.z = 0f;
-		mCenteredObject = target.gameObject;
-		sv.MoveRelative(-offset);
-		if (onCenter != null) onCenter(mCenteredObject);
+		Vector3[] corners = view.panel.worldCorners;
+		return (corners[0] + corners[2]) * 0.5f;
+	}
+
+	// Scrolls the target to the window's middle along the ways the view moves, then tells who listens.
+	void Center(UIScrollView view, Transform target)
+	{
+		Transform space = view.panel.cachedTransform;
+		Vector3 off = space.InverseTransformPoint(target.position) - space.InverseTransformPoint(Middle(view));
+		view.MoveRelative(new Vector3(view.canMoveHorizontally ? -off.x : 0f, view.canMoveVertically ? -off.y : 0f, 0f));
+		mCentered = target.gameObject;
+		if (onCenter != null) onCenter(mCentered);
 	}
 }
