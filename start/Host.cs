@@ -208,7 +208,7 @@ public static class Host
 		if (trigger != null && (trigger.onClick.Count > 0 || trigger.onPress.Count > 0 || trigger.onRelease.Count > 0))
 			return true;
 		var button = Get<UIButton>(go);
-		return button != null && button.onClick.Count > 0 || Get<UIToggle>(go) != null
+		return button != null && button.onClick.Count > 0 || Get<UIToggle>(go) != null || Get<WebViewLink>(go) != null
 			|| go.GetComponents<MonoBehaviour>().Any(script => TakesTaps(script.GetType()));
 	}
 

@@ -111,6 +111,10 @@ namespace GameServer
 				req.Add(await reader.ReadToEndAsync());
 			}
 			string sid = ctx.Request.Cookies["sid"];
+			if (path.StartsWith("/dynamic_web/")) {
+				await ServePage(ctx, req, sid);
+				return;
+			}
 
 			JsonObject answer;
 			try {
@@ -171,6 +175,24 @@ namespace GameServer
 				return;
 			}
 			ctx.Response.ContentType = path.StartsWith("/web/") ? "text/html; charset=utf-8" : "application/octet-stream";
+			ctx.Response.ContentLength = data.Length;
+			await ctx.Response.Body.WriteAsync(data, 0, data.Length);
+		}
+
+		// A page made for the web view from the user's state (WebApi), for the user's session (the view's cookie).
+		async Task ServePage(HttpContext ctx, Req req, string sid)
+		{
+			string page;
+			lock (_store) {
+				req.User = _store.User;
+				page = req.User == null || req.User.sid != sid ? null : WebApi.Page(req);
+			}
+			if (page == null) {
+				ctx.Response.StatusCode = 404;
+				return;
+			}
+			byte[] data = Encoding.UTF8.GetBytes(page);
+			ctx.Response.ContentType = "text/html; charset=utf-8";
 			ctx.Response.ContentLength = data.Length;
 			await ctx.Response.Body.WriteAsync(data, 0, data.Length);
 		}
