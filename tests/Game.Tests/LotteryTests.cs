@@ -2,12 +2,14 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using UnityEngine;
 using Xunit;
 using static GameFixture;
 
 // The lottery, present box and login bonus jobs (issue 11): draws paid from the user's state and shown through
 // the reward scene, the era box and its reset, the login bonus landing in the present box and received from it;
-// cards past a full card box sent to the present box, and a new card's meeting drama (issue 23).
+// the step-up gacha's rate list and its draws from its page, cards past a full card box sent to the present box,
+// and a new card's meeting drama (issue 23).
 [Collection("game")]
 public class LotteryTests
 {
@@ -206,6 +208,43 @@ public class LotteryTests
 		Assert.Equal(coins + 400, DataManager.user.player.gachaPt);
 		Assert.Equal(stones + 50, DataManager.user.player.ECubeTotal);
 		Assert.Empty(_game.ServerUser()["presents"].AsArray());
+	}
+
+	[Fact]
+	public void TheStepUpGachaListsItsRatesAndIsDrawnStepByStepFromItsPage()
+	{
+		OpenLottery(user =>
+		{
+			user["stoneGiven"] = 100;
+			user["gachas"] = new JsonObject();
+		});
+		Host.Tap("mTopIconScrollView/00");
+		TapUntil(() => Idle && Host.Find("ステップ1 1回 10個") != null && Host.Find("Panel_FirstDescTexture(Clone)") == null,
+			"the step-up gacha", "Panel_FirstDescTexture(Clone)/_evTrigger");
+
+		// The rate list: the SSR share of the list's rates, and the SSR frame's hero sure to come.
+		Host.Tap("mGoBtnRate");
+		_game.Until(() => Host.Find("_trTable/00002/_labelRate") != null, "the rate list");
+		Assert.Equal("10.00%", Host.Find("_trTable/00002/_labelRate").GetComponent<UILabel>().text);
+		Transform ssrFrame = Host.Find("mRateScrollview/_trTable").transform.Cast<Transform>().Single(row => row.name.StartsWith("5") && row.name != "50000000");
+		Assert.Equal("100.00%", ssrFrame.FindChild("_labelRate").GetComponent<UILabel>().text);
+		Host.Tap("btnClose");
+		_game.Until(() => Host.Find("_trTable/00002") == null && Idle, "the gacha again");
+
+		int cards = DataManager.user.player.card.Length;
+		foreach (string step in new[] { "ステップ1 1回 10個", "ステップ2 3回 20個", "ステップ3 5回 30個" })
+		{
+			_game.Until(() => Host.Tap(step), step);
+			_game.Until(() => Host.Tap("_dialogConfirmECube/Button_OK"), "the confirmation");
+			_game.Until(() => Scene == "Reward", "the reward scene");
+			TapUntil(() => Scene == "Lottery" && Idle, "the lottery again", "mGoScreenButton", "mGoSkipButton", "_dialogCollider",
+				"Panel_GetCardList(Clone)/Button_OK", "_objBtnExit");
+		}
+
+		Assert.Equal(40, DataManager.user.player.ECubeTotal);
+		Assert.Equal(cards + 9, DataManager.user.player.card.Length);
+		Assert.All(DataManager.user.player.card.Skip(cards + 4), card => Assert.Equal(3001, card.ID));
+		Assert.Equal(3, (int)_game.ServerUser()["gachas"]["3"]["steps"]["0"]);
 	}
 
 	[Fact]
