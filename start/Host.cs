@@ -81,57 +81,86 @@ public static class Host
 		return nth >= 1 && nth <= fitting.Count ? fitting[nth - 1] : null;
 	}
 
+	// A finger's tap: pressed, lifted, then the click. A press that the object's own parts hear (a hold's timer, a
+	// list item's) is lifted in the next frame, after their update has seen it, so the tap stays a tap.
 	public static bool Tap(string path)
 	{
 		var go = Find(path);
-		if (go == null)
+		if (go == null || !Pressable(go))
 			return false;
-		// as a finger's tap: pressed, released, then the click
-		UICamera.Notify(go, "OnPress", true);
-		UICamera.Notify(go, "OnPress", false);
-		UICamera.Notify(go, "OnClick", null);
+		UICamera.Press(go);
+		if (HearsPress(go))
+			EngineHost.Frame();
+		UICamera.Release(true);
+		return true;
+	}
+
+	// A finger held on the object for the frames, then lifted; no click follows, as what a hold opens lies over the
+	// object by then.
+	public static bool Hold(string path, int frames)
+	{
+		var go = Find(path);
+		if (go == null || !Pressable(go))
+			return false;
+		UICamera.Press(go);
+		Frames(frames);
+		UICamera.Release(false);
 		return true;
 	}
 
 	// A finger's tap through the touch gestures, on the object's point on screen (the screen's centre when no path is given).
 	public static bool Touch(string path)
 	{
-		Vector2 point;
-		if (!ScreenPoint(path, out point))
+		var go = path == null ? null : Find(path);
+		if (path != null && go == null)
 			return false;
-		FingerGestures.SimulateTap(point);
+		FingerGestures.SimulateTap(ScreenPoint(go));
 		return true;
 	}
 
-	// A finger's drag through the touch gestures, from the object's point on screen (or the screen's centre) by dx, dy
-	// pixels; an object that takes presses is pressed first and released after, as a finger on it would.
+	// A finger's drag from the object's point on screen (or the screen's centre) by dx, dy pixels, in four moves a
+	// frame apart: NGUI's press and drag reach the object it starts on (and the scroll view it lies in), and the
+	// touch gestures follow the same finger.
 	public static bool Drag(string path, float dx, float dy)
 	{
-		Vector2 point;
-		if (!ScreenPoint(path, out point))
-			return false;
 		var go = path == null ? null : Find(path);
-		bool presses = go != null && IsTappable(go);
-		if (presses)
-			UICamera.Notify(go, "OnPress", true);
-		FingerGestures.SimulateDrag(point, point + new Vector2(dx, dy));
-		if (presses)
-			UICamera.Notify(go, "OnPress", false);
+		if (path != null && (go == null || !Pressable(go)))
+			return false;
+		const int moves = 4;
+		Vector2 point = ScreenPoint(go), step = new Vector2(dx / moves, dy / moves);
+		if (go != null)
+			UICamera.Press(go);
+		FingerGestures.SimulateDown(point);
+		for (int i = 0; i < moves; i++)
+		{
+			EngineHost.Frame();
+			point = point + step;
+			FingerGestures.SimulateMove(point);
+			UICamera.Drag(step);
+		}
+		FingerGestures.SimulateUp(point);
+		UICamera.Release(true);
 		return true;
 	}
 
-	// The object's point on screen through the main camera, or the screen's centre when no path is given.
-	static bool ScreenPoint(string path, out Vector2 point)
+	// The object's point on screen: a UI object's through the UI's camera (without one, the UI's pixels counted from
+	// the screen's middle), another's through the main camera; the screen's middle when no object is given.
+	static Vector2 ScreenPoint(GameObject go)
 	{
-		point = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
-		if (path == null)
-			return true;
-		var go = Find(path);
-		if (go == null || Camera.main == null)
-			return false;
-		Vector3 screen = Camera.main.WorldToScreenPoint(go.transform.position);
-		point = new Vector2(screen.x, screen.y);
-		return true;
+		var middle = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+		if (go == null)
+			return middle;
+		Vector3 p = go.transform.position;
+		bool ui = false;
+		for (var t = go.transform; t != null && !ui; t = t.parent)
+			ui = t.GetComponents<UIRect>().Length > 0;
+		Camera camera = ui || Camera.main == null
+			? UnityEngine.Object.FindObjectsOfType<UICamera>().SelectMany(c => c.GetComponents<Camera>()).FirstOrDefault(c => c.enabled)
+			: Camera.main;
+		if (camera == null)
+			return middle + new Vector2(p.x, p.y);
+		Vector3 screen = camera.WorldToScreenPoint(p);
+		return new Vector2(screen.x, screen.y);
 	}
 
 	public static bool Type(string path, string text)
@@ -166,14 +195,31 @@ public static class Host
 		return takes;
 	}
 
+	static bool HearsPress(GameObject go)
+	{
+		var trigger = Get<UIEventTrigger>(go);
+		return trigger != null && (trigger.onPress.Count > 0 || trigger.onRelease.Count > 0)
+			|| go.GetComponents<MonoBehaviour>().Any(script => TakesTaps(script.GetType()) && script.GetType().GetMethod("OnPress", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+	}
+
 	static bool IsTappable(GameObject go)
 	{
 		var trigger = Get<UIEventTrigger>(go);
 		if (trigger != null && (trigger.onClick.Count > 0 || trigger.onPress.Count > 0 || trigger.onRelease.Count > 0))
 			return true;
 		var button = Get<UIButton>(go);
-		return button != null && button.onClick.Count > 0 || Get<UIToggle>(go) != null
+		return button != null && button.onClick.Count > 0 || Get<UIToggle>(go) != null || Get<WebViewLink>(go) != null
 			|| go.GetComponents<MonoBehaviour>().Any(script => TakesTaps(script.GetType()));
+	}
+
+	// A finger cannot press what the game has switched off: an object whose colliders are all off, or whose button
+	// says it is not enabled (the prefab's collider would be off; a placeholder without one switches the button off).
+	static bool Pressable(GameObject go)
+	{
+		var colliders = go.GetComponents<Collider>();
+		if (colliders.Length > 0 && !colliders.Any(c => c.enabled))
+			return false;
+		return go.GetComponents<UIButtonColor>().All(button => button.isEnabled);
 	}
 
 	// What is on screen: the active objects with their labels' texts, and what can be tapped.
@@ -186,7 +232,7 @@ public static class Host
 			var label = Get<UILabel>(go);
 			if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
 				text.AppendLine("  " + PathOf(go) + ": " + label.text.Replace("\n", " / "));
-			else if (IsTappable(go))
+			else if (IsTappable(go) && Pressable(go))
 				text.AppendLine("  [tap] " + PathOf(go));
 			else if (Get<UIInput>(go) != null)
 				text.AppendLine("  [type] " + PathOf(go));
