@@ -424,9 +424,9 @@ public class SeqPresent : MonoBehaviour
 		int num2 = 0;
 		foreach (LocalDataPresent.SelectInfo item in lastReceivedSelectInfo)
 		{
-			// Items and both card kinds are summed against the card cap. Weapons are summed
+			// Cards of every kind are summed against the card cap. Weapons are summed
 			// against the weapon cap.
-			if (item._kind == TreasureKind.item || item._kind == TreasureKind.card_rf || item._kind == TreasureKind.card_lb)
+			if (item._kind == TreasureKind.card || item._kind == TreasureKind.card_rf || item._kind == TreasureKind.card_lb)
 			{
 				num += item._value;
 			}
@@ -846,7 +846,7 @@ public class SeqPresent : MonoBehaviour
 					int num2 = 0;
 					foreach (LocalDataPresent.SelectInfo item in lastReceivedSelectInfo)
 					{
-						if (item._kind == TreasureKind.item || item._kind == TreasureKind.card_rf || item._kind == TreasureKind.card_lb)
+						if (item._kind == TreasureKind.card || item._kind == TreasureKind.card_rf || item._kind == TreasureKind.card_lb)
 						{
 							num += item._value;
 						}

@@ -756,7 +756,7 @@ public class SeqReward : MonoBehaviour, PanelGetCardList.IExit
 
 	private void ST_ViewCharaInfo_Enter()
 	{
-		if (SequenceManager.IsTutorial() && TutorialManager.GetCurrentTutorialStep() == TutorialManager.Step.Lottery)
+		if (SequenceManager.IsTutorial() && TutorialManager.GetCurrentTutorialStep() == TutorialManager.Step.PartyEdit)
 		{
 			this._rewardTutorial = base.GetComponent<SeqRewardTutorial>();
 			this._rewardTutorial.StartTutorial();
