@@ -14,9 +14,10 @@ namespace GameServer
 			return new JsonObject { ["type"] = type, ["id"] = id, ["val"] = val };
 		}
 
-		/// <summary>A new card (CardInfo) from the hero master data, at level 1.</summary>
+		/// <summary>A new card (CardInfo) from the hero master data, at level 1; the hero's first quests open.</summary>
 		public static JsonObject NewCard(Req req, int cid)
 		{
+			MapApi.OpenHeroQuests(req, cid);
 			JsonObject hero = req.Master.Row("charainfo", "heroinfo", "cid", cid);
 			int weapon = hero != null ? hero["main_weapon_id"].I() : -1;
 			return new JsonObject {

@@ -1,6 +1,8 @@
 // Stand-in for the game server: the map's own answers (the city's fortune telling, the raids, the keys
-// that open them, their battles and skips, the chain stories' progress and the conditions of their next chapter).
+// that open them, their battles and skips, the difficulties of the events and their wins of a day, the chain
+// stories' progress and the conditions of their next chapter, a hero's quests opened when the hero joins).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -12,6 +14,17 @@ namespace GameServer
 		const int FortuneTeller = 11, FortuneTickets = 3;
 		// The best rank (QuestCurrent.Rank.S) a won raid difficulty shows.
 		const int RankS = 3;
+		// The game's errors for a daily battle or subjugation not to be played now (its name "is not held now", back to
+		// time drive), answered for a difficulty already won as often as it may be today.
+		const int ErrDailyBattleEventFinished = 3502, ErrSubjugationEventFinished = 3302;
+		// The game's QuestType of a hero's quests and QDCondition.Type of a hero asked for.
+		const int HeroChara = 0, CondHero = 1;
+
+		// Each event's table (data/map.json) and the key of its id, by the mode it is played in.
+		static readonly Dictionary<string, string[]> Events = new Dictionary<string, string[]> {
+			["daily"] = new[] { "dailyBattleList", "id" }, ["subjugation"] = new[] { "subjugationList", "subjugation_id" },
+			["raid"] = new[] { "raidList", "raid_id" },
+		};
 
 		public static void Register(Router r)
 		{
@@ -33,13 +46,57 @@ namespace GameServer
 		{
 			JsonArray progress = new JsonArray();
 			foreach (JsonObject story in req.Master.Rows("chainstoryinfo", "chainstoryinfo")) {
-				JsonObject episodes = req.Master.Rows("episodeinfo", "episodeinfo")
-					.FirstOrDefault(e => e["id"].I() == story["story_id"].I() && e["type"].I() == story["type"].I());
-				JsonArray quests = episodes?["episode"]?[0]?["quest"] as JsonArray ?? new JsonArray();
+				JsonArray quests = StoryQuests(req, story);
 				int cleared = quests.Count(q => req.User.finished.OfType<JsonObject>().Any(f => f["quest_id"].I() == q.I()));
 				progress.Add(new JsonObject { ["story_id"] = story["story_id"].I(), ["clear_cnt"] = cleared });
 			}
 			answer.Body(Res.CHAINSTORY_INFO, Res.REPLACE, progress);
+		}
+
+		// A chain story's quests: those of its episode (the master episodeinfo of the story's id and type).
+		static JsonArray StoryQuests(Req req, JsonObject story)
+		{
+			JsonObject episodes = req.Master.Rows("episodeinfo", "episodeinfo")
+				.FirstOrDefault(e => e["id"].I() == story["story_id"].I() && e["type"].I() == story["type"].I());
+			return episodes?["episode"]?[0]?["quest"] as JsonArray ?? new JsonArray();
+		}
+
+		/// <summary>
+		/// A chain story's quest won for the first time: the story's special reward for the number of its quests now
+		/// cleared is given (the game shows it as got).
+		/// </summary>
+		internal static void ChainStoryWon(Req req, JsonObject answer, int qid)
+		{
+			UserState u = req.User;
+			if (u.Find(u.quests, "id", qid)?["win_cnt"].I() != 1) {
+				return;
+			}
+			foreach (JsonObject story in req.Master.Rows("chainstoryinfo", "chainstoryinfo")) {
+				JsonArray quests = StoryQuests(req, story);
+				if (!quests.Any(q => q.I() == qid)) {
+					continue;
+				}
+				int cleared = quests.Count(q => u.finished.OfType<JsonObject>().Any(f => f["quest_id"].I() == q.I()));
+				foreach (JsonObject reward in story["special_reward"].AsArray().OfType<JsonObject>().Where(r => r["clear_cnt"].I() == cleared)) {
+					Grant.Give(req, answer, Grant.Detail(reward["type"].I(), reward["id"].I(), reward["val"].I()));
+				}
+			}
+		}
+
+		/// <summary>
+		/// A hero who joins (a new card) opens the hero's quests that ask for no more than the hero at level 1 (the
+		/// bond's first quest; later ones ask for a higher level).
+		/// </summary>
+		public static void OpenHeroQuests(Req req, int cid)
+		{
+			UserState u = req.User;
+			foreach (JsonObject quest in req.Master.Get("questdigest")["questdigest"][HeroChara].AsArray().OfType<JsonObject>()) {
+				JsonArray conds = quest["conditions"].AsArray();
+				bool joins = conds.Count > 0 && conds.All(c => c["type"].I() == CondHero && c["id"].I() == cid && c["val"].I() <= 1);
+				if (joins && u.Find(u.quests, "id", quest["quest_id"].I()) == null) {
+					u.quests.Add(new JsonObject { ["id"] = quest["quest_id"].I(), ["type"] = HeroChara, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+				}
+			}
 		}
 
 		/// <summary>
@@ -119,21 +176,106 @@ namespace GameServer
 		/// <summary>A raid's battle at a difficulty (kept for its result), for the difficulty's stamina.</summary>
 		static JsonObject RaidEntry(Req req)
 		{
-			if (!PayRaid(req, req.Int("rid"), req.Int("df"))) {
-				return Res.Err(Res.ERR_USER_NOT_ENOUGH_STAMINA);
-			}
-			req.User.playDifficulty = req.Int("df");
 			return QuestApi.Entry(req, req.Int("rid"), "raid");
 		}
 
 		// The stamina of a raid's difficulty (its eneset's "stamina"), paid.
 		static bool PayRaid(Req req, int raid, int difficulty)
 		{
-			JsonObject level = req.Master.Table("raidList").AsArray().OfType<JsonObject>()
-				.Where(r => r["raid_id"].I() == raid).SelectMany(r => r["eneset_list"].AsArray().OfType<JsonObject>())
-				.FirstOrDefault(e => e["difficulty"].I() == difficulty);
+			JsonObject level = Level(req, "raid", raid, difficulty);
 			int cost = level != null ? level["stamina"].I() : 0;
 			return req.User.UseStamina(cost, req.Master.Get("const")["stamina_recover"].I());
+		}
+
+		// The event (data/map.json) of the mode and id, or null for a quest.
+		static JsonObject Event(Req req, string mode, int id)
+		{
+			string[] ev;
+			if (mode == null || !Events.TryGetValue(mode, out ev)) {
+				return null;
+			}
+			return req.Master.Table(ev[0]).AsArray().OfType<JsonObject>().FirstOrDefault(e => e[ev[1]].I() == id);
+		}
+
+		/// <summary>The difficulty (an eneset of its list) of the event played in the mode, or null for a quest.</summary>
+		internal static JsonObject Level(Req req, string mode, int id, int difficulty)
+		{
+			JsonObject ev = Event(req, mode, id);
+			return ev?["eneset_list"].AsArray().OfType<JsonObject>().FirstOrDefault(l => l["difficulty"].I() == difficulty);
+		}
+
+		// An event's difficulty as the user's state keeps the best rank it was won at ("daily:1/0"), and a daily
+		// battle's or subjugation's wins of the day (of the last login: "daily:1/0@DAY"; other days' are dropped).
+		static string EventLevel(string mode, int id, int difficulty)
+		{
+			return mode + ":" + RaidLevel(id, difficulty);
+		}
+
+		static int WinsToday(UserState u, string mode, int id, int difficulty)
+		{
+			int wins;
+			return u.raidWins.TryGetValue(EventLevel(mode, id, difficulty) + "@" + u.lastLoginDay, out wins) ? wins : 0;
+		}
+
+		/// <summary>
+		/// The game's error when a daily battle's or subjugation's difficulty has been won its "max_win_cnt"
+		/// times today, else 0.
+		/// </summary>
+		internal static int DailyLimit(Req req, string mode, int id, int difficulty)
+		{
+			JsonObject level = Level(req, mode, id, difficulty);
+			if (mode == "raid" || level == null || WinsToday(req.User, mode, id, difficulty) < level["max_win_cnt"].I()) {
+				return 0;
+			}
+			return mode == "daily" ? ErrDailyBattleEventFinished : ErrSubjugationEventFinished;
+		}
+
+		/// <summary>
+		/// A won event's difficulty (at the rank the result answers): a daily battle's or subjugation's win counts
+		/// for the day; the difficulty's own reward is given the first time it is won at the rank its event asks
+		/// for (clear_type 1: S), which the game shows as the first clear's reward. Answers the reward given, or null.
+		/// </summary>
+		internal static JsonNode EventWon(Req req, JsonObject answer, int id, JsonObject level)
+		{
+			UserState u = req.User;
+			string key = EventLevel(u.playMode, id, u.playDifficulty);
+			if (u.playMode != "raid") {
+				foreach (string old in u.raidWins.Keys.Where(k => k.StartsWith(u.playMode + ":") && k.Contains('@') && !k.EndsWith("@" + u.lastLoginDay)).ToList()) {
+					u.raidWins.Remove(old);
+				}
+				u.raidWins[key + "@" + u.lastLoginDay] = WinsToday(u, u.playMode, id, u.playDifficulty) + 1;
+			}
+			int rank = answer["result_rank"].I(), asked = Event(req, u.playMode, id)["clear_type"].I() == 1 ? RankS : 0, best;
+			bool won = u.raidWins.TryGetValue(key, out best);
+			if (!won || rank > best) {
+				u.raidWins[key] = rank;
+			}
+			if (rank < asked || won && best >= asked) {
+				return null;
+			}
+			Grant.Give(req, answer, level["reward"].DeepClone().AsObject());
+			return level["reward"].DeepClone();
+		}
+
+		/// <summary>
+		/// The daily battles or subjugations (data/map.json), each difficulty with its wins of today and the best
+		/// rank it was won at.
+		/// </summary>
+		internal static JsonObject EventList(Req req, string mode, int body)
+		{
+			string[] ev = Events[mode];
+			JsonArray events = req.Master.Table(ev[0]).AsArray();
+			foreach (JsonObject e in events.OfType<JsonObject>()) {
+				foreach (JsonObject level in e["eneset_list"].AsArray().OfType<JsonObject>()) {
+					int best;
+					level["win_cnt"] = WinsToday(req.User, mode, e[ev[1]].I(), level["difficulty"].I());
+					if (req.User.raidWins.TryGetValue(EventLevel(mode, e[ev[1]].I(), level["difficulty"].I()), out best)) {
+						level["result_rank"] = best;
+						level["max_result_rank"] = best;
+					}
+				}
+			}
+			return Res.Ok().Body(body, Res.REPLACE, events);
 		}
 
 		/// <summary>A raid's result as a quest's; a win counts for the raid's difficulty.</summary>
@@ -172,6 +314,8 @@ namespace GameServer
 				return Res.Err(Res.ERR_USER_NOT_ENOUGH_STAMINA);
 			}
 			u.skipPt -= num;
+			u.playMode = "raid";
+			u.playDifficulty = difficulty;
 			RaidWon(u, raid, difficulty);
 			req.Args["res"] = new System.Collections.Generic.List<string> { QuestApi.Win.ToString() };
 			return QuestApi.Result(req, raid);

@@ -22,10 +22,10 @@ namespace GameServer
 			r.Api("/quest/result_drama_quest", req => Result(req, req.Int("qid")));
 			r.Api("/quest/drama", QuestDramas);
 			r.Api("/quest/skip", req => Res.Ok());
-			r.Api("/daily_battle/get", req => Res.Ok().Body(Res.DAILY_BATTLE_LIST, Res.REPLACE, req.Master.Table("dailyBattleList")));
+			r.Api("/daily_battle/get", req => MapApi.EventList(req, "daily", Res.DAILY_BATTLE_LIST));
 			r.Api("/daily_battle/entry", req => Entry(req, req.Int("id"), "daily"));
 			r.Api("/daily_battle/result", req => Result(req, req.User.playQuest));
-			r.Api("/subjugation/list", req => Res.Ok().Body(Res.SUBJUGATION_LIST, Res.REPLACE, req.Master.Table("subjugationList")));
+			r.Api("/subjugation/list", req => MapApi.EventList(req, "subjugation", Res.SUBJUGATION_LIST));
 			r.Api("/subjugation/entry", req => Entry(req, req.Int("s_id"), "subjugation"));
 			r.Api("/subjugation/result", req => Result(req, req.User.playQuest));
 			r.Api("/user/help", Helpers);
@@ -84,7 +84,8 @@ namespace GameServer
 		// Entry and result
 		////////////////////////////////////////////////////////////////
 		/// <summary>
-		/// Pays the stamina (in the city, area 1, search tickets) and answers the battle set-up:
+		/// Pays the stamina (in the city, area 1, search tickets; an event's difficulty "df" its own, while the
+		/// difficulty may still be played today) and answers the battle set-up:
 		/// "questInfo" with the enemy set, the party's cards and characters (as JSON text the game
 		/// hashes) and a time stamp, and the quest's drama when it has one.
 		/// </summary>
@@ -95,6 +96,15 @@ namespace GameServer
 			JsonObject digest = mode == "quest" ? Digest(req, id) : null;
 			if (digest != null) {
 				cost = digest["stamina"].I();
+			}
+			JsonObject level = MapApi.Level(req, mode, id, req.Int("df"));
+			if (level != null) {
+				int limit = MapApi.DailyLimit(req, mode, id, req.Int("df"));
+				if (limit != 0) {
+					return Res.Err(limit);
+				}
+				cost = level["stamina"].I();
+				u.playDifficulty = req.Int("df");
 			}
 			int recover = req.Master.Get("const")["stamina_recover"].I();
 			if (digest != null && digest["area_id"].I() == 1) {
@@ -148,10 +158,11 @@ namespace GameServer
 			int res = req.Int("res");
 			JsonObject answer = Res.Ok();
 			JsonObject earns = new JsonObject { ["exp"] = 0, ["gold"] = 0, ["treasure"] = new JsonArray() };
+			JsonObject level = MapApi.Level(req, u.playMode, qid, u.playDifficulty);
 			u.playQuest = 0;
 			if (res == Win) {
 				JsonObject digest = Digest(req, qid);
-				int stamina = digest != null ? digest["stamina"].I() : 5;
+				int stamina = level != null ? level["stamina"].I() : digest != null ? digest["stamina"].I() : 5;
 				int exp = stamina * 10;
 				int gold = stamina * 50;
 				u.AddExp(exp);
@@ -191,6 +202,11 @@ namespace GameServer
 				if (digest != null && digest["area_id"].I() != 1) {
 					u.stmRefillTime -= digest["stamina"].I() * 7 / 10 * req.Master.Get("const")["stamina_recover"].I();
 				}
+			}
+			if (res == Win && level != null) {
+				earns["quest_reward"] = MapApi.EventWon(req, answer, qid, level);
+			} else if (res == Win) {
+				MapApi.ChainStoryWon(req, answer, qid);
 			}
 			u.AddStatus(answer);
 			AddQuestLists(u, answer);

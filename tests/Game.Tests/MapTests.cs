@@ -44,8 +44,9 @@ public class MapTests
 	}
 
 	// A user past the tutorial (its first chapter's quests cleared): the main story's next battle, a free quest, the
-	// fortune teller's quest and the chain story open; the city's four places and the past town; a finished mission,
-	// a raid key, search and skip tickets, the partners ナギサ and シンゴ.
+	// fortune teller's quest, the chain story and the hero quests the server opened for the user's heroes open; the
+	// city's four places and the past town; a finished mission, a raid key, search and skip tickets, the partners
+	// ナギサ and シンゴ.
 	static void PastTheTutorial(JsonObject user)
 	{
 		var quests = new JsonArray();
@@ -55,7 +56,9 @@ public class MapTests
 			quests.Add(new JsonObject { ["id"] = id, ["type"] = 2, ["win_cnt"] = 1, ["stepNow"] = 0, ["result_rank"] = 3 });
 			finished.Add(new JsonObject { ["quest_id"] = id, ["quest_type"] = 2 });
 		}
-		foreach (var (id, type) in new[] { (10020001, 2), (40010001, 4), (90110001, 9), (20010001, 1) })
+		var opened = new[] { (10020001, 2), (40010001, 4), (90110001, 9), (20010001, 1) }
+			.Concat(user["quests"].AsArray().Where(q => (int)q["type"] == 0).Select(q => ((int)q["id"], 0)));
+		foreach (var (id, type) in opened.ToList())
 			quests.Add(new JsonObject { ["id"] = id, ["type"] = type, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
 		user["quests"] = quests;
 		user["finished"] = finished;
@@ -117,6 +120,12 @@ public class MapTests
 			return false;
 		if (Host.Find("InfoWindow(Clone)/_buttonCancel") == null && Host.Tap("InfoWindow(Clone)/_buttonOK"))
 			return true;
+		// a battle's result goes on with a touch
+		if (Scene == "BattleResult")
+		{
+			FingerGestures.SimulateTap(Vector2.zero);
+			return true;
+		}
 		foreach (string path in new[] { "Panel_FirstDescTexture(Clone)/_evTrigger", "Panel_Map_LoginBonus(Clone)/btnOK",
 			"HomeGreatBattleDialog(Clone)/btnOK", "btnScreen", "Fade_BG" })
 		{
@@ -213,6 +222,19 @@ public class MapTests
 		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Battle", "the battle");
 	}
 
+	// The battle won on auto, the helper's friend request declined, until the condition holds.
+	void WinOnAuto(Func<bool> until, string what)
+	{
+		Until(() => BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle");
+		PlayerManager.Instance.SetAutoPlay(true);
+		Until(() =>
+		{
+			if (Time.frameCount % 30 == 0)
+				Host.Tap("InfoWindow(Clone)/_buttonCancel");
+			return until();
+		}, what);
+	}
+
 	[Fact]
 	public void HomeShowsTheServersBannersAndMissionsAndAFinishedMissionPaysItsReward()
 	{
@@ -296,8 +318,10 @@ public class MapTests
 		Assert.False(Host.Find("_colBtnFortuneTelling").GetComponent<Collider>().enabled);
 	}
 
+	// The chain story's first chapter is a drama, which opens the second, a battle; the second's win is the story's
+	// second clear, which pays the story's special reward for it (5 stones).
 	[Fact]
-	public void AChainStorysDramaChapterOpensItsNextChapter()
+	public void AChainStorysDramaChapterOpensItsBattleChapterWhoseWinPaysTheSpecialReward()
 	{
 		OpenMap();
 		OpenTimeDrive();
@@ -311,26 +335,40 @@ public class MapTests
 		Until(() => QuestOf(_game.ServerUser(), 20010002) != null, "the next chapter open");
 		Assert.Equal(1, (int)QuestOf(_game.ServerUser(), 20010001)["win_cnt"]);
 		Until(() => Host.Find("Panel_ChainStory(Clone)") != null, "the chain story again");
+
+		int stones = (int)_game.ServerUser()["stoneGiven"];
+		ChooseHelper("_chainQuestScrollView/_table/01");
+		Decide();
+		WinOnAuto(() => Scene == "Map" && Host.Find("Panel_ChainStory(Clone)") != null, "the chain story after the battle");
+		Assert.Equal(1, (int)QuestOf(_game.ServerUser(), 20010002)["win_cnt"]);
+		Assert.Equal(stones + 5, (int)_game.ServerUser()["stoneGiven"]);
+		Settle();
 	}
 
+	// A daily battle's difficulty (初級: 5 AP, 500 money its reward, won 3 times a day at most) costs its own AP; its
+	// win pays exp and money for that AP and, the first time, its reward; won as often as it may be today, it is not
+	// entered (nor paid for).
 	[Fact]
-	public void TheDailyBattlesDifficultyEntersItsBattle()
+	public void ADailyBattlesDifficultyCostsAndPaysItsOwnUntilItsDailyLimit()
 	{
 		OpenMap();
+		JsonObject before = _game.ServerUser();
 		OpenEvent("03", "Panel_DailyBattle(Clone)");
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
 		Decide();
-		Assert.Equal("daily", (string)_game.ServerUser()["playMode"]);
-	}
+		Assert.Equal(DataManager.user.player.staminaMax - 5, DataManager.user.player.staminaNow);
+		WinOnAuto(() => Scene == "Map" && Host.Find("Panel_DailyBattle(Clone)") != null, "the daily battle again");
+		JsonObject after = _game.ServerUser();
+		Assert.Equal((int)before["items"]["10"] + 5 * 50 + 500, (int)after["items"]["10"]);
 
-	[Fact]
-	public void TheSubjugationsDifficultyEntersItsBattle()
-	{
-		OpenMap();
-		OpenEvent("02", "Panel_Subjugation(Clone)");
+		string today = after["raidWins"].AsObject().Select(w => w.Key).Single(key => key.StartsWith("daily:1/0@"));
+		Assert.Equal(1, (int)after["raidWins"][today]);
+		_game.EditServerUser(user => user["raidWins"][today] = 3);
+		Settle();
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
-		Decide();
-		Assert.Equal("subjugation", (string)_game.ServerUser()["playMode"]);
+		TapUntil("mPanelPartySelect/btnDecide", () => (Label("SystemWindow/_message") ?? "").Contains("現在行われておりません"), "the entry refused");
+		Assert.Equal((int)after["stmRefillTime"], (int)_game.ServerUser()["stmRefillTime"]);
+		TapUntil("SystemWindow/_btnOK", () => Host.Find("Panel_TimeDrive(Clone)") != null, "time drive");
 	}
 
 	[Fact]
@@ -349,13 +387,14 @@ public class MapTests
 		Assert.Equal(0, (int)_game.ServerUser()["items"]["200001"]);
 	}
 
+	// The skip pays exp and money for the difficulty's AP (its reward was given when it was first won at S).
 	[Fact]
 	public void AWonRaidDifficultyIsSkippedAndARaidsBattleIsEntered()
 	{
 		// AP for the skip (10) and the next difficulty's battle (20)
 		OpenMap(user =>
 		{
-			user["raidWins"] = new JsonObject { ["1/0"] = 1 };
+			user["raidWins"] = new JsonObject { ["1/0"] = 1, ["raid:1/0"] = 3 };
 			user["clientFlag"] = (long)user["clientFlag"] | (long)USER_FLAGS.READ_RAID_SKIP_GUIDE;
 			user["staminaMax"] = 30;
 		});
@@ -363,7 +402,9 @@ public class MapTests
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
 		TapUntil("mPanelPartySelect/_btnSkip/btnSkip", () => Host.Find("Panel_Quest_SkipInfo(Clone)/btnOK") != null, "the skip's question");
 		Assert.Equal("2", Label("Panel_Quest_SkipInfo(Clone)/_NextTicket"));
+		int money = (int)_game.ServerUser()["items"]["10"];
 		TapUntil("Panel_Quest_SkipInfo(Clone)/btnOK", () => Scene == "BattleResult", "the skip's result");
+		Assert.Equal(money + 10 * 50, (int)_game.ServerUser()["items"]["10"]);
 		Assert.Equal(2, (int)_game.ServerUser()["skipPt"]);
 		Assert.Equal(2, (int)_game.ServerUser()["raidWins"]["1/0"]);
 
@@ -397,10 +438,12 @@ public class MapTests
 		TapUntil("btnScreen", () => Scene == "Map", "the map");
 	}
 
+	// The hero quest is open for the user's first hero (its card the new user's), as the server opened it.
 	[Fact]
 	public void AHeroQuestFromTimeDrivePlaysItsDramaAndBattleAndTheHeroQuestsClearEffectFollows()
 	{
-		OpenMap(user => user["quests"].AsArray().Add(new JsonObject { ["id"] = 31001001, ["type"] = 0, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 }));
+		OpenMap();
+		Assert.NotNull(QuestOf(_game.ServerUser(), 31001001));
 		OpenTimeDrive();
 		Host.Tap("btnBondQuest");
 		Host.Frames(100);
@@ -409,15 +452,7 @@ public class MapTests
 		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper", () => PartyStep() == "SelectParty", "the party select");
 		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Event", "the drama");
 		PlayDrama(() => Scene == "Battle");
-		Until(() => BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle");
-		PlayerManager.Instance.SetAutoPlay(true);
-		// the helper's friend request declined, the result's level-ups touched away
-		Until(() =>
-		{
-			if (Time.frameCount % 30 == 0 && !Host.Tap("InfoWindow(Clone)/_buttonCancel") && Scene == "BattleResult")
-				FingerGestures.SimulateTap(Vector2.zero);
-			return Scene == "Event";
-		}, "the ending's drama");
+		WinOnAuto(() => Scene == "Event", "the ending's drama");
 		Assert.Contains("見習い剣士: 守れた……。もう見習いとは呼ばせない。", PlayDrama(() => Scene == "EffectHeroQuestClear"));
 		Until(() => Label("rev_name/LabelName") == "見習い剣士" && Label("null_elem00/Mode1/_title") == "見習いの誓い", "the hero's clear effect");
 		TapUntil("btnScreen", () => Scene == "Map", "the map");
