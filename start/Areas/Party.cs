@@ -72,6 +72,8 @@ public static partial class Conventions
 			PartySlots(item, nameof(item._uniqueAbility), 2);
 			PartySlots(item, nameof(item._matchParam), 3);
 		});
+		// A rewriter's ability row: the two conditions an empty slot names (open from the start, or with the host slots).
+		Wire<RewriterAbilityListItem>(item => PartySlots(item, nameof(item._objCondition), 2));
 		// The card before and after a change, each with its four ability kinds.
 		Wire<RevenantConfirmWindow>(window =>
 		{
