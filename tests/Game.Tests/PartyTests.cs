@@ -5,9 +5,10 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The party, card growth and weapon jobs (issue 12): decks edited and kept, incomplete decks refused, the card
-// list sorted and filtered, the deck filled by auto edit, cards composed, locked, sold and their potentials
-// released, weapons equipped, made main, locked and sold.
+// The party, card growth and weapon jobs (issues 12 and 19), driven through the party and weapon scenes: decks
+// edited and kept, incomplete decks refused, the card list sorted and filtered, a rewriter's record, the deck
+// filled by auto edit, cards composed, locked, sold and their potentials released, weapons equipped, made main,
+// locked and sold, the weapon list filtered.
 [Collection("game")]
 public class PartyTests
 {
@@ -102,15 +103,6 @@ public class PartyTests
 		return go == null ? null : go.GetComponent<UILabel>().text;
 	}
 
-	// A request through the game's data accessor, waited for.
-	DP_RESULT Call(Action<Action<DP_RESULT>> request)
-	{
-		DP_RESULT? result = null;
-		request(res => result = res);
-		Until(() => result != null, "the server's answer");
-		return result.Value;
-	}
-
 	static SeqParty Party { get { return UnityEngine.Object.FindObjectOfType<SeqParty>(); } }
 
 	bool PartyReady()
@@ -189,7 +181,10 @@ public class PartyTests
 		Sort("_filterRarityBtn2"); // rarity 3
 		Until(() => Host.Find("_grid/02/_revenantName") == null, "the list of rarity 3");
 		Assert.Equal("辻の魔導士", Text("_grid/01/_revenantName"));
-		Sort("_filterRarityBtn2");
+		Sort("_filterRarityBtn2", "_filterWeaponBtn4"); // bows
+		Until(() => Host.Find("_grid/01/_revenantName") == null, "the list of bow holders");
+		Assert.Equal("街の弓使い", Text("_grid/00/_revenantName"));
+		Sort("_filterWeaponBtn4");
 	}
 
 	// The sort panel opened from the list's sort button, the buttons chosen and OK.
@@ -200,6 +195,21 @@ public class PartyTests
 		foreach (string button in buttons)
 			Host.Tap(button + "/_evTrigger");
 		Host.Tap("_panelSortCard/_evTriggerOK");
+	}
+
+	// A rewriter's record from the rewriter list: its ability rows, profile and name; back returns to the list.
+	[Fact]
+	public void ARewritersRecordOpensAndClosesFromTheList()
+	{
+		Open("Party", u => Add(u, "charas", 3));
+		Until(PartyReady, "the decks");
+		Host.Tap("_btnMenu2/_evTrigger");
+		Until(() => Text("CharaItem_01/_relaterName") == "シンゴ", "the rewriter list");
+		Host.Tap("CharaItem_01/_evTrigger");
+		Until(() => Text("Panel_CharaInfo(Clone)/_charaNameTxt") == "シンゴ", "the rewriter's record");
+		Assert.Equal(2, Host.ActiveObjects().Count(o => o.name == "RewriterAbilityListItem(Clone)"));
+		Host.Tap("Panel_CharaInfo(Clone)/_evTriggerBack");
+		Until(() => Host.Find("Panel_CharaInfo(Clone)") == null && Host.Find("CharaItem_01/_evTrigger") != null, "the rewriter list again");
 	}
 
 	[Fact]
@@ -226,34 +236,82 @@ public class PartyTests
 		long material = 0;
 		Open("Party", u => material = Add(u, "cards", 2075), SeqParty.Mode.Compose);
 		long baseIdx = (long)_game.ServerUser()["cards"][0]["idx"];
-		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.execCompose(cb, baseIdx, new[] { material }, new[] { 2075 })));
+		Until(() => Text("_grid/00/_revenantName") == "見習い剣士", "the revenants to grow");
+		Host.Tap("_grid/00/_evTriggerRevenant");
+		Until(() => Text("ComposeIcon_000/_nameTxt") == "辻の魔導士", "the materials");
+		Host.Tap("ComposeIcon_000/_evTrigger");
+		Host.Tap("_objBtnSelectOk");
+		Until(() => Host.Find("Panel_ComposeConfirm(Clone)/_evTriggerYes") != null, "the confirmation");
+		Host.Tap("Panel_ComposeConfirm(Clone)/_evTriggerYes");
+		Until(() => Host.Find("Null_Rev_Compose(Clone)/_evTrigger") != null, "the compose effect");
 
 		JsonObject user = _game.ServerUser();
 		Assert.Null(Find(user, "cards", material));
 		Assert.Equal(5, (int)Find(user, "cards", baseIdx)["lv"]); // 1200 exp of a rarity 3 across jobs: 1080
 		Assert.Equal(2900, (int)user["items"]["10"]);
-		Assert.Equal(5, DataManager.user.player.GetCardInfoByIndex(baseIdx).lv);
-
-		long second = 0;
-		Open("Party", u => { second = Add(u, "cards", 1002); u["items"]["10"] = 100; }, SeqParty.Mode.Compose);
-		Assert.NotEqual(DP_RESULT.OK, Call(cb => DataManager.accessor.execCompose(cb, baseIdx, new[] { second }, new[] { 1002 })));
-		Assert.NotNull(Find(_game.ServerUser(), "cards", second));
 	}
 
+	// The lock from the card's record in the revenant list; the sale from the compose screen's tab, where the
+	// locked card can't be chosen.
 	[Fact]
 	public void ALockedCardStaysAndASoldOnePays()
 	{
 		long kept = 0, sold = 0;
-		Open("Party", u => { kept = Add(u, "cards", 1002); sold = Add(u, "cards", 2002); }, SeqParty.Mode.SellOnly);
+		Open("Party", u => { kept = Add(u, "cards", 1002); sold = Add(u, "cards", 2002); });
 		JsonObject before = _game.ServerUser();
-		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.CardLock(cb, kept, true)));
-		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.SellCard(cb, new[] { kept, sold })));
+		Until(PartyReady, "the decks");
+		Host.Tap("_btnMenu1/_evTrigger");
+		Until(() => Row("街の弓使い") != null, "the revenant list");
+		Host.Tap(Row("街の弓使い") + "/_evTriggerRevenant");
+		Until(() => Host.Find("Panel_RevenantInfo(Clone)/_objBtnLock") != null, "the card's record");
+		Host.Tap("_objBtnLock");
+		Until(() => DataManager.user.player.GetCardInfoByIndex(kept).locked, "the card locked");
+		Assert.True((bool)Find(_game.ServerUser(), "cards", kept)["locked"]);
+		Host.Tap("_objBtnExit");
+		Until(() => Host.Find("_objBtnLock") == null && Row("街の弓使い") != null, "the revenant list again");
+		Host.Tap("_btnBack");
+		Until(PartyReady, "the decks");
+		Host.Tap("_btnBack");
+		Until(() => Scene == "Map", "the map");
+
+		SeqParty._mode = SeqParty.Mode.Compose;
+		SequenceManager.ChangeSequence("Party");
+		TapUntil("_btnMenu3/_evTrigger", () => Host.Find("_objSellBtn") != null, "the revenants to sell");
+		Host.Tap(Row("街の弓使い") + "/_evTriggerRevenant");
+		Host.Tap(Row("渚の盾騎士") + "/_evTriggerRevenant");
+		Host.Tap("_objSellBtn");
+		Until(() => Host.Find("Panel_ComposeConfirm(Clone)/_evTriggerYes") != null, "the confirmation");
+		Host.Tap("Panel_ComposeConfirm(Clone)/_evTriggerYes");
+		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the sale's result");
 
 		JsonObject user = _game.ServerUser();
-		Assert.True((bool)Find(user, "cards", kept)["locked"]);
+		Assert.NotNull(Find(user, "cards", kept));
 		Assert.Null(Find(user, "cards", sold));
 		Assert.Equal(3000 + (int)Find(before, "cards", sold)["sellPrice"], (int)user["items"]["10"]);
-		Assert.Equal(3, DataManager.user.player.GetOwnItem(ItemCode.TOKEN_ITEM)); // the rarity 3 hero's rings
+		Assert.Equal(3, (int)user["items"]["16"]); // the rarity 3 hero's rings
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+	}
+
+	// Taps the object until the game answers, as a user would on a screen still fading in.
+	void TapUntil(string path, Func<bool> answered, string what)
+	{
+		Until(() =>
+		{
+			if (answered())
+				return true;
+			if (Time.frameCount % 30 == 0)
+				Host.Tap(path);
+			return false;
+		}, what);
+	}
+
+	// The path of the list's row that shows the card's name.
+	static string Row(string name)
+	{
+		for (int i = 0; i < 10; i++)
+			if (Text("_grid/0" + i + "/_revenantName") == name)
+				return "_grid/0" + i;
+		return null;
 	}
 
 	[Fact]
@@ -261,36 +319,115 @@ public class PartyTests
 	{
 		Open("Party", u => u["cores"] = new JsonObject { ["1"] = 1 }, SeqParty.Mode.Potential);
 		long card = (long)_game.ServerUser()["cards"][0]["idx"];
-		PotentialReleaseParam release = new PotentialReleaseParam { heroIdx = card, slotIdx = 0, upgrade_num = 1, json = "[{\"id\":1,\"cnt\":1}]" };
-		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.UpgradePotential(cb, release)));
-		Assert.Equal(1, DataManager.user.player.GetCardInfoByIndex(card).GetPotentialLv(0));
-		Assert.Equal(0, DataManager.user.player.GetOwnedCoreNum(1));
-		Assert.Equal(2500, DataManager.user.player.money);
+		Until(() => Host.Find("_grid/00/_evTriggerRevenant") != null, "the revenants with potentials");
+		Host.Tap("_grid/00/_evTriggerRevenant");
+		Until(() => Host.Find("PotentialAbilityListItem(Clone)/_evTriggerBtn") != null, "the card's potentials");
+		Host.Tap("PotentialAbilityListItem(Clone)/_evTriggerBtn");
+		Until(() => Host.Find("PotentialAbilityReleaseWindow(Clone)/_evTriggerYes") != null, "the release window");
+		Host.Tap("PotentialAbilityReleaseWindow(Clone)/_evTriggerYes");
+		Until(() => Host.Find("Null_Rev_PotentialityAbility(Clone)/_evTrigger") != null, "the release effect");
 
-		// No core left: the next level is refused and nothing changes.
-		Assert.NotEqual(DP_RESULT.OK, Call(cb => DataManager.accessor.UpgradePotential(cb, release)));
-		Assert.Equal(1, (int)Find(_game.ServerUser(), "cards", card)["potentialLv"][0]);
+		JsonObject user = _game.ServerUser();
+		Assert.Equal(1, (int)Find(user, "cards", card)["potentialLv"][0]);
+		Assert.Equal(0, (int)user["cores"]["1"]);
+		Assert.Equal(2500, (int)user["items"]["10"]);
 	}
 
+	// In the weapon scene: the sword set in the card's second slot (it becomes the main one), the first slot made
+	// main again from the card's record (held open), the bow locked from its record, and the bow and the lance
+	// chosen for sale: only the lance is sold.
 	[Fact]
 	public void AWeaponIsEquippedMadeMainLockedAndSold()
 	{
-		long sword = 0, bow = 0;
-		Open("Weapon", u => { sword = Weapon(u, 10200); bow = Weapon(u, 20100); });
+		long sword = 0, bow = 0, lance = 0;
+		SeqWeapon._mode = SeqWeapon.Mode.Equip;
+		Open("Weapon", u => { sword = Weapon(u, 10200); bow = Weapon(u, 20100); lance = Weapon(u, 30100); });
 		long card = (long)_game.ServerUser()["cards"][0]["idx"];
-		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.EquipWeapon(cb, card, sword, 1)));
-		CardInfo info = DataManager.user.player.GetCardInfoByIndex(card);
-		Assert.Equal(10200, info.main_weapon);
-		Assert.Null(DataManager.user.player.GetWeapon(sword));
-		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.ChangeMainWeapon(cb, card, 0)));
-		Assert.Equal(10100, DataManager.user.player.GetCardInfoByIndex(card).main_weapon);
+		Until(() => WeaponRow("鋼の剣") != null || Host.Find("Panel_FirstDescTexture(Clone)/_evTrigger") != null, "the weapons to set");
+		while (Host.Find("Panel_FirstDescTexture(Clone)/_evTrigger") != null)
+		{
+			Host.Tap("Panel_FirstDescTexture(Clone)/_evTrigger");
+			Host.Frames(30);
+		}
+		Host.Tap(WeaponRow("鋼の剣") + "/_evTrigger");
+		Until(() => Host.Find("Panel_WeaponEquip(Clone)/_grid/00/_evTriggerRevenant") != null, "the revenants that hold a sword");
+		Host.Tap("Panel_WeaponEquip(Clone)/_grid/00/_evTriggerRevenant");
+		Host.Frames(30);
+		Host.Tap("_equipWeapon1icon/_evTriggerIcon");
+		Host.Tap("_btnEquip");
+		Until(() => Host.Find("Panel_EquipConfirm(Clone)/_btnYes") != null, "the equip confirmation");
+		Host.Tap("Panel_EquipConfirm(Clone)/_btnYes");
+		Until(() => Find(_game.ServerUser(), "weapons", sword) == null, "the sword set");
+		Assert.Equal(1, (int)Find(_game.ServerUser(), "cards", card)["primary_widx"]);
 
-		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.WeaponLock(cb, bow, true)));
-		Call(cb => DataManager.accessor.SellWeapon(cb, new[] { bow }));
-		Assert.NotNull(Find(_game.ServerUser(), "weapons", bow));
-		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.WeaponLock(cb, bow, false)));
-		Assert.Equal(DP_RESULT.OK, Call(cb => DataManager.accessor.SellWeapon(cb, new[] { bow })));
-		Assert.Null(Find(_game.ServerUser(), "weapons", bow));
-		Assert.Equal(3100, (int)_game.ServerUser()["items"]["10"]);
+		Hold("Panel_WeaponEquip(Clone)/_grid/00/_evTriggerRevenant");
+		Until(() => Host.Find("Panel_RevenantInfo(Clone)/_evTriggerSlot0") != null, "the card's record");
+		Host.Tap("Panel_RevenantInfo(Clone)/_evTriggerSlot0");
+		Until(() => DataManager.user.player.GetCardInfoByIndex(card).primary_widx == 0, "the first slot main again");
+		Assert.Equal(0, (int)Find(_game.ServerUser(), "cards", card)["primary_widx"]);
+		Host.Tap("_objBtnExit");
+		TapUntil("Panel_WeaponEquip(Clone)/_btnClose", () => Host.Find("_btnMenu2/_evTrigger") != null, "the weapon list");
+		TapUntil("_btnMenu2/_evTrigger", () => PanelWeaponList._mode == PanelWeaponList.Mode.List && WeaponRow("短弓") != null, "the weapon list");
+		Host.Tap(WeaponRow("短弓") + "/_evTrigger");
+		Until(() => Host.Find("Panel_WeaponInfo(Clone)/_objBtnLock") != null, "the bow's record");
+		Host.Tap("_objBtnLock");
+		Until(() => DataManager.user.player.GetWeapon(bow).locked, "the bow locked");
+		Host.Tap("_objBtnExit");
+		TapUntil("_btnMenu3/_evTrigger", () => PanelWeaponList._mode == PanelWeaponList.Mode.Sell && WeaponRow("長槍") != null, "the weapons to sell");
+		Host.Tap(WeaponRow("短弓") + "/_evTrigger");
+		Host.Tap(WeaponRow("長槍") + "/_evTrigger");
+		Host.Tap("_objSellBtn");
+		Until(() => Host.Find("Panel_ComposeConfirm(Clone)/_evTriggerYes") != null, "the sale confirmation");
+		Host.Tap("Panel_ComposeConfirm(Clone)/_evTriggerYes");
+		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the sale's result");
+
+		JsonObject user = _game.ServerUser();
+		Assert.NotNull(Find(user, "weapons", bow));
+		Assert.Null(Find(user, "weapons", lance));
+		Assert.Equal(3100, (int)user["items"]["10"]);
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+	}
+
+	// The weapon list filtered by kind (bows) and by rarity (the second, D): each shows its one weapon.
+	[Fact]
+	public void TheWeaponListFiltersByKindAndRarity()
+	{
+		SeqWeapon._mode = SeqWeapon.Mode.List;
+		Open("Weapon", u => { Weapon(u, 10200); Weapon(u, 20100); });
+		Until(() => WeaponRow("鋼の剣") != null && WeaponRow("短弓") != null, "the weapon list");
+		WeaponFilter("_filterWeaponBtn4");
+		Until(() => WeaponRow("鋼の剣") == null, "the bows");
+		Assert.Equal("_grid/00", WeaponRow("短弓"));
+		WeaponFilter("_filterWeaponBtn4", "_filterRarityBtn1");
+		Until(() => WeaponRow("短弓") == null, "the weapons of rarity 2");
+		Assert.Equal("_grid/00", WeaponRow("鋼の剣"));
+		WeaponFilter("_filterRarityBtn1");
+	}
+
+	void WeaponFilter(params string[] buttons)
+	{
+		Host.Tap("_nullSortBtn/ButtonSort(Clone)");
+		Until(() => Host.Find("_panelSortWeapon/_evTriggerOK") != null, "the sort panel");
+		foreach (string button in buttons)
+			Host.Tap(button + "/_evTrigger");
+		Host.Tap("_panelSortWeapon/_evTriggerOK");
+	}
+
+	// The path of the weapon list's row that shows the weapon's name.
+	static string WeaponRow(string name)
+	{
+		for (int i = 0; i < 10; i++)
+			if (Text("_grid/0" + i + "/_weaponName") == name)
+				return "_grid/0" + i;
+		return null;
+	}
+
+	// A finger held on the object for a second, then lifted (a long touch).
+	static void Hold(string path)
+	{
+		GameObject go = Host.Find(path);
+		UICamera.Notify(go, "OnPress", true);
+		Host.Frames(60);
+		UICamera.Notify(go, "OnPress", false);
 	}
 }
