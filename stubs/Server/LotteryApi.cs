@@ -329,11 +329,12 @@ namespace GameServer
 				changed.Add(mission.DeepClone());
 				JsonObject master = req.Master.Row("missionlist", "missionlist", "id", id);
 				foreach (JsonObject detail in master?["reward"]?.AsArray().OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>()) {
-					Grant.Give(req, answer, (JsonObject)detail.DeepClone());
+					Grant.Present(u, (string)master["title"], (JsonObject)detail.DeepClone());
 					rewards.Add(detail.DeepClone());
 				}
 			}
-			return u.AddStatus(answer.Body(Res.MISSION_LIST, Res.OVERRIDE, changed)).Set("reward", rewards);
+			return u.AddStatus(answer.Body(Res.MISSION_LIST, Res.OVERRIDE, changed)).Set("reward", rewards)
+				.Body(Res.TMP_DATA, Res.REPLACE, u.TmpData());
 		}
 	}
 }

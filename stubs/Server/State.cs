@@ -67,7 +67,8 @@ namespace GameServer
 		public Dictionary<string, int> incentives = new Dictionary<string, int>();
 		// Raids opened with keys: raid id -> the end of the opening.
 		public Dictionary<int, int> raidUnlocks = new Dictionary<int, int>();
-		// Raids won: "raid/difficulty" -> wins (a won difficulty can be skipped).
+		// Raids won: "raid/difficulty" -> wins (a won difficulty can be skipped); an event difficulty's best rank
+		// ("daily:1/0", "raid:1/0") and a day's wins ("daily:1/0@DAY").
 		public Dictionary<string, int> raidWins = new Dictionary<string, int>();
 		public string account;
 		public string password;

@@ -243,13 +243,13 @@ public class MapTests
 		Assert.NotEmpty(DataManager.gameinfo.banner);
 		Assert.NotNull(Host.Find("Panel_Home(Clone)/_newsScrollView/elem00"));
 		Assert.Equal("1", Label("mDialyMissionIcon/_labelLeftMission"));
-		int stones = (int)_game.ServerUser()["stoneGiven"];
+		int presents = _game.ServerUser()["presents"].AsArray().Count;
 
 		TapUntil("mDialyMissionIcon", () => Host.Find("tabNormalMission") != null, "the missions");
 		TapUntil("tabNormalMission", () => Host.Find("_scrollViewMissionNormal/elem000/_spriteBg") != null, "the normal missions");
 		Host.Tap("_scrollViewMissionNormal/elem000/_spriteBg");
 		_game.Until(() => (Label("InfoWindow(Clone)/_txtMessage") ?? "").Contains("プレゼントボックス"), "the reward's notice");
-		Assert.Equal(stones + 5, (int)_game.ServerUser()["stoneGiven"]);
+		Assert.Equal(presents + 1, _game.ServerUser()["presents"].AsArray().Count);
 		Assert.Equal(3, (int)_game.ServerUser()["missions"].AsArray().OfType<JsonObject>().First(m => (int)m["mission_id"] == 1)["status"]);
 	}
 
