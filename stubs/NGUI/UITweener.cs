@@ -1,4 +1,6 @@
-// Stand-in for the UI library (NGUI): UITweener and the tweens the game names; each advances in Update and runs its finish callbacks.
+// Stand-in for the UI library (NGUI): UITweener and the tweens the game names (position, scale, alpha, colour). A
+// tween waits its delay, runs its length in the way it is played, shows each step through its curve, and at its end
+// tells who listens (onFinished, or a message to its receiver) and stops, unless one of them sent it back.
 using System.Collections.Generic;
 using AnimationOrTween;
 using UnityEngine;
@@ -6,25 +8,26 @@ using UnityEngine;
 public abstract class UITweener : MonoBehaviour
 {
 	/// <summary>
-	/// The tweener whose finish callbacks are running.
+	/// The tween whose end is being told.
 	/// </summary>
 	public static UITweener current;
 
+	/// <summary>
+	/// The curve a tween's steps follow: straight, or bouncing in at its start.
+	/// </summary>
 	public enum Method
 	{
 		Linear,
-		EaseIn,
-		EaseOut,
-		EaseInOut,
 		BounceIn,
-		BounceOut,
 	}
 
+	/// <summary>
+	/// Once stops at the end; Loop starts again from the other end.
+	/// </summary>
 	public enum Style
 	{
 		Once,
 		Loop,
-		PingPong,
 	}
 
 	public Method method = Method.Linear;
@@ -34,7 +37,7 @@ public abstract class UITweener : MonoBehaviour
 	public float duration = 1f;
 
 	/// <summary>
-	/// Makes the ease-in and ease-out curves steeper.
+	/// Kept as set: only easing curves have a steeper form, and the game's tweens bounce or go straight.
 	/// </summary>
 	public bool steeperCurves = false;
 
@@ -44,69 +47,55 @@ public abstract class UITweener : MonoBehaviour
 	[SerializeField] Object mEventReceiver;
 
 	/// <summary>
-	/// The object that receives the message named by callWhenFinished, with this tweener.
+	/// The object told at the end by the message named callWhenFinished, with this tween.
 	/// </summary>
 	public GameObject eventReceiver { get { return mEventReceiver as GameObject; } set { mEventReceiver = value; } }
 
 	public string callWhenFinished;
 
-	bool mStarted = false;
-	float mStartTime = 0f;
-	float mDuration = 0f;
-	float mAmountPerDelta = 1000f;
+	// How far along the tween is (0 to 1), the way it runs (1 forward, -1 back), whether its time has started
+	// (else the next update starts it), and when its delay is over.
 	float mFactor = 0f;
-	bool mFinishing = false;
-
-	/// <summary>
-	/// How far the factor moves per second, signed by the play direction.
-	/// </summary>
-	float amountPerDelta {
-		get {
-			if (duration == 0f) return 1000f * Mathf.Sign(mAmountPerDelta);
-			if (mDuration != duration) {
-				mDuration = duration;
-				mAmountPerDelta = Mathf.Abs(1f / duration) * Mathf.Sign(mAmountPerDelta);
-			}
-			return mAmountPerDelta;
-		}
-	}
+	float mWay = 1f;
+	bool mTiming = false;
+	float mStartAt = 0f;
 
 	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
 
-	public Direction direction { get { return amountPerDelta < 0f ? Direction.Reverse : Direction.Forward; } }
+	public Direction direction { get { return mWay < 0f ? Direction.Reverse : Direction.Forward; } }
 
-	protected virtual void Start() { Update(); }
+	float Now { get { return ignoreTimeScale ? Time.unscaledTime : Time.time; } }
 
+	void StartTime()
+	{
+		mTiming = true;
+		mStartAt = Now + delay;
+	}
+
+	protected virtual void Start()
+	{
+		if (!mTiming) StartTime();
+		Sample(mFactor, false);
+	}
+
+	/// <summary>
+	/// One step: the frame's time (once the delay is over) moves the tween along its way by the time over its
+	/// length; a tween of no length is at its end at once.
+	/// </summary>
 	protected virtual void Update()
 	{
-		// A finish callback that plays this tween again takes effect from the next frame.
-		if (mFinishing) return;
-		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		float time = ignoreTimeScale ? Time.unscaledTime : Time.time;
-
-		if (!mStarted) {
-			delta = 0f;
-			mStarted = true;
-			mStartTime = time + delay;
+		if (!mTiming) {
+			StartTime();
+			Sample(mFactor, false);
+			return;
 		}
-		if (time < mStartTime) return;
-
-		mFactor += amountPerDelta * delta;
-
+		if (Now < mStartAt) return;
+		float step = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+		mFactor += duration > 0f ? mWay * step / duration : mWay;
 		if (style == Style.Loop) {
-			if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-		} else if (style == Style.PingPong) {
-			if (mFactor > 1f) {
-				mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-				mAmountPerDelta = -mAmountPerDelta;
-			} else if (mFactor < 0f) {
-				mFactor = -mFactor;
-				mFactor -= Mathf.Floor(mFactor);
-				mAmountPerDelta = -mAmountPerDelta;
-			}
-		}
-
-		if (style == Style.Once && (duration == 0f || mFactor > 1f || mFactor < 0f)) {
+			mFactor -= Mathf.Floor(mFactor);
+			Sample(mFactor, false);
+		} else if (mWay > 0f ? mFactor >= 1f : mFactor <= 0f) {
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			Finish();
@@ -115,27 +104,19 @@ public abstract class UITweener : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// Runs the finish callbacks, then stops unless a callback set the tween going again.
-	/// </summary>
+	// Tells who listens that the tween is at its end; it stops there unless one of them set it going again.
 	void Finish()
 	{
 		UITweener before = current;
 		current = this;
-		mFinishing = true;
 		try {
 			EventDelegate.Execute(onFinished);
-			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished)) {
+			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
 				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
-			}
 		} finally {
-			mFinishing = false;
 			current = before;
 		}
-
-		if (duration == 0f || (mFactor == 1f && amountPerDelta > 0f) || (mFactor == 0f && amountPerDelta < 0f)) {
-			enabled = false;
-		}
+		if (mWay > 0f ? mFactor >= 1f : mFactor <= 0f) enabled = false;
 	}
 
 	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
@@ -146,97 +127,76 @@ public abstract class UITweener : MonoBehaviour
 
 	public void RemoveOnFinished(EventDelegate del) { onFinished.Remove(del); }
 
+	/// <summary>
+	/// Shows the tween at that point of its way, through its curve.
+	/// </summary>
 	public void Sample(float factor, bool isFinished)
 	{
-		float val = Mathf.Clamp01(factor);
-		const float pi2 = Mathf.PI * 2f;
-
-		switch (method) {
-		case Method.EaseIn:
-			val = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - val));
-			if (steeperCurves) val *= val;
-			break;
-		case Method.EaseOut:
-			val = Mathf.Sin(0.5f * Mathf.PI * val);
-			if (steeperCurves) {
-				val = 1f - val;
-				val = 1f - val * val;
-			}
-			break;
-		case Method.EaseInOut:
-			val = val - Mathf.Sin(val * pi2) / pi2;
-			if (steeperCurves) {
-				val = val * 2f - 1f;
-				float sign = Mathf.Sign(val);
-				val = 1f - Mathf.Abs(val);
-				val = 1f - val * val;
-				val = sign * val * 0.5f + 0.5f;
-			}
-			break;
-		case Method.BounceIn:
-			val = 1f - Bounce(1f - val);
-			break;
-		case Method.BounceOut:
-			val = Bounce(val);
-			break;
-		}
-		OnUpdate(val, isFinished);
+		float t = Mathf.Clamp01(factor);
+		if (method == Method.BounceIn) t = 1f - Bounce(1f - t);
+		OnUpdate(t, isFinished);
 	}
 
 	/// <summary>
-	/// A ball dropped from 1 that lands at 0 and bounces three times, each bounce lower.
+	/// A ball let fall onto the end: it lands at a fifth of the way, bounces twice, each time lower, and rests at 1.
 	/// </summary>
 	static float Bounce(float t)
 	{
-		const float k = 7.5625f;
-		if (t < 1f / 2.75f) return k * t * t;
-		if (t < 2f / 2.75f) { t -= 1.5f / 2.75f; return k * t * t + 0.75f; }
-		if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return k * t * t + 0.9375f; }
-		t -= 2.625f / 2.75f;
-		return k * t * t + 0.984375f;
+		return 1f - Mathf.Abs(Mathf.Cos(t * Mathf.PI * 2.5f)) * (1f - t) * (1f - t);
 	}
 
 	public void PlayForward() { Play(true); }
 
 	public void PlayReverse() { Play(false); }
 
+	/// <summary>
+	/// Runs the tween on from where it is, forward or back; a stopped one starts its time (and its delay) now.
+	/// </summary>
 	public void Play(bool forward = true)
 	{
-		mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		if (!forward) mAmountPerDelta = -mAmountPerDelta;
+		mWay = forward ? 1f : -1f;
 		if (!enabled) {
 			enabled = true;
-			mStarted = false;
+			StartTime();
 		}
-		Update();
+		Sample(mFactor, false);
 	}
 
+	/// <summary>
+	/// Back to the start of its way (the end, for one played back); its time starts again at the next update.
+	/// </summary>
 	public void ResetToBeginning()
 	{
-		mStarted = false;
-		mFactor = amountPerDelta < 0f ? 1f : 0f;
+		mTiming = false;
+		mFactor = mWay < 0f ? 1f : 0f;
 		Sample(mFactor, false);
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
 	/// <summary>
-	/// The tween of that kind on the object (added if missing), set to run once from the start over the
-	/// duration.
+	/// The tween of that kind on the object (added if it has none), set to run once, forward from its start, over
+	/// the duration; its time starts at its next update.
 	/// </summary>
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
-		T comp = go.GetComponent<T>();
-		if (comp == null) comp = go.AddComponent<T>();
-		comp.mStarted = false;
-		comp.duration = duration;
-		comp.mFactor = 0f;
-		comp.mAmountPerDelta = Mathf.Abs(comp.amountPerDelta);
-		comp.style = Style.Once;
-		comp.eventReceiver = null;
-		comp.callWhenFinished = null;
-		comp.enabled = true;
-		return comp;
+		T tween = go.GetComponent<T>() ?? go.AddComponent<T>();
+		tween.duration = duration;
+		tween.style = Style.Once;
+		tween.mFactor = 0f;
+		tween.mWay = 1f;
+		tween.mTiming = false;
+		tween.eventReceiver = null;
+		tween.callWhenFinished = null;
+		tween.enabled = true;
+		return tween;
+	}
+
+	// A tween begun with no length shows its end and stops.
+	protected void EndAtOnce()
+	{
+		Sample(1f, true);
+		enabled = false;
 	}
 
 	public virtual void SetStartToCurrentValue() { }
@@ -249,29 +209,20 @@ public class TweenPosition : UITweener
 	public Vector3 from;
 	public Vector3 to;
 
-	Transform mTrans;
+	public Transform cachedTransform { get { return transform; } }
 
-	public Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } }
+	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
 
-	public Vector3 value { get { return cachedTransform.localPosition; } set { cachedTransform.localPosition = value; } }
-
-	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void OnUpdate(float factor, bool isFinished) { value = Vector3.Lerp(from, to, factor); }
 
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
 	{
-		TweenPosition comp = Begin<TweenPosition>(go, duration);
-		comp.from = comp.value;
-		comp.to = pos;
-		if (duration <= 0f) {
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
+		TweenPosition tween = Begin<TweenPosition>(go, duration);
+		tween.from = tween.value;
+		tween.to = pos;
+		if (duration <= 0f) tween.EndAtOnce();
+		return tween;
 	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 public class TweenScale : UITweener
@@ -281,27 +232,20 @@ public class TweenScale : UITweener
 
 	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
 
-	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+	protected override void OnUpdate(float factor, bool isFinished) { value = Vector3.Lerp(from, to, factor); }
 
 	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
-		TweenScale comp = Begin<TweenScale>(go, duration);
-		comp.from = comp.value;
-		comp.to = scale;
-		if (duration <= 0f) {
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
+		TweenScale tween = Begin<TweenScale>(go, duration);
+		tween.from = tween.value;
+		tween.to = scale;
+		if (duration <= 0f) tween.EndAtOnce();
+		return tween;
 	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 /// <summary>
-/// Tweens the alpha of the widget or panel on the object (or, failing that, below it).
+/// The alpha of the widget or panel on the object (or, without one, the first below it).
 /// </summary>
 public class TweenAlpha : UITweener
 {
@@ -313,10 +257,7 @@ public class TweenAlpha : UITweener
 
 	UIRect rect {
 		get {
-			if (mRect == null) {
-				mRect = GetComponent<UIRect>();
-				if (mRect == null) mRect = GetComponentInChildren<UIRect>();
-			}
+			if (mRect == null) mRect = GetComponent<UIRect>() ?? GetComponentInChildren<UIRect>();
 			return mRect;
 		}
 	}
@@ -330,14 +271,10 @@ public class TweenAlpha : UITweener
 	}
 
 	protected override void OnUpdate(float factor, bool isFinished) { value = Mathf.Lerp(from, to, factor); }
-
-	public override void SetStartToCurrentValue() { from = value; }
-
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 /// <summary>
-/// Tweens the colour of the widget on the object.
+/// The colour of the widget on the object.
 /// </summary>
 public class TweenColor : UITweener
 {
@@ -361,17 +298,10 @@ public class TweenColor : UITweener
 
 	public static TweenColor Begin(GameObject go, float duration, Color color)
 	{
-		TweenColor comp = Begin<TweenColor>(go, duration);
-		comp.from = comp.value;
-		comp.to = color;
-		if (duration <= 0f) {
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
+		TweenColor tween = Begin<TweenColor>(go, duration);
+		tween.from = tween.value;
+		tween.to = color;
+		if (duration <= 0f) tween.EndAtOnce();
+		return tween;
 	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-
-	public override void SetEndToCurrentValue() { to = value; }
 }
