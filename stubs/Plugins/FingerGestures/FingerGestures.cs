@@ -1,6 +1,6 @@
 // Stand-in for the touch gesture library (FingerGestures): keeps the handlers registered on its events, and lets the
-// host's taps and drags reach them (SimulateDown / SimulateMove / SimulateUp, SimulateTap, SimulateDrag) in the order a
-// finger would raise them; Touches holds the fingers that are down.
+// host's taps and drags reach them (SimulateDown / SimulateMove / SimulateUp, SimulateTap) in the order a finger would
+// raise them; Touches holds the fingers that are down.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -102,18 +102,5 @@ public class FingerGestures
 	{
 		SimulateDown(screenPos);
 		SimulateUp(screenPos);
-	}
-
-	/// <summary>
-	/// Presses at from, moves to to in a few even steps, and releases there.
-	/// </summary>
-	public static void SimulateDrag(Vector2 from, Vector2 to)
-	{
-		const int steps = 4;
-		SimulateDown(from);
-		for (int i = 1; i <= steps; i++) {
-			SimulateMove(Vector2.Lerp(from, to, (float)i / steps));
-		}
-		SimulateUp(to);
 	}
 }
