@@ -360,7 +360,7 @@ public class PartyTests
 		Until(() => Find(_game.ServerUser(), "weapons", sword) == null, "the sword set");
 		Assert.Equal(1, (int)Find(_game.ServerUser(), "cards", card)["primary_widx"]);
 
-		Hold("Panel_WeaponEquip(Clone)/_grid/00/_evTriggerRevenant");
+		Host.Hold("Panel_WeaponEquip(Clone)/_grid/00/_evTriggerRevenant", 60);
 		Until(() => Host.Find("Panel_RevenantInfo(Clone)/_evTriggerSlot0") != null, "the card's record");
 		Host.Tap("Panel_RevenantInfo(Clone)/_evTriggerSlot0");
 		Until(() => DataManager.user.player.GetCardInfoByIndex(card).primary_widx == 0, "the first slot main again");
@@ -420,14 +420,5 @@ public class PartyTests
 			if (Text("_grid/0" + i + "/_weaponName") == name)
 				return "_grid/0" + i;
 		return null;
-	}
-
-	// A finger held on the object for a second, then lifted (a long touch).
-	static void Hold(string path)
-	{
-		GameObject go = Host.Find(path);
-		UICamera.Notify(go, "OnPress", true);
-		Host.Frames(60);
-		UICamera.Notify(go, "OnPress", false);
 	}
 }
