@@ -139,6 +139,47 @@ public class PartyTests
 		Assert.Equal(chara, Party._panelPartyList.GetCardListItem(1).LiveIdx);
 	}
 
+	// Decks 2-9 are reached by dragging the deck list (round: right of the first lies the ninth, which the other
+	// tests leave alone): the ninth deck, given a member, is saved and, complete, kept as the deck for battles (the
+	// quest's party select and entry take it); the next visit opens on it.
+	[Fact]
+	public void AnotherDeckReachedByDraggingIsEditedAndKeptForBattles()
+	{
+		long chara = 0;
+		Open("Party", u => chara = Add(u, "charas", 2));
+		long card = (long)_game.ServerUser()["cards"][0]["idx"];
+		Until(PartyReady, "the decks");
+		Host.Drag("_deck0/_nullPartyItem0/PartyListItem(Clone)/_evTriggerLive", 700, 0);
+		Until(() => Text("_uiInput/label") == "パーティ9", "the ninth deck");
+		Host.Tap("_deck8/_nullPartyItem0/PartyListItem(Clone)/_evTriggerLive");
+		Until(() => Party.GetSelectCharaItem(2) != null, "the character list");
+		Touch(Party.GetSelectCharaItem(2)._evTrigger.gameObject);
+		Until(() => PartyReady() && Party._panelPartyList.GetCardListItem(32).LiveIdx == chara, "the character in the ninth deck");
+		Host.Tap("_deck8/_nullPartyItem0/PartyListItem(Clone)/_evTriggerRev");
+		Until(() => Party.GetSelectCardListItem(1001) != null, "the card list");
+		Touch(Party.GetSelectCardListItem(1001)._evTriggerRevenant.gameObject);
+		Until(() => Host.Find("RevenantChangeWindow(Clone)/_evTriggerYes") != null, "the change window");
+		Host.Frames(30); // the window opens
+		Host.Tap("RevenantChangeWindow(Clone)/_evTriggerYes");
+		Until(() => PartyReady() && Party._panelPartyList.GetCardListItem(32).HeroIdx == card, "the card in the ninth deck");
+		Host.Tap("_btnBack");
+		Until(() => Scene == "Map", "the map after saving");
+
+		JsonNode leader = _game.ServerUser()["deck"]["deck8"]["party"][0];
+		Assert.Equal(chara, (long)leader["live"]);
+		Assert.Equal(card, (long)leader["hero"]);
+		Assert.Equal(8, MapLocalSave.GetBattlePartyIndex());
+		SequenceManager.ChangeSequence("Party");
+		Until(() => Scene == "Party" && PartyReady() && Text("_uiInput/label") == "パーティ9", "the ninth deck on the next visit");
+
+		// Dragged back, the first deck is the one for battles again (as the other tests expect).
+		Host.Drag("_deck8/_nullPartyItem0/PartyListItem(Clone)/_evTriggerLive", -700, 0);
+		Until(() => Text("_uiInput/label") == "パーティ1", "the first deck");
+		Host.Tap("_btnBack");
+		Until(() => Scene == "Map", "the map");
+		Assert.Equal(0, MapLocalSave.GetBattlePartyIndex());
+	}
+
 	// Each deck the rules refuse is held at the exit with the game's message; the saved deck stays as it was.
 	[Theory]
 	[InlineData("cost", Message.GameInfo.PartyCostOver)]
