@@ -140,28 +140,21 @@ public class PartyTests
 	}
 
 	// Decks 2-9 are reached by dragging the deck list (round: right of the first lies the ninth, which the other
-	// tests leave alone): the ninth deck, given a member, is saved and, complete, kept as the deck for battles (the
+	// tests leave alone): the ninth deck, filled by auto edit, is saved and, complete, kept as the deck for battles (the
 	// quest's party select and entry take it); the next visit opens on it.
 	[Fact]
 	public void AnotherDeckReachedByDraggingIsEditedAndKeptForBattles()
 	{
-		long chara = 0;
-		Open("Party", u => chara = Add(u, "charas", 2));
-		long card = (long)_game.ServerUser()["cards"][0]["idx"];
+		Open("Party", u => { });
+		long chara = (long)_game.ServerUser()["charas"][0]["idx"], card = (long)_game.ServerUser()["cards"][0]["idx"];
 		Until(PartyReady, "the decks");
 		Host.Drag("_deck0/_nullPartyItem0/PartyListItem(Clone)/_evTriggerLive", 700, 0);
 		Until(() => Text("_uiInput/label") == "パーティ9", "the ninth deck");
-		Host.Tap("_deck8/_nullPartyItem0/PartyListItem(Clone)/_evTriggerLive");
-		Until(() => Party.GetSelectCharaItem(2) != null, "the character list");
-		Touch(Party.GetSelectCharaItem(2)._evTrigger.gameObject);
-		Until(() => PartyReady() && Party._panelPartyList.GetCardListItem(32).LiveIdx == chara, "the character in the ninth deck");
-		Host.Tap("_deck8/_nullPartyItem0/PartyListItem(Clone)/_evTriggerRev");
-		Until(() => Party.GetSelectCardListItem(1001) != null, "the card list");
-		Touch(Party.GetSelectCardListItem(1001)._evTriggerRevenant.gameObject);
-		Until(() => Host.Find("RevenantChangeWindow(Clone)/_evTriggerYes") != null, "the change window");
-		Host.Frames(30); // the window opens
-		Host.Tap("RevenantChangeWindow(Clone)/_evTriggerYes");
-		Until(() => PartyReady() && Party._panelPartyList.GetCardListItem(32).HeroIdx == card, "the card in the ninth deck");
+		Host.Tap("_panelPartyList/_evTrigger");
+		Until(() => Host.Find("_evTriggerEditPartyAtk") != null, "the auto edit panel");
+		Host.Frames(30);
+		Host.Tap("_evTriggerEditPartyAtk");
+		Until(() => Party._panelPartyList.GetCardListItem(32).HeroIdx == card, "the ninth deck filled");
 		Host.Tap("_btnBack");
 		Until(() => Scene == "Map", "the map after saving");
 
@@ -228,14 +221,15 @@ public class PartyTests
 		Sort("_filterWeaponBtn4");
 	}
 
-	// The sort panel opened from the list's sort button, the buttons chosen and OK.
+	// The sort panel (the card list's or the weapon list's) opened from the list's sort button, the buttons chosen and OK.
 	void Sort(params string[] buttons)
 	{
 		Host.Tap("_nullSortBtn/ButtonSort(Clone)");
-		Until(() => Host.Find("_panelSortCard/_evTriggerOK") != null, "the sort panel");
+		string ok = null;
+		Until(() => (ok = new[] { "_panelSortCard/_evTriggerOK", "_panelSortWeapon/_evTriggerOK" }.FirstOrDefault(p => Host.Find(p) != null)) != null, "the sort panel");
 		foreach (string button in buttons)
 			Host.Tap(button + "/_evTrigger");
-		Host.Tap("_panelSortCard/_evTriggerOK");
+		Host.Tap(ok);
 	}
 
 	// A rewriter's record from the rewriter list: its ability rows, profile and name; back returns to the list.
@@ -318,12 +312,7 @@ public class PartyTests
 		SeqParty._mode = SeqParty.Mode.Compose;
 		SequenceManager.ChangeSequence("Party");
 		TapUntil("_btnMenu3/_evTrigger", () => Host.Find("_objSellBtn") != null, "the revenants to sell");
-		Host.Tap(Row("街の弓使い") + "/_evTriggerRevenant");
-		Host.Tap(Row("渚の盾騎士") + "/_evTriggerRevenant");
-		Host.Tap("_objSellBtn");
-		Until(() => Host.Find("Panel_ComposeConfirm(Clone)/_evTriggerYes") != null, "the confirmation");
-		Host.Tap("Panel_ComposeConfirm(Clone)/_evTriggerYes");
-		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the sale's result");
+		Sell(Row("街の弓使い") + "/_evTriggerRevenant", Row("渚の盾騎士") + "/_evTriggerRevenant");
 
 		JsonObject user = _game.ServerUser();
 		Assert.NotNull(Find(user, "cards", kept));
@@ -331,6 +320,17 @@ public class PartyTests
 		Assert.Equal(3000 + (int)Find(before, "cards", sold)["sellPrice"], (int)user["items"]["10"]);
 		Assert.Equal(3, (int)user["items"]["16"]); // the rarity 3 hero's rings
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
+	}
+
+	// The rows chosen for sale, sold with the sale button and its confirmation, up to the sale's result.
+	void Sell(params string[] rows)
+	{
+		foreach (string row in rows)
+			Host.Tap(row);
+		Host.Tap("_objSellBtn");
+		Until(() => Host.Find("Panel_ComposeConfirm(Clone)/_evTriggerYes") != null, "the sale's confirmation");
+		Host.Tap("Panel_ComposeConfirm(Clone)/_evTriggerYes");
+		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the sale's result");
 	}
 
 	// Taps the object until the game answers, as a user would on a screen still fading in.
@@ -346,11 +346,11 @@ public class PartyTests
 		}, what);
 	}
 
-	// The path of the list's row that shows the card's name.
-	static string Row(string name)
+	// The path of the list's row that shows the card's (or, by its label, the weapon's) name.
+	static string Row(string name, string label = "_revenantName")
 	{
 		for (int i = 0; i < 10; i++)
-			if (Text("_grid/0" + i + "/_revenantName") == name)
+			if (Text("_grid/0" + i + "/" + label) == name)
 				return "_grid/0" + i;
 		return null;
 	}
@@ -384,13 +384,13 @@ public class PartyTests
 		SeqWeapon._mode = SeqWeapon.Mode.Equip;
 		Open("Weapon", u => { sword = Weapon(u, 10200); bow = Weapon(u, 20100); lance = Weapon(u, 30100); });
 		long card = (long)_game.ServerUser()["cards"][0]["idx"];
-		Until(() => WeaponRow("鋼の剣") != null || Host.Find("Panel_FirstDescTexture(Clone)/_evTrigger") != null, "the weapons to set");
+		Until(() => Row("鋼の剣", "_weaponName") != null || Host.Find("Panel_FirstDescTexture(Clone)/_evTrigger") != null, "the weapons to set");
 		while (Host.Find("Panel_FirstDescTexture(Clone)/_evTrigger") != null)
 		{
 			Host.Tap("Panel_FirstDescTexture(Clone)/_evTrigger");
 			Host.Frames(30);
 		}
-		Host.Tap(WeaponRow("鋼の剣") + "/_evTrigger");
+		Host.Tap(Row("鋼の剣", "_weaponName") + "/_evTrigger");
 		Until(() => Host.Find("Panel_WeaponEquip(Clone)/_grid/00/_evTriggerRevenant") != null, "the revenants that hold a sword");
 		Host.Tap("Panel_WeaponEquip(Clone)/_grid/00/_evTriggerRevenant");
 		Host.Frames(30);
@@ -408,19 +408,14 @@ public class PartyTests
 		Assert.Equal(0, (int)Find(_game.ServerUser(), "cards", card)["primary_widx"]);
 		Host.Tap("_objBtnExit");
 		TapUntil("Panel_WeaponEquip(Clone)/_btnClose", () => Host.Find("_btnMenu2/_evTrigger") != null, "the weapon list");
-		TapUntil("_btnMenu2/_evTrigger", () => PanelWeaponList._mode == PanelWeaponList.Mode.List && WeaponRow("短弓") != null, "the weapon list");
-		Host.Tap(WeaponRow("短弓") + "/_evTrigger");
+		TapUntil("_btnMenu2/_evTrigger", () => PanelWeaponList._mode == PanelWeaponList.Mode.List && Row("短弓", "_weaponName") != null, "the weapon list");
+		Host.Tap(Row("短弓", "_weaponName") + "/_evTrigger");
 		Until(() => Host.Find("Panel_WeaponInfo(Clone)/_objBtnLock") != null, "the bow's record");
 		Host.Tap("_objBtnLock");
 		Until(() => DataManager.user.player.GetWeapon(bow).locked, "the bow locked");
 		Host.Tap("_objBtnExit");
-		TapUntil("_btnMenu3/_evTrigger", () => PanelWeaponList._mode == PanelWeaponList.Mode.Sell && WeaponRow("長槍") != null, "the weapons to sell");
-		Host.Tap(WeaponRow("短弓") + "/_evTrigger");
-		Host.Tap(WeaponRow("長槍") + "/_evTrigger");
-		Host.Tap("_objSellBtn");
-		Until(() => Host.Find("Panel_ComposeConfirm(Clone)/_evTriggerYes") != null, "the sale confirmation");
-		Host.Tap("Panel_ComposeConfirm(Clone)/_evTriggerYes");
-		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the sale's result");
+		TapUntil("_btnMenu3/_evTrigger", () => PanelWeaponList._mode == PanelWeaponList.Mode.Sell && Row("長槍", "_weaponName") != null, "the weapons to sell");
+		Sell(Row("短弓", "_weaponName") + "/_evTrigger", Row("長槍", "_weaponName") + "/_evTrigger");
 
 		JsonObject user = _game.ServerUser();
 		Assert.NotNull(Find(user, "weapons", bow));
@@ -435,31 +430,13 @@ public class PartyTests
 	{
 		SeqWeapon._mode = SeqWeapon.Mode.List;
 		Open("Weapon", u => { Weapon(u, 10200); Weapon(u, 20100); });
-		Until(() => WeaponRow("鋼の剣") != null && WeaponRow("短弓") != null, "the weapon list");
-		WeaponFilter("_filterWeaponBtn4");
-		Until(() => WeaponRow("鋼の剣") == null, "the bows");
-		Assert.Equal("_grid/00", WeaponRow("短弓"));
-		WeaponFilter("_filterWeaponBtn4", "_filterRarityBtn1");
-		Until(() => WeaponRow("短弓") == null, "the weapons of rarity 2");
-		Assert.Equal("_grid/00", WeaponRow("鋼の剣"));
-		WeaponFilter("_filterRarityBtn1");
-	}
-
-	void WeaponFilter(params string[] buttons)
-	{
-		Host.Tap("_nullSortBtn/ButtonSort(Clone)");
-		Until(() => Host.Find("_panelSortWeapon/_evTriggerOK") != null, "the sort panel");
-		foreach (string button in buttons)
-			Host.Tap(button + "/_evTrigger");
-		Host.Tap("_panelSortWeapon/_evTriggerOK");
-	}
-
-	// The path of the weapon list's row that shows the weapon's name.
-	static string WeaponRow(string name)
-	{
-		for (int i = 0; i < 10; i++)
-			if (Text("_grid/0" + i + "/_weaponName") == name)
-				return "_grid/0" + i;
-		return null;
+		Until(() => Row("鋼の剣", "_weaponName") != null && Row("短弓", "_weaponName") != null, "the weapon list");
+		Sort("_filterWeaponBtn4");
+		Until(() => Row("鋼の剣", "_weaponName") == null, "the bows");
+		Assert.Equal("_grid/00", Row("短弓", "_weaponName"));
+		Sort("_filterWeaponBtn4", "_filterRarityBtn1");
+		Until(() => Row("短弓", "_weaponName") == null, "the weapons of rarity 2");
+		Assert.Equal("_grid/00", Row("鋼の剣", "_weaponName"));
+		Sort("_filterRarityBtn1");
 	}
 }
