@@ -85,8 +85,8 @@ public class ShopConfirmExchange : BaseObject {
     // 金額の設定
     private void SetPrice(PaymentType type, int val)
     {
-        // Every type except Vip is priced in MONEY.
-        ItemCode itemCode = type == PaymentType.Vip ?  ItemCode.VIP_PT : ItemCode.MONEY;
+        // Every type except Vip is priced in revenant memory (TOKEN_ITEM).
+        ItemCode itemCode = type == PaymentType.Vip ?  ItemCode.VIP_PT : ItemCode.TOKEN_ITEM;
         // 金額
         if (_labelPrice != null)
         {

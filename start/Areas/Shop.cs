@@ -115,11 +115,21 @@ public static partial class Conventions
 			ShopClick(list.transform.Find("Button_Close").gameObject.AddComponent<UIEventTrigger>().onClick, list, "OnClickScreen");
 		});
 		Wire<OptionScenarioTopCategoryElem>(elem => ShopParts(elem.gameObject, "Label", "btnBg/opt_gui_btn_00"));
-		// Revenant list: the centre anchor (with the hero quest panel), the sort panel, the character rows.
+		// Revenant list: the centre anchor (with the hero quest panel), the sort panel (wired as the other sort panels,
+		// with its buttons), the switch between stories and fragments; the character list's endless grid (its rows, apart
+		// from the list's labels) and its sort button; the character rows.
 		Wire<PanelOptionRevenant>(panel =>
 		{
 			ShopParts(panel.gameObject, "anchor_center/Panel_heroquest", "Panel_SortCard_opt");
 			ShopAdd(panel.gameObject, "Panel_SortCard_opt", typeof(PanelSortCard));
+			Wire(panel.transform.Find("Panel_SortCard_opt").gameObject);
+			ShopClick(((GameObject)ShopGet(panel, "_switch")).AddComponent<UIEventTrigger>().onClick, panel, "OnClickSwitch");
+		});
+		Wire<OptionRevenantCharList>(list =>
+		{
+			ShopParts(list.gameObject, "Grid", "btnSort");
+			ShopAdd(list.gameObject, "Grid", typeof(UIEndlessGrid));
+			ShopClick(list.transform.Find("btnSort").gameObject.AddComponent<UIEventTrigger>().onClick, list, "OnClickSort");
 		});
 		Wire<OptionRevenantCharElem>(elem => ShopParts(elem.gameObject, "SpriteBg"));
 		// Item list: the list under its sliding root, each row with its use button and its icon for the explanation.
@@ -154,13 +164,18 @@ public static partial class Conventions
 				ShopInput(panel.gameObject, field, "inputForm/LabelID");
 			ShopAdd(panel.gameObject, "null_TransferID/null_passRe", typeof(BoxCollider));
 		});
-		// The title's account transfer: its slide, the ID and password fields (each showing what is typed).
+		// The title's account transfer: its slide (whose end the panel hears), the ID and password fields (each showing
+		// what is typed); the start and cancel triggers sit on their buttons, whose colliders go off as the buttons do.
 		PrefabTypes["Panel_TransAccount"] = new[] { typeof(PanelTransAccount) };
 		Wire<PanelTransAccount>(panel =>
 		{
-			panel._tweenPanel = panel.gameObject.AddComponent<TweenScale>();
+			panel._tweenPanel = Tween(panel.gameObject, panel);
 			ShopInput(panel.gameObject, "_inputID", "Label");
 			ShopInput(panel.gameObject, "_inputPassword", "Label");
+			foreach (UIButton button in new[] { panel._btnGameStart, panel._btnCancel })
+				button.gameObject.AddComponent<BoxCollider>();
+			MapShare(panel, "_evTriggerStart", panel._btnGameStart.gameObject.AddComponent<UIEventTrigger>());
+			MapShare(panel, "_evTriggerCancel", panel._btnCancel.gameObject.AddComponent<UIEventTrigger>());
 		});
 		// Name edit: the two name fields and the send button, in a window that scales in.
 		Wire<PanelOptionEditName>(panel =>
@@ -226,11 +241,26 @@ public static partial class Conventions
 			ShopAdd(panel.gameObject, "PostWindow01", typeof(TweenScale));
 		});
 		PrefabTypes["PanelShopInputBirthday"] = new[] { typeof(PanelShopInputBirthday), typeof(CommonWindowAnimator) };
+		// The birthday's drums: each a column of rows that scrolls up and down, five rows in its clipped view with the
+		// chosen one in the middle (the panel moves the drum by whole rows from the top and centres on the row there).
+		// The column is a plain object, so the centring looks up the drum's scroll view, not one made on the column.
 		Wire<PanelShopInputBirthday>(panel =>
 		{
-			ShopParts(panel.gameObject, "Null/PostWindow01/Null_Items/Null_Buttons/Button_OK", "Null/PanelDrumYear/Grid", "Null/PanelDrumMonth/Grid");
-			ShopAdd(panel.gameObject, "Null/PanelDrumYear/Grid", typeof(UIGrid));
-			ShopAdd(panel.gameObject, "Null/PanelDrumMonth/Grid", typeof(UIGrid));
+			ShopParts(panel.gameObject, "Null/PostWindow01/Null_Items/Null_Buttons/Button_OK", "Null/PanelDrumYear", "Null/PanelDrumMonth");
+			foreach (string drum in new[] { "Null/PanelDrumYear", "Null/PanelDrumMonth" })
+			{
+				GameObject column = new GameObject("Grid");
+				column.transform.SetParent(panel.transform.Find(drum), false);
+				UIGrid grid = column.AddComponent<UIGrid>();
+				grid.arrangement = UIGrid.Arrangement.Vertical;
+				grid.cellHeight = 60f;
+				column.AddComponent<UICenterOnChild>();
+				ShopAdd(panel.gameObject, drum, typeof(UIScrollView));
+				UIScrollView view = panel.transform.Find(drum).GetComponent<UIScrollView>();
+				view.movement = UIScrollView.Movement.Vertical;
+				view.panel.clipping = UIDrawCall.Clipping.SoftClip;
+				view.panel.baseClipRegion = new Vector4(0f, -2f * grid.cellHeight, 300f, 5f * grid.cellHeight);
+			}
 		});
 		Wire<CommonWindowAnimator>(animator => ShopSet(animator, "_tweener", animator.gameObject.AddComponent<TweenScale>()));
 		Wire<PanelShopECubeList>(panel =>

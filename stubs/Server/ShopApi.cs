@@ -1,5 +1,5 @@
 // Stand-in for the game server: the item shop, the stone store (answers unpaid: a purchase never adds
-// stones), friends (the other players are tables.json "players") and the ad campaign checks.
+// stones), friends and the helper list (the other players are tables.json "players") and the ad campaign checks.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +11,8 @@ namespace GameServer
 	{
 		// The game's PaymentType: stones, revenant memory (item 16), VIP points (item 20).
 		const int PayECube = 0, PayRM = 1, PayVip = 2;
+		// The game's DP_RESULT for a friend cap reached, an offer to a friend and goods bought past their limit.
+		const int ErrFriendOverRequestCnt = 402, ErrFriendOfferToFriend = 404, ErrShopOverLimit = 901;
 
 		public static void Register(Router r)
 		{
@@ -21,10 +23,13 @@ namespace GameServer
 			r.Api("/friend/list", req => Res.Ok().Body(Res.FRIEND_LIST, Res.REPLACE, Friends(req, req.User.friends.ToArray())));
 			r.Api("/friend/offered", req => Res.Ok().Body(Res.FRIEND_OFFERED_LIST, Res.REPLACE, Friends(req, req.User.offers.ToArray())));
 			r.Api("/friend/accept", req => Befriend(req, req.Int("fid")));
-			r.Api("/friend/offer", req => Befriend(req, req.Int("fid")));
+			r.Api("/friend/offer", req => req.User.friends.Contains(req.Int("fid")) ? Res.Err(ErrFriendOfferToFriend) : Befriend(req, req.Int("fid")));
 			r.Api("/friend/release", Release);
 			r.Api("/friend/remove_offer", RemoveOffer);
 			r.Api("/friend/search", Search);
+			// The helpers offered for a quest are the other players, as their rows among the players stand.
+			r.Api("/user/help", req => Res.Ok().Body(Res.HELP_LIST, Res.REPLACE,
+				new JsonObject { ["list"] = new JsonArray(Players(req).ToArray()), ["validtime"] = UserState.Now + 600 }));
 			r.Api("/atom*", req => Res.Err(Res.ERR_EVENT_NOT_FOUND));
 			r.Api("/playbit*", req => Res.Err(Res.ERR_EVENT_NOT_FOUND));
 		}
@@ -44,7 +49,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Buys c of goods g: pays price * c and gives the goods' items c times, within its limit.
+		/// Buys c of goods g: pays price * c and gives the goods' items c times, within its limit (the RM and VIP
+		/// tabs' rows show it and turn their buttons off there; the stone goods' banners show none, and their
+		/// SeqShop.SendBuyGoods reads no answer but OK, so tables.json gives those no limit, -1).
 		/// What was bought is counted per goods.
 		/// </summary>
 		static JsonObject Buy(Req req)
@@ -58,7 +65,7 @@ namespace GameServer
 			int bought;
 			u.bought.TryGetValue(goods["goods_id"].I(), out bought);
 			if (goods["limit"].I() > 0 && bought + count > goods["limit"].I()) {
-				return Res.Err(Res.ERR_NOT_ENOUGH);
+				return Res.Err(ErrShopOverLimit);
 			}
 			int price = goods["price"].I() * count;
 			bool paid;
@@ -113,20 +120,20 @@ namespace GameServer
 			}
 		}
 
-		// An offer to another player is taken at once; accepting an offer made to the user likewise.
+		// An offer to another player is taken at once; accepting an offer made to the user likewise. The game takes
+		// the offer out of its own request list (daUser.RemoveOfferedList), so the answer leaves that list alone.
 		static JsonObject Befriend(Req req, int fid)
 		{
 			UserState u = req.User;
 			if (!req.Master.Table("players").AsArray().Any(p => p["uid"].I() == fid)) {
 				return Res.Err(Res.ERR_USER_NON_EXIST);
 			}
-			u.offers.Remove(fid);
 			if (!u.friends.Contains(fid)) {
-				if (u.friends.Count >= u.friendMax) return Res.Err(Res.ERR_NOT_ENOUGH);
+				if (u.friends.Count >= u.friendMax) return Res.Err(ErrFriendOverRequestCnt);
 				u.friends.Add(fid);
 			}
+			u.offers.Remove(fid);
 			return Res.Ok().Body(Res.FRIEND_LIST, Res.REPLACE, Friends(req, u.friends.ToArray()))
-				.Body(Res.FRIEND_OFFERED_LIST, Res.REPLACE, Friends(req, u.offers.ToArray()))
 				.Body(Res.USER_DATA, Res.OVERRIDE, u.Player());
 		}
 
@@ -142,7 +149,7 @@ namespace GameServer
 			foreach (long fid in req.Longs("fid")) {
 				req.User.offers.Remove((int)fid);
 			}
-			return Res.Ok().Body(Res.FRIEND_OFFERED_LIST, Res.REPLACE, Friends(req, req.User.offers.ToArray()));
+			return Res.Ok();
 		}
 
 		// A player is found by its shown id (open_id) or its uid.

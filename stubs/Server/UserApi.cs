@@ -312,12 +312,22 @@ namespace GameServer
 			return answer;
 		}
 
-		// Finished quests and the cards owned, for the book.
+		// Finished quests and the cards owned, for the book: a row (CardProgress) per card kind, with the highest
+		// level of its copies, its character episode's (type 0, HeroChara) quests open to the user and the skills its
+		// copies learned.
 		static JsonObject Book(Req req)
 		{
-			JsonArray cards = new JsonArray(req.User.cards.OfType<JsonObject>().Select(c => c["id"].I()).Distinct()
-				.Select(id => (JsonNode)new JsonObject { ["id"] = id }).ToArray());
-			return Res.Ok().Set("finished_quest", QuestApi.Finished(req.User)).Set("card_list", cards);
+			UserState u = req.User;
+			JsonArray cards = new JsonArray(u.cards.OfType<JsonObject>().GroupBy(c => c["id"].I()).Select(copies => {
+				JsonObject episodes = req.Master.Rows("episodeinfo", "episodeinfo").FirstOrDefault(e => e["id"].I() == copies.Key && e["type"].I() == 0);
+				JsonArray quests = episodes?["episode"]?[0]?["quest"] as JsonArray ?? new JsonArray();
+				return (JsonNode)new JsonObject {
+					["cid"] = copies.Key, ["lv"] = copies.Max(c => c["lv"].I()),
+					["quest"] = new JsonArray(quests.Where(q => u.Find(u.quests, "id", q.L()) != null).Select(q => (JsonNode)q.I()).ToArray()),
+					["skillid"] = new JsonArray(copies.SelectMany(c => c["skillid"].AsArray()).Select(s => s.I()).Distinct().Select(s => (JsonNode)s).ToArray()),
+				};
+			}).ToArray());
+			return Res.Ok().Set("finished_quest", QuestApi.Finished(u)).Set("card_list", cards);
 		}
 	}
 }
