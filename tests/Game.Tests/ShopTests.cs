@@ -6,9 +6,9 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The shop, option and friend jobs (issue 13): goods bought and boxes extended with stones, stones asked of a store
-// that takes no payment, the name and the push switch kept, the transfer password, friends found, asked, accepted,
-// refused and removed.
+// The shop, option and friend jobs (issues 13 and 24): goods bought and boxes extended with stones, the RM exchange
+// paid in revenant memory, the store's birthday, the name and the push switch kept, the revenant list, the transfer
+// password and the title's transfer panel, friends found, asked, accepted, refused and removed, a quest's helpers.
 [Collection("game")]
 public class ShopTests
 {
@@ -65,12 +65,18 @@ public class ShopTests
 		}, what);
 	}
 
-	void OpenShop(int stones)
+	void OpenShop(int stones, Action<JsonObject> set = null)
 	{
-		Open("Shop", user => { user["stoneGiven"] = stones; user["stonePay"] = 0; });
-		// The first visit's guide, then the banner list.
-		Until(() => Host.Tap("InfoWindow(Clone)/_buttonOK") || Host.Find("Elem03Rev/btnPrice") != null, "the shop");
-		Until(() => Host.Find("InfoWindow(Clone)") == null && Host.Find("Elem03Rev/btnPrice") != null, "the banner list");
+		Open("Shop", user => { user["stoneGiven"] = stones; user["stonePay"] = 0; set?.Invoke(user); });
+		// The first visit's guide, then the banner list (the shop opens on the tab last shown).
+		Until(() =>
+		{
+			if (Host.Find("InfoWindow(Clone)") == null && Host.Find("Elem03Rev/btnPrice") != null)
+				return true;
+			if (!Host.Tap("InfoWindow(Clone)/_buttonOK"))
+				Host.Tap("_shopTab/tabShop");
+			return false;
+		}, "the banner list");
 	}
 
 	[Fact]
@@ -94,36 +100,117 @@ public class ShopTests
 		Assert.Equal(9, DataManager.user.player.ECubeTotal);
 	}
 
+	// The RM tab's goods (探索チケット, 10 tokens, 3 at most) with one left to buy: the exchange asks for revenant memory,
+	// the item it costs, and takes it.
 	[Fact]
-	public void StonesAskTheAgeOnceAndTheStoreThatTakesNoPaymentAddsNone()
+	public void TheRMExchangeAsksForRevenantMemoryAndPaysInIt()
 	{
-		OpenShop(10);
-		SeqSubBilling billing = new SeqSubBilling();
-		billing.Init(new SeqSubBilling.InitDesc { _goNull = GameObject.Find("anchor_buyEcubeList"), _depthOffset = 10 });
-		billing.Bringin();
+		OpenShop(0, user => { user["items"]["16"] = 10; user["bought"] = new JsonObject { ["3"] = 2 }; });
+		TapUntil("tabRM", () => Host.Find("rm/Table/elem00") != null, "the RM tab");
+		Assert.Equal("1/3", Text("rm/Table/elem00/param/bought_num/Label_01"));
 
-		string[] taps = { "InfoWindow(Clone)/_buttonOK", "PanelShopAgeConfirmation_info(Clone)/PostWindow01/Null_Items/Null_Buttons/Button_OK",
-			"ShopECubeElem(Clone)" };
-		string answer = null;
-		// Through the age notice, the birthday confirmation, the registration's thanks, the packs and the store's answer.
+		TapUntil("rm/Table/elem00", () => Host.Find("_confrimExchange/Window") != null, "the exchange's question");
+		string memory = DataManager.item.GetName((int)ItemCode.TOKEN_ITEM);
+		Assert.Equal(string.Format("交換には{0}が必要なのだ。\n交換するであるか？", memory), Text("Null_Message/Label_Message"));
+		Assert.Equal(DataManager.item.GetUnit((int)ItemCode.TOKEN_ITEM) + "で交換！", Text("Null_Price/Label_Price00"));
+		int tickets = (int?)_game.ServerUser()["items"]["18"] ?? 0;
+		TapUntil("Button_yes", () => Host.Find("Button_ok") != null, "the exchange's result");
+		TapUntil("Button_ok", () => Host.Find("Button_ok") == null, "the result to close");
+		Until(() => Text("PanelOwnRM/_labelRM") == "0", "the tokens shown spent");
+		Assert.Equal(0, (int)_game.ServerUser()["items"]["16"]);
+		Assert.Equal(tickets + 1, (int)_game.ServerUser()["items"]["18"]);
+	}
+
+	// From the map as a user out of AP, stamina drinks and stones: TIME DRIVE, the past, the main story's place
+	// and its quest, whose AP check offers stones from the store.
+	void OpenPastQuest()
+	{
+		Until(() => Scene == "Map", "the map");
+		// the tutorial's dramas are over for a user past it (the login cut it short), as MapTests has it
+		DataManager.drama = null;
+		string[] notices = { "InfoWindow(Clone)/_buttonOK", "Panel_FirstDescTexture(Clone)/_evTrigger", "Panel_Map_LoginBonus(Clone)/btnOK",
+			"HomeGreatBattleDialog(Clone)/btnOK", "btnScreen", "Fade_BG" };
+		foreach (var (tap, next) in new[] { ("btnTimeDrive", "_eraScrollView/Grid/01"), ("_eraScrollView/Grid/01", "null_main/btnRoot"),
+			("null_main/btnRoot", "_uiTable/elem00") })
+		{
+			Until(() =>
+			{
+				if (Host.Find(next) != null)
+					return true;
+				if (Time.frameCount % 30 == 0 && !notices.Any(Host.Tap))
+					Host.Tap(tap);
+				return false;
+			}, next);
+		}
+		Host.Frames(60);
+		Host.Tap("_uiTable/elem00");
+	}
+
+	// The main story's first quests won and its next one open in the past town's place; a second character (the home
+	// shows one of the characters after the first), as the tutorial leaves them.
+	static void PastQuestOpen(JsonObject user)
+	{
+		JsonArray charas = user["charas"].AsArray();
+		if (charas.Count < 2)
+		{
+			long idx = (long)user["nextIdx"];
+			user["nextIdx"] = idx + 1;
+			charas.Add(new JsonObject { ["idx"] = idx, ["id"] = 2, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
+				["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100 });
+		}
+		user["places"] = new JsonArray(
+			new JsonObject { ["area_id"] = 1, ["place_id"] = new JsonArray(1, 2, 3, 4) },
+			new JsonObject { ["area_id"] = 11, ["place_id"] = new JsonArray(1) });
+		JsonArray quests = user["quests"].AsArray();
+		quests.Remove(quests.FirstOrDefault(q => (int)q["id"] == 10020001));
+		JsonObject[] won = quests.OfType<JsonObject>().Where(q => (int)q["type"] == 2).ToArray();
+		foreach (JsonObject quest in won)
+			quest["win_cnt"] = 1;
+		user["finished"] = new JsonArray(won.Select(q => (JsonNode)new JsonObject { ["quest_id"] = (int)q["id"], ["quest_type"] = 2 }).ToArray());
+		quests.Add(new JsonObject { ["id"] = 10020001, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+	}
+
+	// The store is asked for stones when a quest's AP cannot be paid otherwise: the age is asked first, the birthday
+	// turned on its drums is the one kept, and the store, which takes no payment, adds no stones.
+	[Fact]
+	public void TheStoreAsksTheBirthdayOnceAndKeepsTheOneChosen()
+	{
+		_game.LogInPastTheTutorial(user =>
+		{
+			PastQuestOpen(user);
+			user["stoneGiven"] = 0;
+			user["stonePay"] = 0;
+			user["items"]["14"] = 0;
+			user["items"]["17"] = 0;
+			user["year"] = 0;
+			user["month"] = 0;
+			user["stmRefillTime"] = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 86400;
+		});
+		OpenPastQuest();
+		TapUntil("_dialogShortECube/Button_OK", () => Text("InfoWindow(Clone)/_txtMessage")?.StartsWith("有料") == true, "the age's notice");
+		TapUntil("InfoWindow(Clone)/_buttonOK", () => Host.Find("Null_Birthday_00/Input") != null, "the birthday's question");
+		Host.Frames(60);
+		TapUntil("Null_Birthday_00/Input", () => Host.Find("PanelDrumYear") != null, "the drums");
+		Host.Frames(60);
+		TapUntil("Null/PostWindow01/Null_Items/Null_Buttons/Button_OK", () => Host.Find("PanelDrumYear") == null, "the drums to close");
+		Until(() => Text("PanelShopAgeConfirmation_info(Clone)/_labelYear") != null, "the birthday's question again");
+		Assert.Equal(("1990", "1"), (Text("_labelYear"), Text("_labelMonth")));
+		Host.Frames(60);
+		TapUntil("PanelShopAgeConfirmation_info(Clone)/PostWindow01/Null_Items/Null_Buttons/Button_OK",
+			() => Host.Find("PanelShopAgeConfirmation_info(Clone)") == null, "the birthday sent");
+		Until(() => DataManager.user.player.year != 0, "the birthday kept");
+		Assert.Equal((1990, 1), ((int)_game.ServerUser()["year"], (int)_game.ServerUser()["month"]));
+
+		// The thanks, the packs, the store's answer: no stones.
 		Until(() =>
 		{
-			billing.UpdateOutside();
-			if (billing.IsEnd())
-				return true;
-			string text = Text("InfoWindow(Clone)/_txtMessage");
-			if (text != null && !text.StartsWith("有料") && !text.StartsWith("ありがとう"))
-				answer = text;
-			foreach (string tap in taps)
-				Host.Tap(tap);
-			return false;
-		}, "the purchase to end");
-
-		Assert.Equal("購入できませんでした", answer);
-		JsonObject user = _game.ServerUser();
-		Assert.Equal(1990, (int)user["year"]);
-		Assert.Equal(10, (int)user["stoneGiven"] + (int)user["stonePay"]);
-		Assert.False(DataManager.user.player.IsNeedRegisterBirthday());
+			if (Time.frameCount % 30 == 0 && !Host.Tap("InfoWindow(Clone)/_buttonOK"))
+				Host.Tap("ShopECubeElem(Clone)");
+			return Host.Find("PanelShopECubeList(Clone)") == null && Host.Find("ShopECubeElem(Clone)") == null && Host.Find("InfoWindow(Clone)") == null
+				&& Host.Find("_dialogShortECube/Button_OK") == null && Time.frameCount % 30 == 15;
+		}, "the store to close");
+		Assert.Equal(0, DataManager.user.player.ECubeTotal);
+		Assert.Equal(0, (int)_game.ServerUser()["stoneGiven"] + (int)_game.ServerUser()["stonePay"]);
 	}
 
 	// Opens a panel from the option menu and lets its opening play out (taps on a field while it opens are not seen).
@@ -165,8 +252,26 @@ public class ShopTests
 		Assert.Equal(1, PlayerPrefs.GetInt("PushRecover"));
 	}
 
+	// The revenant list counts the revenants owned (the user's card kinds among the twelve) and opens an owned one's
+	// profile; the switch shows fragments, the sort button orders the list by name.
 	[Fact]
-	public void ATransferPasswordLetsTheAccountMoveOnceAndAWrongOneIsRefused()
+	public void TheRevenantListShowsTheOwnedRevenantsAndSwitchesAndSorts()
+	{
+		Open("Option", user => { });
+		int owned = _game.ServerUser()["cards"].AsArray().Select(c => (int)c["id"]).Distinct().Count();
+		OpenOption("btn06", "OptionRevenantAllLevel(Clone)/_labelTotal");
+		Assert.Equal(owned + "/12", Text("OptionRevenantAllLevel(Clone)/_labelTotal"));
+
+		TapUntil("_switch", () => Text("_SwitchLabel") == "フラグメント", "the fragments");
+		TapUntil("btnSort", () => Host.Find("Panel_SortCard_opt/_sortTypeBtn10/_evTrigger") != null, "the sort panel");
+		Host.Tap("Panel_SortCard_opt/_sortTypeBtn10/_evTrigger");
+		TapUntil("Panel_SortCard_opt/_evTriggerOK", () => Host.Find("Panel_SortCard_opt/_evTriggerOK") == null, "the sort panel to close");
+		Until(() => Text("OptionRevenantCharList(Clone)/_labelSort") == "五十音順", "the list sorted by name");
+		TapUntil("_cmnExit", () => Host.Find("OptionRevenantCharList(Clone)") == null, "the list to close");
+	}
+
+	[Fact]
+	public void ATransferPasswordLetsTheAccountMoveOnceFromTheTitlesPanel()
 	{
 		Open("Option", user => { user["password"] = null; user["pass_validtime"] = 0; });
 		OpenOption("btn09", "null_TransferID/null_pass");
@@ -177,43 +282,73 @@ public class ShopTests
 		string account = (string)_game.ServerUser()["account"];
 		Assert.Equal("abc123", (string)_game.ServerUser()["password"]);
 
-		DP_RESULT? wrong = null, right = null, again = null;
-		DataManager.accessor.transAccount(res => wrong = res, account, "xyz789");
-		Until(() => wrong != null, "the wrong password's answer");
-		DataManager.accessor.transAccount(res => right = res, account, "abc123");
-		Until(() => right != null, "the transfer");
-		DataManager.accessor.transAccount(res => again = res, account, "abc123");
-		Until(() => again != null, "the second transfer");
-		Assert.Equal(DP_RESULT.ERR_USER_INVALID_PASSWORD, wrong);
-		Assert.Equal(DP_RESULT.OK, right);
-		Assert.Equal(DP_RESULT.ERR_USER_INVALID_PASSWORD, again);
+		// The title's transfer panel: the back key closes it.
+		StartUpTests.BackToTitle(_game);
+		const string panel = "Panel_TransAccount(Clone)";
+		TapUntil("_btnTransfer", () => Host.Find(panel) != null, "the transfer panel");
+		Host.Frames(60);
+		EngineHost.PressKey(KeyCode.Escape);
+		Until(() => Host.Find(panel) == null && Host.Find("_btnTransfer") != null, "the title again");
+
+		// An ID of five letters does not pass the panel's rule: start stays off, nothing is sent.
+		TapUntil("_btnTransfer", () => Host.Find(panel) != null, "the transfer panel");
+		Host.Frames(60);
+		TypeInto(panel + "/_inputID", "12345");
+		TypeInto(panel + "/_inputPassword", "abc123");
+		Host.Tap(panel + "/_btnGameStart");
+		Host.Frames(300);
+		Assert.Null(Host.Find("InfoWindow(Clone)"));
+		TypeInto(panel + "/_inputID", account);
+		TypeInto(panel + "/_inputPassword", "xyz789");
+		Assert.StartsWith("IDもしくはパスワードが違います", TapForMessage(panel + "/_btnGameStart"));
+		TypeInto(panel + "/_inputPassword", "abc123");
+		Assert.StartsWith("アカウントの引き継ぎに成功しました", TapForMessage(panel + "/_btnGameStart"));
+		Until(() => Scene == "Map", "the map with the account moved");
+		Assert.Null((string)_game.ServerUser()["password"]);
 	}
 
+	// Friends: an offer to one who is a friend already is refused with the game's message; a request accepted and one
+	// refused leave the request list and its count; a friend removed.
 	[Fact]
-	public void FriendsAreFoundByIDAskedAcceptedRefusedAndRemoved()
+	public void FriendsAreAskedAcceptedRefusedAndRemovedAndTheRequestsCounted()
 	{
-		Open("Friend", user => { user["friends"] = new JsonArray(); user["offers"] = new JsonArray(500002, 500003); });
+		Open("Friend", user => { user["friends"] = new JsonArray(500001); user["offers"] = new JsonArray(500002, 500003); });
 		TapUntil("btnSearch", () => Host.Find("_uiInputFriendID") != null, "the search");
 		Host.Frames(2);
-		TypeInto("_uiInputFriendID", "999");
-		Assert.Equal(Message.Get(Message.Error.FriendNotFound), TapForMessage("_searchButton", "SystemWindow/_message", "SystemWindow/_btnOK"));
 		TypeInto("_uiInputFriendID", "123456781");
 		const string register = "FriendConfirmRegister(Clone)/PostWindow01/Null_Buttons/Button_OK";
 		TapUntil("_searchButton", () => Host.Find(register) != null, "the player found");
 		Assert.Equal("ハルカ", Text("FriendConfirmRegister(Clone)/_goNull/HelperInfoElem(Clone)/_labelCharaName"));
-		Assert.Equal("このプレイヤーにフレンド申請を送りました", TapForMessage(register));
-		Assert.Contains(500001, _game.ServerUser()["friends"].AsArray().Select(f => (int)f));
+		Assert.Equal(Message.Get(Message.Error.FriendOfferToFriend), TapForMessage(register, "SystemWindow/_message", "SystemWindow/_btnOK"));
 
 		TapUntil("btnNotice", () => Text("Grid/00/_labelCharaName") == "ミオ", "the requests");
 		TapForMessage("Grid/00/_goBtnFriendAccept");
-		Until(() => Text("Grid/00/_labelCharaName") == "ユウト", "the other request");
+		Until(() => Text("Grid/00/_labelCharaName") == "ユウト" && Host.Find("Grid/01/_labelCharaName") == null, "the request accepted gone");
+		Assert.Equal(1, DataManager.user.offeredCount.cnt);
+		Assert.True(DataManager.user.isFriend(500003));
 		TapForMessage("Grid/00/_goBtnFriendReject");
-		Until(() => _game.ServerUser()["offers"].AsArray().Count == 0, "the requests answered");
-		Assert.Equal(new[] { 500001, 500003 }, _game.ServerUser()["friends"].AsArray().Select(f => (int)f).OrderBy(f => f));
+		Until(() => DataManager.user.offeredCount.cnt == 0, "the request refused gone");
+		Assert.Empty(DataManager.user.offeredList);
 
 		TapUntil("btnManage", () => Host.Find("_panelManage/_friendList/Grid/00/_goBtnFriendRemove") != null, "the friends");
 		TapForMessage("_panelManage/_friendList/Grid/00/_goBtnFriendRemove");
 		Until(() => DataManager.user.player.friendCnt == 1, "a friend removed");
-		Assert.Equal(new[] { 500001 }, _game.ServerUser()["friends"].AsArray().Select(f => (int)f));
+		TapUntil("btnNotice", () => Host.Find("_friendReqCounter") == null, "the requests counted again");
+	}
+
+	// A quest's helpers are the other players as the friend screens show them: each its own revenant, each with when it
+	// last played.
+	[Fact]
+	public void AQuestsHelpersAreThePlayersWithTheirRevenantsAndLastPlay()
+	{
+		_game.LogInPastTheTutorial(user => PastQuestOpen(user));
+		OpenPastQuest();
+		Until(() => Host.Find("Panel_HelperSelect/HelperInfoElem(Clone)") != null, "the helpers");
+		var rows = UnityEngine.Object.FindObjectsOfType<HelperInfoElem>().ToDictionary(
+			row => row.transform.Find("_labelCharaName").GetComponent<UILabel>().text,
+			row => (row.transform.Find("_labelReveName").GetComponent<UILabel>().text, row.transform.Find("_labelLastPlayedTime").GetComponent<UILabel>().text));
+		Assert.Equal(("森の槍兵", "24時間前"), rows["ユウト"]);
+		Assert.Equal("1時間前", rows["ハルカ"].Item2);
+		Assert.Equal("10分前", rows["ミオ"].Item2);
 	}
 }
