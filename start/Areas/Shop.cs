@@ -96,9 +96,12 @@ public static partial class Conventions
 			}
 			ShopSet(list, "_btnArr", buttons);
 		});
-		// Config: the two push switches (toggles) with their ON/OFF labels, in a window that scales in.
+		// Config: the three volume sliders, each on its bar (300 pixels, along which a drag sets the volume), the two push
+		// switches (toggles) with their ON/OFF labels, in a window that scales in.
 		Wire<PanelOptionConfig>(panel =>
 		{
+			foreach (string slider in new[] { "_sliderBGM", "_sliderSE", "_sliderVoice" })
+				((Component)ShopGet(ShopGet(panel, slider), "_uiSlider")).gameObject.AddComponent<UISprite>().width = 300;
 			ShopParts(panel.gameObject, "null_Config/null_push/pushAPCure/LabelON", "null_Config/null_push/pushAPCure/LabelOFF",
 				"null_Config/null_push/pushInfo/LabelON", "null_Config/null_push/pushInfo/LabelOFF");
 			foreach (string push in new[] { "pushAPCure", "pushInfo" })

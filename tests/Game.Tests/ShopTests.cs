@@ -7,8 +7,9 @@ using Xunit;
 using static GameFixture;
 
 // The shop, option and friend jobs (issues 13 and 24): goods bought and boxes extended with stones, the RM exchange
-// paid in revenant memory, the store's birthday, the name and the push switch kept, the revenant list, the transfer
-// password and the title's transfer panel, friends found, asked, accepted, refused and removed, a quest's helpers.
+// paid in revenant memory up to its goods' limit, the store's birthday, the name, the push switch and a volume kept,
+// the revenant list, the transfer password and the title's transfer panel, friends found, asked, accepted, refused
+// and removed, a quest's helpers.
 [Collection("game")]
 public class ShopTests
 {
@@ -100,25 +101,33 @@ public class ShopTests
 		Assert.Equal(9, DataManager.user.player.ECubeTotal);
 	}
 
-	// The RM tab's goods (探索チケット, 10 tokens, 3 at most) with one left to buy: the exchange asks for revenant memory,
-	// the item it costs, and takes it.
+	// The RM tab's goods (探索チケット, 5 tokens, 3 at most): the exchange asks for revenant memory, the item it costs,
+	// and takes it; at the goods' limit its row says so and its button is off (with tokens enough for more).
 	[Fact]
-	public void TheRMExchangeAsksForRevenantMemoryAndPaysInIt()
+	public void TheRMExchangeAsksForRevenantMemoryAndPaysInItUpToTheGoodsLimit()
 	{
-		OpenShop(0, user => { user["items"]["16"] = 10; user["bought"] = new JsonObject { ["3"] = 2 }; });
+		OpenShop(0, user => user["items"]["16"] = 20);
 		TapUntil("tabRM", () => Host.Find("rm/Table/elem00") != null, "the RM tab");
-		Assert.Equal("1/3", Text("rm/Table/elem00/param/bought_num/Label_01"));
-
-		TapUntil("rm/Table/elem00", () => Host.Find("_confrimExchange/Window") != null, "the exchange's question");
-		string memory = DataManager.item.GetName((int)ItemCode.TOKEN_ITEM);
-		Assert.Equal(string.Format("交換には{0}が必要なのだ。\n交換するであるか？", memory), Text("Null_Message/Label_Message"));
-		Assert.Equal(DataManager.item.GetUnit((int)ItemCode.TOKEN_ITEM) + "で交換！", Text("Null_Price/Label_Price00"));
+		Assert.Equal("3/3", Text("rm/Table/elem00/param/bought_num/Label_01"));
 		int tickets = (int?)_game.ServerUser()["items"]["18"] ?? 0;
-		TapUntil("Button_yes", () => Host.Find("Button_ok") != null, "the exchange's result");
-		TapUntil("Button_ok", () => Host.Find("Button_ok") == null, "the result to close");
-		Until(() => Text("PanelOwnRM/_labelRM") == "0", "the tokens shown spent");
-		Assert.Equal(0, (int)_game.ServerUser()["items"]["16"]);
-		Assert.Equal(tickets + 1, (int)_game.ServerUser()["items"]["18"]);
+		for (int i = 0; i < 3; i++)
+		{
+			TapUntil("rm/Table/elem00", () => Host.Find("_confrimExchange/Window") != null, "the exchange's question");
+			string memory = DataManager.item.GetName((int)ItemCode.TOKEN_ITEM);
+			Assert.Equal(string.Format("交換には{0}が必要なのだ。\n交換するであるか？", memory), Text("Null_Message/Label_Message"));
+			Assert.Equal(DataManager.item.GetUnit((int)ItemCode.TOKEN_ITEM) + "で交換！", Text("Null_Price/Label_Price00"));
+			TapUntil("Button_yes", () => Host.Find("Button_ok") != null, "the exchange's result");
+			TapUntil("Button_ok", () => Host.Find("Button_ok") == null, "the result to close");
+		}
+		Until(() => Text("PanelOwnRM/_labelRM") == "5", "the tokens shown spent");
+		Assert.Equal(5, (int)_game.ServerUser()["items"]["16"]);
+		Assert.Equal(tickets + 3, (int)_game.ServerUser()["items"]["18"]);
+
+		Until(() => Text("rm/Table/elem00/param/bought_num/Label_01") == "0/3", "the goods' limit reached");
+		Assert.Equal("購入済み", Text("rm/Table/elem00/LabelMessage"));
+		Assert.False(Host.Tap("rm/Table/elem00"));
+		Host.Frames(60);
+		Assert.Null(Host.Find("_confrimExchange/Window"));
 	}
 
 	// From the map as a user out of AP, stamina drinks and stones: TIME DRIVE, the past, the main story's place
@@ -192,14 +201,17 @@ public class ShopTests
 		Host.Frames(60);
 		TapUntil("Null_Birthday_00/Input", () => Host.Find("PanelDrumYear") != null, "the drums");
 		Host.Frames(60);
+		// The drums turned up by three years and four months (a row is 60 pixels).
+		Host.Drag("PanelDrumYear/Grid/1990", 0, 180);
+		Host.Drag("PanelDrumMonth/Grid/01", 0, 240);
 		TapUntil("Null/PostWindow01/Null_Items/Null_Buttons/Button_OK", () => Host.Find("PanelDrumYear") == null, "the drums to close");
 		Until(() => Text("PanelShopAgeConfirmation_info(Clone)/_labelYear") != null, "the birthday's question again");
-		Assert.Equal(("1990", "1"), (Text("_labelYear"), Text("_labelMonth")));
+		Assert.Equal(("1993", "5"), (Text("_labelYear"), Text("_labelMonth")));
 		Host.Frames(60);
 		TapUntil("PanelShopAgeConfirmation_info(Clone)/PostWindow01/Null_Items/Null_Buttons/Button_OK",
 			() => Host.Find("PanelShopAgeConfirmation_info(Clone)") == null, "the birthday sent");
 		Until(() => DataManager.user.player.year != 0, "the birthday kept");
-		Assert.Equal((1990, 1), ((int)_game.ServerUser()["year"], (int)_game.ServerUser()["month"]));
+		Assert.Equal((1993, 5), ((int)_game.ServerUser()["year"], (int)_game.ServerUser()["month"]));
 
 		// The thanks, the packs, the store's answer: no stones.
 		Until(() =>
@@ -250,6 +262,22 @@ public class ShopTests
 		TapUntil("_cmnExit", () => Host.Find("pushAPCure/btn") == null, "the config to close");
 		Until(() => ((int)_game.ServerUser()["optionFlag"] & (int)OPTION_FLAGS.NOTIFY_FULL_RECOVER) != 0, "the switch kept on the server");
 		Assert.Equal(1, PlayerPrefs.GetInt("PushRecover"));
+	}
+
+	// The music's slider dragged along its bar sets its volume, which the config shows again when it is opened again.
+	[Fact]
+	public void AVolumeSetOnItsSliderIsKept()
+	{
+		Open("Option", user => { });
+		PlayerPrefs.SetFloat("volbgm", 0.5f);
+		OpenOption("btn02", "_sliderBGM/_uiSlider");
+		Host.Drag("_sliderBGM/_uiSlider", -90, 0);
+		Assert.Equal("2", Text("_sliderBGM/_labelVol"));
+		TapUntil("_cmnExit", () => Host.Find("_sliderBGM/_uiSlider") == null, "the config to close");
+		OpenOption("btn02", "_sliderBGM/_uiSlider");
+		Host.Drag("_sliderBGM/_uiSlider", 30, 0);
+		Assert.Equal("3", Text("_sliderBGM/_labelVol"));
+		TapUntil("_cmnExit", () => Host.Find("_sliderBGM/_uiSlider") == null, "the config to close");
 	}
 
 	// The revenant list counts the revenants owned (the user's card kinds among the twelve) and opens an owned one's
