@@ -1,5 +1,5 @@
 // Stand-in for the game server: quests, dramas and battles (quest, daily battle, subjugation; raids in MapApi,
-// fortune), the helpers, continue and stamina recovery. A win pays out and opens the next quests.
+// fortune), continue and stamina recovery. A win pays out and opens the next quests.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +34,6 @@ namespace GameServer
 			r.Api("/subjugation/list", req => MapApi.EventList(req, "subjugation", Res.SUBJUGATION_LIST));
 			r.Api("/subjugation/entry", req => Entry(req, req.Int("s_id"), "subjugation"));
 			r.Api("/subjugation/result", req => Result(req, req.User.playQuest));
-			r.Api("/user/help", Helpers);
 			r.Api("/user/continue", Continue);
 			r.Api("/user/recover_ap", RecoverAP);
 		}
@@ -296,12 +295,6 @@ namespace GameServer
 		////////////////////////////////////////////////////////////////
 		// Helpers, continue, stamina
 		////////////////////////////////////////////////////////////////
-		static JsonObject Helpers(Req req)
-		{
-			JsonObject list = new JsonObject { ["list"] = req.Master.Table("helpers"), ["validtime"] = UserState.Now + 600 };
-			return Res.Ok().Body(Res.HELP_LIST, Res.REPLACE, list);
-		}
-
 		// Continuing a battle costs ten stones (PanelResultLose), or a stamina drink by type.
 		static JsonObject Continue(Req req)
 		{
