@@ -7,6 +7,9 @@ public static partial class Conventions
 {
 	static partial void RegisterBattle()
 	{
+		// The talk window (the lessons' guide) is a UI prefab: on the UI layer, which the battle's rays into the field
+		// pass by, so a touch on an enemy below the talk reaches the enemy.
+		Wire<EventPlayer>(player => player.gameObject.SetLayerRecursively(LayerMask.NameToLayer("UI")));
 		Scenes["Battle"] = new[] { typeof(BattleManager), typeof(SeqBattleTutorial), typeof(EnemyManager), typeof(PlayerManager),
 			typeof(InterfaceManager), typeof(GroundManager), typeof(CharacterManager), typeof(SummonManager), typeof(MusouManager),
 			typeof(RecordManager), typeof(BattleDramaManager), typeof(BattleSettingManager), typeof(BulletManager),
