@@ -14,9 +14,10 @@ namespace GameServer
 			return new JsonObject { ["type"] = type, ["id"] = id, ["val"] = val };
 		}
 
-		/// <summary>A new card (CardInfo) from the hero master data, at level 1.</summary>
+		/// <summary>A new card (CardInfo) from the hero master data, at level 1; the hero's first quests open.</summary>
 		public static JsonObject NewCard(Req req, int cid)
 		{
+			MapApi.OpenHeroQuests(req, cid);
 			JsonObject hero = req.Master.Row("charainfo", "heroinfo", "cid", cid);
 			int weapon = hero != null ? hero["main_weapon_id"].I() : -1;
 			return new JsonObject {
@@ -70,6 +71,9 @@ namespace GameServer
 					card["is_new"] = u.Find(u.cards, "id", id) == null;
 					u.cards.Add(card);
 					added.Add(card.DeepClone());
+					// A new card whose id has a meeting drama (tables "cardDramas") brings it, for the reward scene to play.
+					JsonNode drama = req.Master.Tables["cardDramas"]?[id.ToString()];
+					if ((bool)card["is_new"] && drama != null) added[added.Count - 1]["drama"] = drama.DeepClone();
 				}
 				answer.Body(Res.CARD_LIST, Res.APPEND, added);
 				break;
