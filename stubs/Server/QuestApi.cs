@@ -142,7 +142,9 @@ namespace GameServer
 				JsonArray hero = new JsonArray(
 					new JsonObject { ["type"] = Res.CARD_LIST, ["proc"] = Res.OVERRIDE, ["data"] = cards },
 					new JsonObject { ["type"] = Res.CHARACTER_LIST, ["proc"] = Res.OVERRIDE, ["data"] = charas });
-				JsonNode eneset = req.Master.Tables["enesets"][id.ToString()] ?? req.Master.Tables["enesets"]["default"];
+				// A tutorial step's lesson battle has its own enemies (tutorial.json "tutorialEnesets", by step).
+				JsonNode eneset = (req.Args.ContainsKey("tid") ? req.Master.Tables["tutorialEnesets"][req.Int("tid").ToString()] : null)
+					?? req.Master.Tables["enesets"][id.ToString()] ?? req.Master.Tables["enesets"]["default"];
 				answer["questInfo"] = new JsonObject {
 					["id"] = id, ["eneset"] = eneset.ToJsonString(), ["hero"] = hero.ToJsonString(),
 					["live"] = charas.ToJsonString(), ["timestamp"] = UserState.Now.ToString(),
