@@ -222,6 +222,32 @@ public static partial class Conventions
 			var helper = EngineHost.AddFilled<MapScrollViewAuxilary>(view.gameObject);
 			BattleSet(helper, "_scrollView", view.GetComponents<UIScrollView>().First());
 		});
+		// The team special's cut-in: its effect (a camera, the main and the members' animations, for a team of N each
+		// member's portrait, effect and name under cutin_N) and its panel's name and face.
+		Wirings.Add(cutIn =>
+		{
+			if (cutIn.name == "Panel_MusouCutin_0")
+			{
+				BattleChild(cutIn, "MusouName_Chara").AddComponent<UITexture>();
+				BattleChild(cutIn, "MusouName").AddComponent<UITexture>();
+			}
+			if (cutIn.name != "ee_hero_awakening_a")
+				return;
+			BattleChild(cutIn, "Main Camera").AddComponent<Camera>();
+			BattleChild(cutIn, "top").AddComponent<Animation>();
+			GameObject members = BattleChild(cutIn, "cutin_top");
+			members.AddComponent<Animation>();
+			for (int team = 1; team <= 5; team++)
+			{
+				GameObject slots = BattleChild(members, "cutin_" + team);
+				for (char id = 'a'; id < 'a' + team; id++)
+				{
+					GameObject slot = BattleChild(slots, "cutin_" + id);
+					foreach (string part in new[] { "eff_cutin_" + team + "_" + id, "eff_cutin_effect_" + team + "_" + id, "eff_cutin_ougitext_" + id })
+						BattleChild(slot, part).AddComponent<MeshRenderer>();
+				}
+			}
+		});
 		// A summon cut-in's additive layer has its material, which the cut-in copies.
 		Wire<SummonCutIn>(cutIn => cutIn._charaTexAdd.material = new Material((Shader)null));
 		// A lost battle's continue panel: its tween, its yes (continue for E cubes) and no buttons.

@@ -280,9 +280,16 @@ namespace GameServer
 		////////////////////////////////////////////////////////////////
 		// Helpers, continue, stamina
 		////////////////////////////////////////////////////////////////
+		// The helpers (tables.json "helpers"), each card with its hero's abilities (the master's ability_id) as its
+		// skills, as the battle reads them (CardInfo.skillid).
 		static JsonObject Helpers(Req req)
 		{
-			JsonObject list = new JsonObject { ["list"] = req.Master.Table("helpers"), ["validtime"] = UserState.Now + 600 };
+			JsonArray helpers = req.Master.Table("helpers").AsArray();
+			foreach (JsonObject card in helpers.Select(h => h["hero"]).OfType<JsonObject>()) {
+				JsonObject hero = req.Master.Row("charainfo", "heroinfo", "cid", card["id"].I());
+				card["skillid"] = hero != null ? hero["ability_id"].DeepClone() : new JsonArray();
+			}
+			JsonObject list = new JsonObject { ["list"] = helpers, ["validtime"] = UserState.Now + 600 };
 			return Res.Ok().Body(Res.HELP_LIST, Res.REPLACE, list);
 		}
 
