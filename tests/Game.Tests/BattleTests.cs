@@ -1,11 +1,12 @@
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
+using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The quest and battle job (issue 10): a quest entered as the party select sends it, fought through BattleManager
-// to its result, the result scene showing what the server paid (the heroes' exp, the user's), and back to the map.
+// The quest and battle job (issue 10), driven from the screens as the quest script goes: the map's past era, the
+// place of the main story's quest, the quest, a helper and the party, the battle to its result, and back to the map.
 [Collection("game")]
 public class BattleTests
 {
@@ -28,46 +29,128 @@ public class BattleTests
 		return user["cards"].AsArray().OfType<JsonObject>().First(c => (long)c["idx"] == idx);
 	}
 
-	// The user past the tutorial with the quest open (as the tutorial's wins leave it), logged in again, on the map.
-	void OpenMap(System.Action<JsonObject> edit = null)
+	static int Item(JsonObject user, int id)
+	{
+		return user["items"][id.ToString()] is JsonNode count ? (int)count : 0;
+	}
+
+	static string Label(string path)
+	{
+		GameObject go = Host.Find(path);
+		return go != null ? go.GetComponent<UILabel>().text : null;
+	}
+
+	// The user past the tutorial (its first chapter's quests cleared, the past town open, the partners the home shows)
+	// with the quest, the main story's next, not yet won; logged in again, on the map's home.
+	void OpenMap(Action<JsonObject> edit = null)
 	{
 		_game.LogInPastTheTutorial(user =>
 		{
-			if (QuestOf(user) == null)
-				user["quests"].AsArray().Add(new JsonObject { ["id"] = Quest, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+			var quests = new JsonArray();
+			var finished = new JsonArray();
+			foreach (int id in new[] { 10010001, 10010002, 10010003, 10010801 })
+			{
+				quests.Add(new JsonObject { ["id"] = id, ["type"] = 2, ["win_cnt"] = 1, ["stepNow"] = 0, ["result_rank"] = 3 });
+				finished.Add(new JsonObject { ["quest_id"] = id, ["quest_type"] = 2 });
+			}
+			quests.Add(new JsonObject { ["id"] = Quest, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+			user["quests"] = quests;
+			user["finished"] = finished;
+			user["places"] = new JsonArray(new JsonObject { ["area_id"] = 1, ["place_id"] = new JsonArray(1, 4) },
+				new JsonObject { ["area_id"] = 11, ["place_id"] = new JsonArray(1) });
+			JsonArray charas = user["charas"].AsArray();
+			foreach (int id in new[] { 2, 3 }.Where(id => !charas.OfType<JsonObject>().Any(c => (int)c["id"] == id)))
+			{
+				long idx = (long)user["nextIdx"];
+				user["nextIdx"] = idx + 1;
+				charas.Add(new JsonObject { ["idx"] = idx, ["id"] = id, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
+					["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100 });
+			}
 			edit?.Invoke(user);
 		});
-		_game.Until(() => Scene == "Map", "the map");
+		// the tutorial's dramas are over for a user past it (the login cut it short)
+		DataManager.drama = null;
+		TapUntil(null, () => Scene == "Map" && Host.Find("Panel_Home(Clone)") != null, "the map's home");
 	}
 
+	// Taps the object now and then until the game answers (with no object, waits), closing what comes over the map
+	// (first-time guides, notices with OK alone, the login bonus, the great battle's dice) as a user does.
+	void TapUntil(string path, Func<bool> answered, string what)
+	{
+		_game.Until(() =>
+		{
+			if (answered())
+				return true;
+			if (Time.frameCount % 20 == 0 && (Host.Find("InfoWindow(Clone)/_buttonCancel") != null || !Host.Tap("InfoWindow(Clone)/_buttonOK")))
+			{
+				foreach (string notice in new[] { "Panel_FirstDescTexture(Clone)/_evTrigger", "Panel_Map_LoginBonus(Clone)/btnOK", "HomeGreatBattleDialog(Clone)/btnOK", "btnScreen", "Fade_BG" })
+					Host.Tap(notice);
+			}
+			if (path != null && Time.frameCount % 30 == 0)
+				Host.Tap(path);
+			return false;
+		}, what, 30000);
+	}
+
+	// From the map to the quest, as the quest script goes: TIME DRIVE, the past era, the place of the main story's
+	// quest, its row.
+	void TapTheQuest(Func<bool> answered, string what)
+	{
+		TapUntil("btnTimeDrive", () => Host.Find("_eraScrollView/Grid/01") != null, "time drive");
+		TapUntil("_eraScrollView/Grid/01", () => Host.Find("null_main/btnRoot") != null, "the past");
+		TapUntil("null_main/btnRoot", () => Label("_uiTable/elem00/_labelQuestTitle") == "商店街の異変", "the place's quests");
+		TapUntil("_uiTable/elem00", answered, what);
+	}
+
+	// The quest with the first helper (a hero with a musou) and the party shown: its battle begun.
+	void EnterTheBattle()
+	{
+		TapTheQuest(() => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
+		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper", () => Label("mPanelPartySelect/_labelTitle") == "商店街の異変", "the party select");
+		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Battle", "the battle");
+		_game.Until(() => BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle
+			&& !EnemyManager.Instance.IsWaveInterval(), "the first wave", 10000);
+	}
+
+	// A win on auto play: the helper asks to be a friend (no); the heroes' exp, then the user's exp, money, bonuses
+	// (a level-up's window, a hero's or the user's rank with its first-time guide, closed with a touch).
 	[Fact]
 	public void AWonBattleSendsItsResultAndTheResultShowsThePayOut()
 	{
 		OpenMap();
 		JsonObject before = _game.ServerUser();
-
-		DP_RESULT? entry = null;
-		DataManager.accessor.EntryQuest((result, message) => entry = result, Quest);
-		_game.Until(() => entry != null, "the quest's entry");
-		Assert.Equal(DP_RESULT.OK, entry);
-		SequenceManager.ChangeSequence("Battle");
-		_game.Until(() => Scene == "Battle" && BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle", 10000);
+		EnterTheBattle();
 		PlayerManager.Instance.SetAutoPlay(true);
-		// The heroes' exp first (a level-up's window closed with a touch), then the user's.
-		_game.Until(() => Scene == "BattleResult" && Host.Find("CardExp_0") != null, "the heroes' exp", 30000);
-		// A level-up's window (a hero's, or the user's rank, with its first-time guide) is closed with a touch.
+		// The helper flicked in: a rescue, which fails the condition of none.
+		Host.Drag("_nullHelper/PanelSummonChara", 0, 200);
+		_game.Until(() => RecordManager.Instance.GetSummonNum() > 0, "the helper's rescue");
+		_game.Until(() =>
+		{
+			Host.Tap("InfoWindow(Clone)/_buttonCancel");
+			return Scene == "BattleResult" && Host.Find("CardExp_0") != null;
+		}, "the heroes' exp", 30000);
 		Func<Func<bool>, Func<bool>> closingLevelUps = done => () =>
 		{
-			if (UnityEngine.Time.frameCount % 30 == 0 && !Host.Tap("Panel_FirstDescTexture(Clone)/_evTrigger"))
-				FingerGestures.SimulateTap(UnityEngine.Vector2.zero);
+			if (Time.frameCount % 30 == 0 && !Host.Tap("Panel_FirstDescTexture(Clone)/_evTrigger"))
+				FingerGestures.SimulateTap(Vector2.zero);
 			return done();
 		};
-		_game.Until(closingLevelUps(() => Host.Find("_userExpNum") != null && Host.Find("_userExpNum").GetComponent<UILabel>().text.Length > 0), "the win's result", 30000);
-		Assert.Equal("＋50", Host.Find("_userExpNum").GetComponent<UILabel>().text);
+		_game.Until(closingLevelUps(() => Label("_userExpNum") is string exp && exp.Length > 0), "the win's result", 30000);
+		Assert.Equal("＋50", Label("_userExpNum"));
+		// The rank is the number of bonus conditions the battle met (the rescue failed the one without); its energy
+		// times the rank's rate becomes gacha points.
+		daBattleEarning earning = DataManager.battle.earning;
+		bool[] met = { earning.bonus.rb0, earning.bonus.rb1, earning.bonus.rb2 };
+		Assert.False(earning.bonus.rb1);
+		Assert.Equal(met.Count(m => m), (int)earning.resultRank);
+		Assert.Equal("btl_res_resuit_chainrank_0" + (3 - (int)earning.resultRank), Host.Find("BonusRank0").GetComponent<UISprite>().spriteName);
 		_game.Until(closingLevelUps(() => Scene == "Map"), "the map again", 10000);
 
 		JsonObject after = _game.ServerUser();
-		Assert.Equal((int)QuestOf(before)["win_cnt"] + 1, (int)QuestOf(after)["win_cnt"]);
+		Assert.Equal(1, (int)QuestOf(after)["win_cnt"]);
+		Assert.Equal((int)earning.resultRank, (int)QuestOf(after)["result_rank"]);
+		float rate = new[] { 1.0f, 1.3f, 1.6f, 2.0f }[(int)earning.resultRank];
+		Assert.Equal(Item(before, 11) + (int)(earning.battlePoint * rate), Item(after, 11));
 		foreach (JsonNode member in after["deck"]["deck" + (int)after["playParty"]]["party"].AsArray().Where(m => (long)m["hero"] > 0))
 		{
 			JsonObject card = Card(after, (long)member["hero"]);
@@ -76,31 +159,34 @@ public class BattleTests
 		}
 		Assert.NotEqual(((int)before["lv"], (int)before["exp"]), ((int)after["lv"], (int)after["exp"]));
 		Assert.Equal(((int)after["lv"], (int)after["exp"]), (DataManager.user.player.lv, DataManager.user.player.exp));
-		Assert.True((int)after["items"]["14"] > (int)before["items"]["14"], "the treasure's drop (a stamina drink) is paid");
+		Assert.True(Item(after, 14) > Item(before, 14), "the treasure's drop (a stamina drink) is paid");
 	}
 
-	// A lost battle (its heroes too weak to stand) shows the lose panel; declining to continue and giving up reports
-	// the loss: nothing is paid, and seven tenths of the AP come back.
+	// A lost battle (its heroes too weak to stand, on manual play): the lose panel's continue takes the ten stones it
+	// shows and the battle goes on; given up from the pause menu, the loss is reported: nothing is paid, and seven
+	// tenths of the AP come back.
 	[Fact]
-	public void ALostBattleIsGivenUpFromTheLosePanelAndGivesBackAP()
+	public void ALostBattleIsContinuedForTenStonesThenGivenUpAndGivesBackAP()
 	{
+		JsonNode cards = null;
 		OpenMap(user =>
 		{
+			cards = user["cards"].DeepClone();
 			foreach (JsonObject card in user["cards"].AsArray().OfType<JsonObject>())
 			{
 				card["hp"] = 1;
 				card["atk"] = 1;
 			}
+			user["stoneGiven"] = 25;
+			user["stonePay"] = 0;
 		});
-		DP_RESULT? entry = null;
-		DataManager.accessor.EntryQuest((result, message) => entry = result, Quest);
-		_game.Until(() => entry != null, "the quest's entry");
+		EnterTheBattle();
+		PlayerManager.Instance.SetAutoPlay(false);
 		JsonObject entered = _game.ServerUser();
-		SequenceManager.ChangeSequence("Battle");
-		_game.Until(() => Host.Find("_nullContinuePanel/btnCancel") != null, "the lose panel", 30000);
-		Host.Tap("_nullContinuePanel/btnCancel");
-		_game.Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the give-up question");
-		Host.Tap("InfoWindow(Clone)/_buttonOK");
+		_game.Until(() => Host.Tap("_nullContinuePanel/btnOK"), "the lose panel", 30000);
+		_game.Until(() => Host.Find("_nullContinuePanel/btnOK") == null && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle again");
+		_game.Until(() => Host.Tap("_pauseButton") && Host.Find("PauseInfo(Clone)/btnRetire") != null, "the pause menu");
+		Host.Tap("PauseInfo(Clone)/btnRetire");
 		_game.Until(() =>
 		{
 			Host.Tap("InfoWindow(Clone)/_buttonOK");
@@ -108,10 +194,12 @@ public class BattleTests
 		}, "the map again", 10000);
 
 		JsonObject after = _game.ServerUser();
-		Assert.Equal((int)QuestOf(entered)["win_cnt"], (int)QuestOf(after)["win_cnt"]);
+		Assert.Equal(15, (int)after["stoneGiven"]);
+		Assert.Equal(0, (int)QuestOf(after)["win_cnt"]);
 		Assert.Equal((int)entered["exp"], (int)after["exp"]);
 		int recover = DataManager.config.stamina_recover;
 		Assert.Equal((int)entered["stmRefillTime"] - 5 * 7 / 10 * recover, (int)after["stmRefillTime"]);
+		_game.EditServerUser(user => user["cards"] = cards.DeepClone()); // the heroes as strong as before, for the tests after
 	}
 
 	// With the touch stop option on (its default), a finger on the battlefield pauses the battle and lifting it
@@ -120,47 +208,75 @@ public class BattleTests
 	public void ATouchOnTheFieldPausesTheBattleUntilTheFingerLifts()
 	{
 		OpenMap();
-		DP_RESULT? entry = null;
-		DataManager.accessor.EntryQuest((result, message) => entry = result, Quest);
-		_game.Until(() => entry != null, "the quest's entry");
-		SequenceManager.ChangeSequence("Battle");
-		_game.Until(() => Scene == "Battle" && BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle", 10000);
-		_game.Until(() => !EnemyManager.Instance.IsWaveInterval(), "the first wave");
+		EnterTheBattle();
 		Host.Frames(2); // the field takes touches from the frame after the battle begins
 
-		var point = new UnityEngine.Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 3f);
+		var point = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 3f);
 		FingerGestures.SimulateDown(point);
 		Assert.True(PauseManager.IsPause);
 		FingerGestures.SimulateUp(point);
 		Assert.False(PauseManager.IsPause);
 	}
 
-	// Too little AP for a quest: the check before the battle offers the recovery list; a stamina drink used there
-	// fills the AP on the server, and the quest may be played.
+	// The team special: the helper's hero has a musou (its card's skills from the hero's data), so the gauge is
+	// enabled; flicked up, its strike hits every enemy on the field.
+	[Fact]
+	public void TheHelpersMusouIsFlickedFromItsGaugeAndStrikesTheEnemies()
+	{
+		OpenMap();
+		EnterTheBattle();
+		Assert.True(MusouManager.Instance.IsEnableMusou());
+		_game.Until(() => CharacterManager.Instance.GetEnemies().Any(e => e.IsTargetable()), "an enemy on the field");
+		CharaBehavior[] targets = CharacterManager.Instance.GetEnemies().Where(e => e.IsTargetable()).ToArray();
+		Host.Drag("_musouGauge", 0, 200);
+		// The battle waits while the cut-in plays; then the strike (four times the helper's attack) fells them.
+		_game.Until(() => !InterfaceManager.Instance.GetMusouCutIn().IsCutInEnd(), "the musou's cut-in");
+		_game.Until(() => InterfaceManager.Instance.GetMusouCutIn().IsCutInEnd(), "the musou's strike");
+		Assert.True(MusouManager.Instance.IsFinished);
+		Assert.All(targets, enemy => Assert.False(enemy.IsAlive()));
+	}
+
+	// Too little AP for the quest: its check offers the recovery list; a stamina drink used there fills the AP on the
+	// server, and the helpers are offered (then left, back to the quest list).
 	[Fact]
 	public void TooLittleAPIsRecoveredWithADrinkBeforeTheQuest()
 	{
 		OpenMap(user =>
 		{
 			user["staminaMax"] = 20;
-			user["stmRefillTime"] = (int)(System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 18 * 480);
+			user["stmRefillTime"] = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 18 * 480);
 			user["items"]["14"] = 2;
 		});
 		Assert.Equal(2, DataManager.user.player.staminaNow);
-		var check = Host.Find("Map").AddComponent<SeqSubMapQuestValidation>();
-		check.ProcEnter(5, null, null);
-		_game.Until(() =>
-		{
-			check.UpdateOutside();
-			if (UnityEngine.Time.frameCount % 20 == 0)
-			{
-				Host.Tap("btnUse#2");
-				Host.Tap("InfoWindow(Clone)/_buttonOK");
-			}
-			return check.IsEnd();
-		}, "the quest allowed", 3000);
+		TapTheQuest(() => Host.Find("btnUse#2") != null, "the recovery list");
+		TapUntil("btnUse#2", () => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the drink's question");
+		TapUntil("InfoWindow(Clone)/_buttonOK", () => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
 
 		Assert.Equal(1, (int)_game.ServerUser()["items"]["14"]);
 		Assert.Equal(DataManager.user.player.staminaMax, DataManager.user.player.staminaNow);
+		TapUntil("Panel_HelperSelect/btnExit", () => Host.Find("_uiTable/elem00") != null, "the quest list");
+	}
+
+	// A card box over its quest threshold: tapping the quest warns with three choices (no, compose, shop), and no
+	// leaves the map as it was, the quest not entered.
+	[Fact]
+	public void AFullCardBoxWarnsBeforeTheQuestAndNoStaysOnTheMap()
+	{
+		int cardMax = 0;
+		OpenMap(user =>
+		{
+			cardMax = (int)user["cardMax"];
+			user["cardMax"] = user["cards"].AsArray().Count;
+		});
+		TapTheQuest(() => Host.Find("MapQuestInvalidDialog(Clone)/PostWindow01/table/Null_Buttons/Button2") != null, "the warning");
+		Assert.Equal(new[] { "いいえ", "合成へ", "ショップ" }, Enumerable.Range(0, 3).Select(i => Label("Null_Buttons/Button" + i + "/Label")));
+		int stamina = DataManager.user.player.staminaNow;
+		Host.Tap("Null_Buttons/Button0");
+		Host.Frames(60);
+		Assert.Null(Host.Find("MapQuestInvalidDialog(Clone)"));
+		Assert.Equal(("Map", stamina), (Scene, DataManager.user.player.staminaNow));
+		TapUntil("_uiTable/elem00", () => Host.Find("MapQuestInvalidDialog(Clone)") != null, "the warning again");
+		Host.Tap("Null_Buttons/Button0");
+		_game.EditServerUser(user => user["cardMax"] = cardMax); // the box as large as before, for the tests after
 	}
 }
