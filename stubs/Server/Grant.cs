@@ -25,7 +25,7 @@ namespace GameServer
 				["hp"] = hero != null ? hero["inihp"].I() : 100, ["atk"] = hero != null ? hero["iniap"].I() : 10,
 				["lv"] = 1, ["maxlv"] = hero != null ? hero["maxlv"].I() : 50, ["limit_break"] = 0,
 				["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
-				["skillid"] = new JsonArray(), ["potentialLv"] = new JsonArray(0, 0, 0),
+				["skillid"] = hero != null ? hero["ability_id"].DeepClone() : new JsonArray(), ["potentialLv"] = new JsonArray(0, 0, 0),
 				["weapons"] = new JsonArray(
 					new JsonObject { ["wid"] = weapon, ["abilities"] = new JsonArray() },
 					new JsonObject { ["wid"] = -1, ["abilities"] = new JsonArray() },

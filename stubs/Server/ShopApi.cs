@@ -116,6 +116,9 @@ namespace GameServer
 			foreach (JsonObject p in req.Master.Table("players").AsArray().OfType<JsonObject>()) {
 				JsonObject player = (JsonObject)p.DeepClone();
 				player["lasttime"] = UserState.Now - p["idle"].I();
+				// The card carries its hero's abilities (the master's ability_id) as its skills, as the battle reads them.
+				JsonObject hero = req.Master.Row("charainfo", "heroinfo", "cid", player["hero"]["id"].I());
+				player["hero"]["skillid"] = hero != null ? hero["ability_id"].DeepClone() : new JsonArray();
 				yield return player;
 			}
 		}
