@@ -103,10 +103,13 @@ public class BattleTests
 	}
 
 	// The quest with the first helper (a hero with a musou) and the party shown: its battle begun.
-	void EnterTheBattle()
+	void EnterTheBattle(string helperHero = null)
 	{
 		TapTheQuest(() => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
-		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper", () => Label("mPanelPartySelect/_labelTitle") == "商店街の異変", "the party select");
+		int row = 1;
+		if (helperHero != null)
+			_game.Until(() => (row = Enumerable.Range(1, 9).FirstOrDefault(i => Label("HelperInfoElem(Clone)/_labelReveName#" + i) == helperHero)) > 0, helperHero + " among the helpers");
+		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper#" + row, () => Label("mPanelPartySelect/_labelTitle") == "商店街の異変", "the party select");
 		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Battle", "the battle");
 		_game.Until(() => BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle
 			&& !EnemyManager.Instance.IsWaveInterval(), "the first wave", 10000);
@@ -224,7 +227,10 @@ public class BattleTests
 	public void TheHelpersMusouIsFlickedFromItsGaugeAndStrikesTheEnemies()
 	{
 		OpenMap();
-		EnterTheBattle();
+		// no helper used in the last twelve hours (the device's record of their use gone), so every helper is offered
+		System.IO.File.Delete(FileLoader.GetDocumentsPath() + "/helper.data3");
+		DataManager.battle.ClearProgress();
+		EnterTheBattle("時渡りの英雄");
 		Assert.True(MusouManager.Instance.IsEnableMusou());
 		_game.Until(() => CharacterManager.Instance.GetEnemies().Any(e => e.IsTargetable()), "an enemy on the field");
 		CharaBehavior[] targets = CharacterManager.Instance.GetEnemies().Where(e => e.IsTargetable()).ToArray();
