@@ -196,23 +196,6 @@ public static partial class Conventions
 		});
 		Wire<PanelGreatBattleResultList>(list => Button(list.gameObject, "_btnClose", list, "OnClickClose"));
 
-		// The result scene: its screens (the treasures' places for a batch of 1 to 10 chests, the user's
-		// result with places for 1 to 5 rewards), hidden until their turn, and a tap anywhere.
-		Wire<SeqGreatBattleResult>(result =>
-		{
-			GameObject treasures = Part(result.gameObject, "PhaseTreasure");
-			GameObject user = Part(result.gameObject, "PhaseUser");
-			treasures.SetActive(false);
-			user.SetActive(false);
-			var phases = new SeqGreatBattleResultPhase[] { EngineHost.AddFilled<SeqGreatBattleResultPhaseTreasure>(treasures), EngineHost.AddFilled<SeqGreatBattleResultPhaseUser>(user) };
-			for (int count = 1; count <= 10; count++)
-				Places(Part(treasures, "Null" + count), count);
-			for (int count = 1; count <= 5; count++)
-				Places(Part(Field<GameObject>(phases[1], "_nullReward"), "Null_" + count), count);
-			SetField(result, "_phases", phases);
-			Button(result.gameObject, "_btnScreen", result, "OnScreenClicked");
-		});
-
 		Wire<PanelGreatBattleResumption>(dialog =>
 		{
 			Button(dialog.gameObject, "_btnYes", dialog, "OnClickYes");
@@ -226,13 +209,6 @@ public static partial class Conventions
 		var child = new GameObject(name);
 		child.transform.SetParent(parent.transform, false);
 		return child;
-	}
-
-	// count places named 1 to count, as a layout's children.
-	static void Places(GameObject layout, int count)
-	{
-		for (int i = 1; i <= count; i++)
-			Part(layout, i.ToString());
 	}
 
 	// A clip of the effect's art, with the event at its end (none when null).

@@ -8,8 +8,7 @@ using static GameFixture;
 
 // The great battle job (issue 15): the briefing, the party check and level choice, the board from its master data
 // (dice, empty, treasure, token, item and dice squares, the branch, the enemy's square), a party the server
-// refuses, the battle won, the HP square and the goal, retiring and the result screens, and what lands in the
-// user's state.
+// refuses, the battle won, the HP square and the goal, retiring, and what lands in the user's state.
 [Collection("game")]
 public class GreatBattleTests
 {
@@ -160,7 +159,7 @@ public class GreatBattleTests
 		Assert.Equal(1, _game.ServerUser()["greatBattle"]["results"][0]["result_rank"].GetValue<int>());
 		Assert.Equal(money + 1500 + 8 * 100 + 1000, _game.ServerUser()["items"]["10"].GetValue<int>());
 
-		// Retiring ends a run at once: the result shows the way come, pays and goes back to the briefing.
+		// Retiring ends a run at once: the result scene's end request pays the way come and goes back to the briefing.
 		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("_btnStart") != null, "the next difficulty's party select");
 		Host.Tap("_btnStart");
 		Until(() => Host.Find("_btnYes") != null, "the battle level");
@@ -173,9 +172,7 @@ public class GreatBattleTests
 		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the retire question");
 		Host.Frames(30);
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
-		Until(() => Host.Find("PhaseUser/_moneyLabel") != null && Host.Find("PhaseUser/_moneyLabel").GetComponent<UILabel>().text.Length > 0, "the user's result");
-		Assert.Equal("+0", Host.Find("PhaseUser/_moneyLabel").GetComponent<UILabel>().text);
-		Until(() => { Host.Tap("_btnScreen"); return Scene == "Map"; }, "the map");
+		Until(() => Scene == "Map" && Host.Find("Panel_GbtElem(Clone)") != null, "the briefing");
 		Assert.Equal(-1, Run["difficulty_current"].GetValue<int>());
 	}
 }
