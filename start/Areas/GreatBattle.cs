@@ -42,8 +42,42 @@ public static partial class Conventions
 		foreach (string info in new[] { "gbt_squareinfo_pointtrout", "gbt_squareinfo_itemname", "gbt_squareinfo_diceget", "gbt_squareinfo_hprecovery" })
 			PrefabTypes[info] = new[] { typeof(GreatBattleSquareInfoView) };
 
-		// The briefing: its back button and the difficulty list's scroll bar.
-		Wire<SeqGreatBattleBriefing>(briefing => Button(briefing.gameObject, "_btnBack", briefing, "OnClickBack"));
+		// The briefing: its back button, the event's and the rewards' web pages, the special effects' list, and the
+		// difficulty list's scroll bar.
+		Wire<SeqGreatBattleBriefing>(briefing =>
+		{
+			Button(briefing.gameObject, "_btnBack", briefing, "OnClickBack");
+			Button(briefing.gameObject, "_btnWebInfo", briefing, "OnWebInfoClicked");
+			Button(briefing.gameObject, "_btnRewardInfo", briefing, "OnRewardInfoClicked");
+			Button(briefing.gameObject, "_btnSpEffect", briefing, "OnClickSpEffect");
+		});
+		// The special effects' list of the briefing (2D_WC/Prefab/Common/SpEffectWindow, not the party's window of that
+		// name) and its close button.
+		AssetMakers.Add((path, type) =>
+		{
+			if (path != MapSpEffectWindow.kResPath)
+				return null;
+			GameObject prefab = EngineHost.CreatePrefab("SpEffectWindow");
+			MapSpEffectWindow window = EngineHost.AddFilled<MapSpEffectWindow>(prefab);
+			Button(prefab, "btn_Obj_Btn_Close", window, "OnClickClose");
+			Wire(prefab);
+			return prefab;
+		});
+		// A difficulty's detail: its close button and the battle level bonus rows.
+		Wire<PanelGreatBattleDetail>(detail =>
+		{
+			Button(detail.gameObject, "null_BACK", detail, "OnClickClose");
+			var titles = new UILabel[4];
+			var values = new UILabel[4];
+			for (int i = 0; i < titles.Length; i++)
+			{
+				GameObject row = Part(detail.gameObject, "_bonus" + i);
+				titles[i] = Part(row, "Title").AddComponent<UILabel>();
+				values[i] = Part(row, "Value").AddComponent<UILabel>();
+			}
+			SetField(detail, "_labelBonusTitles", titles);
+			SetField(detail, "_labelBonusValues", values);
+		});
 		Wire<GreatBattleDifficultScrollView>(list => list.GetComponent<UIScrollView>().verticalScrollBar = Part(list.gameObject, "_scrollBar").AddComponent<UIScrollBar>());
 		// A difficulty's row: a tap on it, and its info button.
 		Wire<GreatBattleDifficultElem>(elem =>
