@@ -135,6 +135,8 @@ public static partial class Conventions
 				places[i] = Part(status.gameObject, "_nullChara" + i);
 			SetField(status, "_nullCharas", places);
 		});
+		// A tap on a member of the party opens the party's edit.
+		Wire<GreatBattlePartyStatusCharacterView>(member => member.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(member, "OnClicked")));
 		// The board's map view sits on the scene's map object, which holds the characters' light.
 		Wire<SeqGreatBattle>(seq =>
 		{

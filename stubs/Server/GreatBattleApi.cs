@@ -12,7 +12,7 @@ namespace GameServer
 	internal static class GreatBattleApi
 	{
 		// The game's TreasureKind.greatbattle_item, MasterData.ItemType, AbilityStatus and BattleResult.Win.
-		const int GREATBATTLE_ITEM = 15, TOKEN_ITEM = 1, AVAILABLE = 1, USING = 2, WIN = 1, ABILITY_MAX = 3;
+		const int GREATBATTLE_ITEM = 15, TOKEN_ITEM = 1, LIFE_ITEM = 2, AVAILABLE = 1, USING = 2, WIN = 1, ABILITY_MAX = 3;
 		const int MONEY = 10, GACHA_COIN = 11;
 		// The game's tutorial step once the tutorial is over.
 		const int TutorialFinished = 1024;
@@ -314,8 +314,8 @@ namespace GameServer
 
 		/// <summary>
 		/// The piece stops on squares_id. An enemy not yet beaten answers the battle set-up (the enemy set,
-		/// the party's cards and characters, what is left of the enemy from a lost battle). Any other
-		/// square is stepped on once: its treasure, event or dice are given.
+		/// the party's cards and characters, what is left of the enemy from a lost battle and the wave it was
+		/// lost in). Any other square is stepped on once: its treasure, event or dice are given.
 		/// </summary>
 		static JsonObject Entry(Req req)
 		{
@@ -334,7 +334,7 @@ namespace GameServer
 			JsonObject answer = Res.Ok();
 			if (square["enemy_id"].I() != 0 && !Stepped(run, id)) {
 				answer["questInfo"] = QuestInfo(req, square);
-				answer["enemyContinue"] = gb["enemyHp"] != null ? new JsonObject { ["wave_seq"] = 0, ["enemy"] = gb["enemyHp"].DeepClone() } : null;
+				answer["enemyContinue"] = gb["enemyHp"] != null ? new JsonObject { ["wave_seq"] = gb["enemyWave"].I(), ["enemy"] = gb["enemyHp"].DeepClone() } : null;
 			} else if (!Stepped(run, id)) {
 				Step(req, square);
 				if (square["treasure_id"].I() != 0) {
@@ -519,8 +519,8 @@ namespace GameServer
 
 		/// <summary>
 		/// The party's HP after the battle is kept. A win steps on the square, gives its treasure and uses
-		/// up the items in use; a loss keeps what is left of the enemy for the rematch and counts the
-		/// retired revenants.
+		/// up the items in use; a loss keeps what is left of the enemy (each by its enemyIdx) and the wave it
+		/// was lost in (wc, from 1) for the rematch and counts the retired revenants.
 		/// </summary>
 		static JsonObject Result(Req req)
 		{
@@ -554,19 +554,22 @@ namespace GameServer
 				}
 			} else {
 				gb["enemyHp"] = JsonNode.Parse(req.Str("enemy_hp") ?? "[]");
+				gb["enemyWave"] = req.Int("wc");
 				run["retire_cnt"] = run["retire_cnt"].I() + req.Int("retire_cnt");
 			}
 			return Data(req, req.User.AddStatus(answer).Body(Res.GREATBATTLE_CARD_LIST, Res.OVERRIDE, Cards(req, false)));
 		}
 
-		// A revenant down is brought back with full HP for one of its lives.
+		// A revenant down is brought back with full HP for one revival item (master "greatbattleItem" of
+		// type 2) of the run's items.
 		static JsonObject RecoverLife(Req req)
 		{
 			JsonObject card = req.User.Find(State(req)["cards"].AsArray(), "idx", req.Long("cidx"));
-			if (card == null || card["life_cnt"].I() <= 0) {
+			int item = ItemOfType(req, LIFE_ITEM);
+			if (card == null || Count(State(req)["items"].AsObject(), item) <= 0) {
 				return Res.Err(ERR_LACK_ITEM);
 			}
-			card["life_cnt"] = card["life_cnt"].I() - 1;
+			Add(State(req)["items"].AsObject(), item, -1);
 			card["hp_current"] = req.User.Find(req.User.cards, "idx", card["idx"].L())["hp"].I();
 			return Data(req, Res.Ok().Body(Res.GREATBATTLE_CARD_LIST, Res.OVERRIDE, new JsonArray(card.DeepClone())));
 		}
@@ -627,8 +630,9 @@ namespace GameServer
 
 		/// <summary>
 		/// The run ends (at the goal, or retired) and is paid: money and gacha points for the way come,
-		/// at the goal the main rewards, the next difficulty and a higher battle level (the clear bonus
-		/// when few revenants retired). The earnings (greatbattle_earns) are answered until another run.
+		/// at the goal the main rewards (master main_reward_list, each with its amount), the next difficulty
+		/// and a higher battle level (the clear bonus when few revenants retired). The earnings
+		/// (greatbattle_earns) are answered until another run.
 		/// </summary>
 		static JsonObject End(Req req)
 		{
@@ -650,7 +654,7 @@ namespace GameServer
 					run["step"] = 100;
 					run["goal_cnt"] = run["goal_cnt"].I() + 1;
 					foreach (JsonObject main in Setting(req)["main_reward_list"].AsArray().OfType<JsonObject>()) {
-						JsonObject detail = Grant.Detail(Kind((string)main["type"]), main["id"].I(), (string)main["type"] == "stone" ? 10 : 1000);
+						JsonObject detail = Grant.Detail(Kind((string)main["type"]), main["id"].I(), main["val"].I());
 						Grant.Give(req, answer, detail.DeepClone().AsObject());
 						rewards.Add(detail);
 					}

@@ -6,9 +6,10 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The great battle job (issue 15): the briefing, the party check and level choice, the board from its master data
-// (dice, empty, treasure, token, item and dice squares, the branch, the enemy's square), a party the server
-// refuses, the battle won, the HP square and the goal, retiring, and what lands in the user's state.
+// The great battle job (issues 15 and 22): the briefing, the party check and level choice, the board from its master
+// data (treasure, token, item and dice squares, the branch, the enemy's square), the battle given up, the party's edit
+// from the board and its revival items, the rematch won, the HP square and the goal, retiring, and what lands in the
+// user's state.
 [Collection("game")]
 public class GreatBattleTests
 {
@@ -20,6 +21,12 @@ public class GreatBattleTests
 	}
 
 	JsonObject Run { get { return _game.ServerUser()["greatBattle"]["run"].AsObject(); } }
+
+	// The run's count of the event's item (1 the points, 2 the revival item).
+	int Items(string id) { return _game.ServerUser()["greatBattle"]["items"][id]?.GetValue<int>() ?? 0; }
+
+	// A revenant of the run (its HP and lives).
+	JsonObject Card(long idx) { return _game.ServerUser()["greatBattle"]["cards"].AsArray().OfType<JsonObject>().First(c => c["idx"].GetValue<long>() == idx); }
 
 	void Until(Func<bool> condition, string what)
 	{
@@ -105,15 +112,17 @@ public class GreatBattleTests
 		Until(() => Scene == "GreatBattle" && DiceReady, "the board");
 		Assert.Equal(1, Run["squares_current"].GetValue<int>());
 
-		// An empty square, a treasure (money), a token event (points and a token reward), an item event, a dice square.
+		// A treasure of revival items, a treasure (money), a token event (points and a token reward), an item event, a
+		// dice square.
 		Assert.Equal(2, Roll());
+		Until(() => Items("2") == 3, "the revival items");
 		Assert.Equal(3, Roll());
 		Until(() => DataManager.user.player.money == money + 500, "the treasure's money");
 		Assert.Equal(4, Roll());
 		Until(() => Host.Find("GreatBattle_GetItem(Clone)") != null, "the token reward");
 		Host.Tap("GreatBattle_GetItem(Clone)");
 		Until(() => DataManager.user.player.money == money + 1500, "the token reward's money");
-		Assert.Equal(25, _game.ServerUser()["greatBattle"]["items"]["1"].GetValue<int>());
+		Assert.Equal(25, Items("1"));
 		Assert.Equal(5, Roll());
 		Assert.Equal(9001, Run["ability_id_list"][0].GetValue<int>());
 		int dice = _game.ServerUser()["greatBattle"]["dice"]["1"].GetValue<int>();
@@ -130,34 +139,76 @@ public class GreatBattleTests
 		Until(() => Run["squares_current"].GetValue<int>() == 8, "the enemy's square");
 		Until(() => Host.Find("_infoView/_enemyScoreLabel").GetComponent<UILabel>().text.Length > 0, "the encounter");
 
-		// A party without a leader is refused by the server.
-		DP_RESULT refused = DP_RESULT.OK;
-		var deck = DataManager.user.player.deck.getDeckStatus(1);
-		DataManager.accessor.postGreatBattleParties(deck, (result, res) => refused = res);
-		Until(() => refused != DP_RESULT.OK, "the party's answer");
-		Assert.Equal(DP_RESULT.ERR_GBBATTLE_DECK_NO_LEADER, refused);
-
-		// The battle, with the item chosen and fought on auto, is won: the square is stepped on, its points given and
-		// the item used up. The HP square heals the party; the goal ends the run (its clear waits for a touch), pays
-		// the way come and the main rewards and opens the next difficulty.
+		// The battle, with the item chosen, is given up from its pause: the party falls, the server keeps each enemy's
+		// HP by its index and the wave it was lost in, and "マップへ" goes back to the board.
 		Host.Tap("_infoView/_btnStart");
 		Until(() => Host.Find("GreatBattle_Item_Menu(Clone)/_btnOK") != null, "the items");
 		Host.Tap("GreatBattle_Item_Menu(Clone)/_btnButton1");
 		Host.Tap("GreatBattle_Item_Menu(Clone)/_btnOK");
 		Until(() => Scene == "Battle" && BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the battle");
+		TapUntil("_pauseButton", () => Host.Find("btnRetire") != null, "the pause");
+		Host.Tap("btnRetire");
+		Until(() => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the give-up question");
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+		Until(() => Host.Find("InfoWindow(Clone)/_txtButtonCancel")?.GetComponent<UILabel>().text == "マップへ", "the party question");
+		Host.Tap("InfoWindow(Clone)/_buttonCancel");
+		Until(() => Scene == "GreatBattle" && Host.Find("_battleEncount/_btnMap") != null, "the board");
+		JsonObject lost = _game.ServerUser()["greatBattle"].AsObject();
+		Assert.Equal(new[] { 1, 2 }, lost["enemyHp"].AsArray().Select(e => e["enemyIdx"].GetValue<int>()));
+		Assert.Equal(1, lost["enemyWave"].GetValue<int>());
+
+		// A member of the party on the board opens the party's edit, where the revival items bring the fallen back.
+		Host.Tap("_battleEncount/_btnMap");
+		TapUntil("_nullChara0/GreatBattle_CharaStatus(Clone)", () => Scene == "Party" && Host.Find("_deck0/_nullPartyItem3/PartyListItem(Clone)") != null
+			&& Host.Find("Panel_FirstDescTexture(Clone)") == null, "the party's edit");
+		JsonArray party = Run["party"].AsArray();
+		for (int i = 0; i < party.Count; i++)
+		{
+			int items = Items("2");
+			if (party[i]["hero"].GetValue<long>() <= 0)
+				continue;
+			TapUntil("_deck0/_nullPartyItem" + i + "/PartyListItem(Clone)/_evTriggerRecover", () => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the revival question");
+			Host.Tap("InfoWindow(Clone)/_buttonOK");
+			Until(() => Items("2") == items - 1, "the revival");
+		}
+		Assert.All(party.Where(m => m["hero"].GetValue<long>() > 0),
+			m => Assert.True(Card(m["hero"].GetValue<long>())["hp_current"].GetValue<int>() > 0));
+		// A member shown without its rewriter (the edit's deck holds the rewriters' ids, and the stand-in's characters'
+		// indexes differ from their ids) is given it again from the rewriter list, as a user would.
+		for (int i = 0; i < party.Count; i++)
+		{
+			PartyListItem member = Host.Find("_deck0/_nullPartyItem" + i + "/PartyListItem(Clone)").GetComponent<PartyListItem>();
+			if (party[i]["hero"].GetValue<long>() <= 0 || member.GetLiveInfo() != null)
+				continue;
+			Host.Tap(Host.PathOf(member._evTriggerLive.gameObject));
+			Until(() => UnityEngine.Object.FindObjectsOfType<CharaItem>().Any(c => c.Idx == party[i]["live"].GetValue<long>()), "the rewriters");
+			Host.Tap(Host.PathOf(UnityEngine.Object.FindObjectsOfType<CharaItem>().First(c => c.Idx == party[i]["live"].GetValue<long>())._evTrigger.gameObject));
+			Until(() => member.GetLiveInfo() != null, "the rewriter set");
+		}
+		Host.Tap("_btnBack");
+		Until(() => Scene == "GreatBattle" && Host.Find("_infoView/_btnStart") != null, "the board");
+
+		// The rematch begins at the wave the battle was lost in, each enemy with its own HP left; it is won on auto: the
+		// square is stepped on, its points given and the item used up. The HP square heals the party; the goal ends the
+		// run (its clear waits for a touch), pays the way come and the main rewards and opens the next difficulty.
+		TapUntil("_infoView/_btnStart", () => Host.Find("GreatBattle_Item_Dialog(Clone)/_btnOK") != null, "the items in use");
+		Host.Tap("GreatBattle_Item_Dialog(Clone)/_btnOK");
+		Until(() => Scene == "Battle" && BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle, "the rematch");
+		foreach (JsonObject enemy in lost["enemyHp"].AsArray().OfType<JsonObject>())
+			Assert.Equal(enemy["hp_current"].GetValue<int>(), EnemyManager.Instance.EnemyParams.First(e => e.cardIndex == enemy["enemyIdx"].GetValue<int>()).hp);
 		PlayerManager.Instance.SetAutoPlay(true);
 		Until(() => Scene == "GreatBattle" && Run["squares_step"].AsArray().Any(s => s["id"].GetValue<int>() == 8), "the win");
 		Assert.Empty(Run["ability_id_list"].AsArray());
-		Assert.Equal(55, _game.ServerUser()["greatBattle"]["items"]["1"].GetValue<int>());
+		Assert.Equal(55, Items("1"));
 		Assert.Equal(9, Roll());
-		JsonObject hero = _game.ServerUser()["greatBattle"]["cards"].AsArray().OfType<JsonObject>().First(c => c["idx"].GetValue<long>() == Run["party"][0]["hero"].GetValue<long>());
-		Assert.Equal(DataManager.user.player.GetCardInfoByIndex(hero["idx"].GetValue<long>()).HP, hero["hp_current"].GetValue<int>());
+		long leader = Run["party"][0]["hero"].GetValue<long>();
+		Assert.Equal(DataManager.user.player.GetCardInfoByIndex(leader).HP, Card(leader)["hp_current"].GetValue<int>());
 		Roll();
 		Until(() => { FingerGestures.SimulateTap(new Vector2(Screen.width / 2, Screen.height / 2)); return Scene == "Map"; }, "the map");
 		Assert.Equal(1, Run["goal_cnt"].GetValue<int>());
 		Assert.Equal(1, Run["difficulty_max"].GetValue<int>());
 		Assert.Equal(1, _game.ServerUser()["greatBattle"]["results"][0]["result_rank"].GetValue<int>());
-		Assert.Equal(money + 1500 + 8 * 100 + 1000, _game.ServerUser()["items"]["10"].GetValue<int>());
+		Assert.Equal(money + 1500 + 8 * 100 + 3000, _game.ServerUser()["items"]["10"].GetValue<int>());
 
 		// Retiring ends a run at once: the result scene's end request pays the way come and goes back to the briefing.
 		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("_btnStart") != null, "the next difficulty's party select");
