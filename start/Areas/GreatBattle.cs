@@ -42,8 +42,42 @@ public static partial class Conventions
 		foreach (string info in new[] { "gbt_squareinfo_pointtrout", "gbt_squareinfo_itemname", "gbt_squareinfo_diceget", "gbt_squareinfo_hprecovery" })
 			PrefabTypes[info] = new[] { typeof(GreatBattleSquareInfoView) };
 
-		// The briefing: its back button and the difficulty list's scroll bar.
-		Wire<SeqGreatBattleBriefing>(briefing => Button(briefing.gameObject, "_btnBack", briefing, "OnClickBack"));
+		// The briefing: its back button, the event's and the rewards' web pages, the special effects' list, and the
+		// difficulty list's scroll bar.
+		Wire<SeqGreatBattleBriefing>(briefing =>
+		{
+			Button(briefing.gameObject, "_btnBack", briefing, "OnClickBack");
+			Button(briefing.gameObject, "_btnWebInfo", briefing, "OnWebInfoClicked");
+			Button(briefing.gameObject, "_btnRewardInfo", briefing, "OnRewardInfoClicked");
+			Button(briefing.gameObject, "_btnSpEffect", briefing, "OnClickSpEffect");
+		});
+		// The special effects' list of the briefing (2D_WC/Prefab/Common/SpEffectWindow, not the party's window of that
+		// name) and its close button.
+		AssetMakers.Add((path, type) =>
+		{
+			if (path != MapSpEffectWindow.kResPath)
+				return null;
+			GameObject prefab = EngineHost.CreatePrefab("SpEffectWindow");
+			MapSpEffectWindow window = EngineHost.AddFilled<MapSpEffectWindow>(prefab);
+			Button(prefab, "btn_Obj_Btn_Close", window, "OnClickClose");
+			Wire(prefab);
+			return prefab;
+		});
+		// A difficulty's detail: its close button and the battle level bonus rows.
+		Wire<PanelGreatBattleDetail>(detail =>
+		{
+			Button(detail.gameObject, "null_BACK", detail, "OnClickClose");
+			var titles = new UILabel[4];
+			var values = new UILabel[4];
+			for (int i = 0; i < titles.Length; i++)
+			{
+				GameObject row = Part(detail.gameObject, "_bonus" + i);
+				titles[i] = Part(row, "Title").AddComponent<UILabel>();
+				values[i] = Part(row, "Value").AddComponent<UILabel>();
+			}
+			SetField(detail, "_labelBonusTitles", titles);
+			SetField(detail, "_labelBonusValues", values);
+		});
 		Wire<GreatBattleDifficultScrollView>(list => list.GetComponent<UIScrollView>().verticalScrollBar = Part(list.gameObject, "_scrollBar").AddComponent<UIScrollBar>());
 		// A difficulty's row: a tap on it, and its info button.
 		Wire<GreatBattleDifficultElem>(elem =>
@@ -101,6 +135,8 @@ public static partial class Conventions
 				places[i] = Part(status.gameObject, "_nullChara" + i);
 			SetField(status, "_nullCharas", places);
 		});
+		// A tap on a member of the party opens the party's edit.
+		Wire<GreatBattlePartyStatusCharacterView>(member => member.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(member, "OnClicked")));
 		// The board's map view sits on the scene's map object, which holds the characters' light.
 		Wire<SeqGreatBattle>(seq =>
 		{
@@ -196,23 +232,6 @@ public static partial class Conventions
 		});
 		Wire<PanelGreatBattleResultList>(list => Button(list.gameObject, "_btnClose", list, "OnClickClose"));
 
-		// The result scene: its screens (the treasures' places for a batch of 1 to 10 chests, the user's
-		// result with places for 1 to 5 rewards), hidden until their turn, and a tap anywhere.
-		Wire<SeqGreatBattleResult>(result =>
-		{
-			GameObject treasures = Part(result.gameObject, "PhaseTreasure");
-			GameObject user = Part(result.gameObject, "PhaseUser");
-			treasures.SetActive(false);
-			user.SetActive(false);
-			var phases = new SeqGreatBattleResultPhase[] { EngineHost.AddFilled<SeqGreatBattleResultPhaseTreasure>(treasures), EngineHost.AddFilled<SeqGreatBattleResultPhaseUser>(user) };
-			for (int count = 1; count <= 10; count++)
-				Places(Part(treasures, "Null" + count), count);
-			for (int count = 1; count <= 5; count++)
-				Places(Part(Field<GameObject>(phases[1], "_nullReward"), "Null_" + count), count);
-			SetField(result, "_phases", phases);
-			Button(result.gameObject, "_btnScreen", result, "OnScreenClicked");
-		});
-
 		Wire<PanelGreatBattleResumption>(dialog =>
 		{
 			Button(dialog.gameObject, "_btnYes", dialog, "OnClickYes");
@@ -226,13 +245,6 @@ public static partial class Conventions
 		var child = new GameObject(name);
 		child.transform.SetParent(parent.transform, false);
 		return child;
-	}
-
-	// count places named 1 to count, as a layout's children.
-	static void Places(GameObject layout, int count)
-	{
-		for (int i = 1; i <= count; i++)
-			Part(layout, i.ToString());
 	}
 
 	// A clip of the effect's art, with the event at its end (none when null).
