@@ -35,11 +35,12 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>A new character (CharaInfo), at level 1.</summary>
+		/// <summary>A new character (CharaInfo), at level 1; its index is its id, as the great battle's party reads a
+		/// rewriter's id as its index.</summary>
 		public static JsonObject NewChara(Req req, int cid)
 		{
 			return new JsonObject {
-				["idx"] = req.User.NewIdx(), ["id"] = cid, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1,
+				["idx"] = cid, ["id"] = cid, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1,
 				["ability_lv"] = new JsonArray(1, 0), ["mvpCount"] = 0,
 				["attacker_param"] = 100, ["rider_param"] = 100, ["shooter_param"] = 100, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
 			};

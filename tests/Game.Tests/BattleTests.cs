@@ -61,9 +61,7 @@ public class BattleTests
 			JsonArray charas = user["charas"].AsArray();
 			foreach (int id in new[] { 2, 3 }.Where(id => !charas.OfType<JsonObject>().Any(c => (int)c["id"] == id)))
 			{
-				long idx = (long)user["nextIdx"];
-				user["nextIdx"] = idx + 1;
-				charas.Add(new JsonObject { ["idx"] = idx, ["id"] = id, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
+				charas.Add(new JsonObject { ["idx"] = id, ["id"] = id, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
 					["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100 });
 			}
 			edit?.Invoke(user);

@@ -173,18 +173,6 @@ public class GreatBattleTests
 		}
 		Assert.All(party.Where(m => m["hero"].GetValue<long>() > 0),
 			m => Assert.True(Card(m["hero"].GetValue<long>())["hp_current"].GetValue<int>() > 0));
-		// A member shown without its rewriter (the edit's deck holds the rewriters' ids, and the stand-in's characters'
-		// indexes differ from their ids) is given it again from the rewriter list, as a user would.
-		for (int i = 0; i < party.Count; i++)
-		{
-			PartyListItem member = Host.Find("_deck0/_nullPartyItem" + i + "/PartyListItem(Clone)").GetComponent<PartyListItem>();
-			if (party[i]["hero"].GetValue<long>() <= 0 || member.GetLiveInfo() != null)
-				continue;
-			Host.Tap(Host.PathOf(member._evTriggerLive.gameObject));
-			Until(() => UnityEngine.Object.FindObjectsOfType<CharaItem>().Any(c => c.Idx == party[i]["live"].GetValue<long>()), "the rewriters");
-			Host.Tap(Host.PathOf(UnityEngine.Object.FindObjectsOfType<CharaItem>().First(c => c.Idx == party[i]["live"].GetValue<long>())._evTrigger.gameObject));
-			Until(() => member.GetLiveInfo() != null, "the rewriter set");
-		}
 		Host.Tap("_btnBack");
 		Until(() => Scene == "GreatBattle" && Host.Find("_infoView/_btnStart") != null, "the board");
 

@@ -84,11 +84,9 @@ public class MapTests
 		{
 			if (charas.OfType<JsonObject>().Any(c => (int)c["id"] == id))
 				continue;
-			long idx = (long)user["nextIdx"];
-			user["nextIdx"] = idx + 1;
 			charas.Add(new JsonObject
 			{
-				["idx"] = idx, ["id"] = id, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
+				["idx"] = id, ["id"] = id, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
 				["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
 			});
 		}
@@ -295,11 +293,9 @@ public class MapTests
 		OpenMap(user =>
 		{
 			QuestOf(user, 90110001)["win_cnt"] = 1;
-			long idx = (long)user["nextIdx"];
-			user["nextIdx"] = idx + 1;
 			user["charas"].AsArray().Add(new JsonObject
 			{
-				["idx"] = idx, ["id"] = 11, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
+				["idx"] = 11, ["id"] = 11, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
 				["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
 			});
 		});

@@ -49,12 +49,12 @@ public class PartyTests
 		Host.Frames(300);
 	}
 
-	// A copy of the user's first card (or character) as another one of master id, with an index of its own; a
-	// card has its hero's first hp, attack, sell price and weapon.
+	// A copy of the user's first card (or character) as another one of master id, with an index of its own (a
+	// character's is its id, as the server gives it); a card has its hero's first hp, attack, sell price and weapon.
 	static long Add(JsonObject user, string list, int id)
 	{
-		long idx = (long)user["nextIdx"];
-		user["nextIdx"] = idx + 1;
+		long idx = list == "charas" ? id : (long)user["nextIdx"];
+		user["nextIdx"] = (long)user["nextIdx"] + 1;
 		JsonObject copy = user[list][0].DeepClone().AsObject();
 		copy["idx"] = idx;
 		copy["id"] = id;

@@ -162,9 +162,7 @@ public class ShopTests
 		JsonArray charas = user["charas"].AsArray();
 		if (charas.Count < 2)
 		{
-			long idx = (long)user["nextIdx"];
-			user["nextIdx"] = idx + 1;
-			charas.Add(new JsonObject { ["idx"] = idx, ["id"] = 2, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
+			charas.Add(new JsonObject { ["idx"] = 2, ["id"] = 2, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
 				["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100 });
 		}
 		user["places"] = new JsonArray(
