@@ -66,6 +66,12 @@ public static partial class Conventions
 			}
 			list._pageActive = PartyMade<UISprite>(list.gameObject, "_pageActive", 9);
 		});
+		// A card's ability rows: one for each kind (attack, field, action, musou) and the special one.
+		Wire<CardAbilityListBox>(box =>
+		{
+			PartySlots(box, nameof(box._abilityInfo), 4);
+			PartySlots(box, nameof(box._abilityInfoSP), 1);
+		});
 		// A character's two unique abilities and its matching with the three jobs.
 		Wire<CharaItem>(item =>
 		{

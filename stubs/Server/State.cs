@@ -48,7 +48,8 @@ namespace GameServer
 		public int create_time;
 		public int loginTotal;
 		public int lastLoginDay;
-		public long nextIdx = 1;
+		// Cards, weapons and presents are numbered from here, apart from the characters, whose index is their id.
+		public long nextIdx = 1000;
 		public JsonArray charas = new JsonArray();
 		public JsonArray cards = new JsonArray();
 		public JsonArray weapons = new JsonArray();
