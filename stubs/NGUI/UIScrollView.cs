@@ -313,6 +313,8 @@ public class UICenterOnChild : MonoBehaviour
 		Vector3 middle = Middle(view);
 		Transform nearest = null;
 		foreach (Transform child in transform) {
+			// the view's scroll bars are no elements of its content
+			if (IsBar(view.horizontalScrollBar, child) || IsBar(view.verticalScrollBar, child)) continue;
 			if (child.gameObject.activeInHierarchy && (nearest == null || (child.position - middle).sqrMagnitude < (nearest.position - middle).sqrMagnitude))
 				nearest = child;
 		}
@@ -324,6 +326,8 @@ public class UICenterOnChild : MonoBehaviour
 		UIScrollView view = UIScrollView.Above(gameObject);
 		if (view != null && target != null) Center(view, target);
 	}
+
+	static bool IsBar(UIProgressBar bar, Transform child) { return bar != null && bar.transform == child; }
 
 	// The window's middle, in the world.
 	static Vector3 Middle(UIScrollView view)
