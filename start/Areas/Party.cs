@@ -155,6 +155,18 @@ public static partial class Conventions
 			item._statusTag.transform.SetParent(item._objStatusTag.transform, false);
 			item._statusTagTxt.transform.SetParent(item._objStatusTag.transform, false);
 		});
+		// The colliders the prefabs carry where a touch is taken (the party tutorial opens its frame on the first
+		// collider under each place it points at): a party member's character and partner, a character and a card
+		// in the lists, the change window's OK button and the back button.
+		Wire<PartyListItem>(item =>
+		{
+			item._liveCollider = item._objLive.AddComponent<BoxCollider>();
+			item._revCollider = item._objRev.AddComponent<BoxCollider>();
+		});
+		Wire<CharaItem>(item => item._collider = item._evTrigger.gameObject.AddComponent<BoxCollider>());
+		Wire<CardListItem>(item => item._revenantCollider = item._objRevenantList.AddComponent<BoxCollider>());
+		Wire<RevenantConfirmWindow>(window => window._objBtnOK.AddComponent<BoxCollider>());
+		Wire<SeqParty>(seq => seq._btnBack.AddComponent<BoxCollider>());
 		// The tutorials drive the sequence and the party list their scene holds.
 		Wire<SeqPartyTutorial>(tutorial =>
 		{
