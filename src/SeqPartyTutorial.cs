@@ -195,6 +195,7 @@ public class SeqPartyTutorial : MonoBehaviour
 			// While the tutorial flow is active, hand over to the next sequence; outside it, just
 			// hide the dialog and mark this helper disabled.
 			if( TutorialManager.IsTutorial() ) {
+				DataManager.user.player.deck = _seqParty.GetPartyDeck();
 				TutorialManager.NextTutorialSequence( true );
 			}
 			else {

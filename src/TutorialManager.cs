@@ -641,7 +641,7 @@ public static class TutorialManager
 						}
 					}
 				}
-			}, (int)_tutorialStep, null, false );
+			}, (int)_tutorialStep, DataManager.user.player.deck, false );
 			break;
 		}
 		return nextSeq;

@@ -109,12 +109,6 @@ public static partial class Conventions
 			PartySlots(panel, nameof(panel._slotTxt), 3);
 			PartySlots(panel, nameof(panel._evTriggerSlot), 3);
 		});
-		// A card's abilities: a slot for each of the four kinds (attack, field, action, musou) and one special.
-		Wire<CardAbilityListBox>(box =>
-		{
-			PartySlots(box, nameof(box._abilityInfo), 4);
-			PartySlots(box, nameof(box._abilityInfoSP), 1);
-		});
 		// The compose effect shows up to ten materials and the time in two-digit hours and minutes.
 		Wire<CardComposeEffect>(effect =>
 		{
