@@ -133,6 +133,12 @@ public static partial class Conventions
 			bonus._conditionInfo = Enumerable.Range(0, 3).Select(i => (BonusBalloonWindow.ConditionInfo)BattlePlain(BattleChild(bonus.gameObject, "Condition" + i),
 				new BonusBalloonWindow.ConditionInfo())).ToArray();
 		});
+		// The battle option window (the pause menu's option): its OK (saves and closes it) and default buttons.
+		Wire<BattleOption>(option =>
+		{
+			BattleClick(BattleChild(option.gameObject, "btnOK"), option, "OnOK");
+			BattleClick(BattleChild(option.gameObject, "btnDefault"), option, "OnDefault");
+		});
 		// Too little AP: a recovery row's parts (name, owned, needed, icon, use button, mask) found by its own editor
 		// set-up (Reset), which also binds the use button; the list's close button.
 		Wire<MapQuestCureAPElem>(elem =>
