@@ -48,9 +48,11 @@ public static partial class Conventions
 		PrefabTypes["TutorialSkipButton"] = new[] { typeof(TutorialSkip) };
 		Wire<TutorialSkip>(skip => skip._skip.functionName = "OnSkipButton");
 		// What the tutorial battle's lessons point at: a press on a character's summon panel selects it (and
-		// starts its hold and flick), a press on the musou gauge starts its hold and flick, as their prefabs' triggers do.
+		// starts its hold and flick), a press on the musou gauge's full button starts its hold and flick, as their
+		// prefabs' triggers do.
 		Wire<PanelSummonChara>(panel => OnPress(panel.gameObject, panel, "OnSelect"));
-		Wire<MusouGauge>(gauge => OnPress(gauge.gameObject, gauge, "OnMusou"));
+		Wire<MusouGauge>(gauge => OnPress((GameObject)typeof(MusouGauge).GetField("_buttonFull",
+			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(gauge), gauge, "OnMusou"));
 		// The intro scene: a texture for each of its fifteen pictures (_resources) and the hero's stand.
 		Wire<SeqIntro>(intro =>
 		{

@@ -232,7 +232,7 @@ public class BattleTests
 		Assert.True(MusouManager.Instance.IsEnableMusou());
 		_game.Until(() => CharacterManager.Instance.GetEnemies().Any(e => e.IsTargetable()), "an enemy on the field");
 		CharaBehavior[] targets = CharacterManager.Instance.GetEnemies().Where(e => e.IsTargetable()).ToArray();
-		Host.Drag("_musouGauge", 0, 200);
+		Host.Drag("_musouGauge/_buttonFull", 0, 200);
 		// The battle waits while the cut-in plays; then the strike (four times the helper's attack) fells them.
 		_game.Until(() => !InterfaceManager.Instance.GetMusouCutIn().IsCutInEnd(), "the musou's cut-in");
 		_game.Until(() => InterfaceManager.Instance.GetMusouCutIn().IsCutInEnd(), "the musou's strike");
