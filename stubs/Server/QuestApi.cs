@@ -219,10 +219,10 @@ namespace GameServer
 				CountMissions(req, answer);
 				UserApi.TutorialQuestWon(req, qid, answer);
 			} else {
+				// an event's difficulty gives back of its own stamina, as its screen tells the user
 				JsonObject digest = Digest(req, qid);
-				if (digest != null && digest["area_id"].I() != 1) {
-					u.stmRefillTime -= digest["stamina"].I() * 7 / 10 * req.Master.Get("const")["stamina_recover"].I();
-				}
+				int paid = level != null ? level["stamina"].I() : digest != null && digest["area_id"].I() != 1 ? digest["stamina"].I() : 0;
+				u.stmRefillTime -= paid * 7 / 10 * req.Master.Get("const")["stamina_recover"].I();
 			}
 			if (res == Win && level != null) {
 				earns["quest_reward"] = MapApi.EventWon(req, answer, qid, level);
