@@ -291,7 +291,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Receives the presents asked for (p=idx ...): each is removed from the box and given. A card
-		/// that would pass the card limit stays in the box.
+		/// that would pass the card limit (with the cards received before it) stays in the box.
 		/// </summary>
 		static JsonObject Receive(Req req)
 		{
@@ -299,11 +299,13 @@ namespace GameServer
 			JsonObject answer = Res.Ok();
 			JsonArray removed = new JsonArray();
 			List<JsonObject> given = new List<JsonObject>();
+			int cards = u.cards.Count;
 			foreach (long idx in req.Longs("p")) {
 				JsonObject present = u.Find(u.presents, "idx", idx);
 				if (present == null) continue;
 				JsonObject data = present["data"].AsObject();
-				if (data["type"].I() == Grant.CARD && u.cards.Count + data["val"].I() > u.cardMax) continue;
+				if (data["type"].I() == Grant.CARD && cards + data["val"].I() > u.cardMax) continue;
+				if (data["type"].I() == Grant.CARD) cards += data["val"].I();
 				u.presents.Remove(present);
 				removed.Add(new JsonObject { ["idx"] = idx });
 				given.Add((JsonObject)data.DeepClone());

@@ -272,6 +272,28 @@ public class LotteryTests
 		_game.EditServerUser(user => user["cardMax"] = 100);
 	}
 
+	// Receiving all with room for one more card takes one card; the other stays in the box, and the game offers no,
+	// compose or the shop.
+	[Fact]
+	public void ReceivingAllPastAFullCardBoxTakesOnlyTheCardsThatFit()
+	{
+		Open("Map", user =>
+		{
+			user["cardMax"] = user["cards"].AsArray().Count + 1;
+			user["presents"] = new JsonArray(Present(900004, 0, 1001, 1), Present(900005, 0, 1001, 1));
+		});
+		int cards = DataManager.user.player.card.Length;
+		SequenceManager.ChangeSequence("Present");
+		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn(), "the present box");
+
+		Host.Tap("_goBtnSelectAll");
+		_game.Until(() => Host.Find("Null_Buttons/Button0") != null, "the full box's dialog");
+		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
+		Assert.Single(_game.ServerUser()["presents"].AsArray());
+		Host.Tap("Null_Buttons/Button0");
+		_game.EditServerUser(user => user["cardMax"] = 100);
+	}
+
 	[Fact]
 	public void ANewCardWithAMeetingDramaLeadsFromThePresentBoxIntoTheRewardSceneWhichPlaysIt()
 	{
