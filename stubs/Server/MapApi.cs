@@ -46,18 +46,17 @@ namespace GameServer
 		{
 			JsonArray progress = new JsonArray();
 			foreach (JsonObject story in req.Master.Rows("chainstoryinfo", "chainstoryinfo")) {
-				JsonArray quests = StoryQuests(req, story);
+				JsonArray quests = EpisodeQuests(req, story["story_id"].I(), story["type"].I());
 				int cleared = quests.Count(q => req.User.finished.OfType<JsonObject>().Any(f => f["quest_id"].I() == q.I()));
 				progress.Add(new JsonObject { ["story_id"] = story["story_id"].I(), ["clear_cnt"] = cleared });
 			}
 			answer.Body(Res.CHAINSTORY_INFO, Res.REPLACE, progress);
 		}
 
-		// A chain story's quests: those of its episode (the master episodeinfo of the story's id and type).
-		static JsonArray StoryQuests(Req req, JsonObject story)
+		// The quests of an episode (the master episodeinfo of the id and type): a chain story's, a hero's.
+		internal static JsonArray EpisodeQuests(Req req, int id, int type)
 		{
-			JsonObject episodes = req.Master.Rows("episodeinfo", "episodeinfo")
-				.FirstOrDefault(e => e["id"].I() == story["story_id"].I() && e["type"].I() == story["type"].I());
+			JsonObject episodes = req.Master.Rows("episodeinfo", "episodeinfo").FirstOrDefault(e => e["id"].I() == id && e["type"].I() == type);
 			return episodes?["episode"]?[0]?["quest"] as JsonArray ?? new JsonArray();
 		}
 
@@ -72,7 +71,7 @@ namespace GameServer
 				return;
 			}
 			foreach (JsonObject story in req.Master.Rows("chainstoryinfo", "chainstoryinfo")) {
-				JsonArray quests = StoryQuests(req, story);
+				JsonArray quests = EpisodeQuests(req, story["story_id"].I(), story["type"].I());
 				if (!quests.Any(q => q.I() == qid)) {
 					continue;
 				}

@@ -319,8 +319,7 @@ namespace GameServer
 		{
 			UserState u = req.User;
 			JsonArray cards = new JsonArray(u.cards.OfType<JsonObject>().GroupBy(c => c["id"].I()).Select(copies => {
-				JsonObject episodes = req.Master.Rows("episodeinfo", "episodeinfo").FirstOrDefault(e => e["id"].I() == copies.Key && e["type"].I() == 0);
-				JsonArray quests = episodes?["episode"]?[0]?["quest"] as JsonArray ?? new JsonArray();
+				JsonArray quests = MapApi.EpisodeQuests(req, copies.Key, 0);
 				return (JsonNode)new JsonObject {
 					["cid"] = copies.Key, ["lv"] = copies.Max(c => c["lv"].I()),
 					["quest"] = new JsonArray(quests.Where(q => u.Find(u.quests, "id", q.L()) != null).Select(q => (JsonNode)q.I()).ToArray()),
