@@ -54,6 +54,7 @@ public class daUser
 	{
 		int removed = offeredList.RemoveAll(p => p.uid == uid);
 		offeredCount.cnt = System.Math.Max(0, offeredCount.cnt - removed);
+		offereds = System.Math.Max(0, offereds - removed);
 	}
 
 	// 一覧が無い、取り直す時刻を過ぎた、または取り直しを頼まれている

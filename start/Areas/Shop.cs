@@ -63,12 +63,19 @@ public static partial class Conventions
 			}
 			ShopSet(dialog, "_btnColArr", colliders);
 		});
-		// A helper row (friend lists, register confirmation): its display parameters, a plain class its initializer sets.
+		// A helper row (friend lists, register confirmation): its display parameters, a plain class its initializer sets,
+		// nested as the script reads them: the ability page's parts in its root (each ability's icon and name in the
+		// slot's parent, which hides an empty slot), the status page's in its own; the info switch shows one root.
 		// Its buttons: select and accept call OnClickElem, reject and remove OnClickNo, the face OnClickFace; the select
 		// button's collider is what the tutorial's pointer frames.
 		Wire<HelperInfoElem>(elem =>
 		{
-			ShopFillPlain(elem.gameObject, ShopGet(elem, "_displayParameters"));
+			object display = ShopGet(elem, "_displayParameters");
+			ShopFillPlain((GameObject)ShopGet(elem, "_infoAbilityRoot"), ShopGet(display, "_page00"));
+			ShopFillPlain((GameObject)ShopGet(elem, "_infoStatusRoot"), ShopGet(display, "_page01"));
+			foreach (object ability in (Array)ShopGet(ShopGet(display, "_page00"), "_abilities"))
+				foreach (string part in new[] { "_spriteIcon", "_labelName" })
+					((Component)ShopGet(ability, part)).transform.SetParent(((GameObject)ShopGet(ability, "_parent")).transform, false);
 			string[] buttons = { "_goBtnSelectHelper", "_goBtnFriendAccept", "_goBtnFriendReject", "_goBtnFriendRemove" };
 			string[] handlers = { "OnClickElem", "OnClickElem", "OnClickNo", "OnClickNo" };
 			for (int i = 0; i < buttons.Length; i++)
@@ -120,7 +127,8 @@ public static partial class Conventions
 		Wire<OptionScenarioTopCategoryElem>(elem => ShopParts(elem.gameObject, "Label", "btnBg/opt_gui_btn_00"));
 		// Revenant list: the centre anchor (with the hero quest panel), the sort panel (wired as the other sort panels,
 		// with its buttons), the switch between stories and fragments; the character list's endless grid (its rows, apart
-		// from the list's labels) and its sort button; the character rows.
+		// from the list's labels) and its sort button; the character rows, their fragment counts in the fragment part
+		// (which the list's mode shows or hides).
 		Wire<PanelOptionRevenant>(panel =>
 		{
 			ShopParts(panel.gameObject, "anchor_center/Panel_heroquest", "Panel_SortCard_opt");
@@ -134,7 +142,12 @@ public static partial class Conventions
 			ShopAdd(list.gameObject, "Grid", typeof(UIEndlessGrid));
 			ShopClick(list.transform.Find("btnSort").gameObject.AddComponent<UIEventTrigger>().onClick, list, "OnClickSort");
 		});
-		Wire<OptionRevenantCharElem>(elem => ShopParts(elem.gameObject, "SpriteBg"));
+		Wire<OptionRevenantCharElem>(elem =>
+		{
+			ShopParts(elem.gameObject, "SpriteBg");
+			foreach (string label in new[] { "_fragmentNow", "_fragmentMax" })
+				((Component)ShopGet(elem, label)).transform.SetParent(((GameObject)ShopGet(elem, "_fragment")).transform, false);
+		});
 		// Item list: the list under its sliding root, each row with its use button and its icon for the explanation.
 		Wire<PanelOptionItem>(panel =>
 		{
@@ -219,8 +232,15 @@ public static partial class Conventions
 		PrefabTypes["ShopBannerScrollElem_00"] = new[] { typeof(ShopBannerScrollElem) };
 		Wire<ShopBannerScrollElem>(elem => ShopParts(elem.gameObject, "btnPrice/btn/LabelPrice", "btnInfo", "SpriteBg", "SpriteItem01", "SpriteBadge",
 			"param/Sprite_line", "param/LabelName", "param/bought_num", "LabelMessage"));
-		Wire<ShopElemItem>(elem => ShopParts(elem.gameObject, "btnPrice/RM/LabelPrice", "btnPrice/RM/LabelPrice_00", "btnPrice/RM/Sprite_icon", "btnPrice/State",
-			"LabelMessage", "category/LabelCategory", "param/LabelName", "param/bought_num/Label_01", "SpriteItem00", "SpriteBadge", "btnInfo"));
+		// An RM or VIP row: its trigger is its price button's (the row's own script looks on the row first, and the row
+		// carries none, nor anything else not put on it), the item's texture beside its sprite.
+		Wire<ShopElemItem>(elem =>
+		{
+			ShopSet(elem.gameObject, "m_placeholder", false);
+			ShopParts(elem.gameObject, "btnPrice/RM/LabelPrice", "btnPrice/RM/LabelPrice_00", "btnPrice/RM/Sprite_icon", "btnPrice/State",
+				"LabelMessage", "category/LabelCategory", "param/LabelName", "param/bought_num/Label_01", "SpriteItem00", "TextureItem00", "SpriteBadge", "btnInfo");
+			ShopAdd(elem.gameObject, "TextureItem00", typeof(TextureController));
+		});
 		PrefabTypes["ShopItemDetail"] = new[] { typeof(ShopItemDetail) };
 		Wire<ShopItemDetail>(detail => ShopParts(detail.gameObject, "null_col", "SpriteClose", "null_/LabelMessage", "null_/LabelName",
 			"null_/null_icon/Obj_Sprite/SpriteIcon01", "null_/null_icon/Obj_Sprite/SpriteIcon02", "null_/null_icon/Obj_Texture/TextureIcon"));
@@ -270,6 +290,7 @@ public static partial class Conventions
 		{
 			ShopParts(panel.gameObject, "LabelValue", "null_window/PanelScrollViewBg/btnClose/SpriteClose", "null_window/PanelScrollViewBg/btnLaw",
 				"PanelBg/btnSpriteCol");
+			ShopAdd(panel.gameObject, "LabelValue", typeof(UILabel));
 			ShopAdd(panel.gameObject, "null_window", typeof(TweenScale));
 		});
 		Wire<ShopECubeElem>(elem => ShopParts(elem.gameObject, "Normal/LabelName", "Normal/null_extraInfo/LabelMessage", "Normal/null_Limit/Label_Limit",

@@ -106,7 +106,7 @@ public class BattleTests
 		TapTheQuest(() => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
 		int row = 1;
 		if (helperHero != null)
-			_game.Until(() => (row = Enumerable.Range(1, 9).FirstOrDefault(i => Label("HelperInfoElem(Clone)/_labelReveName#" + i) == helperHero)) > 0, helperHero + " among the helpers");
+			_game.Until(() => (row = Enumerable.Range(1, 9).FirstOrDefault(i => Label("HelperInfoElem(Clone)/_infoStatusRoot/_labelReveName#" + i) == helperHero)) > 0, helperHero + " among the helpers");
 		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper#" + row, () => Label("mPanelPartySelect/_labelTitle") == "商店街の異変", "the party select");
 		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Battle", "the battle");
 		_game.Until(() => BattleManager.Exists() && BattleManager.Instance.GetState() == BattleManager.State.Battle

@@ -112,7 +112,7 @@ public class ShopTests
 		int tickets = (int?)_game.ServerUser()["items"]["18"] ?? 0;
 		for (int i = 0; i < 3; i++)
 		{
-			TapUntil("rm/Table/elem00", () => Host.Find("_confrimExchange/Window") != null, "the exchange's question");
+			TapUntil("rm/Table/elem00/btnPrice", () => Host.Find("_confrimExchange/Window") != null, "the exchange's question");
 			string memory = DataManager.item.GetName((int)ItemCode.TOKEN_ITEM);
 			Assert.Equal(string.Format("交換には{0}が必要なのだ。\n交換するであるか？", memory), Text("Null_Message/Label_Message"));
 			Assert.Equal(DataManager.item.GetUnit((int)ItemCode.TOKEN_ITEM) + "で交換！", Text("Null_Price/Label_Price00"));
@@ -125,7 +125,7 @@ public class ShopTests
 
 		Until(() => Text("rm/Table/elem00/param/bought_num/Label_01") == "0/3", "the goods' limit reached");
 		Assert.Equal("購入済み", Text("rm/Table/elem00/LabelMessage"));
-		Assert.False(Host.Tap("rm/Table/elem00"));
+		Assert.False(Host.Tap("rm/Table/elem00/btnPrice"));
 		Host.Frames(60);
 		Assert.Null(Host.Find("_confrimExchange/Window"));
 	}
@@ -279,7 +279,7 @@ public class ShopTests
 	}
 
 	// The revenant list counts the revenants owned (the user's card kinds among the twelve) and opens an owned one's
-	// profile; the switch shows fragments, the sort button orders the list by name.
+	// profile; no fragment counts in the stories' mode, the switch shows fragments, the sort button orders the list by name.
 	[Fact]
 	public void TheRevenantListShowsTheOwnedRevenantsAndSwitchesAndSorts()
 	{
@@ -287,6 +287,8 @@ public class ShopTests
 		int owned = _game.ServerUser()["cards"].AsArray().Select(c => (int)c["id"]).Distinct().Count();
 		OpenOption("btn06", "OptionRevenantAllLevel(Clone)/_labelTotal");
 		Assert.Equal(owned + "/12", Text("OptionRevenantAllLevel(Clone)/_labelTotal"));
+		Until(() => Host.Find("OptionRevenantCharList(Clone)/Grid/00/SpriteBg") != null, "the rows");
+		Assert.Null(Host.Find("_fragmentNow"));
 
 		TapUntil("_switch", () => Text("_SwitchLabel") == "フラグメント", "the fragments");
 		TapUntil("btnSort", () => Host.Find("Panel_SortCard_opt/_sortTypeBtn10/_evTrigger") != null, "the sort panel");
@@ -333,8 +335,9 @@ public class ShopTests
 		Assert.Null((string)_game.ServerUser()["password"]);
 	}
 
-	// Friends: an offer to one who is a friend already is refused with the game's message; a request accepted and one
-	// refused leave the request list and its count; a friend removed.
+	// Friends: an offer to one who is a friend already is refused with the game's message; the change button shows the
+	// requests' abilities instead of their status; a request accepted and one refused leave the request list and its
+	// count (the tab's too); a friend removed.
 	[Fact]
 	public void FriendsAreAskedAcceptedRefusedAndRemovedAndTheRequestsCounted()
 	{
@@ -348,8 +351,12 @@ public class ShopTests
 		Assert.Equal(Message.Get(Message.Error.FriendOfferToFriend), TapForMessage(register, "SystemWindow/_message", "SystemWindow/_btnOK"));
 
 		TapUntil("btnNotice", () => Text("Grid/00/_labelCharaName") == "ミオ", "the requests");
+		TapUntil("btnChange", () => Text("Grid/00/_infoAbilityRoot/_labelReveName") == "時渡りの英雄", "the requests' abilities");
+		Assert.Null(Host.Find("Grid/00/_infoStatusRoot/_labelHp"));
+		TapUntil("btnChange", () => Host.Find("Grid/00/_infoStatusRoot/_labelHp") != null, "the requests' status");
 		TapForMessage("Grid/00/_goBtnFriendAccept");
 		Until(() => Text("Grid/00/_labelCharaName") == "ユウト" && Host.Find("Grid/01/_labelCharaName") == null, "the request accepted gone");
+		Until(() => Text("_friendReqCounter/_labelNum") == "1", "the tab's count lowered");
 		Assert.Equal(1, DataManager.user.offeredCount.cnt);
 		Assert.True(DataManager.user.isFriend(500003));
 		TapForMessage("Grid/00/_goBtnFriendReject");
@@ -372,7 +379,7 @@ public class ShopTests
 		Until(() => Host.Find("Panel_HelperSelect/HelperInfoElem(Clone)") != null, "the helpers");
 		var rows = UnityEngine.Object.FindObjectsOfType<HelperInfoElem>().ToDictionary(
 			row => row.transform.Find("_labelCharaName").GetComponent<UILabel>().text,
-			row => (row.transform.Find("_labelReveName").GetComponent<UILabel>().text, row.transform.Find("_labelLastPlayedTime").GetComponent<UILabel>().text));
+			row => (row.transform.Find("_infoStatusRoot/_labelReveName").GetComponent<UILabel>().text, row.transform.Find("_labelLastPlayedTime").GetComponent<UILabel>().text));
 		Assert.Equal(("森の槍兵", "24時間前"), rows["ユウト"]);
 		Assert.Equal("1時間前", rows["ハルカ"].Item2);
 		Assert.Equal("10分前", rows["ミオ"].Item2);
