@@ -307,15 +307,24 @@ public static partial class Conventions
 		return prefab;
 	}
 
-	// A character's slot of the pause menu: its parts, five summon cost icons (two points each), three cover abilities.
+	// A character's slot of the pause menu: its parts, five summon cost icons (two points each), three cover abilities;
+	// the name, job and model lie in the common panel, the status rows in the first panel, the abilities and musou in
+	// the second (the menu's switch shows one of the two).
 	static PauseInfo.CharacterInfo PauseSlot(GameObject slot)
 	{
-		return (PauseInfo.CharacterInfo)BattlePlain(slot, new PauseInfo.CharacterInfo
+		var info = (PauseInfo.CharacterInfo)BattlePlain(slot, new PauseInfo.CharacterInfo
 		{
 			sprSummonCost = BattleParts<UISprite>(slot, "SummonCost", 5),
 			sprAbilityIcon = BattleParts<UISprite>(slot, "AbilityIcon", 3),
 			labelAbilityText = BattleParts<UILabel>(slot, "AbilityText", 3),
 		});
+		foreach (Component part in new Component[] { info.sprJob, info.labelNameRew, info.labelNameRev, info.viewModel })
+			part.transform.SetParent(info.objCommon.transform, false);
+		foreach (Component part in new Component[] { info.labelHp, info.sprHpGauge, info.sprHpOverGauge, info.labelAtk, info.labelTime, info.transStatusRoot }.Concat(info.sprSummonCost))
+			part.transform.SetParent(info.objPanel1.transform, false);
+		foreach (Component part in new Component[] { info.sprMusouIcon, info.labelMusouText, info.sprMusouPlate }.Concat(info.sprAbilityIcon).Concat(info.labelAbilityText))
+			part.transform.SetParent(info.objPanel2.transform, false);
+		return info;
 	}
 
 	// A plain part of a prefab: its empty serialized objects become children of the slot, each named as its field.

@@ -155,6 +155,17 @@ public static partial class Conventions
 			item._statusTag.transform.SetParent(item._objStatusTag.transform, false);
 			item._statusTagTxt.transform.SetParent(item._objStatusTag.transform, false);
 		});
+		// What the game hides holds its trigger or label: the release window's Yes, No and Close buttons, a potential's
+		// button (hidden at its top level), the weapon list's no-match message and a card's revival (a fallen card's).
+		Wire<PotentialReleaseWindow>(window =>
+		{
+			window._evTriggerYes.transform.SetParent(window._objBtnYes.transform, false);
+			window._evTriggerNo.transform.SetParent(window._objBtnNo.transform, false);
+			window._evTriggerClose.transform.SetParent(window._objBtnClose.transform, false);
+		});
+		Wire<PotentialAbilityListItem>(item => item._evTriggerBtn.transform.SetParent(item._objBtn.transform, false));
+		Wire<PanelWeaponList>(list => list._messageTxt.transform.SetParent(list._objNoItemMsg.transform, false));
+		Wire<CardListItem>(item => item._evTriggerRecover.transform.SetParent(item._objLifeRecover.transform, false));
 		// The colliders the prefabs carry where a touch is taken (the party tutorial opens its frame on the first
 		// collider under each place it points at): a party member's character and partner, a character and a card
 		// in the lists, the change window's OK button and the back button.

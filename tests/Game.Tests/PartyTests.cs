@@ -362,10 +362,10 @@ public class PartyTests
 		long card = (long)_game.ServerUser()["cards"][0]["idx"];
 		Until(() => Host.Find("_grid/00/_evTriggerRevenant") != null, "the revenants with potentials");
 		Host.Tap("_grid/00/_evTriggerRevenant");
-		Until(() => Host.Find("PotentialAbilityListItem(Clone)/_evTriggerBtn") != null, "the card's potentials");
-		Host.Tap("PotentialAbilityListItem(Clone)/_evTriggerBtn");
-		Until(() => Host.Find("PotentialAbilityReleaseWindow(Clone)/_evTriggerYes") != null, "the release window");
-		Host.Tap("PotentialAbilityReleaseWindow(Clone)/_evTriggerYes");
+		Until(() => Host.Find("PotentialAbilityListItem(Clone)/_objBtn/_evTriggerBtn") != null, "the card's potentials");
+		Host.Tap("PotentialAbilityListItem(Clone)/_objBtn/_evTriggerBtn");
+		Until(() => Host.Find("PotentialAbilityReleaseWindow(Clone)/_objBtnYes/_evTriggerYes") != null, "the release window");
+		Host.Tap("PotentialAbilityReleaseWindow(Clone)/_objBtnYes/_evTriggerYes");
 		Until(() => Host.Find("Null_Rev_PotentialityAbility(Clone)/_evTrigger") != null, "the release effect");
 
 		JsonObject user = _game.ServerUser();
