@@ -156,7 +156,8 @@ public static partial class Conventions
 			item._statusTagTxt.transform.SetParent(item._objStatusTag.transform, false);
 		});
 		// What the game hides holds its trigger or label: the release window's Yes, No and Close buttons, a potential's
-		// button (hidden at its top level), the weapon list's no-match message and a card's revival (a fallen card's).
+		// button (hidden at its top level), the weapon list's no-match message, a card's revival (a fallen card's) and
+		// its lives left.
 		Wire<PotentialReleaseWindow>(window =>
 		{
 			window._evTriggerYes.transform.SetParent(window._objBtnYes.transform, false);
@@ -165,7 +166,11 @@ public static partial class Conventions
 		});
 		Wire<PotentialAbilityListItem>(item => item._evTriggerBtn.transform.SetParent(item._objBtn.transform, false));
 		Wire<PanelWeaponList>(list => list._messageTxt.transform.SetParent(list._objNoItemMsg.transform, false));
-		Wire<CardListItem>(item => item._evTriggerRecover.transform.SetParent(item._objLifeRecover.transform, false));
+		Wire<CardListItem>(item =>
+		{
+			item._evTriggerRecover.transform.SetParent(item._objLifeRecover.transform, false);
+			item._lifeTxt.transform.SetParent(item._objLife.transform, false);
+		});
 		// The colliders the prefabs carry where a touch is taken (the party tutorial opens its frame on the first
 		// collider under each place it points at): a party member's character and partner, a character and a card
 		// in the lists, the change window's OK button and the back button.

@@ -315,6 +315,19 @@ public class MapTests
 		Assert.False(Host.Find("_colBtnFortuneTelling").GetComponent<Collider>().enabled);
 	}
 
+	// Before the fortune teller is met, her house shows what opens it; its OK closes the notice and the city takes taps.
+	[Fact]
+	public void FortuneTellingBeforeItsHouseOpensShowsWhatOpensItUntilOK()
+	{
+		OpenMap();
+		OpenSearch();
+		const string notice = "ChainQuestConditionNormal(Clone)", condition = "null_cond1_0/ChainQuestConditionElem(Clone)/_labelCond";
+		TapUntil("_colBtnFortuneTelling", () => Label(condition) != null, "the notice");
+		Assert.Contains("「ミコト」", Label(condition));
+		TapUntil(notice + "/null/Null_pattern_00/btnOK", () => Host.Find(notice) == null, "the notice closed");
+		TapUntil("_colBtnFortuneTelling", () => Host.Find(notice) != null, "the notice again");
+	}
+
 	// The chain story's first chapter is a drama, which opens the second, a battle; the second's win is the story's
 	// second clear, which pays the story's special reward for it (5 stones).
 	[Fact]

@@ -372,6 +372,11 @@ public class PartyTests
 		Assert.Equal(1, (int)Find(user, "cards", card)["potentialLv"][0]);
 		Assert.Equal(0, (int)user["cores"]["1"]);
 		Assert.Equal(2500, (int)user["items"]["10"]);
+		// with no cores left the window offers only Close
+		Until(() => !Host.Tap("Null_Rev_PotentialityAbility(Clone)/_evTrigger"), "the potentials again");
+		Host.Tap("PotentialAbilityListItem(Clone)/_objBtn/_evTriggerBtn");
+		Until(() => Host.Find("PotentialAbilityReleaseWindow(Clone)/_objBtnClose/_evTriggerClose") != null, "the window short of cores");
+		Assert.Null(Host.Find("PotentialAbilityReleaseWindow(Clone)/_objBtnYes/_evTriggerYes"));
 	}
 
 	// In the weapon scene: the sword set in the card's second slot (it becomes the main one), the first slot made
