@@ -362,16 +362,21 @@ public class PartyTests
 		long card = (long)_game.ServerUser()["cards"][0]["idx"];
 		Until(() => Host.Find("_grid/00/_evTriggerRevenant") != null, "the revenants with potentials");
 		Host.Tap("_grid/00/_evTriggerRevenant");
-		Until(() => Host.Find("PotentialAbilityListItem(Clone)/_evTriggerBtn") != null, "the card's potentials");
-		Host.Tap("PotentialAbilityListItem(Clone)/_evTriggerBtn");
-		Until(() => Host.Find("PotentialAbilityReleaseWindow(Clone)/_evTriggerYes") != null, "the release window");
-		Host.Tap("PotentialAbilityReleaseWindow(Clone)/_evTriggerYes");
+		Until(() => Host.Find("PotentialAbilityListItem(Clone)/_objBtn/_evTriggerBtn") != null, "the card's potentials");
+		Host.Tap("PotentialAbilityListItem(Clone)/_objBtn/_evTriggerBtn");
+		Until(() => Host.Find("PotentialAbilityReleaseWindow(Clone)/_objBtnYes/_evTriggerYes") != null, "the release window");
+		Host.Tap("PotentialAbilityReleaseWindow(Clone)/_objBtnYes/_evTriggerYes");
 		Until(() => Host.Find("Null_Rev_PotentialityAbility(Clone)/_evTrigger") != null, "the release effect");
 
 		JsonObject user = _game.ServerUser();
 		Assert.Equal(1, (int)Find(user, "cards", card)["potentialLv"][0]);
 		Assert.Equal(0, (int)user["cores"]["1"]);
 		Assert.Equal(2500, (int)user["items"]["10"]);
+		// with no cores left the window offers only Close
+		Until(() => !Host.Tap("Null_Rev_PotentialityAbility(Clone)/_evTrigger"), "the potentials again");
+		Host.Tap("PotentialAbilityListItem(Clone)/_objBtn/_evTriggerBtn");
+		Until(() => Host.Find("PotentialAbilityReleaseWindow(Clone)/_objBtnClose/_evTriggerClose") != null, "the window short of cores");
+		Assert.Null(Host.Find("PotentialAbilityReleaseWindow(Clone)/_objBtnYes/_evTriggerYes"));
 	}
 
 	// In the weapon scene: the sword set in the card's second slot (it becomes the main one), the first slot made
