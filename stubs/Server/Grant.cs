@@ -1,5 +1,6 @@
 // Stand-in for the game server: gives the user a reward (an ItemDetail {type, id, val}: card,
 // character, item, stone, weapon, core) and adds the body node that shows the change to the game.
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -46,11 +47,13 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>A new weapon from the weapon master data.</summary>
+		/// <summary>A new weapon from the weapon master data, with its price.</summary>
 		public static JsonObject NewWeapon(Req req, int wid)
 		{
+			JsonObject weapon = req.Master.Row("weaponlist", "weaponlist", "id", wid);
 			return new JsonObject {
-				["idx"] = req.User.NewIdx(), ["id"] = wid, ["abilities"] = new JsonArray(), ["locked"] = false, ["sell_gold"] = 100,
+				["idx"] = req.User.NewIdx(), ["id"] = wid, ["abilities"] = new JsonArray(), ["locked"] = false,
+				["sell_gold"] = weapon != null ? weapon["sell_gold"].I() : 100,
 			};
 		}
 
@@ -77,6 +80,10 @@ namespace GameServer
 					if ((bool)card["is_new"] && drama != null) added[added.Count - 1]["drama"] = drama.DeepClone();
 				}
 				answer.Body(Res.CARD_LIST, Res.APPEND, added);
+				// a hero who joins brings the hero's quests (the character quest list), which the game reads from any answer
+				if (added.Any(c => (bool)c["is_new"])) {
+					QuestApi.AddQuestLists(u, answer);
+				}
 				break;
 			}
 			case CHARA:

@@ -518,9 +518,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The party's HP after the battle is kept. A win steps on the square, gives its treasure and uses
-		/// up the items in use; a loss keeps what is left of the enemy (each by its enemyIdx) and the wave it
-		/// was lost in (wc, from 1) for the rematch and counts the retired revenants.
+		/// The party's HP after the battle is kept; a revenant that falls spends a life. A win steps on the square,
+		/// gives its treasure and uses up the items in use; a loss keeps what is left of the enemy (each by its
+		/// enemyIdx) and the wave it was lost in (wc, from 1) for the rematch and counts the retired revenants.
 		/// </summary>
 		static JsonObject Result(Req req)
 		{
@@ -533,6 +533,9 @@ namespace GameServer
 			foreach (JsonNode hp in JsonNode.Parse(req.Str("hero_hp") ?? "[]").AsArray()) {
 				JsonObject card = req.User.Find(gb["cards"].AsArray(), "idx", hp["hero_idx"].L());
 				if (card != null) {
+					if (card["hp_current"].I() > 0 && hp["hp_current"].I() <= 0) {
+						card["life_cnt"] = Math.Max(0, card["life_cnt"].I() - 1);
+					}
 					card["hp_current"] = Math.Max(0, hp["hp_current"].I());
 					card["awakening"] = hp["awakening"].I();
 				}
@@ -560,8 +563,8 @@ namespace GameServer
 			return Data(req, req.User.AddStatus(answer).Body(Res.GREATBATTLE_CARD_LIST, Res.OVERRIDE, Cards(req, false)));
 		}
 
-		// A revenant down is brought back with full HP for one revival item (master "greatbattleItem" of
-		// type 2) of the run's items.
+		// A revenant down is brought back with full HP and its life for one revival item (master "greatbattleItem"
+		// of type 2) of the run's items.
 		static JsonObject RecoverLife(Req req)
 		{
 			JsonObject card = req.User.Find(State(req)["cards"].AsArray(), "idx", req.Long("cidx"));
@@ -571,6 +574,7 @@ namespace GameServer
 			}
 			Add(State(req)["items"].AsObject(), item, -1);
 			card["hp_current"] = req.User.Find(req.User.cards, "idx", card["idx"].L())["hp"].I();
+			card["life_cnt"] = Math.Min(card["life_cnt_max"].I(), card["life_cnt"].I() + 1);
 			return Data(req, Res.Ok().Body(Res.GREATBATTLE_CARD_LIST, Res.OVERRIDE, new JsonArray(card.DeepClone())));
 		}
 

@@ -12,8 +12,8 @@ namespace GameServer
 	{
 		// The fortune teller (character 11) reads a fortune for three search tickets.
 		const int FortuneTeller = 11, FortuneTickets = 3;
-		// The best rank (QuestCurrent.Rank.S) a won raid difficulty shows.
-		const int RankS = 3;
+		// The ranks (QuestCurrent.Rank): none, B (the least a skip asks for), S.
+		const int RankNone = -1, RankB = 1, RankS = 3;
 		// The game's errors for a daily battle or subjugation not to be played now (its name "is not held now", back to
 		// time drive), answered for a difficulty already won as often as it may be today.
 		const int ErrDailyBattleEventFinished = 3502, ErrSubjugationEventFinished = 3302;
@@ -133,13 +133,13 @@ namespace GameServer
 					int wins;
 					if (u.raidWins.TryGetValue(RaidLevel(raid["raid_id"].I(), level["difficulty"].I()), out wins)) {
 						level["win_cnt"] = wins;
-						level["result_rank"] = u.raidWins.TryGetValue(RaidLevel(raid["raid_id"].I(), level["difficulty"].I()) + "/rank", out int rank) ? rank : RankS;
+						level["result_rank"] = u.raidWins.GetValueOrDefault(EventLevel("raid", raid["raid_id"].I(), level["difficulty"].I()), RankNone);
 						level["max_result_rank"] = level["result_rank"].I();
 					}
 				}
 				int end;
 				if (u.raidUnlocks.TryGetValue(raid["raid_id"].I(), out end) && UserState.Now < end) {
-					raid["unlock_data"] = new JsonObject { ["start"] = end - raid["key_time"].I() * 60, ["end"] = end };
+					raid["unlock_data"] = new JsonObject { ["start"] = u.raidUnlockStarts.GetValueOrDefault(raid["raid_id"].I(), end - raid["key_time"].I() * 60), ["end"] = end };
 					unlocks.Add(new JsonObject { ["raid_id"] = raid["raid_id"].I(), ["unlock_limit"] = end });
 				}
 			}
@@ -162,6 +162,7 @@ namespace GameServer
 			u.AddItem(key, -num);
 			int end = UserState.Now + num * raid["key_time"].I() * 60;
 			u.raidUnlocks[raid["raid_id"].I()] = end;
+			u.raidUnlockStarts[raid["raid_id"].I()] = UserState.Now;
 			JsonObject unlock = new JsonObject { ["key_num"] = num, ["start"] = UserState.Now, ["end"] = end, ["next_start"] = 0 };
 			return u.AddStatus(Raids(req)).Set("unlock_data", unlock);
 		}
@@ -295,15 +296,16 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A skip (a difficulty the user has won before, the raid list's best rank) spends skip points and the
-		/// difficulty's stamina and counts as a won raid.
+		/// A skip (a difficulty the user has won before at B or better, the raid list's best rank) spends skip points
+		/// and the difficulty's stamina and counts as a won raid at that best rank.
 		/// </summary>
 		static JsonObject RaidSkip(Req req)
 		{
 			UserState u = req.User;
 			int raid = req.Int("rid"), difficulty = req.Int("df");
 			int num = Math.Max(1, req.Int("num"));
-			if (!u.raidWins.ContainsKey(RaidLevel(raid, difficulty))) {
+			int rank = u.raidWins.GetValueOrDefault(EventLevel("raid", raid, difficulty), RankNone);
+			if (rank < RankB) {
 				return Res.Err(Res.ERR_RAID_SKIP_MIN_RANK);
 			}
 			if (u.skipPt < num) {
@@ -317,7 +319,7 @@ namespace GameServer
 			u.playDifficulty = difficulty;
 			RaidWon(u, raid, difficulty);
 			req.Args["res"] = new System.Collections.Generic.List<string> { QuestApi.Win.ToString() };
-			return QuestApi.Result(req, raid);
+			return QuestApi.Result(req, raid, rank);
 		}
 
 		/// <summary>

@@ -235,7 +235,7 @@ namespace GameServer
 			return u.AddStatus(answer);
 		}
 
-		// Stamina drinks fill the stamina, search tickets add search points; the item is used up.
+		// A stamina drink fills the stamina, the drink of 10 gives 10 AP, search tickets add search points; the item is used up.
 		static JsonObject UseItem(Req req)
 		{
 			UserState u = req.User;
@@ -245,7 +245,9 @@ namespace GameServer
 				return Res.Err(Res.ERR_NOT_ENOUGH);
 			}
 			u.AddItem(item, -val);
-			if (item == STAMINA_DRINK || item == STAMINA_DRINK10) {
+			if (item == STAMINA_DRINK10) {
+				u.AddStamina(val * 10, req.Master.Get("const")["stamina_recover"].I());
+			} else if (item == STAMINA_DRINK) {
 				u.stmRefillTime = UserState.Now;
 			} else if (item == SEARCH_TICKET) {
 				u.searchPt = Math.Min(u.searchMax, u.searchPt + val);

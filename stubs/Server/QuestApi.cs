@@ -18,6 +18,8 @@ namespace GameServer
 		static readonly float[] RankRates = { 1.0f, 1.3f, 1.6f, 2.0f };
 		// A continue's price in stones, as the lose panel shows and checks it.
 		const int ContinueStones = 10;
+		// The stamina recovery's type of the drink of 10 (ITEMUSE_TYPE) and the AP a vial of it gives.
+		const int Drink10 = 2, Drink10AP = 10;
 
 		public static void Register(Router r)
 		{
@@ -158,11 +160,11 @@ namespace GameServer
 		/// A win (res 1, or an OK drama) pays the quest's exp (to the user and the party's heroes), money
 		/// and its reward once, marks the quest cleared and opens the quests that follow it (tables.json
 		/// "questOpen"). A battle's rank is the number of bonus conditions met (rb0-rb2: none C, all three S;
-		/// a drama or a skip sends none and is S), the best kept; its energy (bp) times the rank's rate turns
-		/// into gacha points.
+		/// a drama sends none and is S, a skip keeps the rank given), the best kept; its energy (bp) times the rank's
+		/// rate turns into gacha points.
 		/// A loss gives back seven tenths of the stamina paid, as the game tells the user.
 		/// </summary>
-		internal static JsonObject Result(Req req, int qid)
+		internal static JsonObject Result(Req req, int qid, int skipRank = RankS)
 		{
 			UserState u = req.User;
 			int res = req.Int("res");
@@ -176,7 +178,7 @@ namespace GameServer
 				int exp = stamina * 10;
 				int gold = stamina * 50;
 				bool battle = req.Args.ContainsKey("rb0");
-				int rank = battle ? req.Int("rb0") + req.Int("rb1") + req.Int("rb2") : RankS;
+				int rank = battle ? req.Int("rb0") + req.Int("rb1") + req.Int("rb2") : skipRank;
 				u.AddExp(exp);
 				u.AddItem(10, gold);
 				u.AddItem(11, (int)(req.Int("bp") * RankRates[rank]));
@@ -211,11 +213,6 @@ namespace GameServer
 				}
 				earns["treasure"] = Drops(req, digest, answer);
 				answer.Set("result_rank", rank);
-				// A raid's best rank, by its difficulty, beside its wins ("raid/difficulty/rank"), for the raid list.
-				if (battle && u.playMode == "raid") {
-					string best = qid + "/" + u.playDifficulty + "/rank";
-					u.raidWins[best] = Math.Max(u.raidWins.GetValueOrDefault(best, -1), rank);
-				}
 				CountMissions(req, answer);
 				UserApi.TutorialQuestWon(req, qid, answer);
 			} else {
@@ -307,7 +304,8 @@ namespace GameServer
 			return req.User.AddStatus(Res.Ok());
 		}
 
-		// Full stamina for a stone or a drink (type 0 stone, 1 drink, 2 the big drink, val of them).
+		// Full stamina for a stone or a drink; the drink of 10 (type 0 stone, 1 drink, 2 the drink of 10, val of them)
+		// gives 10 AP a vial.
 		static JsonObject RecoverAP(Req req)
 		{
 			UserState u = req.User;
@@ -317,7 +315,11 @@ namespace GameServer
 					return Res.Err(Res.ERR_NOT_ENOUGH);
 				}
 			}
-			u.stmRefillTime = UserState.Now;
+			if (req.Int("type") == Drink10) {
+				u.AddStamina(times * Drink10AP, req.Master.Get("const")["stamina_recover"].I());
+			} else {
+				u.stmRefillTime = UserState.Now;
+			}
 			return u.AddStatus(Res.Ok()).Set("recovery_val", u.staminaMax);
 		}
 

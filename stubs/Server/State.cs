@@ -66,10 +66,11 @@ namespace GameServer
 		// Per gacha id: draws, step-up steps, an era gacha's box.
 		public JsonObject gachas = new JsonObject();
 		public Dictionary<string, int> incentives = new Dictionary<string, int>();
-		// Raids opened with keys: raid id -> the end of the opening.
+		// Raids opened with keys: raid id -> the end of the opening, and its start.
 		public Dictionary<int, int> raidUnlocks = new Dictionary<int, int>();
-		// Raids won: "raid/difficulty" -> wins (a won difficulty can be skipped); an event difficulty's best rank
-		// ("daily:1/0", "raid:1/0"), a raid's best rank ("raid/difficulty/rank") and a day's wins ("daily:1/0@DAY").
+		public Dictionary<int, int> raidUnlockStarts = new Dictionary<int, int>();
+		// Raids won: "raid/difficulty" -> wins; an event difficulty's best rank ("daily:1/0", "raid:1/0": a raid's
+		// best rank, by which it can be skipped) and a day's wins ("daily:1/0@DAY").
 		public Dictionary<string, int> raidWins = new Dictionary<string, int>();
 		public string account;
 		public string password;
@@ -135,6 +136,12 @@ namespace GameServer
 			if (Stamina(recover) < cost) return false;
 			stmRefillTime = Math.Max(stmRefillTime, Now) + cost * recover;
 			return true;
+		}
+
+		// AP given back (a drink of 10 a vial), up to the full stamina.
+		public void AddStamina(int ap, int recover)
+		{
+			stmRefillTime = Math.Max(Now, stmRefillTime - ap * recover);
 		}
 
 		public JsonObject Find(JsonArray list, string key, long value)
