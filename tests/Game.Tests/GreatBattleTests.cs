@@ -67,6 +67,11 @@ public class GreatBattleTests
 		_game.LogInPastTheTutorial(user =>
 		{
 			user.Remove("greatBattle");
+			// a revenant out of the party, standing when the party falls (with every revenant down the run ends)
+			JsonObject card = user["cards"][0].DeepClone().AsObject();
+			card["idx"] = (long)user["nextIdx"];
+			user["nextIdx"] = (long)user["nextIdx"] + 1;
+			user["cards"].AsArray().Add(card);
 		});
 		Until(() => Scene == "Map", "the map");
 		// the tutorial's dramas are over for a user past it (the login cut it short)

@@ -302,6 +302,9 @@ public class LotteryTests
 			JsonArray cards = user["cards"].AsArray();
 			foreach (JsonNode card in cards.Where(c => (int)c["id"] == 3001).ToList())
 				cards.Remove(card);
+			JsonArray quests = user["quests"].AsArray();
+			foreach (JsonNode quest in quests.Where(q => (int)q["id"] == 33001001).ToList())
+				quests.Remove(quest);
 			user["presents"] = new JsonArray(Present(900003, 0, 3001, 1));
 		});
 		SequenceManager.ChangeSequence("Present");
@@ -313,6 +316,8 @@ public class LotteryTests
 			"the card's drama", "mGoScreenButton");
 		TapUntil(() => Scene == "Present" && Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the present box again", "_dialogCollider", "_objBtnExit");
 		Assert.Equal(3001, DataManager.user.player.card.Last().ID);
+		// the hero's own quest comes with the hero, for time drive's hero page
+		Assert.Contains(DataManager.quest._charaQuestList, q => q.id == 33001001);
 		Assert.Empty(_game.ServerUser()["presents"].AsArray());
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
 	}

@@ -465,4 +465,61 @@ public class MapTests
 		Host.Tap("menuItem/menuItem_04");
 		Until(() => Scene == "Lottery", "the lottery");
 	}
+
+	// A raid's AP short (2 of 20, its difficulty asks 10): one vial of the 10-AP drink gives 10 AP, not a full fill.
+	[Fact]
+	public void TheTenAPDrinkGivesTenAPAVial()
+	{
+		OpenMap(user =>
+		{
+			user["items"]["17"] = 1;
+			user["staminaMax"] = 20;
+			user["stmRefillTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 18 * 480;
+		});
+		OpenEvent("01", "Panel_Raid(Clone)");
+		TapUntil("_difficultScrollView/elem00/_btnColSelect", () => Host.Find("item00/btnUse") != null, "the AP recovery");
+		TapUntil("item00/btnUse", () => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the drink's question");
+		Host.Tap("InfoWindow(Clone)/_buttonOK");
+		_game.Until(() => Label("InfoWindow(Clone)/_txtMessage")?.StartsWith("APを10回復しました。") == true, "the AP recovered");
+		Assert.Equal(12, DataManager.user.player.staminaNow);
+	}
+
+	// Two keys open the locked raid for two hours, and the raid list read again keeps it open.
+	[Fact]
+	public void ARaidOpenedWithTwoKeysStaysOpenForTwoHours()
+	{
+		OpenMap(user => user["items"]["200001"] = 2);
+		TapUntil("_raidBookIcon/_btn", () => Host.Find("Panel_RaidBook(Clone)") != null, "the raid book");
+		Settle();
+		Host.Tap("btnAll");
+		Host.Frames(60);
+		TapUntil("PageAll/_grid/02", () => Host.Find("Panel_Raid(Clone)") != null, "the locked raid");
+		Settle();
+		TapUntil("Btn_Lock", () => Host.Find("Button_OK") != null, "the key's question");
+		Host.Tap("Button_Plus");
+		Host.Frames(5);
+		Host.Tap("Button_OK");
+		Until(() => Label("Panel_Raid(Clone)/_labelHoldingTime") == "あと2時間", "the raid open for two hours");
+		TapUntil("_goBackRoot", () => Host.Find("Panel_Raid(Clone)") == null, "the raid book");
+		TapUntil("PageAll/_grid/02", () => Host.Find("Panel_Raid(Clone)") != null, "the raid again");
+		Settle();
+		Assert.Equal("あと2時間", Label("Panel_Raid(Clone)/_labelHoldingTime"));
+	}
+
+	// A difficulty won at B is skipped at B: the result has no S, and no reward of the raid's first clear at S.
+	[Fact]
+	public void ARaidDifficultyWonAtBIsSkippedAtB()
+	{
+		OpenMap(user =>
+		{
+			user["raidWins"] = new JsonObject { ["1/0"] = 1, ["raid:1/0"] = (int)QuestCurrent.Rank.B };
+			user["clientFlag"] = (long)user["clientFlag"] | (long)USER_FLAGS.READ_RAID_SKIP_GUIDE;
+		});
+		OpenEvent("01", "Panel_Raid(Clone)");
+		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
+		TapUntil("mPanelPartySelect/_btnSkip/btnSkip", () => Host.Find("Panel_Quest_SkipInfo(Clone)/btnOK") != null, "the skip's question");
+		TapUntil("Panel_Quest_SkipInfo(Clone)/btnOK", () => Scene == "BattleResult", "the skip's result");
+		Assert.Equal(QuestCurrent.Rank.B, DataManager.battle.earning.resultRank);
+		Assert.Null(DataManager.battle.earning.quest_reward);
+	}
 }
