@@ -235,7 +235,8 @@ namespace GameServer
 			return u.AddStatus(answer);
 		}
 
-		// A stamina drink fills the stamina, the drink of 10 gives 10 AP, search tickets add search points; the item is used up.
+		// A stamina drink fills the stamina, the drink of 10 gives 10 AP, search tickets add search points; the item is
+		// used up.
 		static JsonObject UseItem(Req req)
 		{
 			UserState u = req.User;
