@@ -144,11 +144,11 @@ public class LotteryTests
 			user["finished"] = new JsonArray(new JsonObject { ["quest_id"] = 10010001, ["quest_type"] = 2 });
 		});
 		ChooseEra();
-		Assert.Equal(10, BoxLeft());
+		Assert.Equal(80, BoxLeft());
 
 		Draw("null_btn2/btn0/LotteryBtnStoneTicket(Clone)", "_dialogConfirmNormal");
 		Assert.Equal(0, LotteryUtil.GetTicketTotal());
-		Assert.Equal(9, BoxLeft());
+		Assert.Equal(79, BoxLeft());
 
 		ChooseEra();
 		Func<string> reset = () =>
@@ -163,7 +163,7 @@ public class LotteryTests
 			return answer;
 		};
 		Assert.StartsWith("ＢＯＸの枚数をリセットしました", reset());
-		Assert.Equal(10, BoxLeft());
+		Assert.Equal(80, BoxLeft());
 		Assert.Equal("今日はこれ以上リセットできません", reset());
 	}
 
@@ -226,8 +226,7 @@ public class LotteryTests
 		Host.Tap("mGoBtnRate");
 		_game.Until(() => Host.Find("_trTable/00002/_labelRate") != null, "the rate list");
 		Assert.Equal("10.00%", Host.Find("_trTable/00002/_labelRate").GetComponent<UILabel>().text);
-		Transform ssrFrame = Host.Find("mRateScrollview/_trTable").transform.Cast<Transform>().Single(row => row.name.StartsWith("5") && row.name != "50000000");
-		Assert.Equal("100.00%", ssrFrame.FindChild("_labelRate").GetComponent<UILabel>().text);
+		Assert.Equal("100.00%", Host.Find("_trTable/52000001/_labelRate").GetComponent<UILabel>().text); // the frame's first SSR
 		Host.Tap("btnClose");
 		_game.Until(() => Host.Find("_trTable/00002") == null && Idle, "the gacha again");
 

@@ -212,10 +212,10 @@ public class PartyTests
 		string[] names = Enumerable.Range(0, 4).Select(i => Text("_grid/0" + i + "/_revenantName")).ToArray();
 		Assert.Equal(new[] { "渚の盾騎士", "辻の魔導士", "見習い剣士", "街の弓使い" }, names);
 
-		Sort("_filterRarityBtn2"); // rarity 3
-		Until(() => Host.Find("_grid/02/_revenantName") == null, "the list of rarity 3");
+		Sort("_filterRarityBtn3"); // rarity 4
+		Until(() => Host.Find("_grid/02/_revenantName") == null, "the list of rarity 4");
 		Assert.Equal("辻の魔導士", Text("_grid/01/_revenantName"));
-		Sort("_filterRarityBtn2", "_filterWeaponBtn4"); // bows
+		Sort("_filterRarityBtn3", "_filterWeaponBtn4"); // bows
 		Until(() => Host.Find("_grid/01/_revenantName") == null, "the list of bow holders");
 		Assert.Equal("街の弓使い", Text("_grid/00/_revenantName"));
 		Sort("_filterWeaponBtn4");
@@ -240,6 +240,7 @@ public class PartyTests
 		Until(PartyReady, "the decks");
 		Host.Tap("_btnMenu2/_evTrigger");
 		Until(() => Text("CharaItem_01/_relaterName") == "シンゴ", "the rewriter list");
+		Assert.Equal(DataManager.user.player.heroName, Text("CharaItem_00/_relaterName"));
 		Host.Tap("CharaItem_01/_evTrigger");
 		Until(() => Text("Panel_CharaInfo(Clone)/_charaNameTxt") == "シンゴ", "the rewriter's record");
 		Assert.Equal(2, Host.ActiveObjects().Count(o => o.name == "RewriterAbilityListItem(Clone)"));
@@ -282,7 +283,7 @@ public class PartyTests
 
 		JsonObject user = _game.ServerUser();
 		Assert.Null(Find(user, "cards", material));
-		Assert.Equal(5, (int)Find(user, "cards", baseIdx)["lv"]); // 1200 exp of a rarity 3 across jobs: 1080
+		Assert.Equal(7, (int)Find(user, "cards", baseIdx)["lv"]); // 2400 exp of a rarity 4 across jobs: 2160
 		Assert.Equal(2900, (int)user["items"]["10"]);
 	}
 
@@ -318,7 +319,7 @@ public class PartyTests
 		Assert.NotNull(Find(user, "cards", kept));
 		Assert.Null(Find(user, "cards", sold));
 		Assert.Equal(3000 + (int)Find(before, "cards", sold)["sellPrice"], (int)user["items"]["10"]);
-		Assert.Equal(3, (int)user["items"]["16"]); // the rarity 3 hero's rings
+		Assert.Equal(3, (int)user["items"]["16"]); // the rarity 4 hero's rings
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
 	}
 
