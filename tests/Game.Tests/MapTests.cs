@@ -470,6 +470,22 @@ public class MapTests
 		Until(() => Host.Find("Panel_TimeDrive(Clone)/_seqsubBondQuest/_bondQuestScrollView/_uiGrid/00") != null, "the hero quests again");
 	}
 
+	// With the time-travelling hero's quest open too, the hero page shows a row for each hero quest.
+	[Fact]
+	public void TimeDrivesHeroPageShowsARowForEachHeroQuest()
+	{
+		OpenMap(user =>
+		{
+			if (QuestOf(user, 33001001) == null)
+				user["quests"].AsArray().Add(new JsonObject { ["id"] = 33001001, ["type"] = 0, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+		});
+		OpenTimeDrive();
+		Host.Tap("btnBondQuest");
+		Until(() => Label("_bondQuestScrollView/_uiGrid/00/_labelName") != null, "the hero page");
+		Assert.Equal("2", Label("_questCnt4BondQuest/_labelNum"));
+		Assert.Equal(new[] { "時渡りの英雄", "見習い剣士" }, new[] { "00", "01" }.Select(row => Label("_bondQuestScrollView/_uiGrid/" + row + "/_labelName")).OrderBy(name => name, StringComparer.Ordinal));
+	}
+
 	[Fact]
 	public void TheMainMenuOpensAndItsItemGoesToItsScene()
 	{
