@@ -163,21 +163,21 @@ public class BattleTests
 		Assert.True(Item(after, 14) > Item(before, 14), "the treasure's drop (a stamina drink) is paid");
 	}
 
-	// A lost battle (its heroes too weak to stand, on manual play): the lose panel's continue takes the ten stones it
+	// A lost battle (its heroes too weak to stand, on manual play; all fallen, it is lost whatever the helper called
+	// in does, as the helper does not count): the lose panel's continue takes the ten stones it
 	// shows and the battle goes on; given up from the pause menu, the loss is reported: nothing is paid, and seven
 	// tenths of the AP come back.
 	[Fact]
 	public void ALostBattleIsContinuedForTenStonesThenGivenUpAndGivesBackAP()
 	{
-		JsonNode cards = null;
+		JsonNode charas = null;
 		OpenMap(user =>
 		{
-			cards = user["cards"].DeepClone();
-			foreach (JsonObject card in user["cards"].AsArray().OfType<JsonObject>())
-			{
-				card["hp"] = 1;
-				card["atk"] = 1;
-			}
+			// no partner fits its hero, so the heroes' HP and attack (their weapons' too) fall to one
+			charas = user["charas"].DeepClone();
+			foreach (JsonObject chara in user["charas"].AsArray().OfType<JsonObject>())
+				foreach (string job in new[] { "attacker_param", "rider_param", "shooter_param" })
+					chara[job] = 0;
 			user["stoneGiven"] = 25;
 			user["stonePay"] = 0;
 		});
@@ -200,7 +200,7 @@ public class BattleTests
 		Assert.Equal((int)entered["exp"], (int)after["exp"]);
 		int recover = DataManager.config.stamina_recover;
 		Assert.Equal((int)entered["stmRefillTime"] - 5 * 7 / 10 * recover, (int)after["stmRefillTime"]);
-		_game.EditServerUser(user => user["cards"] = cards.DeepClone()); // the heroes as strong as before, for the tests after
+		_game.EditServerUser(user => user["charas"] = charas.DeepClone()); // the heroes as strong as before, for the tests after
 	}
 
 	// With the touch stop option on (its default), a finger on the battlefield pauses the battle and lifting it
