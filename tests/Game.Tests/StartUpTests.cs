@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 using static GameFixture;
@@ -151,5 +152,91 @@ public class StartUpTests
 			return Scene == "Map" && !SequenceManager.IsTutorial();
 		}, "the free map", LoadingFrames);
 		Assert.True((int)_game.ServerUser()["tutorial"] > (int)TutorialManager.Step.TutorialEnd);
+	}
+
+	static string Label(string path)
+	{
+		UnityEngine.GameObject go = Host.Find(path);
+		return go != null ? go.GetComponent<UILabel>().text.Trim() : null;
+	}
+
+	// The guide's talk read on with taps, the other objects given tapped (or, "touch PATH", touched) now and then,
+	// until the condition.
+	void Guide(Func<bool> until, string what, params string[] paths)
+	{
+		_game.Until(() =>
+		{
+			if (UnityEngine.Time.frameCount % 30 == 0)
+				foreach (string path in paths.Prepend("_dialogCollider"))
+					_ = path.StartsWith("touch ") ? Host.Touch(path.Substring(6)) : Host.Tap(path);
+			return until();
+		}, what, LoadingFrames);
+	}
+
+	// The guide's talk read on until it says the line.
+	void Said(string line, params string[] paths)
+	{
+		Guide(() => Label("_messageLabel") == line, "the guide's line " + line, paths);
+	}
+
+	// The guide's talk read on until it waits (its dialog gone) with the object there, which is tapped.
+	void Point(string path)
+	{
+		int still = 0;
+		Guide(() => UnityEngine.Time.frameCount % 5 == 0
+			&& (still = !Host.Screen().Contains("[tap] DramaWindow(Clone)/_dialogCollider") && Host.Find(path) != null ? still + 1 : 0) > 3, "the guide to point at " + path);
+		Host.Tap(path);
+		Host.Frames(30);
+	}
+
+	// The path of the row whose label NAME shows the text.
+	string Row(string name, string text)
+	{
+		Func<UnityEngine.GameObject, bool> fits = go => go.name == name && go.GetComponent<UILabel>().text == text;
+		_game.Until(() => Host.ActiveObjects().Any(fits), text + "'s row");
+		return Host.PathOf(Host.ActiveObjects().First(fits).transform.parent.gameObject);
+	}
+
+	// The tutorial's guided steps (issue 33), as tutorial.txt takes them from the story's second drama: the time
+	// drive's clock and the past era, the first tutorial quest's lesson (the hero's panel and the enemy it points at,
+	// the wave beaten, then the skip button), the draw whose new card's record has the guide's line, and the party
+	// edit, whose third place, given ナギサ and her partner, is sent with the next step.
+	[Fact]
+	public void TheTutorialsGuideLeadsThroughTimeDriveALessonTheDrawAndThePartyEdit()
+	{
+		LogIn(_game);
+		BackToTitle(_game);
+		_game.EditServerUser(user =>
+		{
+			user["tutorial"] = (int)TutorialManager.Step.QuestDrama_02;
+			user["playParty"] = 0;
+			user["deck"]["deck0"]["party"][2] = new JsonObject { ["live"] = -1, ["hero"] = -1 };
+		});
+		LogIn(_game);
+		Point("btnTimeDrive");
+		Point("_eraScrollView/Grid/01");
+		Point("_eraScrollView/Grid/01");
+		Said("下の顔のパネルをタップしてみて。", "TouchScreen");
+		Said("選べたね。次は攻撃する敵をタップしよう。", "PanelSummonChara");
+		Said("キャラは選んだ敵に向かって攻撃する。", "touch Enemy #0/body_live");
+		Said("この波の敵は全部倒した。次の波が来るぞ。");
+		Guide(() => Scene == "Lottery", "the draw", "TutorialSkip/_skip", "InfoWindow(Clone)/_buttonOK", "btnScreen");
+		Guide(() => Label("Panel_RevenantInfo(Clone)/_nameTxt") != null, "the new card's record", "LotteryBtnTutorial(Clone)", "mGoScreenButton");
+		Said("新しい仲間が加わった！");
+		Guide(() => Scene == "Party", "the party edit", "_objBtnExit");
+
+		string place = "_deck0/_nullPartyItem2/PartyListItem(Clone)/";
+		Point(place + "_evTriggerLive");
+		Point(Row("_relaterName", "ナギサ") + "/_evTrigger");
+		Point(place + "_evTriggerRev");
+		Point(Row("_revenantName", "渚の盾騎士") + "/_evTriggerRevenant");
+		Point("_evTriggerYes");
+		Point("_btnBack");
+		Guide(() => DataManager.user.player.tutorial > (int)TutorialManager.Step.PartyEdit, "the next step");
+
+		JsonObject user = _game.ServerUser();
+		JsonNode third = user["deck"]["deck0"]["party"][2];
+		Assert.Equal(2, (int?)user["charas"].AsArray().FirstOrDefault(c => (long)c["idx"] == (long)third["live"])?["id"]);
+		Assert.Equal(2002, (int?)user["cards"].AsArray().FirstOrDefault(c => (long)c["idx"] == (long)third["hero"])?["id"]);
 	}
 }
