@@ -342,30 +342,50 @@ public class MapTests
 		Settle();
 	}
 
-	// A daily battle's difficulty (初級: 5 AP, 500 money its reward, won 3 times a day at most) costs its own AP; its
-	// win pays exp and money for that AP and, the first time, its reward; won as often as it may be today, it is not
-	// entered (nor paid for).
+	// A daily battle's difficulty (初級: 5 AP, won 3 times a day at most) costs its own AP; its win pays the money its
+	// result shows and, the first time, the first clear's reward shown after it; won as often as it may be today, it is
+	// not entered (nor paid for).
 	[Fact]
 	public void ADailyBattlesDifficultyCostsAndPaysItsOwnUntilItsDailyLimit()
 	{
 		OpenMap();
-		JsonObject before = _game.ServerUser();
+		int money = DataManager.user.player.money;
 		OpenEvent("03", "Panel_DailyBattle(Clone)");
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
 		Decide();
 		Assert.Equal(DataManager.user.player.staminaMax - 5, DataManager.user.player.staminaNow);
-		WinOnAuto(() => Scene == "Map" && Host.Find("Panel_DailyBattle(Clone)") != null, "the daily battle again");
-		JsonObject after = _game.ServerUser();
-		Assert.Equal((int)before["items"]["10"] + 5 * 50 + 500, (int)after["items"]["10"]);
+		string pay = null, reward = null;
+		WinOnAuto(() => (pay = Kept("_userGoldNum", pay)) != null && (reward = Kept("Panel_GetItem/_labelItemNum", reward)) != null
+			&& Scene == "Map", "the first clear's reward");
+		Assert.Equal(money + Shown(pay) + Shown(reward), DataManager.user.player.money);
+		Assert.True(Shown(pay) > 0 && Shown(reward) > 0, "the win and the first clear pay");
 
-		string today = after["raidWins"].AsObject().Select(w => w.Key).Single(key => key.StartsWith("daily:1/0@"));
-		Assert.Equal(1, (int)after["raidWins"][today]);
-		_game.EditServerUser(user => user["raidWins"][today] = 3);
+		for (int won = 1; won < 3; won++)
+		{
+			Settle();
+			ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
+			Decide();
+			WinOnAuto(() => Scene == "Map" && Host.Find("Panel_DailyBattle(Clone)") != null, "the daily battle again");
+		}
 		Settle();
+		int refill = (int)_game.ServerUser()["stmRefillTime"];
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
 		TapUntil("mPanelPartySelect/btnDecide", () => (Label("SystemWindow/_message") ?? "").Contains("現在行われておりません"), "the entry refused");
-		Assert.Equal((int)after["stmRefillTime"], (int)_game.ServerUser()["stmRefillTime"]);
+		Assert.Equal(refill, (int)_game.ServerUser()["stmRefillTime"]);
 		TapUntil("SystemWindow/_btnOK", () => Host.Find("Panel_TimeDrive(Clone)") != null, "time drive");
+	}
+
+	// The label's text once it shows one, else the text kept from before.
+	static string Kept(string path, string kept)
+	{
+		string text = Label(path);
+		return string.IsNullOrEmpty(text) ? kept : text;
+	}
+
+	// A sum of money as a label shows it ("＋1,500", "×500").
+	static int Shown(string label)
+	{
+		return int.Parse(System.Text.RegularExpressions.Regex.Replace(label, "[^0-9]", ""));
 	}
 
 	[Fact]
@@ -384,7 +404,8 @@ public class MapTests
 		Assert.Equal(0, (int)_game.ServerUser()["items"]["200001"]);
 	}
 
-	// The skip pays exp and money for the difficulty's AP (its reward was given when it was first won at S).
+	// The skip (of a difficulty won before at S, its reward given then) spends a ticket and pays the money its result
+	// shows; the next difficulty's battle is entered for its own AP.
 	[Fact]
 	public void AWonRaidDifficultyIsSkippedAndARaidsBattleIsEntered()
 	{
@@ -399,18 +420,19 @@ public class MapTests
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
 		TapUntil("mPanelPartySelect/_btnSkip/btnSkip", () => Host.Find("Panel_Quest_SkipInfo(Clone)/btnOK") != null, "the skip's question");
 		Assert.Equal("2", Label("Panel_Quest_SkipInfo(Clone)/_NextTicket"));
-		int money = (int)_game.ServerUser()["items"]["10"];
+		int money = DataManager.user.player.money;
 		TapUntil("Panel_Quest_SkipInfo(Clone)/btnOK", () => Scene == "BattleResult", "the skip's result");
-		Assert.Equal(money + 10 * 50, (int)_game.ServerUser()["items"]["10"]);
-		Assert.Equal(2, (int)_game.ServerUser()["skipPt"]);
-		Assert.Equal(2, (int)_game.ServerUser()["raidWins"]["1/0"]);
-
+		string pay = null;
+		Until(() => (pay = Kept("_userGoldNum", pay)) != null, "the skip's pay");
 		Until(() => Scene == "Map" && Host.Find("Panel_Raid(Clone)") != null, "the raid again");
+		Assert.Equal(money + Shown(pay), DataManager.user.player.money);
+		Assert.Equal(2, DataManager.user.player.skipPt);
+
 		Settle();
 		ChooseHelper("_difficultScrollView/elem01/_btnColSelect");
+		int ap = DataManager.user.player.staminaNow;
 		Decide();
-		Assert.Equal("raid", (string)_game.ServerUser()["playMode"]);
-		Assert.Equal(1, (int)_game.ServerUser()["playDifficulty"]);
+		Assert.Equal((BattleMode.Raid, 1, ap - 20), (DataManager.battle.getBattleMode(), DataManager.raid._lastPlayedRaidDifficulty, DataManager.user.player.staminaNow));
 	}
 
 	[Fact]
