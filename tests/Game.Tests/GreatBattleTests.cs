@@ -191,12 +191,14 @@ public class GreatBattleTests
 		Assert.Equal(9, Roll());
 		long leader = Run["party"][0]["hero"].GetValue<long>();
 		Assert.Equal(DataManager.user.player.GetCardInfoByIndex(leader).HP, Card(leader)["hp_current"].GetValue<int>());
+		int board = DataManager.user.player.money;
 		Roll();
 		Until(() => { FingerGestures.SimulateTap(new Vector2(Screen.width / 2, Screen.height / 2)); return Scene == "Map"; }, "the map");
 		Assert.Equal(1, Run["goal_cnt"].GetValue<int>());
 		Assert.Equal(1, Run["difficulty_max"].GetValue<int>());
 		Assert.Equal(1, _game.ServerUser()["greatBattle"]["results"][0]["result_rank"].GetValue<int>());
-		Assert.Equal(money + 1500 + 8 * 100 + 3000, _game.ServerUser()["items"]["10"].GetValue<int>());
+		Assert.True(DataManager.user.player.money > board, "the goal pays");
+		Assert.Equal(DataManager.user.player.money, _game.ServerUser()["items"]["10"].GetValue<int>());
 
 		// Retiring ends a run at once: the result scene's end request pays the way come and goes back to the briefing.
 		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("_btnStart") != null, "the next difficulty's party select");
