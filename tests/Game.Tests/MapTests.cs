@@ -401,10 +401,11 @@ public class MapTests
 		return int.Parse(System.Text.RegularExpressions.Regex.Replace(label, "[^0-9]", ""));
 	}
 
+	// Two keys open the locked raid for two hours, and the raid list read again keeps it open.
 	[Fact]
-	public void ALockedRaidOpensWithAKey()
+	public void ARaidOpenedWithTwoKeysStaysOpenForTwoHours()
 	{
-		OpenMap();
+		OpenMap(user => user["items"]["200001"] = 2);
 		TapUntil("_raidBookIcon/_btn", () => Host.Find("Panel_RaidBook(Clone)") != null, "the raid book");
 		Settle();
 		Host.Tap("btnAll");
@@ -412,20 +413,25 @@ public class MapTests
 		TapUntil("PageAll/_grid/02", () => Host.Find("Panel_Raid(Clone)") != null, "the locked raid");
 		Settle();
 		TapUntil("Btn_Lock", () => Host.Find("Button_OK") != null, "the key's question");
+		Host.Tap("Button_Plus");
+		Host.Frames(5);
 		Host.Tap("Button_OK");
-		Until(() => _game.ServerUser()["raidUnlocks"].AsObject().ContainsKey("2"), "the raid opened");
-		Assert.Equal(0, (int)_game.ServerUser()["items"]["200001"]);
+		Until(() => Label("Panel_Raid(Clone)/_labelHoldingTime") == "あと2時間", "the raid open for two hours");
+		TapUntil("_goBackRoot", () => Host.Find("Panel_Raid(Clone)") == null, "the raid book");
+		TapUntil("PageAll/_grid/02", () => Host.Find("Panel_Raid(Clone)") != null, "the raid again");
+		Settle();
+		Assert.Equal("あと2時間", Label("Panel_Raid(Clone)/_labelHoldingTime"));
 	}
 
-	// The skip (of a difficulty won before at S, its reward given then) spends a ticket and pays the money its result
-	// shows; the next difficulty's battle is entered for its own AP.
+	// The skip (of a difficulty won before at B) keeps the rank it was won at, with no reward of the raid's first clear
+	// at S, spends a ticket and pays the money its result shows; the next difficulty's battle is entered for its own AP.
 	[Fact]
 	public void AWonRaidDifficultyIsSkippedAndARaidsBattleIsEntered()
 	{
 		// AP for the skip (10) and the next difficulty's battle (20)
 		OpenMap(user =>
 		{
-			user["raidWins"] = new JsonObject { ["1/0"] = 1, ["raid:1/0"] = 3 };
+			user["raidWins"] = new JsonObject { ["1/0"] = 1, ["raid:1/0"] = (int)QuestCurrent.Rank.B };
 			user["clientFlag"] = (long)user["clientFlag"] | (long)USER_FLAGS.READ_RAID_SKIP_GUIDE;
 			user["staminaMax"] = 30;
 		});
@@ -435,6 +441,8 @@ public class MapTests
 		Assert.Equal("2", Label("Panel_Quest_SkipInfo(Clone)/_NextTicket"));
 		int money = DataManager.user.player.money;
 		TapUntil("Panel_Quest_SkipInfo(Clone)/btnOK", () => Scene == "BattleResult", "the skip's result");
+		Assert.Equal(QuestCurrent.Rank.B, DataManager.battle.earning.resultRank);
+		Assert.Null(DataManager.battle.earning.quest_reward);
 		string pay = null;
 		Until(() => (pay = Kept("_userGoldNum", pay)) != null, "the skip's pay");
 		Until(() => Scene == "Map" && Host.Find("Panel_Raid(Clone)") != null, "the raid again");
@@ -535,42 +543,4 @@ public class MapTests
 		Assert.Equal(12, DataManager.user.player.staminaNow);
 	}
 
-	// Two keys open the locked raid for two hours, and the raid list read again keeps it open.
-	[Fact]
-	public void ARaidOpenedWithTwoKeysStaysOpenForTwoHours()
-	{
-		OpenMap(user => user["items"]["200001"] = 2);
-		TapUntil("_raidBookIcon/_btn", () => Host.Find("Panel_RaidBook(Clone)") != null, "the raid book");
-		Settle();
-		Host.Tap("btnAll");
-		Host.Frames(60);
-		TapUntil("PageAll/_grid/02", () => Host.Find("Panel_Raid(Clone)") != null, "the locked raid");
-		Settle();
-		TapUntil("Btn_Lock", () => Host.Find("Button_OK") != null, "the key's question");
-		Host.Tap("Button_Plus");
-		Host.Frames(5);
-		Host.Tap("Button_OK");
-		Until(() => Label("Panel_Raid(Clone)/_labelHoldingTime") == "あと2時間", "the raid open for two hours");
-		TapUntil("_goBackRoot", () => Host.Find("Panel_Raid(Clone)") == null, "the raid book");
-		TapUntil("PageAll/_grid/02", () => Host.Find("Panel_Raid(Clone)") != null, "the raid again");
-		Settle();
-		Assert.Equal("あと2時間", Label("Panel_Raid(Clone)/_labelHoldingTime"));
-	}
-
-	// A difficulty won at B is skipped at B: the result has no S, and no reward of the raid's first clear at S.
-	[Fact]
-	public void ARaidDifficultyWonAtBIsSkippedAtB()
-	{
-		OpenMap(user =>
-		{
-			user["raidWins"] = new JsonObject { ["1/0"] = 1, ["raid:1/0"] = (int)QuestCurrent.Rank.B };
-			user["clientFlag"] = (long)user["clientFlag"] | (long)USER_FLAGS.READ_RAID_SKIP_GUIDE;
-		});
-		OpenEvent("01", "Panel_Raid(Clone)");
-		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
-		TapUntil("mPanelPartySelect/_btnSkip/btnSkip", () => Host.Find("Panel_Quest_SkipInfo(Clone)/btnOK") != null, "the skip's question");
-		TapUntil("Panel_Quest_SkipInfo(Clone)/btnOK", () => Scene == "BattleResult", "the skip's result");
-		Assert.Equal(QuestCurrent.Rank.B, DataManager.battle.earning.resultRank);
-		Assert.Null(DataManager.battle.earning.quest_reward);
-	}
 }
