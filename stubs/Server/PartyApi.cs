@@ -247,7 +247,7 @@ namespace GameServer
 			}
 			u.AddItem(item, -val);
 			if (item == STAMINA_DRINK10) {
-				u.AddStamina(val * 10, req.Master.Get("const")["stamina_recover"].I());
+				u.AddStamina(val * QuestApi.Drink10AP, req.Master.Get("const")["stamina_recover"].I());
 			} else if (item == STAMINA_DRINK) {
 				u.stmRefillTime = UserState.Now;
 			} else if (item == SEARCH_TICKET) {

@@ -19,7 +19,8 @@ namespace GameServer
 		// A continue's price in stones, as the lose panel shows and checks it.
 		const int ContinueStones = 10;
 		// The stamina recovery's type of the drink of 10 (ITEMUSE_TYPE) and the AP a vial of it gives.
-		const int Drink10 = 2, Drink10AP = 10;
+		const int Drink10 = 2;
+		internal const int Drink10AP = 10;
 
 		public static void Register(Router r)
 		{
