@@ -29,6 +29,20 @@ public class GameFixture : IDisposable
 		Assert.True(Host.RunUntil(condition, maxFrames), "waited for " + what + "\n" + Host.Screen());
 	}
 
+	// A wait's condition that taps the object now and then until the game answers (a screen takes taps once it waits
+	// for them).
+	public static Func<bool> Tapping(string path, Func<bool> answered)
+	{
+		return () =>
+		{
+			if (answered())
+				return true;
+			if (Time.frameCount % 30 == 0)
+				Host.Tap(path);
+			return false;
+		};
+	}
+
 	public static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
 	// The user past the tutorial, as the test sets it on the server, logged in again so the game reads it.

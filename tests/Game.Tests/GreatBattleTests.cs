@@ -50,14 +50,7 @@ public class GreatBattleTests
 	// Taps until the game answers (a screen takes taps once it waits for them).
 	void TapUntil(string path, Func<bool> answered, string what)
 	{
-		Until(() =>
-		{
-			if (answered())
-				return true;
-			if (Time.frameCount % 30 == 0)
-				Host.Tap(path);
-			return false;
-		}, what);
+		Until(GameFixture.Tapping(path, answered), what);
 	}
 
 	// The user past the tutorial and new to the event, logged in again (the day's dice are given), on the map's

@@ -150,14 +150,7 @@ public class MapTests
 	// Taps until the game answers (a screen takes taps once it waits for them).
 	void TapUntil(string path, Func<bool> answered, string what)
 	{
-		Until(() =>
-		{
-			if (answered())
-				return true;
-			if (Time.frameCount % 30 == 0)
-				Host.Tap(path);
-			return false;
-		}, what);
+		Until(GameFixture.Tapping(path, answered), what);
 	}
 
 	// A drama: its title touched away, each line's dialog tapped on until the condition holds; the lines read.

@@ -337,14 +337,7 @@ public class PartyTests
 	// Taps the object until the game answers, as a user would on a screen still fading in.
 	void TapUntil(string path, Func<bool> answered, string what)
 	{
-		Until(() =>
-		{
-			if (answered())
-				return true;
-			if (Time.frameCount % 30 == 0)
-				Host.Tap(path);
-			return false;
-		}, what);
+		Until(GameFixture.Tapping(path, answered), what);
 	}
 
 	// The path of the list's row that shows the card's (or, by its label, the weapon's) name.
