@@ -102,7 +102,7 @@ namespace GameServer
 
 		/// <summary>
 		/// The card's exp is exp: the exp table of its hero's exp type gives its level (up to its maxlv);
-		/// hp and atk grow with the level toward the hero's maximum.
+		/// hp and atk grow with the level toward the hero's maximum, then by limithp/limitap a level above it.
 		/// </summary>
 		internal static void SetExp(Req req, JsonObject card, int exp)
 		{
@@ -118,9 +118,9 @@ namespace GameServer
 			card["next_exp"] = lv - 1 < table.Count ? table[lv - 1].I() - from : 0;
 			int span = Math.Max(1, hero["maxlv"].I() - 1);
 			int grown = Math.Min(lv, hero["maxlv"].I()) - 1;
-			int breaks = card["limit_break"].I();
-			card["hp"] = hero["inihp"].I() + (hero["maxhp"].I() - hero["inihp"].I()) * grown / span + breaks * hero["limit_break_bonus_hp"].I();
-			card["atk"] = hero["iniap"].I() + (hero["maxap"].I() - hero["iniap"].I()) * grown / span + breaks * hero["limit_break_bonus_atk"].I();
+			int breaks = card["limit_break"].I(), above = Math.Max(0, lv - hero["maxlv"].I());
+			card["hp"] = hero["inihp"].I() + (hero["maxhp"].I() - hero["inihp"].I()) * grown / span + breaks * hero["limit_break_bonus_hp"].I() + above * hero["limithp"].I();
+			card["atk"] = hero["iniap"].I() + (hero["maxap"].I() - hero["iniap"].I()) * grown / span + breaks * hero["limit_break_bonus_atk"].I() + above * hero["limitap"].I();
 		}
 
 		// Sold cards or weapons leave the box and pay their sell price (sellPrice, sell_gold); a card
