@@ -634,9 +634,10 @@ namespace GameServer
 
 		/// <summary>
 		/// The run ends (at the goal, or retired) and is paid: money and gacha points for the way come,
-		/// at the goal the main rewards (master main_reward_list, each with its amount), the next difficulty
-		/// and a higher battle level (the clear bonus when few revenants retired). The earnings
-		/// (greatbattle_earns) are answered until another run.
+		/// at the goal the main rewards (master main_reward_list, each with its amount), the difficulty's clear
+		/// bonus tokens (paying the token rewards they pass), the next difficulty and a higher battle level
+		/// (the clear bonus when few revenants retired). The earnings (greatbattle_earns) are answered until
+		/// another run.
 		/// </summary>
 		static JsonObject End(Req req)
 		{
@@ -662,6 +663,7 @@ namespace GameServer
 						Grant.Give(req, answer, detail.DeepClone().AsObject());
 						rewards.Add(detail);
 					}
+					AddItem(req, answer, ItemOfType(req, TOKEN_ITEM), diff["clear_bonus_token"].I());
 					int bonus = diff["clear_bonus_battle_lv"].AsArray().OfType<JsonObject>()
 						.Where(b => b["regulation_type"].I() == 1 && run["retire_cnt"].I() <= b["regulation_val"].I()).Sum(b => b["bonus"].I());
 					int raised = Math.Min(diff["battle_lv_max"].I(), run["battle_lv_current"].I() + diff["clear_base_battle_lv"].I() + bonus);

@@ -197,6 +197,7 @@ public class GreatBattleTests
 		Assert.Equal(1, _game.ServerUser()["greatBattle"]["results"][0]["result_rank"].GetValue<int>());
 		Assert.True(DataManager.user.player.money > board, "the goal pays");
 		Assert.Equal(DataManager.user.player.money, _game.ServerUser()["items"]["10"].GetValue<int>());
+		Assert.Equal(55 + 20, GreatBattle.MetaDataManager.GetInstance().GetToken());
 
 		// Retiring ends a run at once: the result scene's end request pays the way come and goes back to the briefing.
 		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("_btnStart") != null, "the next difficulty's party select");
