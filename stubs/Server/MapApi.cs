@@ -13,7 +13,7 @@ namespace GameServer
 		// The fortune teller (character 11) reads a fortune for three search tickets.
 		const int FortuneTeller = 11, FortuneTickets = 3;
 		// The ranks (QuestCurrent.Rank): none, B (the least a skip asks for), S.
-		const int RankNone = -1, RankB = 1, RankS = 3;
+		internal const int RankNone = -1, RankB = 1, RankS = 3;
 		// The game's errors for a daily battle or subjugation not to be played now (its name "is not held now", back to
 		// time drive), answered for a difficulty already won as often as it may be today.
 		const int ErrDailyBattleEventFinished = 3502, ErrSubjugationEventFinished = 3302;

@@ -14,7 +14,6 @@ namespace GameServer
 		internal const int Win = 1;
 		// The gacha points a battle's energy makes, by its rank (QuestCurrent.Rank C, B, A, S), as PanelResult
 		// shows them.
-		const int RankS = 3;
 		static readonly float[] RankRates = { 1.0f, 1.3f, 1.6f, 2.0f };
 		// A continue's price in stones, as the lose panel shows and checks it.
 		const int ContinueStones = 10;
@@ -165,7 +164,7 @@ namespace GameServer
 		/// rate turns into gacha points.
 		/// A loss gives back seven tenths of the stamina paid, as the game tells the user.
 		/// </summary>
-		internal static JsonObject Result(Req req, int qid, int skipRank = RankS)
+		internal static JsonObject Result(Req req, int qid, int skipRank = MapApi.RankS)
 		{
 			UserState u = req.User;
 			int res = req.Int("res");
