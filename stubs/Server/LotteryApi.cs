@@ -199,7 +199,7 @@ namespace GameServer
 
 		// The box's copies not yet drawn, each with its box index: the SSR list (list 0), then the
 		// chosen SR and R packs.
-		static List<JsonObject> BoxLeft(JsonObject master, JsonObject box)
+		internal static List<JsonObject> BoxLeft(JsonObject master, JsonObject box)
 		{
 			JsonArray lists = master["list"].AsArray();
 			List<JsonObject> left = new List<JsonObject>();

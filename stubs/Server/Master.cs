@@ -80,7 +80,7 @@ namespace GameServer
 		////////////////////////////////////////////////////////////////
 		string ContentsDir { get { return Path.Combine(_dir, "contents"); } }
 
-		// "/contents/A/B" is data/contents/A/B; every "/web/..." page is data/web/page.html.
+		// "/contents/A/B" is data/contents/A/B; every "/web/..." page but a gacha's contents (WebApi) is data/web/page.html.
 		public byte[] File(string urlPath)
 		{
 			string file = urlPath.StartsWith("/web/")

@@ -100,7 +100,7 @@ namespace GameServer
 		public async Task Handle(HttpContext ctx)
 		{
 			string path = ctx.Request.Path.Value ?? "/";
-			if (path.StartsWith("/contents/") || path.StartsWith("/web/")) {
+			if (path.StartsWith("/contents/") || path.StartsWith("/web/") && path != WebApi.GachaContentsPath) {
 				await ServeFile(ctx, path);
 				return;
 			}
@@ -111,7 +111,7 @@ namespace GameServer
 				req.Add(await reader.ReadToEndAsync());
 			}
 			string sid = ctx.Request.Cookies["sid"];
-			if (path.StartsWith("/dynamic_web/")) {
+			if (path.StartsWith("/dynamic_web/") || path == WebApi.GachaContentsPath) {
 				await ServePage(ctx, req, sid);
 				return;
 			}
