@@ -222,7 +222,8 @@ public static class Host
 		return go.GetComponents<UIButtonColor>().All(button => button.isEnabled);
 	}
 
-	// What is on screen: the active objects with their labels' texts, and what can be tapped.
+	// What is on screen: the active objects with their labels' texts, and what can be tapped (a web page's texts are
+	// its view's children).
 	public static string Screen()
 	{
 		var text = new StringBuilder();
@@ -236,6 +237,8 @@ public static class Host
 				text.AppendLine("  [tap] " + PathOf(go));
 			else if (Get<UIInput>(go) != null)
 				text.AppendLine("  [type] " + PathOf(go));
+			else if (go.transform.parent != null && Get<WebViewObject>(go.transform.parent.gameObject) != null)
+				text.AppendLine("  " + PathOf(go));
 		}
 		return text.ToString();
 	}

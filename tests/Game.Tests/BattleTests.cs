@@ -257,6 +257,7 @@ public class BattleTests
 		TapUntil("InfoWindow(Clone)/_buttonOK", () => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
 
 		Assert.Equal(1, (int)_game.ServerUser()["items"]["14"]);
+		System.Threading.Thread.Sleep(1000); // the game's clock, set at login in whole seconds, may lag the server's by one
 		Assert.Equal(DataManager.user.player.staminaMax, DataManager.user.player.staminaNow);
 		TapUntil("Panel_HelperSelect/btnExit", () => Host.Find("_uiTable/elem00") != null, "the quest list");
 	}

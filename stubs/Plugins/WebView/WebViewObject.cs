@@ -1,8 +1,8 @@
 // Stand-in for the web view plug-in (WebViewObject): it fetches the page it is given over HTTP (as the game's own
-// requests go, with the cookies set on it) and shows the page's links as child objects named by their texts, shown
-// while the view is; a tap (click) on one follows it as the web view would: a link to "unity:MESSAGE" hands MESSAGE
-// to the game's callback, another loads that page. Each load is answered with the page's "FinishLoad" message; there
-// is no picture, and margins are kept as plain state.
+// requests go, with the cookies set on it) and shows the page's links, headings and plain paragraphs as child objects
+// named by their texts, shown while the view is; a tap (click) on a link follows it as the web view would: a link to
+// "unity:MESSAGE" hands MESSAGE to the game's callback, another loads that page. Each load is answered with the page's
+// "FinishLoad" message; there is no picture, and margins are kept as plain state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,7 +81,7 @@ public class WebViewObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A fetched page replaces the links of the one before (a page that could not be had shows none).
+	/// A fetched page replaces the links and texts of the one before (a page that could not be had shows none).
 	/// </summary>
 	private void Update()
 	{
@@ -93,10 +93,12 @@ public class WebViewObject : MonoBehaviour
 		foreach (Transform old in transform) {
 			Destroy(old.gameObject);
 		}
-		foreach (Match a in Regex.Matches(html, "<a\\s[^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
-			GameObject link = new GameObject(WebUtility.HtmlDecode(Regex.Replace(a.Groups[2].Value, "<[^>]*>", string.Empty)).Trim());
+		foreach (Match a in Regex.Matches(html, "<a\\s[^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>|<(h1|p)>([^<]*)</\\3>", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
+			GameObject link = new GameObject(WebUtility.HtmlDecode(Regex.Replace(a.Groups[2].Value + a.Groups[4].Value, "<[^>]*>", string.Empty)).Trim());
 			link.transform.SetParent(transform, false);
-			link.AddComponent<WebViewLink>()._href = WebUtility.HtmlDecode(a.Groups[1].Value);
+			if (a.Groups[1].Success) {
+				link.AddComponent<WebViewLink>()._href = WebUtility.HtmlDecode(a.Groups[1].Value);
+			}
 			link.SetActive(_visibility);
 		}
 		if (_callback != null) {
