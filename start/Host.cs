@@ -82,17 +82,35 @@ public static class Host
 	}
 
 	// A finger's tap: pressed, lifted, then the click. A press that the object's own parts hear (a hold's timer, a
-	// list item's) is lifted in the next frame, after their update has seen it, so the tap stays a tap.
+	// list item's) is lifted in the next frame, after their update has seen it, so the tap stays a tap. Where the
+	// tutorial guide's touch blocks cover the object, the tap lands on them.
 	public static bool Tap(string path)
 	{
 		var go = Find(path);
 		if (go == null || !Pressable(go))
 			return false;
+		go = Block(go) ?? go;
 		UICamera.Press(go);
 		if (HearsPress(go))
 			EngineHost.Frame();
 		UICamera.Release(true);
 		return true;
+	}
+
+	// The tutorial guide's touch block over the object, where the guide shows its blocks: they cover all but the open
+	// area that its cursor frames (18 wider and higher, PanelTutorialDialog.EnableTouchBlocks), and lie under the
+	// guide's talk (the drama window, whose dialog takes a tap while a line shows).
+	static GameObject Block(GameObject go)
+	{
+		foreach (var guide in UnityEngine.Object.FindObjectsOfType<PanelTutorialDialog>())
+		{
+			UISprite cursor = guide._touchCursor;
+			Vector3 p = cursor.transform.parent.InverseTransformPoint(go.transform.position) - cursor.transform.localPosition;
+			bool open = Mathf.Abs(p.x) <= (cursor.width - 18) / 2f && Mathf.Abs(p.y) <= (cursor.height - 18) / 2f;
+			if (guide._objTouchBlock[0].activeInHierarchy && !open && go.transform.root != DramaWindow.GetEventPlayer().transform.root)
+				return guide._objTouchBlock[0];
+		}
+		return null;
 	}
 
 	// A finger held on the object for the frames, then lifted; no click follows, as what a hold opens lies over the

@@ -226,6 +226,7 @@ public class StartUpTests
 		Guide(() => Scene == "Party", "the party edit", "_objBtnExit");
 
 		string place = "_deck0/_nullPartyItem2/PartyListItem(Clone)/";
+		Point("_btnBack"); // while the guide points at the third place, this tap lands on its touch blocks
 		Point(place + "_evTriggerLive");
 		Point(Row("_relaterName", "ナギサ") + "/_evTrigger");
 		Point(place + "_evTriggerRev");
