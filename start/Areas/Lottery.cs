@@ -60,6 +60,8 @@ public static partial class Conventions
 			LotteryClick(LotteryChild(pack.gameObject, "Button_Shuffle"), pack, "OnClickShuffle");
 		});
 		Wire<LotteryPromotionElemEra>(promo => LotteryClick(LotteryChild(promo.gameObject, "Btn_Reset"), promo, "OnClickReset"));
+		// The era box's contents: a row for each of its four SSR kinds.
+		Wire<LotteryPromotionEraBoxContents>(contents => LotterySet(contents, "_ssrElemArr", LotteryParts<LotteryPromotionEraBoxElem>(contents.gameObject, "null_ssr", 4)));
 		// An event gacha's promotion: a stand picture and a name plate for each of its three pickup slots.
 		Wire<LotteryPromotionElemEvent>(promo =>
 		{

@@ -145,6 +145,7 @@ public class LotteryTests
 		});
 		ChooseEra();
 		Assert.Equal(80, BoxLeft());
+		Assert.Equal("1", Host.Find("_boxContents/null_ssr3/_labelLeft").GetComponent<UILabel>().text);
 
 		Draw("null_btn2/btn0/LotteryBtnStoneTicket(Clone)", "_dialogConfirmNormal");
 		Assert.Equal(0, LotteryUtil.GetTicketTotal());
