@@ -65,7 +65,8 @@ public static partial class Conventions
 		});
 		// A helper row (friend lists, register confirmation): its display parameters, a plain class its initializer sets,
 		// nested as the script reads them: the ability page's parts in its root (each ability's icon and name in the
-		// slot's parent, which hides an empty slot), the status page's in its own; the info switch shows one root.
+		// slot's parent, which hides an empty slot), the status page's in its own; the info switch shows one root; the
+		// coins and the last played time in their holders, which the list shows by its kind.
 		// Its buttons: select and accept call OnClickElem, reject and remove OnClickNo, the face OnClickFace; the select
 		// button's collider is what the tutorial's pointer frames.
 		Wire<HelperInfoElem>(elem =>
@@ -76,6 +77,8 @@ public static partial class Conventions
 			foreach (object ability in (Array)ShopGet(ShopGet(display, "_page00"), "_abilities"))
 				foreach (string part in new[] { "_spriteIcon", "_labelName" })
 					((Component)ShopGet(ability, part)).transform.SetParent(((GameObject)ShopGet(ability, "_parent")).transform, false);
+			((Component)ShopGet(elem, "_labelGachaPt")).transform.SetParent(((GameObject)ShopGet(elem, "_goNullGachaPt")).transform, false);
+			((Component)ShopGet(elem, "_labelLastPlayedTime")).transform.SetParent(((GameObject)ShopGet(elem, "_goNullLastPlayedTime")).transform, false);
 			string[] buttons = { "_goBtnSelectHelper", "_goBtnFriendAccept", "_goBtnFriendReject", "_goBtnFriendRemove" };
 			string[] handlers = { "OnClickElem", "OnClickElem", "OnClickNo", "OnClickNo" };
 			for (int i = 0; i < buttons.Length; i++)

@@ -351,6 +351,7 @@ public class ShopTests
 		Assert.Equal(Message.Get(Message.Error.FriendOfferToFriend), TapForMessage(register, "SystemWindow/_message", "SystemWindow/_btnOK"));
 
 		TapUntil("btnNotice", () => Text("Grid/00/_labelCharaName") == "ミオ", "the requests");
+		Assert.Equal("10分前", Text("Grid/00/_goNullLastPlayedTime/_labelLastPlayedTime"));
 		TapUntil("btnChange", () => Text("Grid/00/_infoAbilityRoot/_labelReveName") == "時渡りの英雄", "the requests' abilities");
 		Assert.Null(Host.Find("Grid/00/_infoStatusRoot/_labelHp"));
 		TapUntil("btnChange", () => Host.Find("Grid/00/_infoStatusRoot/_labelHp") != null, "the requests' status");
@@ -369,19 +370,20 @@ public class ShopTests
 		TapUntil("btnNotice", () => Host.Find("_friendReqCounter") == null, "the requests counted again");
 	}
 
-	// A quest's helpers are the other players as the friend screens show them: each its own revenant, each with when it
-	// last played.
+	// A quest's helpers are the other players as the friend screens show them: each its own revenant, each with the
+	// coins its help brings (a friend's more), not when it last played.
 	[Fact]
-	public void AQuestsHelpersAreThePlayersWithTheirRevenantsAndLastPlay()
+	public void AQuestsHelpersAreThePlayersWithTheirRevenantsAndCoins()
 	{
 		_game.LogInPastTheTutorial(user => PastQuestOpen(user));
 		OpenPastQuest();
 		Until(() => Host.Find("Panel_HelperSelect/HelperInfoElem(Clone)") != null, "the helpers");
 		var rows = UnityEngine.Object.FindObjectsOfType<HelperInfoElem>().ToDictionary(
 			row => row.transform.Find("_labelCharaName").GetComponent<UILabel>().text,
-			row => (row.transform.Find("_infoStatusRoot/_labelReveName").GetComponent<UILabel>().text, row.transform.Find("_labelLastPlayedTime").GetComponent<UILabel>().text));
-		Assert.Equal(("森の槍兵", "24時間前"), rows["ユウト"]);
-		Assert.Equal("1時間前", rows["ハルカ"].Item2);
-		Assert.Equal("10分前", rows["ミオ"].Item2);
+			row => (row.transform.Find("_infoStatusRoot/_labelReveName").GetComponent<UILabel>().text, row.transform.Find("_goNullGachaPt/_labelGachaPt").GetComponent<UILabel>().text));
+		Assert.Equal(("森の槍兵", "5"), rows["ユウト"]);
+		Assert.Equal("10", rows["ハルカ"].Item2);
+		Assert.Equal("5", rows["ミオ"].Item2);
+		Assert.Null(Host.Find("_labelLastPlayedTime"));
 	}
 }
