@@ -1,6 +1,6 @@
 // Stand-in for the UI library (NGUI): UIScrollView, UIDragObject and UICenterOnChild, as the game uses them. A scroll
-// view's content follows a finger's drag, is put back inside the view when the finger lets go, and the centring part
-// under it then picks its child; every move happens at once, with no glide after the finger.
+// view's content follows a finger's drag; when the finger lets go, the centring part under it picks its child (its end
+// rows too), or else the content is put back inside the view; every move happens at once, with no glide after the finger.
 using UnityEngine;
 
 /// <summary>
@@ -202,8 +202,9 @@ public class UIScrollView : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A finger on the content (or on a part inside it) goes down (the content is measured anew) or lets go. Letting go after a drag puts the
-	/// content back inside the window, has the centring parts under it pick their child, and says it has stopped.
+	/// A finger on the content (or on a part inside it) goes down (the content is measured anew) or lets go. Letting go after a drag has the
+	/// centring parts under it pick their child (their move takes the place of the one back inside the window), or else puts the
+	/// content back inside the window, and says it has stopped.
 	/// </summary>
 	internal void Press(bool pressed)
 	{
@@ -215,8 +216,9 @@ public class UIScrollView : MonoBehaviour
 		}
 		if (!mDragged) return;
 		mDragged = false;
-		RestrictWithinBounds(true);
-		foreach (UICenterOnChild center in GetComponentsInChildren<UICenterOnChild>()) center.Recenter();
+		UICenterOnChild[] centres = GetComponentsInChildren<UICenterOnChild>();
+		if (centres.Length == 0) RestrictWithinBounds(true);
+		foreach (UICenterOnChild center in centres) center.Recenter();
 		if (onStoppedMoving != null) onStoppedMoving();
 	}
 
