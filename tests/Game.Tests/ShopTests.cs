@@ -375,7 +375,8 @@ public class ShopTests
 	[Fact]
 	public void AQuestsHelpersAreThePlayersWithTheirRevenantsAndCoins()
 	{
-		_game.LogInPastTheTutorial(user => PastQuestOpen(user));
+		// ハルカ a friend, and the AP full (other tests change both)
+		_game.LogInPastTheTutorial(user => { PastQuestOpen(user); user["friends"] = new JsonArray(500001); user["stmRefillTime"] = 0; });
 		OpenPastQuest();
 		Until(() => Host.Find("Panel_HelperSelect/HelperInfoElem(Clone)") != null, "the helpers");
 		var rows = UnityEngine.Object.FindObjectsOfType<HelperInfoElem>().ToDictionary(
