@@ -139,13 +139,17 @@ public static partial class Conventions
 		// The owned cores shown by kind.
 		Wire<SimpleOwnedCoreList>(list => PartySlots(list, nameof(list._cores), 8));
 		// Potentials: a card's three slots, the release window's ability before and after and its
-		// needed, colour and almighty cores, and the release effect's two modes.
+		// needed, colour and almighty cores (its Yes, No and Close buttons hold their triggers, as
+		// the game hides the buttons), and the release effect's two modes.
 		Wire<CardPotentialInformation>(info => PartySlots(info, nameof(info._potentials), 3));
 		Wire<CardPotentialListBox>(box => PartySlots(box, nameof(box._potentialInfo), 3));
 		Wire<PotentialReleaseWindow>(window =>
 		{
 			PartySlots(window, nameof(window._abilities), 2);
 			PartySlots(window, nameof(window._cores), 3);
+			window._evTriggerYes.transform.SetParent(window._objBtnYes.transform, false);
+			window._evTriggerNo.transform.SetParent(window._objBtnNo.transform, false);
+			window._evTriggerClose.transform.SetParent(window._objBtnClose.transform, false);
 		});
 		Wire<PanelPotentialRelease>(panel => PartySlots(panel, nameof(panel._abilityInfo), 2));
 		// A material's state shows on its locked cover; a character's on its status tag.
@@ -155,15 +159,8 @@ public static partial class Conventions
 			item._statusTag.transform.SetParent(item._objStatusTag.transform, false);
 			item._statusTagTxt.transform.SetParent(item._objStatusTag.transform, false);
 		});
-		// What the game hides holds its trigger or label: the release window's Yes, No and Close buttons, a potential's
-		// button (hidden at its top level), the weapon list's no-match message, a card's revival (a fallen card's) and
-		// its lives left.
-		Wire<PotentialReleaseWindow>(window =>
-		{
-			window._evTriggerYes.transform.SetParent(window._objBtnYes.transform, false);
-			window._evTriggerNo.transform.SetParent(window._objBtnNo.transform, false);
-			window._evTriggerClose.transform.SetParent(window._objBtnClose.transform, false);
-		});
+		// What the game hides holds its trigger or label: a potential's button (hidden at its top level), the weapon
+		// list's no-match message, a card's revival (a fallen card's) and its lives left.
 		Wire<PotentialAbilityListItem>(item => item._evTriggerBtn.transform.SetParent(item._objBtn.transform, false));
 		Wire<PanelWeaponList>(list => list._messageTxt.transform.SetParent(list._objNoItemMsg.transform, false));
 		Wire<CardListItem>(item =>
