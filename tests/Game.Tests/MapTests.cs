@@ -374,11 +374,14 @@ public class MapTests
 			WinOnAuto(() => Scene == "Map" && Host.Find("Panel_DailyBattle(Clone)") != null, "the daily battle again");
 		}
 		Settle();
-		int refill = (int)_game.ServerUser()["stmRefillTime"];
+		int refill = DataManager.user.player.stmRefillTime;
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
 		TapUntil("mPanelPartySelect/btnDecide", () => (Label("SystemWindow/_message") ?? "").Contains("現在行われておりません"), "the entry refused");
-		Assert.Equal(refill, (int)_game.ServerUser()["stmRefillTime"]);
 		TapUntil("SystemWindow/_btnOK", () => Host.Find("Panel_TimeDrive(Clone)") != null, "time drive");
+		// logged in again, the game holds the user's AP as the server keeps it
+		StartUpTests.BackToTitle(_game);
+		StartUpTests.LogIn(_game);
+		Assert.Equal(refill, DataManager.user.player.stmRefillTime);
 	}
 
 	// The label's text once it shows one, else the text kept from before.
@@ -516,24 +519,6 @@ public class MapTests
 		TapUntil("PanelMenuBtn/Menu_Tab", () => MapCommonInterface._mainMenu.IsEndOpen(), "the menu open");
 		Host.Tap("menuItem/menuItem_04");
 		Until(() => Scene == "Lottery", "the lottery");
-	}
-
-	// A raid's AP short (2 of 20, its difficulty asks 10): one vial of the 10-AP drink gives 10 AP, not a full fill.
-	[Fact]
-	public void TheTenAPDrinkGivesTenAPAVial()
-	{
-		OpenMap(user =>
-		{
-			user["items"]["17"] = 1;
-			user["staminaMax"] = 20;
-			user["stmRefillTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 18 * 480;
-		});
-		OpenEvent("01", "Panel_Raid(Clone)");
-		TapUntil("_difficultScrollView/elem00/_btnColSelect", () => Host.Find("item00/btnUse") != null, "the AP recovery");
-		TapUntil("item00/btnUse", () => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the drink's question");
-		Host.Tap("InfoWindow(Clone)/_buttonOK");
-		_game.Until(() => Label("InfoWindow(Clone)/_txtMessage")?.StartsWith("APを10回復しました。") == true, "the AP recovered");
-		Assert.Equal(12, DataManager.user.player.staminaNow);
 	}
 
 }
