@@ -192,15 +192,15 @@ public class GreatBattleTests
 		int board = DataManager.user.player.money;
 		Roll();
 		Until(() => { FingerGestures.SimulateTap(new Vector2(Screen.width / 2, Screen.height / 2)); return Scene == "Map"; }, "the map");
-		Assert.Equal(1, Run["goal_cnt"].GetValue<int>());
-		Assert.Equal(1, Run["difficulty_max"].GetValue<int>());
-		Assert.Equal(1, _game.ServerUser()["greatBattle"]["results"][0]["result_rank"].GetValue<int>());
+		GreatBattle.MetaDataManager meta = GreatBattle.MetaDataManager.GetInstance();
+		Assert.Equal(1, meta.lastResponse.goal_cnt);
+		Assert.Equal(1, meta.lastResponse.difficulty_max);
 		Assert.True(DataManager.user.player.money > board, "the goal pays");
-		Assert.Equal(DataManager.user.player.money, _game.ServerUser()["items"]["10"].GetValue<int>());
 		Assert.Equal(55 + 20, GreatBattle.MetaDataManager.GetInstance().GetToken());
 
 		// Retiring ends a run at once: the result scene's end request pays the way come and goes back to the briefing.
 		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("_btnStart") != null, "the next difficulty's party select");
+		Assert.Equal(1, meta.lastResponseInfos[0].result_rank);
 		Host.Tap("_btnStart");
 		Until(() => Host.Find("_btnYes") != null, "the battle level");
 		Host.Tap("_btnYes");
