@@ -161,9 +161,11 @@ namespace GameServer
 			}
 			u.AddItem(key, -num);
 			int end = UserState.Now + num * raid["key_time"].I() * 60;
+			// The opening counts from the second before: the game's clock, set at login in whole seconds, may lag by one.
+			int start = UserState.Now - 1;
 			u.raidUnlocks[raid["raid_id"].I()] = end;
-			u.raidUnlockStarts[raid["raid_id"].I()] = UserState.Now;
-			JsonObject unlock = new JsonObject { ["key_num"] = num, ["start"] = UserState.Now, ["end"] = end, ["next_start"] = 0 };
+			u.raidUnlockStarts[raid["raid_id"].I()] = start;
+			JsonObject unlock = new JsonObject { ["key_num"] = num, ["start"] = start, ["end"] = end, ["next_start"] = 0 };
 			return u.AddStatus(Raids(req)).Set("unlock_data", unlock);
 		}
 
