@@ -107,7 +107,7 @@ public static class Host
 			UISprite cursor = guide._touchCursor;
 			Vector3 p = cursor.transform.parent.InverseTransformPoint(go.transform.position) - cursor.transform.localPosition;
 			bool open = Mathf.Abs(p.x) <= (cursor.width - 18) / 2f && Mathf.Abs(p.y) <= (cursor.height - 18) / 2f;
-			if (guide._objTouchBlock[0].activeInHierarchy && !open && go.transform.root != DramaWindow.GetEventPlayer().transform.root)
+			if (guide._objTouchBlock[0].activeInHierarchy && !open && go.transform.root != DramaWindow.GetEventPlayer()?.transform.root)
 				return guide._objTouchBlock[0];
 		}
 		return null;
