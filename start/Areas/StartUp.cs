@@ -51,8 +51,7 @@ public static partial class Conventions
 		// starts its hold and flick), a press on the musou gauge's full button starts its hold and flick, as their
 		// prefabs' triggers do.
 		Wire<PanelSummonChara>(panel => OnPress(panel.gameObject, panel, "OnSelect"));
-		Wire<MusouGauge>(gauge => OnPress((GameObject)typeof(MusouGauge).GetField("_buttonFull",
-			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(gauge), gauge, "OnMusou"));
+		Wire<MusouGauge>(gauge => OnPress(Field<GameObject>(gauge, "_buttonFull"), gauge, "OnMusou"));
 		// The intro scene: a texture for each of its fifteen pictures (_resources) and the hero's stand.
 		Wire<SeqIntro>(intro =>
 		{

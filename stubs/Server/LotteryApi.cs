@@ -36,7 +36,7 @@ namespace GameServer
 		}
 
 		// This user's record of a gacha: draws, the step of each step-up button, the era box.
-		static JsonObject Record(UserState u, JsonObject gacha)
+		internal static JsonObject Record(UserState u, JsonObject gacha)
 		{
 			string id = gacha["gacha_id"].I().ToString();
 			JsonObject record = u.gachas[id] as JsonObject;

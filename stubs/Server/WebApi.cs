@@ -58,15 +58,14 @@ namespace GameServer
 
 		/// <summary>
 		/// A gacha's contents: each hero of its lists (master gachainfo) with the hero's rarity; for an era box, the
-		/// heroes of the packs in this user's box (data/lottery.json's box before the first draw), each with how many
-		/// copies are left.
+		/// heroes of the packs in this user's box, each with how many copies are left.
 		/// </summary>
 		static string GachaContents(Req req)
 		{
 			JsonObject gacha = Gacha(req);
 			JsonObject master = req.Master.Rows("gachainfo", "gachainfo").FirstOrDefault(g => g["gacha_id"].I() == req.Int("id") && g["type"].I() == req.Int("type"));
 			if (gacha == null || master == null) return null;
-			JsonObject box = (req.User.gachas[req.Int("id").ToString()]?["box"] ?? gacha["boxinfo"]) as JsonObject;
+			JsonObject box = LotteryApi.Record(req.User, gacha)["box"] as JsonObject;
 			JsonArray lists = master["list"].AsArray();
 			IEnumerable<JsonNode> packs = box != null ? new[] { lists[0], lists[box["sr_pack_idx"].I()], lists[box["r_pack_idx"].I()] } : lists;
 			List<JsonObject> left = box != null ? LotteryApi.BoxLeft(master, box) : null;

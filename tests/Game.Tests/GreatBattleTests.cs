@@ -196,7 +196,7 @@ public class GreatBattleTests
 		Assert.Equal(1, meta.lastResponse.goal_cnt);
 		Assert.Equal(1, meta.lastResponse.difficulty_max);
 		Assert.True(DataManager.user.player.money > board, "the goal pays");
-		Assert.Equal(55 + 20, GreatBattle.MetaDataManager.GetInstance().GetToken());
+		Assert.Equal(55 + 20, meta.GetToken());
 
 		// Retiring ends a run at once: the result scene's end request pays the way come and goes back to the briefing.
 		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("_btnStart") != null, "the next difficulty's party select");
