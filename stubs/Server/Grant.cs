@@ -1,5 +1,6 @@
 // Stand-in for the game server: gives the user a reward (an ItemDetail {type, id, val}: card,
-// character, item, stone, weapon, core) and adds the body node that shows the change to the game.
+// character, item, stone, weapon, core, a raid's fragment) and adds the body node that shows the change to the game.
+using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -8,7 +9,7 @@ namespace GameServer
 	internal static class Grant
 	{
 		// The game's TreasureKind numbers.
-		public const int CARD = 0, ITEM = 3, STONE = 4, CHARA = 7, WEAPON = 8, POTENTIAL_ITEM = 14;
+		public const int CARD = 0, ITEM = 3, STONE = 4, CHARA = 7, WEAPON = 8, FRAGMENT = 13, POTENTIAL_ITEM = 14;
 
 		public static JsonObject Detail(int type, int id, int val)
 		{
@@ -109,6 +110,9 @@ namespace GameServer
 				answer.Body(Res.USER_CORE_DATA, Res.OVERRIDE, new JsonArray(new JsonObject { ["id"] = id, ["cnt"] = u.cores[id] }));
 				break;
 			}
+			case FRAGMENT:
+				Fragment(req, answer, id, val, new JsonArray());
+				break;
 			case STONE:
 				u.stoneGiven += val;
 				answer.Body(Res.STONE_CNT, Res.REPLACE, u.StoneCnt());
@@ -117,6 +121,37 @@ namespace GameServer
 				u.AddItem(id, val);
 				answer.Body(Res.ITEM_LIST, Res.OVERRIDE, new JsonArray(new JsonObject { ["item_id"] = id, ["cnt"] = u.Item(id) }));
 				break;
+			}
+		}
+
+		/// <summary>
+		/// A raid's fragments (RaidUserFragmentInfo): the count and the total got rise. A count that reaches its swap
+		/// step's require_cnt (master raidinfo "fragment") composes: the count is taken, swap_cnt_idx moves on (to no
+		/// step past the last, which the game would not find), and the hero's card goes to the present box, as the game
+		/// tells it; each card made is added to made (the earnings' "fragment_items").
+		/// </summary>
+		public static void Fragment(Req req, JsonObject answer, int id, int val, JsonArray made)
+		{
+			UserState u = req.User;
+			JsonObject own = u.Find(u.fragments, "item_id", id);
+			if (own == null) {
+				u.fragments.Add(own = new JsonObject { ["item_id"] = id, ["cnt"] = 0, ["total_cnt"] = 0, ["swap_cnt_idx"] = 0 });
+			}
+			own["cnt"] = own["cnt"].I() + val;
+			own["total_cnt"] = own["total_cnt"].I() + val;
+			JsonObject fragment = req.Master.Row("raidinfo", "fragment", "id", id);
+			JsonArray steps = fragment?["swap_item"] as JsonArray ?? new JsonArray();
+			int step;
+			while ((step = own["swap_cnt_idx"].I()) < steps.Count && own["cnt"].I() >= steps[step]["require_cnt"].I()) {
+				own["cnt"] = own["cnt"].I() - steps[step]["require_cnt"].I();
+				own["swap_cnt_idx"] = Math.Min(step + 1, steps.Count - 1);
+				JsonObject card = Detail(CARD, fragment["hero_id"].I(), 1);
+				Present(u, (string)fragment["name"], card);
+				made.Add(card.DeepClone());
+			}
+			answer.Body(Res.USER_FRAGMENT_LIST, Res.OVERRIDE, new JsonArray(own.DeepClone()));
+			if (made.Count > 0) {
+				answer.Body(Res.TMP_DATA, Res.REPLACE, u.TmpData());
 			}
 		}
 

@@ -280,14 +280,37 @@ namespace GameServer
 			return Res.Ok().Body(body, Res.REPLACE, events);
 		}
 
-		/// <summary>A raid's result as a quest's; a win counts for the raid's difficulty.</summary>
+		/// <summary>A raid's result as a quest's; a win counts for the raid's difficulty and gives its drops.</summary>
 		static JsonObject RaidResult(Req req)
 		{
 			int raid = req.User.playQuest;
 			if (req.Int("res") == QuestApi.Win) {
 				RaidWon(req.User, raid, req.User.playDifficulty);
 			}
-			return QuestApi.Result(req, raid);
+			return RaidDrops(req, QuestApi.Result(req, raid), raid);
+		}
+
+		/// <summary>
+		/// A raid won gives one of each drop of its difficulty (its "drop_item_list": the raid's fragment), which the
+		/// game counts from the user's fragments; the cards that fragments made are the earnings' "fragment_items".
+		/// </summary>
+		static JsonObject RaidDrops(Req req, JsonObject answer, int raid)
+		{
+			JsonObject level = Level(req, "raid", raid, req.User.playDifficulty);
+			JsonArray drops = level?["drop_item_list"] is JsonArray lists && lists.Count > 0 ? lists[0]["drop_item_ary"] as JsonArray : null;
+			if (req.Int("res") != QuestApi.Win || drops == null) {
+				return answer;
+			}
+			JsonArray made = new JsonArray();
+			foreach (JsonObject drop in drops.OfType<JsonObject>()) {
+				if (drop["drop_type"].I() == Grant.FRAGMENT) {
+					Grant.Fragment(req, answer, drop["drop_id"].I(), 1, made);
+				} else {
+					Grant.Give(req, answer, Grant.Detail(drop["drop_type"].I(), drop["drop_id"].I(), 1));
+				}
+			}
+			answer["earns"]["fragment_items"] = made;
+			return answer;
 		}
 
 		static void RaidWon(UserState u, int raid, int difficulty)
@@ -299,7 +322,7 @@ namespace GameServer
 
 		/// <summary>
 		/// A skip (a difficulty the user has won before at B or better, the raid list's best rank) spends skip points
-		/// and the difficulty's stamina and counts as a won raid at that best rank.
+		/// and the difficulty's stamina and counts as a won raid at that best rank, with its drops.
 		/// </summary>
 		static JsonObject RaidSkip(Req req)
 		{
@@ -321,7 +344,7 @@ namespace GameServer
 			u.playDifficulty = difficulty;
 			RaidWon(u, raid, difficulty);
 			req.Args["res"] = new System.Collections.Generic.List<string> { QuestApi.Win.ToString() };
-			return QuestApi.Result(req, raid, rank);
+			return RaidDrops(req, QuestApi.Result(req, raid, rank), raid);
 		}
 
 		/// <summary>

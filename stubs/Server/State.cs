@@ -31,6 +31,8 @@ namespace GameServer
 		public Dictionary<int, int> items = new Dictionary<int, int>();
 		// Potential items (cores) by id.
 		public Dictionary<int, int> cores = new Dictionary<int, int>();
+		// Raid fragments (RaidUserFragmentInfo: item_id, cnt, total_cnt, swap_cnt_idx).
+		public JsonArray fragments = new JsonArray();
 		public int staminaMax;
 		public int stmRefillTime;
 		public int searchMax;

@@ -141,6 +141,7 @@ namespace GameServer
 				.Body(Res.USER_PARAM, Res.REPLACE, new JsonObject { ["friend_offered"] = new JsonObject { ["cnt"] = u.offers.Count, ["validtime"] = UserState.Now + 3600 } })
 				.Body(Res.MISSION_LIST, Res.REPLACE, u.missions.DeepClone())
 				.Body(Res.USER_CORE_DATA, Res.REPLACE, u.CoreList())
+				.Body(Res.USER_FRAGMENT_LIST, Res.REPLACE, u.fragments.DeepClone())
 				.Body(Res.GACHA_LIST, Res.REPLACE, LotteryApi.SimpleList(req));
 			QuestApi.AddQuestLists(u, answer);
 			MapApi.AddChainStories(req, answer);
