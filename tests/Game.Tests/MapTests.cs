@@ -420,7 +420,8 @@ public class MapTests
 	}
 
 	// The skip (of a difficulty won before at B) keeps the rank it was won at, with no reward of the raid's first clear
-	// at S, spends a ticket and pays the money its result shows; the next difficulty's battle is entered for its own AP.
+	// at S, spends a ticket and pays the money its result shows; its fragment, the tenth, makes the hero's card; the
+	// next difficulty's battle is entered for its own AP.
 	[Fact]
 	public void AWonRaidDifficultyIsSkippedAndARaidsBattleIsEntered()
 	{
@@ -430,6 +431,7 @@ public class MapTests
 			user["raidWins"] = new JsonObject { ["1/0"] = 1, ["raid:1/0"] = (int)QuestCurrent.Rank.B };
 			user["clientFlag"] = (long)user["clientFlag"] | (long)USER_FLAGS.READ_RAID_SKIP_GUIDE;
 			user["staminaMax"] = 30;
+			user["fragments"] = new JsonArray(new JsonObject { ["item_id"] = 300001, ["cnt"] = 9, ["total_cnt"] = 9, ["swap_cnt_idx"] = 0 });
 		});
 		OpenEvent("01", "Panel_Raid(Clone)");
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
@@ -439,6 +441,9 @@ public class MapTests
 		TapUntil("Panel_Quest_SkipInfo(Clone)/btnOK", () => Scene == "BattleResult", "the skip's result");
 		Assert.Equal(QuestCurrent.Rank.B, DataManager.battle.earning.resultRank);
 		Assert.Null(DataManager.battle.earning.quest_reward);
+		ItemDetail made = DataManager.battle.earning.fragment_items.Single();
+		RaidUserFragmentInfo own = DataManager.user.player.GetUserFragment(300001);
+		Assert.Equal((TreasureKind.card, 2002, 0, 10, 1), (made.type, made.id, own.cnt, own.total_cnt, own.swap_cnt_idx));
 		string pay = null;
 		Until(() => (pay = Kept("_userGoldNum", pay)) != null, "the skip's pay");
 		Until(() => Scene == "Map" && Host.Find("Panel_Raid(Clone)") != null, "the raid again");
