@@ -330,6 +330,8 @@ namespace GameServer
 			}
 			int id = square["id"].I();
 			run["squares_current"] = id;
+			// The piece stopped: the roll that brought it is spent (the game's goal sends the end with no entry).
+			run["bulging_eyes"] = 0;
 			run["treasure"] = null;
 			JsonObject answer = Res.Ok();
 			if (square["enemy_id"].I() != 0 && !Stepped(run, id)) {
