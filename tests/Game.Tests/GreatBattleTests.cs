@@ -198,7 +198,9 @@ public class GreatBattleTests
 		Assert.True(DataManager.user.player.money > board, "the goal pays");
 		Assert.Equal(55 + 20, meta.GetToken());
 
-		// Retiring ends a run at once: the result scene's end request pays the way come and goes back to the briefing.
+		// The next difficulty's run is broken off from its menu and resumed from the briefing on square 10 (the branch's
+		// other way: the user's state edited); a roll stops on 11, next to the goal. Retiring there ends the run: the
+		// result scene's end request pays the way come, no clear, and goes back to the briefing.
 		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("_btnStart") != null, "the next difficulty's party select");
 		Assert.Equal(1, meta.lastResponseInfos[0].result_rank);
 		Host.Tap("_btnStart");
@@ -207,12 +209,22 @@ public class GreatBattleTests
 		Until(() => Scene == "GreatBattle" && DiceReady, "the board");
 		Assert.Equal(1, Run["difficulty_current"].GetValue<int>());
 		Host.Tap("_retireButton");
-		Until(() => Host.Find("GreatBattle_Dialog_Menu(Clone)/_btn2") != null, "the menu");
+		Until(() => Host.Find("GreatBattle_Dialog_Menu(Clone)/_btn1") != null, "the menu");
+		Host.Tap("GreatBattle_Dialog_Menu(Clone)/_btn1");
+		TapUntil("InfoWindow(Clone)/_buttonOK", () => Scene == "Map" && Host.Find("Panel_GbtElem(Clone)") != null, "the briefing");
+		_game.EditServerUser(user => user["greatBattle"]["run"]["squares_current"] = 10);
+		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("GreatBattle_Dialog_Resumption(Clone)/_btnYes") != null, "the resume question");
+		Host.Tap("GreatBattle_Dialog_Resumption(Clone)/_btnYes");
+		Until(() => Scene == "GreatBattle" && DiceReady, "the board");
+		Assert.Equal(11, Roll());
+		TapUntil("_retireButton", () => Host.Find("GreatBattle_Dialog_Menu(Clone)/_btn2") != null, "the menu");
 		Host.Tap("GreatBattle_Dialog_Menu(Clone)/_btn2");
 		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the retire question");
 		Host.Frames(30);
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
 		Until(() => Scene == "Map" && Host.Find("Panel_GbtElem(Clone)") != null, "the briefing");
 		Assert.Equal(-1, Run["difficulty_current"].GetValue<int>());
+		Assert.Equal(1, meta.lastResponse.goal_cnt);
+		Assert.Equal(55 + 20, meta.GetToken());
 	}
 }
