@@ -98,8 +98,9 @@ public static class Host
 	}
 
 	// The tutorial guide's touch block over the object, where the guide shows its blocks: they cover all but the open
-	// area that its cursor frames (18 wider and higher, PanelTutorialDialog.EnableTouchBlocks), and lie under the
-	// guide's talk (the drama window, whose dialog takes a tap while a line shows).
+	// area that its cursor frames (18 wider and higher, PanelTutorialDialog.EnableTouchBlocks), or its one blocker
+	// covers the whole screen (EnableTouchBlock, while it talks); both lie under the guide's talk (the drama window,
+	// whose dialog takes a tap while a line shows).
 	static GameObject Block(GameObject go)
 	{
 		foreach (var guide in UnityEngine.Object.FindObjectsOfType<PanelTutorialDialog>())
@@ -107,8 +108,9 @@ public static class Host
 			UISprite cursor = guide._touchCursor;
 			Vector3 p = cursor.transform.parent.InverseTransformPoint(go.transform.position) - cursor.transform.localPosition;
 			bool open = Mathf.Abs(p.x) <= (cursor.width - 18) / 2f && Mathf.Abs(p.y) <= (cursor.height - 18) / 2f;
-			if (guide._objTouchBlock[0].activeInHierarchy && !open && go.transform.root != DramaWindow.GetEventPlayer()?.transform.root)
-				return guide._objTouchBlock[0];
+			bool talk = guide._touchBlock.enabled;
+			if ((talk || guide._objTouchBlock[0].activeInHierarchy && !open) && go.transform.root != DramaWindow.GetEventPlayer()?.transform.root)
+				return talk ? guide._touchBlock.gameObject : guide._objTouchBlock[0];
 		}
 		return null;
 	}

@@ -14,7 +14,8 @@ public static partial class Conventions
 		// The draw buttons, top icons and era rows are common buttons: a trigger that calls OnClickElem.
 		foreach (Type button in new[] { typeof(LotteryBtnNormal), typeof(LotteryBtnStoneTicket), typeof(LotteryBtnEditor), typeof(LotteryTopIconElem), typeof(LotteryEraElem) })
 			PrefabTypes[button.Name] = new[] { button, typeof(MapCommonButton) };
-		PrefabTypes["LotteryBtnTutorial"] = new[] { typeof(MapCommonButton) };
+		// The tutorial's draw button carries the collider the guide frames.
+		PrefabTypes["LotteryBtnTutorial"] = new[] { typeof(MapCommonButton), typeof(BoxCollider) };
 		Wire<MapCommonButton>(button => EventDelegate.Add(button.GetComponent<UIEventTrigger>().onClick, new EventDelegate(button, "OnClickElem")));
 
 		// The draw buttons' places for three, two or one button.
@@ -86,6 +87,8 @@ public static partial class Conventions
 			LotterySet(effect, "_animCtrGachaEffect", anim);
 		});
 		Wire<PanelGetCardList>(list => LotteryClick(LotteryChild(list.gameObject, "Button_OK"), list, "OnTapOK"));
+		// A drawn card's record: its back button carries the collider the guide frames.
+		Wire<PanelRevenantInfo>(info => info._objBtnExit.AddComponent<BoxCollider>());
 
 		// The login bonus on the map: its title, the days' icons and the OK button.
 		Wire<PanelMapLoginBonus>(panel =>
