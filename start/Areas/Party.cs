@@ -52,7 +52,7 @@ public static partial class Conventions
 		Wire<PanelWeaponMake>(panel => panel._tween = EngineHost.AddFilled<TweenPosition>(panel.gameObject));
 		Wire<RecipeListItem>(item => item._twAlpha = EngineHost.AddFilled<TweenAlpha>(item.gameObject));
 		Wire<CardDetail>(detail => detail._tweenPos = EngineHost.AddFilled<TweenPosition>(detail.gameObject));
-		// Nine decks of four places in the list's centred table, with a page mark for each.
+		// Nine decks of four places in the list's centred table (the places side by side), with a page mark for each.
 		Wire<PanelPartyList>(list =>
 		{
 			list._uiTable.transform.SetParent(list._scView.transform, false);
@@ -62,7 +62,10 @@ public static partial class Conventions
 			{
 				list._deck[i] = PartyChild(list._uiTable.gameObject, "_deck" + i);
 				for (int j = 0; j < 4; j++)
+				{
 					list._nullPartyItem[i * 4 + j] = PartyChild(list._deck[i], "_nullPartyItem" + j);
+					list._nullPartyItem[i * 4 + j].transform.localPosition = new Vector3(200 * j - 300, 0, 0);
+				}
 			}
 			list._pageActive = PartyMade<UISprite>(list.gameObject, "_pageActive", 9);
 		});
@@ -170,16 +173,26 @@ public static partial class Conventions
 		});
 		// The colliders the prefabs carry where a touch is taken (the party tutorial opens its frame on the first
 		// collider under each place it points at): a party member's character and partner, a character and a card
-		// in the lists, the change window's OK button and the back button.
+		// in the lists, the change window's OK button and the back button. What lies beside them lies apart, as on a
+		// device: the partner below the character, No beside OK (Yes), the back button off the menu's tabs.
 		Wire<PartyListItem>(item =>
 		{
 			item._liveCollider = item._objLive.AddComponent<BoxCollider>();
 			item._revCollider = item._objRev.AddComponent<BoxCollider>();
+			item._objRev.transform.localPosition = item._evTriggerRev.transform.localPosition = new Vector3(0, -100, 0);
 		});
 		Wire<CharaItem>(item => item._collider = item._evTrigger.gameObject.AddComponent<BoxCollider>());
 		Wire<CardListItem>(item => item._revenantCollider = item._objRevenantList.AddComponent<BoxCollider>());
-		Wire<RevenantConfirmWindow>(window => window._objBtnOK.AddComponent<BoxCollider>());
-		Wire<SeqParty>(seq => seq._btnBack.AddComponent<BoxCollider>());
+		Wire<RevenantConfirmWindow>(window =>
+		{
+			window._objBtnOK.AddComponent<BoxCollider>();
+			window._evTriggerNo.transform.localPosition = new Vector3(200, 0, 0);
+		});
+		Wire<SeqParty>(seq =>
+		{
+			seq._btnBack.AddComponent<BoxCollider>();
+			seq._btnBack.transform.localPosition = new Vector3(-400, 300, 0);
+		});
 		// The tutorials drive the sequence and the party list their scene holds.
 		Wire<SeqPartyTutorial>(tutorial =>
 		{
