@@ -93,7 +93,7 @@ namespace GameServer
 				JsonArray conds = quest["conditions"].AsArray();
 				bool joins = conds.Count > 0 && conds.All(c => c["type"].I() == CondHero && c["id"].I() == cid && c["val"].I() <= 1);
 				if (joins && u.Find(u.quests, "id", quest["quest_id"].I()) == null) {
-					u.quests.Add(new JsonObject { ["id"] = quest["quest_id"].I(), ["type"] = HeroChara, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+					u.quests.Add(new JsonObject { ["id"] = quest["quest_id"].I(), ["type"] = HeroChara, ["win_cnt"] = 0, ["stepNow"] = -1, ["result_rank"] = -1 });
 				}
 			}
 		}

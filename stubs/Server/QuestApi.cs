@@ -125,6 +125,11 @@ namespace GameServer
 			u.playQuest = id;
 			u.playMode = mode;
 			u.playParty = req.Int("pt");
+			// A quest entered is played from its first chapter (-1, not yet played, becomes 0).
+			JsonObject current = digest != null ? u.Find(u.quests, "id", id) : null;
+			if (current != null) {
+				current["stepNow"] = Math.Max(0, current["stepNow"].I());
+			}
 
 			JsonObject answer = Res.Ok().Body(Res.USER_DATA, Res.OVERRIDE, u.Player());
 			JsonNode drama = req.Master.Tables["dramas"][id.ToString()];
@@ -158,7 +163,8 @@ namespace GameServer
 
 		/// <summary>
 		/// A win (res 1, or an OK drama) pays the quest's exp (to the user and the party's heroes), money
-		/// and its reward once, marks the quest cleared and opens the quests that follow it (tables.json
+		/// and its reward once, moves the quest one chapter on (cleared at its digest's chapter_cnt), marks it
+		/// cleared and opens the quests that follow it, not yet played (stepNow -1) (tables.json
 		/// "questOpen"). A battle's rank is the number of bonus conditions met (rb0-rb2: none C, all three S;
 		/// a drama sends none and is S, a skip keeps the rank given), the best kept; its energy (bp) times the rank's
 		/// rate turns into gacha points.
@@ -193,6 +199,7 @@ namespace GameServer
 				if (current != null) {
 					current["win_cnt"] = current["win_cnt"].I() + 1;
 					current["result_rank"] = Math.Max(current["result_rank"].I(), rank);
+					current["stepNow"] = Math.Min(digest["chapter_cnt"].I(), Math.Max(0, current["stepNow"].I()) + 1);
 				}
 				if (first) {
 					JsonNode reward = req.Master.Tables["questReward"][qid.ToString()];
@@ -207,7 +214,7 @@ namespace GameServer
 					foreach (JsonNode next in open != null ? open.AsArray() : new JsonArray()) {
 						JsonObject d = Digest(req, next.I());
 						if (d != null && u.Find(u.quests, "id", next.I()) == null) {
-							u.quests.Add(new JsonObject { ["id"] = next.I(), ["type"] = d["type"].I(), ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+							u.quests.Add(new JsonObject { ["id"] = next.I(), ["type"] = d["type"].I(), ["win_cnt"] = 0, ["stepNow"] = -1, ["result_rank"] = -1 });
 						}
 					}
 				}

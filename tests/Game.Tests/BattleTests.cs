@@ -50,10 +50,10 @@ public class BattleTests
 			var finished = new JsonArray();
 			foreach (int id in new[] { 10010001, 10010002, 10010003, 10010801 })
 			{
-				quests.Add(new JsonObject { ["id"] = id, ["type"] = 2, ["win_cnt"] = 1, ["stepNow"] = 0, ["result_rank"] = 3 });
+				quests.Add(new JsonObject { ["id"] = id, ["type"] = 2, ["win_cnt"] = 1, ["stepNow"] = 1, ["result_rank"] = 3 });
 				finished.Add(new JsonObject { ["quest_id"] = id, ["quest_type"] = 2 });
 			}
-			quests.Add(new JsonObject { ["id"] = Quest, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+			quests.Add(new JsonObject { ["id"] = Quest, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = -1, ["result_rank"] = -1 });
 			user["quests"] = quests;
 			user["finished"] = finished;
 			user["places"] = new JsonArray(new JsonObject { ["area_id"] = 1, ["place_id"] = new JsonArray(1, 4) },

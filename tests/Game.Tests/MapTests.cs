@@ -54,13 +54,13 @@ public class MapTests
 		var finished = new JsonArray();
 		foreach (int id in new[] { 10010001, 10010002, 10010003, 10010801 })
 		{
-			quests.Add(new JsonObject { ["id"] = id, ["type"] = 2, ["win_cnt"] = 1, ["stepNow"] = 0, ["result_rank"] = 3 });
+			quests.Add(new JsonObject { ["id"] = id, ["type"] = 2, ["win_cnt"] = 1, ["stepNow"] = 1, ["result_rank"] = 3 });
 			finished.Add(new JsonObject { ["quest_id"] = id, ["quest_type"] = 2 });
 		}
 		var opened = new[] { (10020001, 2), (40010001, 4), (90110001, 9), (20010001, 1) }
 			.Concat(user["quests"].AsArray().Where(q => (int)q["type"] == 0).Select(q => ((int)q["id"], 0)));
 		foreach (var (id, type) in opened.ToList())
-			quests.Add(new JsonObject { ["id"] = id, ["type"] = type, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+			quests.Add(new JsonObject { ["id"] = id, ["type"] = type, ["win_cnt"] = 0, ["stepNow"] = -1, ["result_rank"] = -1 });
 		user["quests"] = quests;
 		user["finished"] = finished;
 		user["places"] = new JsonArray(
@@ -461,7 +461,7 @@ public class MapTests
 			battle["win_cnt"] = 1;
 			battle["result_rank"] = 3;
 			user["finished"].AsArray().Add(new JsonObject { ["quest_id"] = 10020001, ["quest_type"] = 2 });
-			user["quests"].AsArray().Add(new JsonObject { ["id"] = 10020002, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+			user["quests"].AsArray().Add(new JsonObject { ["id"] = 10020002, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = -1, ["result_rank"] = -1 });
 		});
 		OpenSearch();
 		TapUntil("_mainQuestElem/_cmnBtn", () => Label("mPlaceDetail/_labelQuestName") == "商店街の夜明け", "the main story's place");
@@ -474,15 +474,17 @@ public class MapTests
 		TapUntil("btnScreen", () => Scene == "Map", "the map");
 	}
 
-	// The hero quest is open for the user's first hero (its card the new user's), as the server opened it.
+	// The hero quest is open for the user's first hero (its card the new user's), as the server opened it, new until played.
 	[Fact]
 	public void AHeroQuestFromTimeDrivePlaysItsDramaAndBattleAndTheHeroQuestsClearEffectFollows()
 	{
+		Func<bool> newMark = () => ((UISprite)Field(Host.Find("_bondQuestScrollView/_uiGrid/00").GetComponent<TDBondQuestElem>(), "_spriteNew")).enabled;
 		OpenMap();
 		Assert.NotNull(QuestOf(_game.ServerUser(), 31001001));
 		OpenTimeDrive();
 		Host.Tap("btnBondQuest");
 		Host.Frames(100);
+		Assert.True(newMark());
 		TapUntil("_uiGrid/00", () => Host.Find("TDBondQuestConfirm(Clone)") != null, "the hero quest's question");
 		TapUntil("TDBondQuestConfirm(Clone)/btnYes", () => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
 		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper", () => PartyStep() == "SelectParty", "the party select");
@@ -493,7 +495,10 @@ public class MapTests
 		Until(() => Label("rev_name/LabelName") == "見習い剣士" && Label("null_elem00/Mode1/_title") == "見習いの誓い", "the hero's clear effect");
 		TapUntil("btnScreen", () => Scene == "Map", "the map");
 		Assert.Equal(1, (int)QuestOf(_game.ServerUser(), 31001001)["win_cnt"]);
-		Until(() => Host.Find("Panel_TimeDrive(Clone)/_seqsubBondQuest/_bondQuestScrollView/_uiGrid/00") != null, "the hero quests again");
+		Until(() => Label("Panel_TimeDrive(Clone)/_seqsubBondQuest/_bondQuestScrollView/_uiGrid/00/_labelName") == "見習い剣士", "the hero quests again");
+		// played to its last chapter, the quest is cleared and no longer new
+		Assert.True(DataManager.quest.getDigestProgress(31001001).IsComplete());
+		Assert.False(newMark());
 	}
 
 	// With the time-travelling hero's quest open too, the hero page shows a row for each hero quest.
@@ -503,7 +508,7 @@ public class MapTests
 		OpenMap(user =>
 		{
 			if (QuestOf(user, 33001001) == null)
-				user["quests"].AsArray().Add(new JsonObject { ["id"] = 33001001, ["type"] = 0, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+				user["quests"].AsArray().Add(new JsonObject { ["id"] = 33001001, ["type"] = 0, ["win_cnt"] = 0, ["stepNow"] = -1, ["result_rank"] = -1 });
 		});
 		OpenTimeDrive();
 		Host.Tap("btnBondQuest");

@@ -174,7 +174,7 @@ public class ShopTests
 		foreach (JsonObject quest in won)
 			quest["win_cnt"] = 1;
 		user["finished"] = new JsonArray(won.Select(q => (JsonNode)new JsonObject { ["quest_id"] = (int)q["id"], ["quest_type"] = 2 }).ToArray());
-		quests.Add(new JsonObject { ["id"] = 10020001, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = 0, ["result_rank"] = -1 });
+		quests.Add(new JsonObject { ["id"] = 10020001, ["type"] = 2, ["win_cnt"] = 0, ["stepNow"] = -1, ["result_rank"] = -1 });
 	}
 
 	// The store is asked for stones when a quest's AP cannot be paid otherwise: the age is asked first, the birthday
