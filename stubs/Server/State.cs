@@ -33,6 +33,8 @@ namespace GameServer
 		public Dictionary<int, int> cores = new Dictionary<int, int>();
 		public int staminaMax;
 		public int stmRefillTime;
+		// AP held above the maximum (a drink of 10's AP past it), spent first.
+		public int overflow_stamina;
 		public int searchMax;
 		public int searchPt;
 		public int skipMax;
@@ -133,14 +135,18 @@ namespace GameServer
 
 		public bool UseStamina(int cost, int recover)
 		{
-			if (Stamina(recover) < cost) return false;
-			stmRefillTime = Math.Max(stmRefillTime, Now) + cost * recover;
+			if (Stamina(recover) + overflow_stamina < cost) return false;
+			int fromOverflow = Math.Min(cost, overflow_stamina);
+			overflow_stamina -= fromOverflow;
+			stmRefillTime = Math.Max(stmRefillTime, Now) + (cost - fromOverflow) * recover;
 			return true;
 		}
 
-		// AP given back (a drink of 10 a vial), up to the full stamina.
+		// AP given back (a drink of 10 a vial): up to the full stamina, the rest kept above it.
 		public void AddStamina(int ap, int recover)
 		{
+			int missing = staminaMax - Stamina(recover);
+			overflow_stamina += Math.Max(0, ap - missing);
 			stmRefillTime = Math.Max(Now, stmRefillTime - ap * recover);
 		}
 
@@ -164,7 +170,7 @@ namespace GameServer
 				["name"] = name, ["heroName"] = heroName ?? name, ["open_id"] = open_id, ["lv"] = lv,
 				["exp"] = exp, ["disp_exp"] = exp, ["next_exp"] = NextExp,
 				["friendCnt"] = friends.Count, ["friendMax"] = friendMax,
-				["staminaMax"] = staminaMax, ["stmRefillTime"] = stmRefillTime,
+				["staminaMax"] = staminaMax, ["stmRefillTime"] = stmRefillTime, ["overflow_stamina"] = overflow_stamina,
 				["searchMax"] = searchMax, ["searchPt"] = searchPt, ["skipMax"] = skipMax, ["skipPt"] = skipPt,
 				["costMax"] = costMax, ["cardMax"] = cardMax, ["weaponMax"] = weaponMax,
 				["create_time"] = create_time, ["tutorial"] = tutorial, ["extra_tutorial"] = extra_tutorial,

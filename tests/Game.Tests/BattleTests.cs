@@ -262,6 +262,30 @@ public class BattleTests
 		TapUntil("Panel_HelperSelect/btnExit", () => Host.Find("_uiTable/elem00") != null, "the quest list");
 	}
 
+	// AP from the 10-AP drink past the maximum is kept and spent first: at 1 AP of 6, the 5-AP quest asks one vial
+	// (11 of 6), and the quest entered leaves the full 6.
+	[Fact]
+	public void TenAPDrinksPastTheMaximumAreKeptAndSpentFirst()
+	{
+		int max = 0;
+		OpenMap(user =>
+		{
+			max = (int)user["staminaMax"];
+			user["staminaMax"] = 6;
+			user["stmRefillTime"] = (int)(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 5 * 480 - 60);
+			user["items"]["17"] = 1;
+		});
+		TapTheQuest(() => Host.Find("item00/btnUse") != null, "the recovery list");
+		TapUntil("item00/btnUse", () => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the vial's question");
+		TapUntil("InfoWindow(Clone)/_buttonOK", () => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
+		System.Threading.Thread.Sleep(1000); // the game's clock, set at login in whole seconds, may lag the server's by one
+		Assert.Equal(11, DataManager.user.player.staminaNow);
+		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper", () => Label("mPanelPartySelect/_labelTitle") == "商店街の異変", "the party select");
+		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Battle", "the battle");
+		Assert.Equal(6, DataManager.user.player.staminaNow);
+		_game.EditServerUser(user => user["staminaMax"] = max); // the maximum as before, for the tests after
+	}
+
 	// A card box over its quest threshold: tapping the quest warns with three choices (no, compose, shop), and no
 	// leaves the map as it was, the quest not entered.
 	[Fact]
