@@ -34,12 +34,6 @@ public class BattleTests
 		return user["items"][id.ToString()] is JsonNode count ? (int)count : 0;
 	}
 
-	static string Label(string path)
-	{
-		GameObject go = Host.Find(path);
-		return go != null ? go.GetComponent<UILabel>().text : null;
-	}
-
 	// The user past the tutorial (its first chapter's quests cleared, the past town open, the partners the home shows)
 	// with the quest, the main story's next, not yet won; logged in again, on the map's home.
 	void OpenMap(Action<JsonObject> edit = null)

@@ -43,6 +43,13 @@ public class GameFixture : IDisposable
 		};
 	}
 
+	// The text of the label at the path, or null when it is not on screen.
+	public static string Label(string path)
+	{
+		GameObject go = Host.Find(path);
+		return go != null ? go.GetComponent<UILabel>().text : null;
+	}
+
 	public static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
 	// The user past the tutorial, as the test sets it on the server, logged in again so the game reads it.

@@ -27,12 +27,6 @@ public class MapTests
 		return user["quests"].AsArray().OfType<JsonObject>().FirstOrDefault(q => (int)q["id"] == id);
 	}
 
-	static string Label(string path)
-	{
-		GameObject go = Host.Find(path);
-		return go != null ? go.GetComponent<UILabel>().text : null;
-	}
-
 	static object Field(object target, string name)
 	{
 		for (Type t = target.GetType(); t != null; t = t.BaseType)

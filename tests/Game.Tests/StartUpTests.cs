@@ -154,12 +154,6 @@ public class StartUpTests
 		Assert.True((int)_game.ServerUser()["tutorial"] > (int)TutorialManager.Step.TutorialEnd);
 	}
 
-	static string Label(string path)
-	{
-		UnityEngine.GameObject go = Host.Find(path);
-		return go != null ? go.GetComponent<UILabel>().text.Trim() : null;
-	}
-
 	// The guide's talk read on with taps, the other objects given tapped (or, "touch PATH", touched) now and then,
 	// until the condition.
 	void Guide(Func<bool> until, string what, params string[] paths)
@@ -176,7 +170,7 @@ public class StartUpTests
 	// The guide's talk read on until it says the line.
 	void Said(string line, params string[] paths)
 	{
-		Guide(() => Label("_messageLabel") == line, "the guide's line " + line, paths);
+		Guide(() => Label("_messageLabel")?.Trim() == line, "the guide's line " + line, paths);
 	}
 
 	// The guide's talk read on until it waits (its dialog gone) with the object there, which is tapped.
