@@ -22,8 +22,8 @@ namespace GameServer
 			r.Api("/shop/stone_purchase", req => Res.Err(Res.ERR_PURCHASE_INVALID_DATA));
 			r.Api("/friend/list", req => Res.Ok().Body(Res.FRIEND_LIST, Res.REPLACE, Friends(req, req.User.friends.ToArray())));
 			r.Api("/friend/offered", req => Res.Ok().Body(Res.FRIEND_OFFERED_LIST, Res.REPLACE, Friends(req, req.User.offers.ToArray())));
-			r.Api("/friend/accept", req => Befriend(req, req.Int("fid")));
-			r.Api("/friend/offer", req => req.User.friends.Contains(req.Int("fid")) ? Res.Err(ErrFriendOfferToFriend) : Befriend(req, req.Int("fid")));
+			r.Api("/friend/accept", req => Befriend(req, req.Int("fid"), false));
+			r.Api("/friend/offer", req => req.User.friends.Contains(req.Int("fid")) ? Res.Err(ErrFriendOfferToFriend) : Befriend(req, req.Int("fid"), true));
 			r.Api("/friend/release", Release);
 			r.Api("/friend/remove_offer", RemoveOffer);
 			r.Api("/friend/search", Search);
@@ -123,9 +123,10 @@ namespace GameServer
 			}
 		}
 
-		// An offer to another player is taken at once; accepting an offer made to the user likewise. The game takes
-		// the offer out of its own request list (daUser.RemoveOfferedList), so the answer leaves that list alone.
-		static JsonObject Befriend(Req req, int fid)
+		// An offer to another player is taken at once; accepting an offer made to the user likewise. An accept's
+		// request the game takes out of its own list and count (daUser.RemoveOfferedList); an offer drops the player's
+		// own request, if one waits, on the server alone, so its answer carries the user's request count anew.
+		static JsonObject Befriend(Req req, int fid, bool offer)
 		{
 			UserState u = req.User;
 			if (!req.Master.Table("players").AsArray().Any(p => p["uid"].I() == fid)) {
@@ -136,8 +137,9 @@ namespace GameServer
 				u.friends.Add(fid);
 			}
 			u.offers.Remove(fid);
-			return Res.Ok().Body(Res.FRIEND_LIST, Res.REPLACE, Friends(req, u.friends.ToArray()))
+			JsonObject answer = Res.Ok().Body(Res.FRIEND_LIST, Res.REPLACE, Friends(req, u.friends.ToArray()))
 				.Body(Res.USER_DATA, Res.OVERRIDE, u.Player());
+			return offer ? answer.Body(Res.USER_PARAM, Res.REPLACE, UserApi.OfferedCount(u)) : answer;
 		}
 
 		static JsonObject Release(Req req)

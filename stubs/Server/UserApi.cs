@@ -138,7 +138,7 @@ namespace GameServer
 				.Body(Res.GAME_DATA, Res.REPLACE, new JsonObject { ["global"] = req.Master.Table("global") })
 				.Body(Res.TMP_DATA, Res.REPLACE, u.TmpData())
 				.Body(Res.PLACE_LIST, Res.REPLACE, u.places.DeepClone())
-				.Body(Res.USER_PARAM, Res.REPLACE, new JsonObject { ["friend_offered"] = new JsonObject { ["cnt"] = u.offers.Count, ["validtime"] = UserState.Now + 3600 } })
+				.Body(Res.USER_PARAM, Res.REPLACE, OfferedCount(u))
 				.Body(Res.MISSION_LIST, Res.REPLACE, u.missions.DeepClone())
 				.Body(Res.USER_CORE_DATA, Res.REPLACE, u.CoreList())
 				.Body(Res.USER_FRAGMENT_LIST, Res.REPLACE, u.fragments.DeepClone())
@@ -148,6 +148,12 @@ namespace GameServer
 			GreatBattleApi.AddData(req, answer);
 			return answer.Set("finished_quest", QuestApi.Finished(u)).Set("eventList", req.Master.Table("eventList"))
 				.Set("not_received_greatbattle_id", -1);
+		}
+
+		// The count of requests to the user that the main menu shows (the game's FriendOfferedCount).
+		internal static JsonObject OfferedCount(UserState u)
+		{
+			return new JsonObject { ["friend_offered"] = new JsonObject { ["cnt"] = u.offers.Count, ["validtime"] = UserState.Now + 3600 } };
 		}
 
 		// A new day since the last login: counted like a login; the same day: nothing changed.
