@@ -9,7 +9,7 @@ namespace GameServer
 	internal static class Grant
 	{
 		// The game's TreasureKind numbers.
-		public const int CARD = 0, ITEM = 3, STONE = 4, CHARA = 7, WEAPON = 8, FRAGMENT = 13, POTENTIAL_ITEM = 14;
+		public const int CARD = 0, ITEM = 3, STONE = 4, CHARA = 7, WEAPON = 8, POTENTIAL_ITEM = 14;
 
 		public static JsonObject Detail(int type, int id, int val)
 		{
@@ -110,9 +110,6 @@ namespace GameServer
 				answer.Body(Res.USER_CORE_DATA, Res.OVERRIDE, new JsonArray(new JsonObject { ["id"] = id, ["cnt"] = u.cores[id] }));
 				break;
 			}
-			case FRAGMENT:
-				Fragment(req, answer, id, val, new JsonArray());
-				break;
 			case STONE:
 				u.stoneGiven += val;
 				answer.Body(Res.STONE_CNT, Res.REPLACE, u.StoneCnt());

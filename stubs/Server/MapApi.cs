@@ -303,11 +303,7 @@ namespace GameServer
 			}
 			JsonArray made = new JsonArray();
 			foreach (JsonObject drop in drops.OfType<JsonObject>()) {
-				if (drop["drop_type"].I() == Grant.FRAGMENT) {
-					Grant.Fragment(req, answer, drop["drop_id"].I(), 1, made);
-				} else {
-					Grant.Give(req, answer, Grant.Detail(drop["drop_type"].I(), drop["drop_id"].I(), 1));
-				}
+				Grant.Fragment(req, answer, drop["drop_id"].I(), 1, made);
 			}
 			answer["earns"]["fragment_items"] = made;
 			return answer;
