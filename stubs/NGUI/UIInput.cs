@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A value from 0 to 1; a change runs onChange.
+/// A value from 0 to 1; a change runs onChange, and so does its start (its listeners see the value it starts with).
 /// </summary>
 public class UIProgressBar : MonoBehaviour
 {
@@ -23,6 +23,11 @@ public class UIProgressBar : MonoBehaviour
 	}
 
 	public float alpha { get { return mAlpha; } set { mAlpha = value; } }
+
+	protected void Start()
+	{
+		EventDelegate.Execute(onChange);
+	}
 }
 
 /// <summary>

@@ -273,6 +273,7 @@ public class ShopTests
 		Assert.Equal("2", Text("_sliderBGM/_labelVol"));
 		TapUntil("_cmnExit", () => Host.Find("_sliderBGM/_uiSlider") == null, "the config to close");
 		OpenOption("btn02", "_sliderBGM/_uiSlider");
+		Assert.Equal("2", Text("_sliderBGM/_labelVol"));
 		Host.Drag("_sliderBGM/_uiSlider", 30, 0);
 		Assert.Equal("3", Text("_sliderBGM/_labelVol"));
 		TapUntil("_cmnExit", () => Host.Find("_sliderBGM/_uiSlider") == null, "the config to close");
