@@ -473,7 +473,8 @@ public class MapTests
 		TapUntil("btnScreen", () => Scene == "Map", "the map");
 	}
 
-	// The hero quest is open for the user's first hero (its card the new user's), as the server opened it, new until played.
+	// The hero quest is open for the user's first hero (its card the new user's), as the server opened it, new until played
+	// (its question's marks: one for its one chapter, not yet lit).
 	[Fact]
 	public void AHeroQuestFromTimeDrivePlaysItsDramaAndBattleAndTheHeroQuestsClearEffectFollows()
 	{
@@ -485,6 +486,7 @@ public class MapTests
 		Host.Frames(100);
 		Assert.True(newMark());
 		TapUntil("_uiGrid/00", () => Host.Find("TDBondQuestConfirm(Clone)") != null, "the hero quest's question");
+		Assert.Equal(new[] { true, false, false, false }, ((UISprite[])Field(Host.Find("TDBondQuestConfirm(Clone)").GetComponent<TDBondQuestConfirm>(), "_spriteProgressOffArr")).Select(mark => mark.enabled));
 		TapUntil("TDBondQuestConfirm(Clone)/btnYes", () => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
 		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper", () => PartyStep() == "SelectParty", "the party select");
 		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Event", "the drama");
