@@ -207,6 +207,7 @@ public class StartUpTests
 			user["deck"]["deck0"]["party"][2] = new JsonObject { ["live"] = -1, ["hero"] = -1 };
 		});
 		LogIn(_game);
+		Point("mGoBtnPresent"); // while the guide frames the clock, this tap lands on its touch blocks
 		Point("btnTimeDrive");
 		Point("_eraScrollView/Grid/01");
 		Point("_eraScrollView/Grid/01");
