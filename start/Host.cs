@@ -116,13 +116,13 @@ public static class Host
 	}
 
 	// A finger held on the object for the frames, then lifted; no click follows, as what a hold opens lies over the
-	// object by then.
+	// object by then. Where the tutorial guide's touch blocks cover the object, the finger lands on them.
 	public static bool Hold(string path, int frames)
 	{
 		var go = Find(path);
 		if (go == null || !Pressable(go))
 			return false;
-		UICamera.Press(go);
+		UICamera.Press(Block(go) ?? go);
 		Frames(frames);
 		UICamera.Release(false);
 		return true;
@@ -139,8 +139,8 @@ public static class Host
 	}
 
 	// A finger's drag from the object's point on screen (or the screen's centre) by dx, dy pixels, in four moves a
-	// frame apart: NGUI's press and drag reach the object it starts on (and the scroll view it lies in), and the
-	// touch gestures follow the same finger.
+	// frame apart: NGUI's press and drag reach the object it starts on (and the scroll view it lies in), or the
+	// tutorial guide's touch blocks where they cover it, and the touch gestures follow the same finger.
 	public static bool Drag(string path, float dx, float dy)
 	{
 		var go = path == null ? null : Find(path);
@@ -149,7 +149,7 @@ public static class Host
 		const int moves = 4;
 		Vector2 point = ScreenPoint(go), step = new Vector2(dx / moves, dy / moves);
 		if (go != null)
-			UICamera.Press(go);
+			UICamera.Press(Block(go) ?? go);
 		FingerGestures.SimulateDown(point);
 		for (int i = 0; i < moves; i++)
 		{

@@ -222,6 +222,7 @@ public class StartUpTests
 
 		string place = "_deck0/_nullPartyItem2/PartyListItem(Clone)/";
 		Point("_btnBack"); // while the guide points at the third place, this tap lands on its touch blocks
+		Host.Drag("_deck0/_nullPartyItem0/PartyListItem(Clone)/_evTriggerLive", -600, 0); // and this drag from the first
 		Point(place + "_evTriggerLive");
 		Point(Row("_relaterName", "ナギサ") + "/_evTrigger");
 		Point(place + "_evTriggerRev");
