@@ -207,6 +207,7 @@ public class StartUpTests
 			user["deck"]["deck0"]["party"][2] = new JsonObject { ["live"] = -1, ["hero"] = -1 };
 		});
 		LogIn(_game);
+		Point("mGoBtnPresent"); // while the guide frames the clock, this tap lands on its touch blocks
 		Point("btnTimeDrive");
 		Point("_eraScrollView/Grid/01");
 		Point("_eraScrollView/Grid/01");
@@ -221,6 +222,7 @@ public class StartUpTests
 
 		string place = "_deck0/_nullPartyItem2/PartyListItem(Clone)/";
 		Point("_btnBack"); // while the guide points at the third place, this tap lands on its touch blocks
+		Host.Drag("_deck0/_nullPartyItem0/PartyListItem(Clone)/_evTriggerLive", -600, 0); // and this drag from the first
 		Point(place + "_evTriggerLive");
 		Point(Row("_relaterName", "ナギサ") + "/_evTrigger");
 		Point(place + "_evTriggerRev");
