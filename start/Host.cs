@@ -242,6 +242,17 @@ public static class Host
 		return go.GetComponents<UIButtonColor>().All(button => button.isEnabled);
 	}
 
+	// The sprites shown under the object at the path, a line each: marks that carry no text.
+	public static string Sprites(string path)
+	{
+		var text = new StringBuilder();
+		var root = Find(path);
+		foreach (var sprite in root == null ? new UISprite[0] : root.GetComponentsInChildren<UISprite>())
+			if (sprite.enabled)
+				text.AppendLine("  (sprite) " + PathOf(sprite.gameObject));
+		return text.ToString();
+	}
+
 	// What is on screen: the active objects with their labels' texts, and what can be tapped (a web page's texts are
 	// its view's children).
 	public static string Screen()

@@ -31,6 +31,7 @@ public static class Program
 			Console.WriteLine("> " + line);
 			string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			bool done = true;
+			string sprites = "";
 			switch (words[0])
 			{
 				case "tap": done = Host.Tap(line.Substring(words[0].Length).Trim()); Host.Frames(1); break;
@@ -40,13 +41,13 @@ public static class Program
 				case "type": done = Host.Type(words[1], words.Length > 2 ? words[2] : ""); Host.Frames(1); break;
 				case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Host.Frames(1); break;
 				case "wait": Host.Frames(int.Parse(words[1])); break;
-				case "show": lastScreen = null; break;
+				case "show": lastScreen = null; sprites = words.Length > 1 ? Host.Sprites(line.Substring(words[0].Length).Trim()) : ""; break;
 				default: done = false; break;
 			}
 			if (!done)
 				Console.WriteLine("! nothing to " + line);
 			string screen = Host.Screen();
-			Console.Write(screen == lastScreen ? "(screen unchanged)\n" : screen);
+			Console.Write(screen == lastScreen ? "(screen unchanged)\n" : screen + sprites);
 			lastScreen = screen;
 		}
 		EngineHost.Quit();
