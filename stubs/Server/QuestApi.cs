@@ -10,7 +10,7 @@ namespace GameServer
 	internal static class QuestApi
 	{
 		// The game's QuestType numbers used here.
-		const int HeroChara = 0, Main = 2, LiveChara = 9;
+		const int HeroChara = 0, Main = 2, Free = 4, LiveChara = 9;
 		internal const int Win = 1;
 		// The gacha points a battle's energy makes, by its rank (QuestCurrent.Rank C, B, A, S), as PanelResult
 		// shows them.
@@ -163,7 +163,8 @@ namespace GameServer
 
 		/// <summary>
 		/// A win (res 1, or an OK drama) pays the quest's exp (to the user and the party's heroes), money
-		/// and its reward once, moves the quest one chapter on (cleared at its digest's chapter_cnt), marks it
+		/// and its reward once, moves the quest one chapter on (cleared at its digest's chapter_cnt; a free quest, won
+		/// again and again, stays on its last chapter, whose level and drops the game shows), marks it
 		/// cleared and opens the quests that follow it, not yet played (stepNow -1) (tables.json
 		/// "questOpen"). A battle's rank is the number of bonus conditions met (rb0-rb2: none C, all three S;
 		/// a drama sends none and is S, a skip keeps the rank given), the best kept; its energy (bp) times the rank's
@@ -199,7 +200,7 @@ namespace GameServer
 				if (current != null) {
 					current["win_cnt"] = current["win_cnt"].I() + 1;
 					current["result_rank"] = Math.Max(current["result_rank"].I(), rank);
-					current["stepNow"] = Math.Min(digest["chapter_cnt"].I(), Math.Max(0, current["stepNow"].I()) + 1);
+					current["stepNow"] = Math.Min(digest["chapter_cnt"].I() - (digest["type"].I() == Free ? 1 : 0), Math.Max(0, current["stepNow"].I()) + 1);
 				}
 				if (first) {
 					JsonNode reward = req.Master.Tables["questReward"][qid.ToString()];
