@@ -169,7 +169,7 @@ namespace GameServer
 		/// "questOpen"). A battle's rank is the number of bonus conditions met (rb0-rb2: none C, all three S;
 		/// a drama sends none and is S, a skip keeps the rank given), the best kept; its energy (bp) times the rank's
 		/// rate turns into gacha points.
-		/// A loss gives back seven tenths of the stamina paid, as the game tells the user.
+		/// A loss gives back seven tenths of the stamina paid, as the game tells the user, kept past the maximum.
 		/// </summary>
 		internal static JsonObject Result(Req req, int qid, int skipRank = MapApi.RankS)
 		{
@@ -227,7 +227,7 @@ namespace GameServer
 				// an event's difficulty gives back of its own stamina, as its screen tells the user
 				JsonObject digest = Digest(req, qid);
 				int paid = level != null ? level["stamina"].I() : digest != null && digest["area_id"].I() != 1 ? digest["stamina"].I() : 0;
-				u.stmRefillTime -= paid * 7 / 10 * req.Master.Get("const")["stamina_recover"].I();
+				u.AddStamina(paid * 7 / 10, req.Master.Get("const")["stamina_recover"].I());
 			}
 			if (res == Win && level != null) {
 				earns["quest_reward"] = MapApi.EventWon(req, answer, qid, level);

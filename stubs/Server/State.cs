@@ -144,7 +144,7 @@ namespace GameServer
 			return true;
 		}
 
-		// AP given back (a drink of 10 a vial): up to the full stamina, the rest kept above it.
+		// AP given back (a drink of 10 a vial, a lost battle's seven tenths): up to the full stamina, the rest kept above it.
 		public void AddStamina(int ap, int recover)
 		{
 			int missing = staminaMax - Stamina(recover);

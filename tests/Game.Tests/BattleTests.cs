@@ -160,7 +160,8 @@ public class BattleTests
 	// A lost battle (its heroes too weak to stand, on manual play; all fallen, it is lost whatever the helper called
 	// in does, as the helper does not count): the lose panel's continue takes the ten stones it
 	// shows and the battle goes on; given up from the pause menu, the loss is reported: nothing is paid, and seven
-	// tenths of the AP come back.
+	// tenths of the AP come back, kept past the maximum (the 5 AP paid from the 4 held past it and 1 of it, the 3 back
+	// fill it and keep 2 past it).
 	[Fact]
 	public void ALostBattleIsContinuedForTenStonesThenGivenUpAndGivesBackAP()
 	{
@@ -174,6 +175,8 @@ public class BattleTests
 					chara[job] = 0;
 			user["stoneGiven"] = 25;
 			user["stonePay"] = 0;
+			user["stmRefillTime"] = 0;
+			user["overflow_stamina"] = 4;
 		});
 		EnterTheBattle();
 		PlayerManager.Instance.SetAutoPlay(false);
@@ -192,9 +195,10 @@ public class BattleTests
 		Assert.Equal(15, (int)after["stoneGiven"]);
 		Assert.Equal(0, (int)QuestOf(after)["win_cnt"]);
 		Assert.Equal((int)entered["exp"], (int)after["exp"]);
-		int recover = DataManager.config.stamina_recover;
-		Assert.Equal((int)entered["stmRefillTime"] - 5 * 7 / 10 * recover, (int)after["stmRefillTime"]);
-		_game.EditServerUser(user => user["charas"] = charas.DeepClone()); // the heroes as strong as before, for the tests after
+		System.Threading.Thread.Sleep(1000); // the game's clock, set at login in whole seconds, may lag the server's by one
+		Assert.Equal(DataManager.user.player.staminaMax + 2, DataManager.user.player.staminaNow);
+		// the heroes as strong as before and no AP past the maximum, for the tests after
+		_game.EditServerUser(user => { user["charas"] = charas.DeepClone(); user["overflow_stamina"] = 0; });
 	}
 
 	// With the touch stop option on (its default), a finger on the battlefield pauses the battle and lifting it
