@@ -193,6 +193,8 @@ namespace GameServer
 				return Res.Err(ERR_EVENT_FINISHED);
 			}
 			JsonObject gb = State(req);
+			// A board reloaded (DataLoader) has its piece on its square and no move pending: a roll not played out is dropped.
+			gb["run"]["bulging_eyes"] = 0;
 			JsonArray results = gb["results"].AsArray();
 			int count = Setting(req)["difficulty_list"].AsArray().Count;
 			while (results.Count < count) {
