@@ -66,6 +66,12 @@ public class GreatBattleTests
 			user["nextIdx"] = (long)user["nextIdx"] + 1;
 			user["cards"].AsArray().Add(card);
 		});
+		ToTheBriefing();
+	}
+
+	// From the map to its great battle screen (the briefing).
+	void ToTheBriefing()
+	{
 		Until(() => Scene == "Map", "the map");
 		// the tutorial's dramas are over for a user past it (the login cut it short)
 		DataManager.drama = null;
@@ -213,18 +219,48 @@ public class GreatBattleTests
 		Host.Tap("GreatBattle_Dialog_Menu(Clone)/_btn1");
 		TapUntil("InfoWindow(Clone)/_buttonOK", () => Scene == "Map" && Host.Find("Panel_GbtElem(Clone)") != null, "the briefing");
 		_game.EditServerUser(user => user["greatBattle"]["run"]["squares_current"] = 10);
+		Resume();
+		Assert.Equal(11, Roll());
+		Retire();
+		Assert.Equal(-1, Run["difficulty_current"].GetValue<int>());
+		Assert.Equal(1, meta.lastResponse.goal_cnt);
+		Assert.Equal(55 + 20, meta.GetToken());
+
+		// A roll the game never plays out: the run put back on 11 (the user's state edited), resumed after a new login, and
+		// a roll there left while the piece moves (the game sent back to its title, as when the app closes); logged in again
+		// and resumed, the board is reloaded with the piece on 11 and no move pending, and retiring is no clear either.
+		StartUpTests.BackToTitle(_game);
+		_game.EditServerUser(user => { user["greatBattle"]["run"]["difficulty_current"] = 1; user["greatBattle"]["run"]["squares_current"] = 11; });
+		StartUpTests.LogIn(_game);
+		ToTheBriefing();
+		Resume();
+		Host.Tap("_diceButton");
+		Until(() => Run["bulging_eyes"].GetValue<int>() > 0, "the roll");
+		StartUpTests.BackToTitle(_game);
+		StartUpTests.LogIn(_game);
+		ToTheBriefing();
+		Resume();
+		Retire();
+		Assert.Equal(1, meta.lastResponse.goal_cnt);
+		Assert.Equal(55 + 20, meta.GetToken());
+	}
+
+	// The next difficulty's run in progress resumed from the briefing.
+	void Resume()
+	{
 		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("GreatBattle_Dialog_Resumption(Clone)/_btnYes") != null, "the resume question");
 		Host.Tap("GreatBattle_Dialog_Resumption(Clone)/_btnYes");
 		Until(() => Scene == "GreatBattle" && DiceReady, "the board");
-		Assert.Equal(11, Roll());
+	}
+
+	// Retiring from the board's menu (終了 and OK): the result scene's end request, then the briefing.
+	void Retire()
+	{
 		TapUntil("_retireButton", () => Host.Find("GreatBattle_Dialog_Menu(Clone)/_btn2") != null, "the menu");
 		Host.Tap("GreatBattle_Dialog_Menu(Clone)/_btn2");
 		Until(() => Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the retire question");
 		Host.Frames(30);
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
 		Until(() => Scene == "Map" && Host.Find("Panel_GbtElem(Clone)") != null, "the briefing");
-		Assert.Equal(-1, Run["difficulty_current"].GetValue<int>());
-		Assert.Equal(1, meta.lastResponse.goal_cnt);
-		Assert.Equal(55 + 20, meta.GetToken());
 	}
 }
