@@ -1,6 +1,6 @@
 // The host's part: boots the engine stand-in on the first scene, pumps frames, reads a script of user actions.
 // usage: Start [--data DIR] [--port N] [SCRIPT]   (the script is read from stdin when no file is given)
-// script lines: tap PATH | hold PATH N | touch [PATH] | drag [PATH] DX DY | type PATH TEXT | key escape | wait N | show   (# starts a comment)
+// script lines: tap PATH | hold PATH N | touch [PATH] | drag [PATH] DX DY | type PATH TEXT | key escape | wait N | show [PATH]   (# starts a comment)
 using System;
 using System.IO;
 using UnityEngine;
