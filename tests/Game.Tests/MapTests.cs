@@ -252,11 +252,14 @@ public class MapTests
 		Assert.Equal("5", Label("_uiTable/elem00/_labelAp"));
 	}
 
-	// A free quest is won again and again: won, it stays on its chapter, and its detail keeps its level and drops.
+	// A free quest is won again and again: won, it stays on its chapter, and its detail keeps its level and drops; the
+	// win adds one of each drop its detail lists (a stamina drink and a search ticket), as the game reads them.
 	[Fact]
 	public void AWonFreeQuestKeepsItsLevelAndDrops()
 	{
 		OpenMap(user => user["quests"].AsArray().Add(new JsonObject { ["id"] = 40010002, ["type"] = 4, ["win_cnt"] = 0, ["stepNow"] = -1, ["result_rank"] = -1 }));
+		int[] drops = { 14, 18 };
+		int[] before = drops.Select(id => DataManager.user.player.GetOwnItem(id)).ToArray();
 		OpenTimeDrive();
 		TapUntil("_eraScrollView/Grid/01", () => Host.Find("Panel_PastMap") != null, "the past");
 		TapUntil("null_main/btnRoot", () => Label("_uiTable/elem01/_labelQuestTitle") == "城下町の見回り", "the place's quests");
@@ -264,6 +267,7 @@ public class MapTests
 		Decide();
 		WinOnAuto(() => Scene == "Map" && Label("_uiTable/elem01/_labelQuestTitle") != null, "the place's quests again");
 		Assert.Equal(1, (int)QuestOf(_game.ServerUser(), 40010002)["win_cnt"]);
+		Assert.Equal(before.Select(n => n + 1), drops.Select(id => DataManager.user.player.GetOwnItem(id)));
 		TapUntil("_uiTable/elem01/info_btn", () => Host.Find("Panel_Quest_SelectInfo(Clone)/btnClose") != null, "the quest's detail");
 		Assert.Equal(("1200", "スタミナドリンク\n探索チケット"), (Label("_labelRecommendScore"), Label("_labelDropItems")));
 	}
