@@ -100,11 +100,14 @@ public class UIScrollView : MonoBehaviour
 		UpdateScrollbars(true);
 	}
 
-	// A bar moved by hand scrolls the content to the same place.
+	// A bar moved by hand scrolls the content to the same place; a bar that tells the value the view gave it (as it
+	// does when it starts) moves nothing, as the bars are first set again from where the content is.
 	void FollowBars()
 	{
 		if (mSettingBars) return;
-		ScrollTo(horizontalScrollBar != null ? horizontalScrollBar.value : 0f, verticalScrollBar != null ? verticalScrollBar.value : 0f);
+		float x = horizontalScrollBar != null ? horizontalScrollBar.value : 0f, y = verticalScrollBar != null ? verticalScrollBar.value : 0f;
+		UpdateScrollbars(false);
+		if (horizontalScrollBar != null && horizontalScrollBar.value != x || verticalScrollBar != null && verticalScrollBar.value != y) ScrollTo(x, y);
 	}
 
 	public void InvalidateBounds() { mCalculatedBounds = false; }
