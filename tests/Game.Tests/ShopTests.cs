@@ -199,17 +199,17 @@ public class ShopTests
 		Host.Frames(60);
 		TapUntil("Null_Birthday_00/Input", () => Host.Find("PanelDrumYear") != null, "the drums");
 		Host.Frames(60);
-		// The drums turned up by three years and eleven months, to the months' last row (a row is 60 pixels).
+		// The drums turned up by three years and one month, from 1990 and January (a row is 60 pixels).
 		Host.Drag("PanelDrumYear/Grid/1990", 0, 180);
-		Host.Drag("PanelDrumMonth/Grid/01", 0, 660);
+		Host.Drag("PanelDrumMonth/Grid/01", 0, 60);
 		TapUntil("Null/PostWindow01/Null_Items/Null_Buttons/Button_OK", () => Host.Find("PanelDrumYear") == null, "the drums to close");
 		Until(() => Text("PanelShopAgeConfirmation_info(Clone)/_labelYear") != null, "the birthday's question again");
-		Assert.Equal(("1993", "12"), (Text("_labelYear"), Text("_labelMonth")));
+		Assert.Equal(("1993", "2"), (Text("_labelYear"), Text("_labelMonth")));
 		Host.Frames(60);
 		TapUntil("PanelShopAgeConfirmation_info(Clone)/PostWindow01/Null_Items/Null_Buttons/Button_OK",
 			() => Host.Find("PanelShopAgeConfirmation_info(Clone)") == null, "the birthday sent");
 		Until(() => DataManager.user.player.year != 0, "the birthday kept");
-		Assert.Equal((1993, 12), ((int)_game.ServerUser()["year"], (int)_game.ServerUser()["month"]));
+		Assert.Equal((1993, 2), ((int)_game.ServerUser()["year"], (int)_game.ServerUser()["month"]));
 
 		// The thanks, the packs, the store's answer: no stones.
 		Until(() =>
