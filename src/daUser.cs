@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class daUser
 {
-	public PlayerInfo player = new PlayerInfo();
+	public PlayerInfo player;
 
 	// 引き継ぎアカウント
 	public UserAccount account;
