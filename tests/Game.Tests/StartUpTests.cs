@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -89,6 +91,24 @@ public class StartUpTests
 		Assert.Equal((string)user["name"], DataManager.user.player.name);
 		Assert.Equal((int)user["lv"], DataManager.user.player.lv);
 		Assert.Equal((int)user["stoneGiven"] + (int)user["stonePay"], DataManager.user.player.eCube.Total);
+	}
+
+	// The back key before the first login (issue 51): right after launch (a host of its own, as the game's statics
+	// live once per process), on a new device, it closes the title's transfer panel.
+	[Fact]
+	public void RightAfterLaunchTheBackKeyClosesTheTitlesTransferPanel()
+	{
+		var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+		foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Start.dll"), "--port", "0", "--data", _game.DataRoot + "-launch" })
+			start.ArgumentList.Add(arg);
+		using Process host = Process.Start(start);
+		// the logo, the data check, the title's transfer button (the terms first: accepted), the back key
+		host.StandardInput.Write("wait 150\ntap _evTrigger\nwait 20000\ntap _btnTransfer\nwait 30\ntap _btnGameStart\nwait 60\nshow\nkey escape\nwait 60\nshow\n");
+		host.StandardInput.Close();
+		string[] screens = host.StandardOutput.ReadToEnd().Split("> show");
+		host.WaitForExit();
+		Assert.Contains("Panel_TransAccount(Clone)/_btnCancel", screens[1]);
+		Assert.DoesNotContain("Panel_TransAccount", screens[2]);
 	}
 
 	[Fact]
