@@ -195,7 +195,7 @@ public class BattleTests
 		Assert.Equal(15, (int)after["stoneGiven"]);
 		Assert.Equal(0, (int)QuestOf(after)["win_cnt"]);
 		Assert.Equal((int)entered["exp"], (int)after["exp"]);
-		System.Threading.Thread.Sleep(1000); // the game's clock, set at login in whole seconds, may lag the server's by one
+		LetTheClockCatchUp();
 		Assert.Equal(DataManager.user.player.staminaMax + 2, DataManager.user.player.staminaNow);
 		// the heroes as strong as before and no AP past the maximum, for the tests after
 		_game.EditServerUser(user => { user["charas"] = charas.DeepClone(); user["overflow_stamina"] = 0; });
@@ -255,7 +255,7 @@ public class BattleTests
 		TapUntil("InfoWindow(Clone)/_buttonOK", () => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
 
 		Assert.Equal(1, (int)_game.ServerUser()["items"]["14"]);
-		System.Threading.Thread.Sleep(1000); // the game's clock, set at login in whole seconds, may lag the server's by one
+		LetTheClockCatchUp();
 		Assert.Equal(DataManager.user.player.staminaMax, DataManager.user.player.staminaNow);
 		TapUntil("Panel_HelperSelect/btnExit", () => Host.Find("_uiTable/elem00") != null, "the quest list");
 	}
@@ -276,7 +276,7 @@ public class BattleTests
 		TapTheQuest(() => Host.Find("item00/btnUse") != null, "the recovery list");
 		TapUntil("item00/btnUse", () => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the vial's question");
 		TapUntil("InfoWindow(Clone)/_buttonOK", () => Host.Find("HelperInfoElem(Clone)/_goBtnSelectHelper") != null, "the helpers");
-		System.Threading.Thread.Sleep(1000); // the game's clock, set at login in whole seconds, may lag the server's by one
+		LetTheClockCatchUp();
 		Assert.Equal(11, DataManager.user.player.staminaNow);
 		TapUntil("HelperInfoElem(Clone)/_goBtnSelectHelper", () => Label("mPanelPartySelect/_labelTitle") == "商店街の異変", "the party select");
 		TapUntil("mPanelPartySelect/btnDecide", () => Scene == "Battle", "the battle");

@@ -52,6 +52,13 @@ public class GameFixture : IDisposable
 
 	public static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
+	// A second's wait, so that the game's clock, set at login in whole seconds and so perhaps a second behind the
+	// server's, has caught up before the AP it counts from it is read.
+	public static void LetTheClockCatchUp()
+	{
+		System.Threading.Thread.Sleep(1000);
+	}
+
 	// The user past the tutorial, as the test sets it on the server, logged in again so the game reads it.
 	public void LogInPastTheTutorial(Action<JsonObject> edit)
 	{

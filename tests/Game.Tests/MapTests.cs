@@ -373,7 +373,7 @@ public class MapTests
 		OpenEvent("03", "Panel_DailyBattle(Clone)");
 		ChooseHelper("_difficultScrollView/elem00/_btnColSelect");
 		Decide();
-		System.Threading.Thread.Sleep(1000); // the game's clock, set at login in whole seconds, may lag the server's by one
+		LetTheClockCatchUp();
 		Assert.Equal(DataManager.user.player.staminaMax - 5, DataManager.user.player.staminaNow);
 		string pay = null, reward = null;
 		WinOnAuto(() => (pay = Kept("_userGoldNum", pay)) != null && (reward = Kept("Panel_GetItem/_labelItemNum", reward)) != null
@@ -469,7 +469,7 @@ public class MapTests
 		ChooseHelper("_difficultScrollView/elem01/_btnColSelect");
 		int ap = DataManager.user.player.staminaNow;
 		Decide();
-		System.Threading.Thread.Sleep(1000); // the game's clock, set at login in whole seconds, may lag the server's by one
+		LetTheClockCatchUp();
 		Assert.Equal((BattleMode.Raid, 1, ap - 20), (DataManager.battle.getBattleMode(), DataManager.raid._lastPlayedRaidDifficulty, DataManager.user.player.staminaNow));
 	}
 
