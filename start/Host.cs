@@ -83,9 +83,16 @@ public static class Host
 
 	// A finger's tap: pressed, lifted, then the click. A press that the object's own parts hear (a hold's timer, a
 	// list item's) is lifted in the next frame, after their update has seen it, so the tap stays a tap. Where the
-	// tutorial guide's touch blocks cover the object, the tap lands on them.
+	// tutorial guide's touch blocks cover the object, the tap lands on them. The device's question takes a tap on
+	// its button, Alert/BUTTON.
 	public static bool Tap(string path)
 	{
+		string[] alert = EngineHost.Alert;
+		if (alert != null && (path == "Alert/" + alert[2] || path == "Alert/" + alert[3]))
+		{
+			EngineHost.AnswerAlert(path == "Alert/" + alert[2] ? 0 : 1);
+			return true;
+		}
 		var go = Find(path);
 		if (go == null || !Pressable(go))
 			return false;
@@ -254,7 +261,7 @@ public static class Host
 	}
 
 	// What is on screen: the active objects with their labels' texts, and what can be tapped (a web page's texts are
-	// its view's children).
+	// its view's children); last, the device's question over them.
 	public static string Screen()
 	{
 		var text = new StringBuilder();
@@ -271,6 +278,9 @@ public static class Host
 			else if (go.transform.parent != null && Get<WebViewObject>(go.transform.parent.gameObject) != null)
 				text.AppendLine("  " + PathOf(go));
 		}
+		string[] alert = EngineHost.Alert;
+		if (alert != null)
+			text.AppendLine("  Alert: " + alert[0] + " / " + alert[1]).AppendLine("  [tap] Alert/" + alert[2]).AppendLine("  [tap] Alert/" + alert[3]);
 		return text.ToString();
 	}
 }

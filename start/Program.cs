@@ -49,6 +49,11 @@ public static class Program
 			string screen = Host.Screen();
 			Console.Write(screen == lastScreen ? "(screen unchanged)\n" : screen + sprites);
 			lastScreen = screen;
+			if (EngineHost.QuitRequested)
+			{
+				Console.WriteLine("the game quit");
+				break;
+			}
 		}
 		EngineHost.Quit();
 		ServerStandIn.Stop();

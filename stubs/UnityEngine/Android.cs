@@ -1,5 +1,6 @@
 // Stand-in for the game engine (UnityEngine): the Java bridge answers as a device would, with defaults;
-// an answer typed AndroidJavaObject is a new object that again answers defaults.
+// an answer typed AndroidJavaObject is a new object that again answers defaults. showAlert2's question is held
+// for the host (EngineHost.Alert) until a button is tapped.
 using System;
 
 namespace UnityEngine
@@ -17,7 +18,10 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void Call(string methodName, params object[] args) { }
+		public void Call(string methodName, params object[] args)
+		{
+			if (methodName == "showAlert2") EngineHost.Alert = Array.ConvertAll(args, a => (string)a);
+		}
 
 		public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
 

@@ -171,6 +171,18 @@ namespace UnityEngine
 			return child;
 		}
 
+		// The question the device shows (showAlert2: title, message, its two buttons, the object and method its
+		// answer goes to), null when none waits.
+		public static string[] Alert;
+
+		// A tap on the question's button (0 or 1): the device's message "Index0" or "Index1" to the named object.
+		public static void AnswerAlert(int button)
+		{
+			string[] alert = Alert;
+			Alert = null;
+			GameObject.Find(alert[4])?.SendMessage(alert[5], "Index" + button);
+		}
+
 		// Sends OnApplicationQuit to the scripts, once.
 		public static void Quit()
 		{
@@ -224,6 +236,7 @@ namespace UnityEngine
 			SceneManagement.SceneManager.Reset();
 			Resources.Reset();
 			Application.s_quitRequested = false;
+			Alert = null;
 			Application.targetFrameRate = -1;
 			Input.Reset();
 			Random.seed = 0;

@@ -94,21 +94,26 @@ public class StartUpTests
 	}
 
 	// The back key before the first login (issue 51): right after launch (a host of its own, as the game's statics
-	// live once per process), on a new device, it closes the title's transfer panel.
+	// live once per process), on a new device, it closes the title's transfer panel; then, on the title, it asks
+	// whether to quit, and はい ends the run (issue 54).
 	[Fact]
-	public void RightAfterLaunchTheBackKeyClosesTheTitlesTransferPanel()
+	public void RightAfterLaunchTheBackKeyClosesTheTitlesTransferPanelThenQuitsOnYes()
 	{
 		var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
 		foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Start.dll"), "--port", "0", "--data", _game.DataRoot + "-launch" })
 			start.ArgumentList.Add(arg);
 		using Process host = Process.Start(start);
-		// the logo, the data check, the title's transfer button (the terms first: accepted), the back key
-		host.StandardInput.Write("wait 150\ntap _evTrigger\nwait 20000\ntap _btnTransfer\nwait 30\ntap _btnGameStart\nwait 60\nshow\nkey escape\nwait 60\nshow\n");
+		// the logo, the data check, the title's transfer button (the terms first: accepted), the back key twice, はい
+		host.StandardInput.Write("wait 150\ntap _evTrigger\nwait 20000\ntap _btnTransfer\nwait 30\ntap _btnGameStart\nwait 60\nshow\nkey escape\nwait 60\nshow\n"
+			+ "key escape\nwait 10\nshow\ntap Alert/はい\nshow\n");
 		host.StandardInput.Close();
 		string[] screens = host.StandardOutput.ReadToEnd().Split("> show");
 		host.WaitForExit();
 		Assert.Contains("Panel_TransAccount(Clone)/_btnCancel", screens[1]);
 		Assert.DoesNotContain("Panel_TransAccount", screens[2]);
+		Assert.Contains("Alert: 確認 / ゲームを終了しますか？", screens[3]);
+		Assert.EndsWith("the game quit\n", screens[3]);
+		Assert.Equal(0, host.ExitCode);
 	}
 
 	[Fact]
