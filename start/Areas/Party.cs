@@ -155,8 +155,13 @@ public static partial class Conventions
 			window._evTriggerClose.transform.SetParent(window._objBtnClose.transform, false);
 		});
 		Wire<PanelPotentialRelease>(panel => PartySlots(panel, nameof(panel._abilityInfo), 2));
-		// A material's state shows on its locked cover; a character's on its status tag.
+		// A material's state shows on its locked cover; a card's on its tag or its remove tag; a character's on its status tag.
 		Wire<CardComposeIcon>(icon => icon._stateTxt.transform.SetParent(icon._objLocked.transform, false));
+		Wire<CardSelectState>(state =>
+		{
+			state._stateTxt.transform.SetParent(state._objState.transform, false);
+			state._stateRemoveTxt.transform.SetParent(state._objRemove.transform, false);
+		});
 		Wire<CharaItem>(item =>
 		{
 			item._statusTag.transform.SetParent(item._objStatusTag.transform, false);

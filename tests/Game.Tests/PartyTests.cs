@@ -313,6 +313,12 @@ public class PartyTests
 		SeqParty._mode = SeqParty.Mode.Compose;
 		SequenceManager.ChangeSequence("Party");
 		TapUntil("_btnMenu3/_evTrigger", () => Host.Find("_objSellBtn") != null, "the revenants to sell");
+		string row = Row("渚の盾騎士");
+		Host.Tap(row + "/_evTriggerRevenant");
+		UILabel tag = Host.Find(row).GetComponentInChildren<CardSelectState>()._stateTxt;
+		Assert.True(tag.gameObject.activeInHierarchy && tag.text == "選択中");
+		Host.Tap(row + "/_evTriggerRevenant");
+		Assert.False(tag.gameObject.activeInHierarchy); // un-chosen, the row shows no tag
 		Sell(Row("街の弓使い") + "/_evTriggerRevenant", Row("渚の盾騎士") + "/_evTriggerRevenant");
 
 		JsonObject user = _game.ServerUser();
