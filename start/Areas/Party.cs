@@ -157,6 +157,15 @@ public static partial class Conventions
 		Wire<PanelPotentialRelease>(panel => PartySlots(panel, nameof(panel._abilityInfo), 2));
 		// A material's state shows on its locked cover; a character's on its status tag.
 		Wire<CardComposeIcon>(icon => icon._stateTxt.transform.SetParent(icon._objLocked.transform, false));
+		// The growth materials' row scrolls inside its view, which lies between its arrows (-198 and 544, 48 wide), its
+		// first icon (100 wide) at the view's left edge, where the arrows take the row's start to be.
+		Wire<PanelRevenantCompose>(panel =>
+		{
+			panel._uiGrid.transform.SetParent(panel._scView.transform, false);
+			panel._uiGrid.transform.localPosition = new Vector3(-120f, 0f, 0f);
+			panel._scView.panel.clipping = UIDrawCall.Clipping.SoftClip;
+			panel._scView.panel.baseClipRegion = new Vector4(173f, 0f, 694f, 200f);
+		});
 		Wire<CharaItem>(item =>
 		{
 			item._statusTag.transform.SetParent(item._objStatusTag.transform, false);

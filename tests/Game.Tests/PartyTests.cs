@@ -266,16 +266,24 @@ public class PartyTests
 		Assert.Equal(3, party.Select(m => (long)m["hero"]).Where(h => h > 0).Distinct().Count());
 	}
 
+	// The material is the twelfth of the list (after eleven of rarity 3), brought on by a drag.
 	[Fact]
 	public void ComposeRaisesTheBaseForItsMaterialAndMoney()
 	{
 		long material = 0;
-		Open("Party", u => material = Add(u, "cards", 2075), SeqParty.Mode.Compose);
+		Open("Party", u =>
+		{
+			for (int i = 0; i < 11; i++)
+				Add(u, "cards", 1002);
+			material = Add(u, "cards", 2075);
+		}, SeqParty.Mode.Compose);
 		long baseIdx = (long)_game.ServerUser()["cards"][0]["idx"];
 		Until(() => Text("_grid/00/_revenantName") == "見習い剣士", "the revenants to grow");
 		Host.Tap("_grid/00/_evTriggerRevenant");
-		Until(() => Text("ComposeIcon_000/_nameTxt") == "辻の魔導士", "the materials");
-		Host.Tap("ComposeIcon_000/_evTrigger");
+		Until(() => Text("ComposeIcon_000/_nameTxt") == "街の弓使い", "the materials");
+		Host.Drag("ComposeIcon_005/_evTrigger", -600, 0);
+		Until(() => Text("ComposeIcon_011/_nameTxt") == "辻の魔導士", "the twelfth material");
+		Host.Tap("ComposeIcon_011/_evTrigger");
 		Host.Tap("_objBtnSelectOk");
 		Until(() => Host.Find("Panel_ComposeConfirm(Clone)/_evTriggerYes") != null, "the confirmation");
 		Host.Tap("Panel_ComposeConfirm(Clone)/_evTriggerYes");
