@@ -69,6 +69,14 @@ public static partial class Conventions
 			}
 			list._pageActive = PartyMade<UISprite>(list.gameObject, "_pageActive", 9);
 		});
+		// The character list's table lies in its scroll view, whose window is the room between its arrows (88 wide, at
+		// x -247 and 530: PanelPartyCharaSelect.CreateSelectableCharaList), the first row at the window's left edge.
+		Wire<PanelPartyCharaSelect>(list =>
+		{
+			list._uiTable.transform.SetParent(list._scView.transform, false);
+			list._uiTable.transform.localPosition = new Vector3(-247 + 44, 0, 0);
+			list._scView.panel.baseClipRegion = new Vector4((-247 + 44 + 530 - 44) / 2f, 0, 530 - 44 - (-247 + 44), 200);
+		});
 		// A card's ability rows: one for each kind (attack, field, action, musou) and the special one.
 		Wire<CardAbilityListBox>(box =>
 		{

@@ -85,6 +85,12 @@ public class ShopTests
 	{
 		OpenShop(24);
 		JsonObject before = _game.ServerUser();
+		// the banners, more than their window holds, dragged on and back to their start: only the right arrow shows
+		GuideArrow arrows = Host.Find("shop/PanelArrow").GetComponent<GuideArrow>();
+		Host.Drag("Elem01Sale/btnInfo", -300, 0);
+		Host.Drag("Elem01Sale/btnInfo", 300, 0);
+		Host.Frames(1);
+		Assert.Equal((false, true), (arrows._leftArrow.enabled, arrows._rightArrow.enabled));
 
 		TapForMessage("Elem00Sale/btnPrice");
 		Until(() => DataManager.user.player.ECubeTotal == 19, "the goods' price paid");
@@ -102,17 +108,18 @@ public class ShopTests
 	}
 
 	// The RM tab's goods (探索チケット, 5 tokens, 3 at most): the exchange asks for revenant memory, the item it costs,
-	// and takes it; at the goods' limit its row says so and its button is off (with tokens enough for more).
+	// and takes it; at the goods' limit its row says so and its button is off (with tokens enough for more); the list
+	// scrolls to its last goods.
 	[Fact]
 	public void TheRMExchangeAsksForRevenantMemoryAndPaysInItUpToTheGoodsLimit()
 	{
 		OpenShop(0, user => user["items"]["16"] = 20);
-		TapUntil("tabRM", () => Host.Find("rm/Table/elem00") != null, "the RM tab");
-		Assert.Equal("3/3", Text("rm/Table/elem00/param/bought_num/Label_01"));
+		TapUntil("tabRM", () => Host.Find("rm/_scrollView/Table/elem00") != null, "the RM tab");
+		Assert.Equal("3/3", Text("rm/_scrollView/Table/elem00/param/bought_num/Label_01"));
 		int tickets = (int?)_game.ServerUser()["items"]["18"] ?? 0;
 		for (int i = 0; i < 3; i++)
 		{
-			TapUntil("rm/Table/elem00/btnPrice", () => Host.Find("_confrimExchange/Window") != null, "the exchange's question");
+			TapUntil("rm/_scrollView/Table/elem00/btnPrice", () => Host.Find("_confrimExchange/Window") != null, "the exchange's question");
 			string memory = DataManager.item.GetName((int)ItemCode.TOKEN_ITEM);
 			Assert.Equal(string.Format("交換には{0}が必要なのだ。\n交換するであるか？", memory), Text("Null_Message/Label_Message"));
 			Assert.Equal(DataManager.item.GetUnit((int)ItemCode.TOKEN_ITEM) + "で交換！", Text("Null_Price/Label_Price00"));
@@ -123,11 +130,18 @@ public class ShopTests
 		Assert.Equal(5, (int)_game.ServerUser()["items"]["16"]);
 		Assert.Equal(tickets + 3, (int)_game.ServerUser()["items"]["18"]);
 
-		Until(() => Text("rm/Table/elem00/param/bought_num/Label_01") == "0/3", "the goods' limit reached");
-		Assert.Equal("購入済み", Text("rm/Table/elem00/LabelMessage"));
-		Assert.False(Host.Tap("rm/Table/elem00/btnPrice"));
+		Until(() => Text("rm/_scrollView/Table/elem00/param/bought_num/Label_01") == "0/3", "the goods' limit reached");
+		Assert.Equal("購入済み", Text("rm/_scrollView/Table/elem00/LabelMessage"));
+		Assert.False(Host.Tap("rm/_scrollView/Table/elem00/btnPrice"));
 		Host.Frames(60);
 		Assert.Null(Host.Find("_confrimExchange/Window"));
+
+		// Four goods, more than the window holds: a drag brings the last on, at the list's end; its info names it.
+		Host.Drag("rm/_scrollView/Table/elem00/btnInfo", -300, 0);
+		Host.Frames(1);
+		GuideArrow arrows = Host.Find("rm/_guideArrow").GetComponent<GuideArrow>();
+		Assert.Equal((true, false), (arrows._leftArrow.enabled, arrows._rightArrow.enabled));
+		TapUntil("rm/_scrollView/Table/elem03/btnInfo", () => Text("ShopItemDetail(Clone)/null_/LabelName") == "スキップチケット", "the last goods' detail");
 	}
 
 	// From the map as a user out of AP, stamina drinks and stones: TIME DRIVE, the past, the main story's place
