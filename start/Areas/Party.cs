@@ -69,14 +69,10 @@ public static partial class Conventions
 			}
 			list._pageActive = PartyMade<UISprite>(list.gameObject, "_pageActive", 9);
 		});
-		// The character list's table lies in its scroll view, whose window is the room between its arrows (88 wide, at
-		// x -247 and 530: PanelPartyCharaSelect.CreateSelectableCharaList), the first row at the window's left edge.
-		Wire<PanelPartyCharaSelect>(list =>
-		{
-			list._uiTable.transform.SetParent(list._scView.transform, false);
-			list._uiTable.transform.localPosition = new Vector3(-247 + 44, 0, 0);
-			list._scView.panel.baseClipRegion = new Vector4((-247 + 44 + 530 - 44) / 2f, 0, 530 - 44 - (-247 + 44), 200);
-		});
+		// The lists' rows scroll inside their windows between the arrows the game puts (x and size): the party edit's
+		// characters (PanelPartyCharaSelect.CreateSelectableCharaList), the rewriters (PanelCharaList.CreateList).
+		Wire<PanelPartyCharaSelect>(list => RowsInView(list._scView, list._uiTable.transform, 0f, -247f, 530f, 88f));
+		Wire<PanelCharaList>(list => RowsInView(list._scView, list._uiTable.transform, 0f, -452f, 324f, 48f));
 		// A card's ability rows: one for each kind (attack, field, action, musou) and the special one.
 		Wire<CardAbilityListBox>(box =>
 		{
@@ -170,15 +166,8 @@ public static partial class Conventions
 			state._stateTxt.transform.SetParent(state._objState.transform, false);
 			state._stateRemoveTxt.transform.SetParent(state._objRemove.transform, false);
 		});
-		// The growth materials' row scrolls inside its view, which lies between its arrows (-198 and 544, 48 wide), its
-		// first icon (100 wide) at the view's left edge, where the arrows take the row's start to be.
-		Wire<PanelRevenantCompose>(panel =>
-		{
-			panel._uiGrid.transform.SetParent(panel._scView.transform, false);
-			panel._uiGrid.transform.localPosition = new Vector3(-120f, 0f, 0f);
-			panel._scView.panel.clipping = UIDrawCall.Clipping.SoftClip;
-			panel._scView.panel.baseClipRegion = new Vector4(173f, 0f, 694f, 200f);
-		});
+		// The growth materials' row (icons 100 wide, centred on their cells) between its arrows (PanelRevenantCompose.CreateList).
+		Wire<PanelRevenantCompose>(panel => RowsInView(panel._scView, panel._uiGrid.transform, 50f, -198f, 544f, 48f));
 		Wire<CharaItem>(item =>
 		{
 			item._statusTag.transform.SetParent(item._objStatusTag.transform, false);
@@ -273,6 +262,18 @@ public static partial class Conventions
 				each.SetValue(slot, "");
 		}
 		return slot;
+	}
+
+	// A list's rows in its scroll view, the first row's left edge (half a row left of its place for rows centred on it)
+	// at the window's left edge, where the game's arrows count the scroll from; given the arrows' x places and size, the
+	// window is the room between them, with no soft edge (the arrows count none).
+	static void RowsInView(UIScrollView view, Transform rows, float half, float left = 0f, float right = 0f, float size = 0f)
+	{
+		rows.SetParent(view.transform, false);
+		if (size > 0f)
+			view.panel.baseClipRegion = new Vector4((left + right) / 2f, 0f, right - left - size, 200f);
+		Vector4 window = view.panel.baseClipRegion;
+		rows.localPosition = new Vector3(window.x - window.z / 2f + half, 0f, 0f);
 	}
 
 	// count children carrying a T each, as the prefab's array holds them.

@@ -216,10 +216,9 @@ public static partial class Conventions
 			ShopAdd(root, "shop/PanelScrollView/Grid", typeof(UIGrid));
 			ShopAdd(root, "shop/PanelArrow", typeof(GuideArrow));
 			ShopAdd(root, "shop/PanelScrollView", typeof(UIScrollView));
-			// Each list's first row starts at its window's left edge, where its arrows count from: the banners are centred on
-			// their grid's cells and 100 wide (their parts'); the RM and VIP rows lie in their scroll view, from their table's
-			// corner.
-			ShopToEdge(root.transform.Find("shop/PanelScrollView/Grid"), 50f);
+			// Each list's rows in its scroll view's window: the banners are centred on their grid's cells and 100 wide (their
+			// parts'); the RM and VIP rows lie from their table's corner.
+			RowsInView(root.transform.Find("shop/PanelScrollView").GetComponent<UIScrollView>(), root.transform.Find("shop/PanelScrollView/Grid"), 50f);
 			ShopAdd(root, "PanelOwnRevenant", typeof(ShopOwnRevenant));
 			ShopAdd(root, "PanelOwnRM", typeof(ShopOwnRM));
 			ShopAdd(root, "PanelOwnVip", typeof(ShopOwnVip));
@@ -229,9 +228,7 @@ public static partial class Conventions
 				ShopParts(root, list + "/Table");
 				ShopAdd(root, list + "/Table", typeof(UITable));
 				ShopAdd(root, list, typeof(ShopScrollViewRM));
-				Transform table = root.transform.Find(list + "/Table");
-				table.SetParent(((UIScrollView)ShopGet(table.parent.GetComponent<ShopScrollViewRM>(), "_scrollView")).transform, false);
-				ShopToEdge(table, 0f);
+				RowsInView((UIScrollView)ShopGet(root.transform.Find(list).GetComponent<ShopScrollViewRM>(), "_scrollView"), root.transform.Find(list + "/Table"), 0f);
 			}
 			ShopParts(root, "_shopTab/tabShop", "_shopTab/tabRM", "_shopTab/tabVip");
 		});
@@ -332,13 +329,6 @@ public static partial class Conventions
 	{
 		ShopParts(root, path + "/" + label);
 		root.transform.Find(path).GetComponent<UIInput>().label = root.transform.Find(path + "/" + label).GetComponent<UILabel>();
-	}
-
-	// Puts a list's rows (the scroll view's child) by their window's left edge, the first row's left half-width in.
-	static void ShopToEdge(Transform rows, float half)
-	{
-		Vector4 window = rows.parent.GetComponent<UIScrollView>().panel.baseClipRegion;
-		rows.localPosition = new Vector3(window.x - window.z / 2f + half, 0f, 0f);
 	}
 
 	static void ShopAdd(GameObject root, string path, Type component)

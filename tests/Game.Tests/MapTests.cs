@@ -80,7 +80,7 @@ public class MapTests
 				continue;
 			charas.Add(new JsonObject
 			{
-				["idx"] = id, ["id"] = id, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1, 0),
+				["idx"] = id, ["id"] = id, ["hp"] = 1000, ["atk"] = 100, ["lv"] = 1, ["ability_lv"] = new JsonArray(1),
 				["mvpCount"] = 0, ["exp"] = 0, ["disp_exp"] = 0, ["next_exp"] = 100,
 			});
 		}
@@ -250,43 +250,6 @@ public class MapTests
 		TapUntil("null_main/btnRoot", () => Label("_uiTable/elem00/_labelQuestTitle") != null, "the place's quests");
 		Assert.Equal("商店街の異変", Label("_uiTable/elem00/_labelQuestTitle"));
 		Assert.Equal("5", Label("_uiTable/elem00/_labelAp"));
-	}
-
-	// The party edit from a quest's party select: its character list, with more characters than its window holds, is
-	// dragged to its end (choosing none), where only the left arrow shows; its last character becomes the leader.
-	[Fact]
-	public void ThePartyEditsCharacterListScrollsToItsLastCharacter()
-	{
-		JsonNode deck = null;
-		OpenMap(user =>
-		{
-			deck = user["deck"].DeepClone();
-			foreach (int id in new[] { 4, 5, 6, 11 })
-			{
-				JsonObject chara = user["charas"][0].DeepClone().AsObject();
-				(chara["idx"], chara["id"]) = (id, id);
-				user["charas"].AsArray().Add(chara);
-			}
-		});
-		OpenTimeDrive();
-		TapUntil("_eraScrollView/Grid/01", () => Host.Find("Panel_PastMap") != null, "the past");
-		TapUntil("null_main/btnRoot", () => Label("_uiTable/elem00/_labelQuestTitle") != null, "the place's quests");
-		ChooseHelper("_uiTable/elem00");
-		TapUntil("mPanelPartySelect/btnPartyConfig", () => Scene == "Party", "the party edit");
-		SeqParty party = null;
-		Until(() => Host.Find("_panelPartyList/_evTrigger") != null && (party = UnityEngine.Object.FindObjectOfType<SeqParty>())._panelPartyList.IsEndFadeIn(), "the decks");
-		TapUntil("_deck0/_nullPartyItem0/PartyListItem(Clone)/_evTriggerLive", () => Host.Find("CharaItem_06/_evTrigger") != null, "the characters");
-		Host.Frames(60);
-		GuideArrow arrows = (GuideArrow)Field(party, "_arrow");
-		Host.Drag("CharaItem_01/_evTrigger", -300, 0);
-		Host.Frames(1);
-		Assert.Equal((true, false), (arrows._leftArrow.enabled, arrows._rightArrow.enabled));
-		long last = Host.Find("CharaItem_06").GetComponent<CharaItem>().Idx;
-		TapUntil("CharaItem_06/_evTrigger", () => party._panelPartyList.GetCardListItem(0).LiveIdx == last, "the last character the leader");
-		// back to the party select and out of it (the quest's next visit starts from its helpers), the decks as they were
-		TapUntil("_btnBack", () => PartyStep() == "SelectParty", "the party select again");
-		TapUntil("mPanelPartySelect/btnExit", () => PartyStep() != "SelectParty", "the party select left");
-		_game.EditServerUser(user => user["deck"] = deck);
 	}
 
 	// A free quest is won again and again: won, it stays on its chapter, and its detail keeps its level and drops; the

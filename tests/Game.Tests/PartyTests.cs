@@ -110,15 +110,20 @@ public class PartyTests
 		return Party != null && Host.Find("_panelPartyList/_evTrigger") != null && Party._panelPartyList.IsEndFadeIn() && Host.Find("_btnBack") != null;
 	}
 
+	// The character list, seven characters wider than its window, dragged to its end (choosing no one, only the left
+	// arrow on), where its last character is chosen.
 	[Fact]
 	public void AMemberSwappedInIsSavedAndShownOnTheNextVisit()
 	{
 		long chara = 0, card = 0;
-		Open("Party", u => { chara = Add(u, "charas", 2); card = Add(u, "cards", 1002); });
+		Open("Party", u => { foreach (int id in new[] { 2, 3, 4, 5, 6 }) Add(u, "charas", id); chara = Add(u, "charas", 11); card = Add(u, "cards", 1002); });
 		Until(PartyReady, "the decks");
 		Touch("_deck0/_nullPartyItem1/PartyListItem(Clone)/_evTriggerRev");
-		Until(() => Party.GetSelectCharaItem(2) != null, "the character list");
-		Touch(Party.GetSelectCharaItem(2)._evTrigger.gameObject);
+		Until(() => Party.GetSelectCharaItem(11) != null, "the character list");
+		Host.Drag("CharaItem_01/_evTrigger", -300, 0);
+		Host.Frames(1);
+		Assert.Equal((true, false), (Party._arrow._leftArrow.enabled, Party._arrow._rightArrow.enabled));
+		Touch("CharaItem_06/_evTrigger");
 		Until(() => PartyReady() && Party._panelPartyList.GetCardListItem(1).LiveIdx == chara, "the character in the deck");
 		Touch("_deck0/_nullPartyItem1/PartyListItem(Clone)/_evTriggerRev");
 		Until(() => Party.GetSelectCardListItem(1002) != null, "the card list");
@@ -232,20 +237,27 @@ public class PartyTests
 		Host.Tap(ok);
 	}
 
-	// A rewriter's record from the rewriter list: its ability rows, profile and name; back returns to the list.
+	// A rewriter's record from the rewriter list: its ability rows, profile and name; back returns to the list. The list
+	// (eight rows, the master's seven rewriters and シンゴ twice, wider than its window) dragged to its end opens no
+	// record and turns only the left arrow on (the game hides this list's arrows); its last row opens its record.
 	[Fact]
 	public void ARewritersRecordOpensAndClosesFromTheList()
 	{
-		Open("Party", u => Add(u, "charas", 3));
+		Open("Party", u => { foreach (int id in new[] { 3, 3, 4, 5, 6, 11, 2 }) Add(u, "charas", id); });
 		Until(PartyReady, "the decks");
 		Host.Tap("_btnMenu2/_evTrigger");
-		Until(() => Text("CharaItem_01/_relaterName") == "シンゴ", "the rewriter list");
+		Until(() => Text("CharaItem_02/_relaterName") == "シンゴ", "the rewriter list");
 		Assert.Equal(DataManager.user.player.heroName, Text("CharaItem_00/_relaterName"));
-		Host.Tap("CharaItem_01/_evTrigger");
+		Host.Tap("CharaItem_02/_evTrigger");
 		Until(() => Text("Panel_CharaInfo(Clone)/_charaNameTxt") == "シンゴ", "the rewriter's record");
 		Assert.Equal(2, Host.ActiveObjects().Count(o => o.name == "RewriterAbilityListItem(Clone)"));
 		Host.Tap("Panel_CharaInfo(Clone)/_evTriggerBack");
-		Until(() => Host.Find("Panel_CharaInfo(Clone)") == null && Host.Find("CharaItem_01/_evTrigger") != null, "the rewriter list again");
+		Until(() => Host.Find("Panel_CharaInfo(Clone)") == null && Host.Find("CharaItem_02/_evTrigger") != null, "the rewriter list again");
+		Host.Drag("CharaItem_01/_evTrigger", -300, 0);
+		Host.Frames(1);
+		Assert.Equal((true, false), (Party._arrow._leftArrow.enabled, Party._arrow._rightArrow.enabled));
+		Host.Tap("CharaItem_07/_evTrigger");
+		Until(() => Text("Panel_CharaInfo(Clone)/_charaNameTxt") == "ミコト", "the last rewriter's record");
 	}
 
 	[Fact]
