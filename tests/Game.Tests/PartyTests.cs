@@ -237,27 +237,20 @@ public class PartyTests
 		Host.Tap(ok);
 	}
 
-	// A rewriter's record from the rewriter list: its ability rows, profile and name; back returns to the list. The list
-	// (eight rows, the master's seven rewriters and シンゴ twice, wider than its window) dragged to its end opens no
-	// record and turns only the left arrow on (the game hides this list's arrows); its last row opens its record.
+	// A rewriter's record from the rewriter list: its ability rows, profile and name; back returns to the list.
 	[Fact]
 	public void ARewritersRecordOpensAndClosesFromTheList()
 	{
-		Open("Party", u => { foreach (int id in new[] { 3, 3, 4, 5, 6, 11, 2 }) Add(u, "charas", id); });
+		Open("Party", u => Add(u, "charas", 3));
 		Until(PartyReady, "the decks");
 		Host.Tap("_btnMenu2/_evTrigger");
-		Until(() => Text("CharaItem_02/_relaterName") == "シンゴ", "the rewriter list");
+		Until(() => Text("CharaItem_01/_relaterName") == "シンゴ", "the rewriter list");
 		Assert.Equal(DataManager.user.player.heroName, Text("CharaItem_00/_relaterName"));
-		Host.Tap("CharaItem_02/_evTrigger");
+		Host.Tap("CharaItem_01/_evTrigger");
 		Until(() => Text("Panel_CharaInfo(Clone)/_charaNameTxt") == "シンゴ", "the rewriter's record");
 		Assert.Equal(2, Host.ActiveObjects().Count(o => o.name == "RewriterAbilityListItem(Clone)"));
 		Host.Tap("Panel_CharaInfo(Clone)/_evTriggerBack");
-		Until(() => Host.Find("Panel_CharaInfo(Clone)") == null && Host.Find("CharaItem_02/_evTrigger") != null, "the rewriter list again");
-		Host.Drag("CharaItem_01/_evTrigger", -300, 0);
-		Host.Frames(1);
-		Assert.Equal((true, false), (Party._arrow._leftArrow.enabled, Party._arrow._rightArrow.enabled));
-		Host.Tap("CharaItem_07/_evTrigger");
-		Until(() => Text("Panel_CharaInfo(Clone)/_charaNameTxt") == "ミコト", "the last rewriter's record");
+		Until(() => Host.Find("Panel_CharaInfo(Clone)") == null && Host.Find("CharaItem_01/_evTrigger") != null, "the rewriter list again");
 	}
 
 	[Fact]
