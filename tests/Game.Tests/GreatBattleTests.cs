@@ -245,12 +245,17 @@ public class GreatBattleTests
 		Assert.Equal(55 + 20, meta.GetToken());
 	}
 
-	// The next difficulty's run in progress resumed from the briefing.
+	// The next difficulty's run in progress resumed from the briefing. The question is asked again while neither it nor
+	// the board is up: a yes given before the briefing waits for taps (its first-time guide still closing) is dropped
+	// as it starts to wait.
 	void Resume()
 	{
-		TapUntil("Panel_GbtElem(Clone)#2", () => Host.Find("GreatBattle_Dialog_Resumption(Clone)/_btnYes") != null, "the resume question");
-		Host.Tap("GreatBattle_Dialog_Resumption(Clone)/_btnYes");
-		Until(() => Scene == "GreatBattle" && DiceReady, "the board");
+		Until(() =>
+		{
+			if (Time.frameCount % 30 == 0 && !Host.Tap("GreatBattle_Dialog_Resumption(Clone)/_btnYes"))
+				Host.Tap("Panel_GbtElem(Clone)#2");
+			return Scene == "GreatBattle" && DiceReady;
+		}, "the board");
 	}
 
 	// Retiring from the board's menu (終了 and OK): the result scene's end request, then the briefing.
