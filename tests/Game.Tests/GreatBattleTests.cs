@@ -246,8 +246,8 @@ public class GreatBattleTests
 	}
 
 	// The next difficulty's run in progress resumed from the briefing. The question is asked again while neither it nor
-	// the board is up: a yes given before the briefing waits for taps (its first-time guide still closing) is dropped
-	// as it starts to wait.
+	// the board is up: a yes given while the briefing still starts, before it waits for taps, is dropped as it starts
+	// to wait.
 	void Resume()
 	{
 		Until(() =>
