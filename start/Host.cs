@@ -94,7 +94,7 @@ public static class Host
 			return true;
 		}
 		var go = Find(path);
-		if (go == null || !Pressable(go))
+		if (go == null || !Pressable(go) || !UICamera.inputOn)
 			return false;
 		go = Block(go) ?? go;
 		UICamera.Press(go);
@@ -127,7 +127,7 @@ public static class Host
 	public static bool Hold(string path, int frames)
 	{
 		var go = Find(path);
-		if (go == null || !Pressable(go))
+		if (go == null || !Pressable(go) || !UICamera.inputOn)
 			return false;
 		UICamera.Press(Block(go) ?? go);
 		Frames(frames);
@@ -151,7 +151,7 @@ public static class Host
 	public static bool Drag(string path, float dx, float dy)
 	{
 		var go = path == null ? null : Find(path);
-		if (path != null && (go == null || !Pressable(go)))
+		if (path != null && (go == null || !Pressable(go) || !UICamera.inputOn))
 			return false;
 		const int moves = 4;
 		Vector2 point = ScreenPoint(go), step = new Vector2(dx / moves, dy / moves);

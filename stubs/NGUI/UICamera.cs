@@ -64,6 +64,11 @@ public class UICamera : MonoBehaviour
 	public bool useController = true;
 	public bool stickyTooltip = true;
 
+	/// <summary>
+	/// Whether a touch reaches the UI: not while a UI camera's input is off (as the game has it over a screen change).
+	/// </summary>
+	public static bool inputOn { get { return System.Array.TrueForAll(FindObjectsOfType<UICamera>(), c => !c.enabled || c.useTouch); } }
+
 	static readonly MouseOrTouch mTouch = new MouseOrTouch();
 
 	// The finger the host holds down: the object under it, the scroll view that object lies in, and whether it moved.
