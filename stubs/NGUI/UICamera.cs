@@ -71,10 +71,12 @@ public class UICamera : MonoBehaviour
 
 	static readonly MouseOrTouch mTouch = new MouseOrTouch();
 
-	// The finger the host holds down: the object under it, the scroll view that object lies in, and whether it moved.
+	// The finger the host holds down: the object under it, the scroll view that object lies in, whether it moved, where
+	// it is (in the UI's world, from the object's place) and whether it has left the object.
 	static GameObject mDown;
 	static UIScrollView mDownView;
-	static bool mMoved;
+	static bool mMoved, mOut;
+	static Vector3 mFinger;
 
 	void Awake()
 	{
@@ -88,14 +90,16 @@ public class UICamera : MonoBehaviour
 	public static void Press(GameObject go)
 	{
 		mDown = go;
-		mMoved = false;
+		mMoved = mOut = false;
+		mFinger = go.transform.position;
 		mDownView = UIScrollView.Above(go);
 		Notify(go, "OnPress", true);
 		if (mDownView != null) mDownView.Press(true);
 	}
 
 	/// <summary>
-	/// The finger moves by delta pixels: the first move starts a drag (OnDragStart), each one is an OnDrag(delta).
+	/// The finger moves by delta pixels: the first move starts a drag (OnDragStart), each one is an OnDrag(delta); the
+	/// object is told OnDragOut once the finger leaves its area (its widget's rect, else its box collider's).
 	/// </summary>
 	public static void Drag(Vector2 delta)
 	{
@@ -106,6 +110,21 @@ public class UICamera : MonoBehaviour
 		}
 		Notify(mDown, "OnDrag", delta);
 		if (mDownView != null) mDownView.Drag(delta);
+		mFinger += (Vector3)delta;
+		if (!mOut && !Over(mDown, mFinger)) {
+			mOut = true;
+			Notify(mDown, "OnDragOut", null);
+		}
+	}
+
+	// Whether a point of the UI's world lies over the object: in its widget's rect, else in its box collider's.
+	static bool Over(GameObject go, Vector3 point)
+	{
+		UIWidget w = go.GetComponent<UIWidget>();
+		BoxCollider box = go.GetComponent<BoxCollider>();
+		Vector3 p = go.transform.InverseTransformPoint(point) - (w != null ? w.localCenter : box != null ? box.center : Vector3.zero);
+		Vector2 size = w != null ? w.localSize : box != null ? (Vector2)box.size : Vector2.zero;
+		return Mathf.Abs(p.x) <= size.x / 2f && Mathf.Abs(p.y) <= size.y / 2f;
 	}
 
 	/// <summary>

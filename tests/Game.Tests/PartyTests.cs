@@ -144,6 +144,19 @@ public class PartyTests
 		Assert.Equal(chara, Party._panelPartyList.GetCardListItem(1).LiveIdx);
 	}
 
+	// A drag that starts on a row of a list that fits its window leaves the row: no one is chosen, the deck is kept.
+	[Fact]
+	public void ADragOffARowOfAListThatFitsChoosesNoOne()
+	{
+		Open("Party", u => Add(u, "charas", 2));
+		Until(PartyReady, "the decks");
+		Touch("_deck0/_nullPartyItem1/PartyListItem(Clone)/_evTriggerRev");
+		Until(() => Party.GetSelectCharaItem(2) != null, "the character list");
+		Host.Drag("CharaItem_01/_evTrigger", -300, 0);
+		Host.Frames(60);
+		Assert.Equal(-1, Party._panelPartyList.GetCardListItem(1).LiveIdx);
+	}
+
 	// Decks 2-9 are reached by dragging the deck list (round: right of the first lies the ninth, which the other
 	// tests leave alone): the ninth deck, filled by auto edit, is saved and, complete, kept as the deck for battles (the
 	// quest's party select and entry take it); the next visit opens on it.
