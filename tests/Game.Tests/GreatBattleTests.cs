@@ -245,17 +245,15 @@ public class GreatBattleTests
 		Assert.Equal(55 + 20, meta.GetToken());
 	}
 
-	// The next difficulty's run in progress resumed from the briefing. The question is asked again while neither it nor
-	// the board is up: a yes given while the briefing still starts, before it waits for taps, is dropped as it starts
-	// to wait.
+	// The next difficulty's run in progress resumed from the briefing once it takes taps (its fade over): the row, the
+	// question, one yes.
 	void Resume()
 	{
-		Until(() =>
-		{
-			if (Time.frameCount % 30 == 0 && !Host.Tap("GreatBattle_Dialog_Resumption(Clone)/_btnYes"))
-				Host.Tap("Panel_GbtElem(Clone)#2");
-			return Scene == "GreatBattle" && DiceReady;
-		}, "the board");
+		Until(() => UICamera.inputOn && Host.Find("Panel_GbtElem(Clone)#2") != null, "the briefing's taps");
+		Host.Tap("Panel_GbtElem(Clone)#2");
+		Until(() => Host.Find("GreatBattle_Dialog_Resumption(Clone)/_btnYes") != null, "the resume question");
+		Host.Tap("GreatBattle_Dialog_Resumption(Clone)/_btnYes");
+		Until(() => Scene == "GreatBattle" && DiceReady, "the board");
 	}
 
 	// Retiring from the board's menu (終了 and OK): the result scene's end request, then the briefing.
