@@ -41,7 +41,7 @@ public class LotteryTests
 		_game.Until(() => Idle, "the lottery screen");
 	}
 
-	static bool Idle { get { return UnityEngine.Object.FindObjectOfType<SeqLottery>().IsEndFadeIn(); } }
+	static bool Idle { get { return UnityEngine.Object.FindObjectOfType<SeqLottery>().IsEndFadeIn() && UICamera.inputOn; } }
 
 	// The normal gacha chosen from the top icons.
 	void ChooseNormal()
@@ -187,7 +187,7 @@ public class LotteryTests
 		GameLoginBonus bonus = DataManager.session.login_bonus.Single();
 		Assert.Equal(1, bonus.continuous);
 		SequenceManager.ChangeSequence("Present");
-		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn(), "the present box");
+		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn() && UICamera.inputOn, "the present box");
 		// The newest first: the day's bonus, the card, the stones.
 		PresentInfo[] presents = DataManager.user.player.presentList;
 		Assert.Equal(3, presents.Length);
@@ -262,7 +262,7 @@ public class LotteryTests
 		Host.Tap("null_btn2/btn0/LotteryBtnNormal(Clone)");
 		_game.Until(() => Host.Tap("_dialogConfirmWithWarn/Button_OK"), "the confirmation");
 		_game.Until(() => Scene == "Reward", "the reward scene");
-		TapUntil(() => Scene == "Lottery" && Host.Find("InfoWindow(Clone)/_txtMessage") != null, "the message",
+		TapUntil(() => Scene == "Lottery" && Host.Find("InfoWindow(Clone)/_txtMessage") != null && UICamera.inputOn, "the message",
 			"mGoScreenButton", "Panel_GetCardList(Clone)/Button_OK", "_objBtnExit");
 		Assert.StartsWith("以下をプレゼントBOXに送りました", Host.Find("InfoWindow(Clone)/_txtMessage").GetComponent<UILabel>().text);
 		int sent = (int)_game.ServerUser()["presents"].AsArray().Single()["data"]["id"];
@@ -284,7 +284,7 @@ public class LotteryTests
 		});
 		int cards = DataManager.user.player.card.Length;
 		SequenceManager.ChangeSequence("Present");
-		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn(), "the present box");
+		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn() && UICamera.inputOn, "the present box");
 
 		Host.Tap("_goBtnSelectAll");
 		_game.Until(() => Host.Find("Null_Buttons/Button0") != null, "the full box's dialog");
@@ -308,13 +308,13 @@ public class LotteryTests
 			user["presents"] = new JsonArray(Present(900003, 0, 3001, 1));
 		});
 		SequenceManager.ChangeSequence("Present");
-		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn(), "the present box");
+		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn() && UICamera.inputOn, "the present box");
 
 		Host.Tap("_goBtnSelectAll");
 		_game.Until(() => Scene == "Reward", "the reward scene");
 		TapUntil(() => Host.Find("Null_Dialog_R/Drama_Dialog(Clone)/_messageLabel")?.GetComponent<UILabel>().text.StartsWith("時の彼方から") == true,
 			"the card's drama", "mGoScreenButton");
-		TapUntil(() => Scene == "Present" && Host.Find("InfoWindow(Clone)/_buttonOK") != null, "the present box again", "_dialogCollider", "_objBtnExit");
+		TapUntil(() => Scene == "Present" && Host.Find("InfoWindow(Clone)/_buttonOK") != null && UICamera.inputOn, "the present box again", "_dialogCollider", "_objBtnExit");
 		Assert.Equal(3001, DataManager.user.player.card.Last().ID);
 		// the hero's own quest comes with the hero, for time drive's hero page
 		Assert.Contains(DataManager.quest._charaQuestList, q => q.id == 33001001);

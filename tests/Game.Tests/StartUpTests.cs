@@ -139,7 +139,7 @@ public class StartUpTests
 		BackToTitle(_game);
 		_game.EditServerUser(user => user["tutorial"] = (int)TutorialManager.Step.NameEntry);
 		LogIn(_game);
-		_game.Until(() => Host.Find("InfoWindow(Clone)/_buttonCancel") != null, "the question whether to skip the name", LoadingFrames);
+		_game.Until(() => Host.Find("InfoWindow(Clone)/_buttonCancel") != null && UICamera.inputOn, "the question whether to skip the name", LoadingFrames);
 		Host.Tap("InfoWindow(Clone)/_buttonCancel");
 		_game.Until(() => Host.Find("_decideName") != null, "the name entry");
 
