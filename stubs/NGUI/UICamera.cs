@@ -117,13 +117,14 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
-	// Whether a point of the UI's world lies over the object: in its widget's rect, else in its box collider's.
+	// Whether a point of the UI's world lies over the object: in its widget's rect, else in its box collider's (looked
+	// at with GetComponents, as GetComponent on a placeholder object would add the part).
 	static bool Over(GameObject go, Vector3 point)
 	{
-		UIWidget w = go.GetComponent<UIWidget>();
-		BoxCollider box = go.GetComponent<BoxCollider>();
-		Vector3 p = go.transform.InverseTransformPoint(point) - (w != null ? w.localCenter : box != null ? box.center : Vector3.zero);
-		Vector2 size = w != null ? w.localSize : box != null ? (Vector2)box.size : Vector2.zero;
+		UIWidget[] w = go.GetComponents<UIWidget>();
+		BoxCollider[] box = go.GetComponents<BoxCollider>();
+		Vector3 p = go.transform.InverseTransformPoint(point) - (w.Length > 0 ? w[0].localCenter : box.Length > 0 ? box[0].center : Vector3.zero);
+		Vector2 size = w.Length > 0 ? w[0].localSize : box.Length > 0 ? (Vector2)box[0].size : Vector2.zero;
 		return Mathf.Abs(p.x) <= size.x / 2f && Mathf.Abs(p.y) <= size.y / 2f;
 	}
 

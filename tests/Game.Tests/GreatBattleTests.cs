@@ -156,7 +156,7 @@ public class GreatBattleTests
 		Host.Tap("InfoWindow(Clone)/_buttonOK");
 		Until(() => Host.Find("InfoWindow(Clone)/_txtButtonCancel")?.GetComponent<UILabel>().text == "マップへ", "the party question");
 		Host.Tap("InfoWindow(Clone)/_buttonCancel");
-		Until(() => Scene == "GreatBattle" && Host.Find("_battleEncount/_btnMap") != null, "the board");
+		Until(() => Scene == "GreatBattle" && Host.Find("_battleEncount/_btnMap") != null && UICamera.inputOn, "the board");
 		JsonObject lost = _game.ServerUser()["greatBattle"].AsObject();
 		Assert.Equal(new[] { 1, 2 }, lost["enemyHp"].AsArray().Select(e => e["enemyIdx"].GetValue<int>()));
 		Assert.Equal(1, lost["enemyWave"].GetValue<int>());

@@ -366,7 +366,8 @@ public class ShopTests
 		Assert.Equal(Message.Get(Message.Error.FriendOfferToFriend), TapForMessage(register, "SystemWindow/_message", "SystemWindow/_btnOK"));
 
 		TapUntil("btnNotice", () => Text("Grid/00/_labelCharaName") == "ミオ", "the requests");
-		Assert.Equal("10分前", Text("Grid/00/_goNullLastPlayedTime/_labelLastPlayedTime"));
+		// ミオ played 600 s before the server's answer; the game's clock, set at login in whole seconds, may be a second behind.
+		Assert.Contains(Text("Grid/00/_goNullLastPlayedTime/_labelLastPlayedTime"), new[] { "10分前", "9分前" });
 		TapUntil("btnChange", () => Text("Grid/00/_infoAbilityRoot/_labelReveName") == "時渡りの英雄", "the requests' abilities");
 		Assert.Null(Host.Find("Grid/00/_infoStatusRoot/_labelHp"));
 		TapUntil("btnChange", () => Host.Find("Grid/00/_infoStatusRoot/_labelHp") != null, "the requests' status");
