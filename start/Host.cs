@@ -94,7 +94,7 @@ public static class Host
 			return true;
 		}
 		var go = Find(path);
-		if (go == null || !Pressable(go) || !UICamera.inputOn)
+		if (!Reachable(go))
 			return false;
 		go = Block(go) ?? go;
 		UICamera.Press(go);
@@ -127,7 +127,7 @@ public static class Host
 	public static bool Hold(string path, int frames)
 	{
 		var go = Find(path);
-		if (go == null || !Pressable(go) || !UICamera.inputOn)
+		if (!Reachable(go))
 			return false;
 		UICamera.Press(Block(go) ?? go);
 		Frames(frames);
@@ -151,7 +151,7 @@ public static class Host
 	public static bool Drag(string path, float dx, float dy)
 	{
 		var go = path == null ? null : Find(path);
-		if (path != null && (go == null || !Pressable(go) || !UICamera.inputOn))
+		if (path != null && !Reachable(go))
 			return false;
 		const int moves = 4;
 		Vector2 point = ScreenPoint(go), step = new Vector2(dx / moves, dy / moves);
@@ -247,6 +247,12 @@ public static class Host
 		if (colliders.Length > 0 && !colliders.Any(c => c.enabled))
 			return false;
 		return go.GetComponents<UIButtonColor>().All(button => button.isEnabled);
+	}
+
+	// A finger reaches the object unless the game has switched it off, or has the UI's input off (over a screen change).
+	static bool Reachable(GameObject go)
+	{
+		return go != null && Pressable(go) && UICamera.inputOn;
 	}
 
 	// The sprites shown under the object at the path, a line each: marks that carry no text.

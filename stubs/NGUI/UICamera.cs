@@ -123,8 +123,16 @@ public class UICamera : MonoBehaviour
 	{
 		UIWidget[] w = go.GetComponents<UIWidget>();
 		BoxCollider[] box = go.GetComponents<BoxCollider>();
-		Vector3 p = go.transform.InverseTransformPoint(point) - (w.Length > 0 ? w[0].localCenter : box.Length > 0 ? box[0].center : Vector3.zero);
-		Vector2 size = w.Length > 0 ? w[0].localSize : box.Length > 0 ? (Vector2)box[0].size : Vector2.zero;
+		Vector3 center = Vector3.zero;
+		Vector2 size = Vector2.zero;
+		if (w.Length > 0) {
+			center = w[0].localCenter;
+			size = w[0].localSize;
+		} else if (box.Length > 0) {
+			center = box[0].center;
+			size = box[0].size;
+		}
+		Vector3 p = go.transform.InverseTransformPoint(point) - center;
 		return Mathf.Abs(p.x) <= size.x / 2f && Mathf.Abs(p.y) <= size.y / 2f;
 	}
 

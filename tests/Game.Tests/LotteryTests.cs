@@ -41,6 +41,12 @@ public class LotteryTests
 		_game.Until(() => Idle, "the lottery screen");
 	}
 
+	void OpenPresentBox()
+	{
+		SequenceManager.ChangeSequence("Present");
+		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn() && UICamera.inputOn, "the present box");
+	}
+
 	static bool Idle { get { return UnityEngine.Object.FindObjectOfType<SeqLottery>().IsEndFadeIn() && UICamera.inputOn; } }
 
 	// The normal gacha chosen from the top icons.
@@ -186,8 +192,7 @@ public class LotteryTests
 		});
 		GameLoginBonus bonus = DataManager.session.login_bonus.Single();
 		Assert.Equal(1, bonus.continuous);
-		SequenceManager.ChangeSequence("Present");
-		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn() && UICamera.inputOn, "the present box");
+		OpenPresentBox();
 		// The newest first: the day's bonus, the card, the stones.
 		PresentInfo[] presents = DataManager.user.player.presentList;
 		Assert.Equal(3, presents.Length);
@@ -283,8 +288,7 @@ public class LotteryTests
 			user["presents"] = new JsonArray(Present(900004, 0, 1001, 1), Present(900005, 0, 1001, 1));
 		});
 		int cards = DataManager.user.player.card.Length;
-		SequenceManager.ChangeSequence("Present");
-		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn() && UICamera.inputOn, "the present box");
+		OpenPresentBox();
 
 		Host.Tap("_goBtnSelectAll");
 		_game.Until(() => Host.Find("Null_Buttons/Button0") != null, "the full box's dialog");
@@ -307,8 +311,7 @@ public class LotteryTests
 				quests.Remove(quest);
 			user["presents"] = new JsonArray(Present(900003, 0, 3001, 1));
 		});
-		SequenceManager.ChangeSequence("Present");
-		_game.Until(() => Scene == "Present" && UnityEngine.Object.FindObjectOfType<SeqPresent>().IsEndFadeIn() && UICamera.inputOn, "the present box");
+		OpenPresentBox();
 
 		Host.Tap("_goBtnSelectAll");
 		_game.Until(() => Scene == "Reward", "the reward scene");
