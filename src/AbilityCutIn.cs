@@ -202,6 +202,7 @@ public class AbilityCutIn : MonoBehaviour
     private void SetAbilityTarget(AbilityInfo info)
     {
         var charas = SingletonMonoBehaviour<CharacterManager>.Instance.GetCharas();
+        _effectChara.Clear();
         foreach (var chara in charas)
         {
             if (chara.CanAction())
