@@ -157,7 +157,7 @@ public class BattleOption : BaseObject
         var children = _uiTable.gameObject.GetChildren();
         foreach (var child in children)
         {
-            Destroy(child);
+            NGUITools.Destroy(child);
         }
         // Initialize rebuilds the items from the reset values.
         Initialize();
