@@ -53,6 +53,7 @@ public class BgmPlayer : CriAtomCtrlBase
 		StopAll();
 		// Clearing the name lets the same track be played again later.
 		_playingName = null;
+		_reqName = null;
 	}
 
 	/// <summary>
