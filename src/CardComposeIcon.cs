@@ -266,7 +266,7 @@ public class CardComposeIcon : PartyBaseIcon
 
 	public void RefreshLock()
 	{
-		if (_initDesc != null)
+		if (_initDesc != null && _initDesc._memData != null && _initDesc._memData._cardInfo != null)
 		{
 			// Read again from the card data so a lock changed elsewhere shows here.
 			_bLocked = _initDesc._memData._cardInfo.locked;
