@@ -239,6 +239,12 @@ public class CardListItem : MonoBehaviour
 			_memData		= null;
 			_memberIdx		= -1;
 			_revenantTexName	= string.Empty;
+			_heroID			= -1;
+			_heroIdx		= -1;
+			_revenantName.text	= string.Empty;
+			_frame.gameObject.SetActive(false);
+			_objLevel.SetActive(false);
+			PartyTextureUtil.Default( _revenant, TextureManager.GetBlankCardListItemTex(), null );
 		}
 		//------------------------------------------------
 		// 入力が来たら
