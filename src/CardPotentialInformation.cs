@@ -51,6 +51,7 @@ public class CardPotentialInformation : BaseObject
 			_potentials[i].obj.SetActive(false);
 			_potentials[i].level.text = string.Empty;
 			_potentials[i].num.text = string.Empty;
+			_potentials[i].bLoadFinished = true;
 		}
 
 		var charaParam = DataManager.hero.get(info.ID);
@@ -137,8 +138,8 @@ public class CardPotentialInformation : BaseObject
 		StopCoroutine( "LoadCoreTexture" );
 	}
 	/// <summary>
-	/// Polls each frame until every slot reports loaded. A slot that needed no core keeps whatever
-	/// bLoadFinished it had before, and a texture that never becomes available keeps the loop
+	/// Polls each frame until every slot reports loaded. A slot that needed no core is marked
+	/// loaded by Refresh, and a texture that never becomes available keeps the loop
 	/// running until StopCoroutines.
 	/// </summary>
 	IEnumerator LoadCoreTexture()
