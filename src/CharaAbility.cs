@@ -1506,7 +1506,7 @@ public class CharaAbility
 	/// </summary>
 	public void AbilityHeal( abilityEffectParameter effect, CharaBehavior parent )
 	{
-		if ( effect == null && this._myBehavior.CanAction() == false ) return;
+		if ( effect == null || this._myBehavior.CanAction() == false ) return;
 
 		float percent = effect.GetFloat( 0 ) + this.GetPositionRate( effect, 2 );
 		int fixedAmount = effect.GetInt( 0 );
