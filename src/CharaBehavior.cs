@@ -3081,7 +3081,7 @@ public class CharaBehavior : MonoBehaviour
     // 更新処理
     private void UpdateAttacker()
     {
-        if (!_ability.HasAbility(AbilitySkillType.Combo3))
+        if (!_ability.HasAbility(AbilitySkillType.Combo3) && !_ability.HasAbility(AbilitySkillType.BulletGuard))
         {
             if (!_param.jobType.IsAttacker())
             {
@@ -3089,7 +3089,7 @@ public class CharaBehavior : MonoBehaviour
             }
         }
 
-        if (!IsSpearman())
+        if (!IsSpearman() || _ability.HasAbility(AbilitySkillType.BulletGuard))
         {
             // 弾ガードのクールタイム
             if (_guardBulletCoolTime > 0)
