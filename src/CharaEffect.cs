@@ -134,8 +134,8 @@ public class CharaEffect
 		{
 			if (enable)
 			{
-				// Adds a new PauseParticle on every enable call; disabling only turns off the
-				// first one found.
+				// Adds a new PauseParticle on every enable call; disabling turns off every one
+				// found.
 				var ppaticle = _heroBodyEffect.AddComponent<PauseParticle>();
 				if (ppaticle != null)
 				{
@@ -144,8 +144,7 @@ public class CharaEffect
 			}
 			else
 			{
-				var ppaticle = _heroBodyEffect.GetComponent<PauseParticle>();
-				if (ppaticle != null)
+				foreach (var ppaticle in _heroBodyEffect.GetComponents<PauseParticle>())
 				{
 					ppaticle.enabled = false;
 				}
