@@ -491,6 +491,10 @@ public class CharaMaterial : MonoBehaviour
     /** 振動設定。*/
     public void SetShake( ShakeMode mode, float time, float scale )
     {
+        if ( mode == ShakeMode.None && _shakeMode != ShakeMode.None && _myTransform != null )
+        {
+            _myTransform.localPosition = _shakeDefPos;
+        }
         _shakeMode = mode;
         switch( mode )
         {
