@@ -299,8 +299,8 @@ public class CharaMotion
 			AnimationState state = _horseAnim[ animName ];
 			if( state != null )
 			{
-				_horseAnim.PlayQueued( animName );
-				if( time != 0.0f )
+				state = _horseAnim.PlayQueued( animName );
+				if( state != null && time != 0.0f )
 				{
 					state.time = 0.0f;
 					state.speed = state.length / time;
