@@ -182,7 +182,7 @@ public class CharaRange
 				break;
 			case RangeType.BoxFix:
 				offset = new Vector3(range.offset_x, 0, range.offset_y);
-				DispRangeMarkerBox(Vector3.zero, offset, range.size_x, range.size_y, isFront);
+				DispRangeMarkerBox(Vector3.zero, offset, range.size_x, range.size_y, false);
 				break;
 		}
 	}
