@@ -58,13 +58,13 @@ public class CharaSupport
 		for (int i = _supports.Count - 1; i >= 0; i--)
 		{
 			// 通常バフ
-			if (_supports[i].isPermanent &&
-				_supports[i]._chara != null)
+			if (_supports[i].isPermanent)
 			{
 				// Permanent buffs with a source last until that source can no longer act, or until
 				// a summon-only buff's source is no longer a summon; they never count down.
-				if (!_supports[i]._chara.CanAction() ||
-					(_supports[i].isSummonOnly && !_supports[i]._chara.IsSummon()))
+				if (_supports[i]._chara != null &&
+					(!_supports[i]._chara.CanAction() ||
+					(_supports[i].isSummonOnly && !_supports[i]._chara.IsSummon())))
 				{
 					_supports.Remove(_supports[i]);
 					recalc = true;
