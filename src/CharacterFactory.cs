@@ -520,10 +520,9 @@ public static class CharacterFactory
 	{
 		if (weaponid > 0)
 		{
-			// Weapons are requested without padding here, but CreateWeapon looks them up with
-			// {0:D5}. Example: id 42 loads "wac_weapon42_body" but looks up
-			// "wac_weapon00042_body". The names only match for ids of five or more digits.
-			var name = string.Format("wac_weapon{0}_body", weaponid);
+			// Weapons are requested padded to five digits, matching the {0:D5} lookup in
+			// CreateWeapon. Example: id 42 loads and looks up "wac_weapon00042_body".
+			var name = string.Format("wac_weapon{0:D5}_body", weaponid);
 			LoadObject(typeof(GameObject), WeaponPath, name);
 		}
 	}
@@ -1072,10 +1071,10 @@ public static class CharacterFactory
 					if (ability.motion > 0)
 					{
 						// The first clip of the rush skill serves both Rush and RushHit, and the
-						// small damage clip serves as RushKnockback. A missing skill entry is not
-						// checked here.
+						// small damage clip serves as RushKnockback. A missing skill entry is
+						// skipped.
 						var rush = DataManager.motionlist.GetSkill(ability.motion, jobType, param.weaponType);
-						if (rush.motion[0].IsNullOrEmpty() == false)
+						if (rush != null && rush.motion[0].IsNullOrEmpty() == false)
 						{
 							SetAnimation(bodyanim, filePath, fileHead + rush.motion[0], CharaMotion.GetMotionName(CharaMotionType.Rush), anim_data);
 							SetAnimation(bodyanim, filePath, fileHead + rush.motion[0], CharaMotion.GetMotionName(CharaMotionType.RushHit), anim_data);
