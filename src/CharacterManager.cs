@@ -146,13 +146,16 @@ public class CharacterManager : SingletonMonoBehaviour<CharacterManager>
         // 全て削除の場合
         if (forceDelete)
         {
-            // With force on, a player leaves _charas but stays in _players, so player lookups can
-            // still return a destroyed object.
+            // With force on, the unit leaves _charas and its side list.
             _charas.Remove(chr);
 
             if (chr._type.IsEnemy())
             {
                 _enemies.Remove(chr);
+            }
+            else if (chr._type.IsPlayer())
+            {
+                _players.Remove(chr);
             }
 
             Destroy(chr.gameObject);
