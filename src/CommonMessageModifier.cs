@@ -119,12 +119,12 @@ public class CommonMessageModifier
 
         string instStr = string.Empty;
         // A line starting with '[' is added whole with no wait; "[-" takes 3 characters and other
-        // codes take 8, so shorter codes would throw.
+        // codes take 8, and shorter lines are taken whole.
         if (lines[0].Length > 0 && lines[0][0] == '[')//一行全てが制御コードである場合の対応
         {
-            if (lines[0][1] == '-')
+            if (lines[0].Length > 1 && lines[0][1] == '-')
             {
-                instStr = lines[0].Substring(0, 3);
+                instStr = lines[0].Substring(0, Mathf.Min(3, lines[0].Length));
                 if (lines[0].Length == 3)
                 {
                     instStr += System.Environment.NewLine;
@@ -132,7 +132,7 @@ public class CommonMessageModifier
             }
             else
             {
-                instStr = lines[0].Substring(0,8);
+                instStr = lines[0].Substring(0, Mathf.Min(8, lines[0].Length));
             }
 
             _counter = 0f;
