@@ -53,9 +53,9 @@ public class CommonScViewElemBase : BaseObject
         UIEventTrigger trigger = this.GetComponent<UIEventTrigger>() ;
         if( trigger == null )
         {
-            // If no child with that name exists, go is null and the component lookup throws.
+            // If no child with that name exists, go is null and the trigger stays null.
             GameObject go = WidgetUtil.FindChildGameObject( this.cachedGameObject, ButtonGameObjectName ) ;
-            trigger = go.GetComponent<UIEventTrigger>() ;
+            trigger = ( go != null ) ? go.GetComponent<UIEventTrigger>() : null ;
         }
         if(trigger!=null)
         {
