@@ -15,7 +15,7 @@ public class CommonWindowAnimator : MonoBehaviour
 		Animation,
 	}
 	/// <summary>
-	/// Nothing shown assigns this, so only the tweener path runs unless it is set elsewhere.
+	/// Set to Animation by the Init overload that takes animation names.
 	/// </summary>
 	private TweenMode _twMode = TweenMode.Tweener;
 
@@ -48,6 +48,7 @@ public class CommonWindowAnimator : MonoBehaviour
 		_onNeedDismiss = func;
 		_inAnimName    = inAnim;
 		_outAnimName   = outAnim;
+		_twMode        = TweenMode.Animation;
 	}
 
 
@@ -114,9 +115,9 @@ public class CommonWindowAnimator : MonoBehaviour
 		}
 
 		_tweener.PlayReverse();
-		// State is End from the moment the close starts, so IsEnd is true before the reverse tween
+		// State is Out while the close runs, so IsEnd becomes true only after the reverse tween
 		// or out clip finishes.
-		_state = State.End;
+		_state = State.Out;
 		while( _tweener.tweenFactor > 0f )
 		{
 			yield return null;
@@ -141,7 +142,7 @@ public class CommonWindowAnimator : MonoBehaviour
 		}
 
 		_animCtr.Play(_outAnimName);
-		_state = State.End;
+		_state = State.Out;
 		while(_animCtr.isPlaying)
 		{
 			yield return null;
