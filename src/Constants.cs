@@ -786,10 +786,9 @@ public class Constants
     {
         System.Text.StringBuilder text = new System.Text.StringBuilder();
         // The loop runs while bits remain or until 32 steps, so every bit of an int is visited.
-        // For negative input the arithmetic right shift keeps the sign bit set, so attack_flag
-        // never reaches zero and the loop does not end on its own condition; only non-negative
-        // values are bounded.
-        for (int i = 0; attack_flag != 0 || i < 32; attack_flag >>= 1, i++)
+        // The shift is done on the unsigned value, so the sign bit is not kept and attack_flag
+        // reaches zero within 32 steps for any input, negative values included.
+        for (int i = 0; attack_flag != 0 || i < 32; attack_flag = (int)((uint)attack_flag >> 1), i++)
         {
             // Bits at index 30 and above are skipped and never named. Example: a value of 0x5
             // prints the names of flag 0 and flag 2, each followed by a space.
@@ -809,9 +808,9 @@ public class Constants
     {
         System.Text.StringBuilder text = new System.Text.StringBuilder();
         // Same walk as the attack flag printer: at least 32 steps, and it keeps going while bits
-        // remain. A negative guard_flag keeps its sign bit under >> and the loop does not end by
-        // itself.
-        for (int i = 0; guard_flag != 0 || i < 32; guard_flag >>= 1, i++)
+        // remain. The shift is done on the unsigned value, so a negative guard_flag also reaches
+        // zero within 32 steps.
+        for (int i = 0; guard_flag != 0 || i < 32; guard_flag = (int)((uint)guard_flag >> 1), i++)
         {
             // Only bit indices 0 to 20 are named; set bits at 21 or higher are dropped from the
             // text.
