@@ -460,10 +460,9 @@ public class DataManager
 		int jstOffsetSec = (9 * SEC60x60); 
 		int dayOffsetSec = session.offset_sec;
 		
-		// Only the current server time is shifted back by session.offset_sec, so the day boundary
-		// comes that many seconds after Japanese midnight. The given time is bucketed by Japanese
-		// midnight alone.
-		int nowDay = (time + jstOffsetSec) / SEC60x60x24;
+		// Both times are shifted back by session.offset_sec, so the day boundary comes that many
+		// seconds after Japanese midnight.
+		int nowDay = (time + jstOffsetSec - dayOffsetSec) / SEC60x60x24;
 		// Integer division turns seconds into a day index. For negative sums it rounds toward zero
 		// rather than down.
 		int purchaseDay = (nowSec + jstOffsetSec - dayOffsetSec) / SEC60x60x24;
