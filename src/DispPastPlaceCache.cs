@@ -165,6 +165,10 @@ public class DispPastPlaceCache
             var placeID = placeIDs[i];
 
             var mstPlaceInfo = dataMap.FindPlaceInfo(areaID, placeID);
+            if (mstPlaceInfo == null)
+            {
+                continue;
+            }
 
             var dispPlace = new DispPastPlaceSelectInfo();
             dispPlace._name = mstPlaceInfo.name;
