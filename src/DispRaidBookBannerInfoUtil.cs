@@ -62,7 +62,8 @@ public class DispRaidBookBannerInfoUtil {
 	}
 
 	/// <summary>
-	/// Builds one entry per advent slot that starts before limitTime. It also adds one entry for a
+	/// Builds one entry per advent slot that starts before limitTime, except an ended slot that
+	/// started before today. It also adds one entry for a
 	/// raid with no advent slots while its key period is running. Raids with neither are skipped.
 	/// </summary>
 	public static List<DispRaidBookBannerInfo> CreateBannerInfoList(int limitTime, GameObject eventReceiver) {
@@ -132,8 +133,11 @@ public class DispRaidBookBannerInfoUtil {
 								openStatus = DispRaidBookBannerInfo.OpenStatus.WillOpenToday;
 							}
 							// 開催予定
-							else {
+							else if (now < scheduleTime.end) {
 								openStatus = DispRaidBookBannerInfo.OpenStatus.WillOpenSoon;
+							}
+							else {
+								continue;
 							}
 						}
 					}
