@@ -196,6 +196,12 @@ public class EventDialog : BaseObject
 			// Empty entries are dropped, so array[0] is the rest of the current line with any
 			// leading line breaks skipped.
 			string[] array = text2.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+			if (array.Length == 0)
+			{
+				_messageLabel.text = text + text2;
+				_currentOffset = _currentText.Length;
+				return;
+			}
 			string text3 = string.Empty;
 			// A tag starting with '[' is emitted whole with no delay. "[-]" closes a colour and
 			// takes 3 characters; any other tag is assumed to be an 8-character colour tag such as
