@@ -2626,7 +2626,7 @@ public class EventPlayer : MonoBehaviour
                     float.TryParse(dialog2[1], out duration2);
                 }
 
-                TweenCharaColor( charaPosType, _colorClear, Color.white, duration2, true );
+                TweenCharaColor( charaPosType, _colorClear, Color.white, duration2, false );
                 TweenCharaPosition(charaPosType, fromPos2, 0, duration2);
 
                 HideDialogAll();
