@@ -366,7 +366,6 @@ namespace GreatBattle
             List<Square> squares = new List<Square>();
 
             Square cur = from;
-            int k = 0;
             // Walks from the root to the target square but does not include it; it stops early at
             // a goal or when cur becomes null.
             while (cur != null && cur.id != to.id) {
@@ -379,9 +378,9 @@ namespace GreatBattle
                     next = nexts[0];
                 }
                 else if (nexts.Count > 1) {
-                    // Each branch met takes the next inferred index in order, which relies on
-                    // GetBranches listing branches in the same order as this walk.
-                    next = nexts[selectedIndexes[k++]];
+                    // Each branch met takes the inferred index at its position in the GetBranches
+                    // list.
+                    next = nexts[selectedIndexes[GetBranches().IndexOf(cur)]];
                 }
                 if (next == null) {
                     break;
@@ -453,6 +452,10 @@ namespace GreatBattle
             // Follows the chain past squares without branches, and at a branch tries every
             // outgoing path recursively.
             for (Square cur = from; cur != null; cur = cur.GetNext()) {
+                if (cur.id == to.id) {
+                    ret = true;
+                    break;
+                }
                 if (cur.HasBranch()) {
                     ReadOnlyCollection<Square> nexts = cur.GetNextAll();
                     foreach (Square next in nexts) {
@@ -464,8 +467,7 @@ namespace GreatBattle
                     break;
                 }
                 else {
-                    // A branch square is never itself compared with to; only squares without
-                    // branches can match.
+                    // Any square, branch or not, can match to.
                     if (cur.id == to.id) {
                         ret = true;
                         break;
@@ -486,7 +488,7 @@ namespace GreatBattle
             // Walks backward along the first prev of each square only, so a square reached by
             // merging paths picks just one way back.
             for (Square cur = from; cur != null; cur = cur.GetPrevAll()[0]) {
-                if (cur.HasBranch()) {
+                if (cur != from && cur.HasBranch()) {
                     branch = cur;
                     break;
                 }
@@ -504,9 +506,8 @@ namespace GreatBattle
         private List<Square> GetBranches()
         {
             List<Square> branches = new List<Square>();
-            // Walks from the root using GetNext, which follows the currently selected branch or
-            // the first path, so branches on paths not taken are not listed.
-            for (Square cur = _rootSquare; cur != null; cur = cur.GetNext()) {
+            // Lists every branch square on the board, in the order of the square list.
+            foreach (Square cur in _squares) {
                 if (cur.HasBranch()) {
                     branches.Add(cur);
                 }
