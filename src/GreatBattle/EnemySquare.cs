@@ -20,8 +20,8 @@ namespace GreatBattle
         public void SetData(int squareId, int enemyMasterId)
         {
             _squareId = squareId;
-            // Passes _enemyId, which nothing here assigns, so it stays 0 and the enemyMasterId
-            // argument is not used for it.
+            // Passes _enemyId, assigned from the enemyMasterId argument.
+            _enemyId = enemyMasterId;
             SetEnemy(_enemyId);
 
             // 仮のID
