@@ -170,7 +170,7 @@ namespace GreatBattle
 		public int GetIndex(PlayerPartyCharacter character)
 		{
 			for (int i = 0 ; i < MAX_PARTY_SIZE ; ++i) {
-				if (_characters[i].heroIndex == character.heroIndex) {
+				if (_characters[i] != null && _characters[i].heroIndex == character.heroIndex) {
 					return i;
 				}
 			}
