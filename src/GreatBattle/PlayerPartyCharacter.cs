@@ -203,9 +203,8 @@ namespace GreatBattle
 			if (isDead) {
 				return;
 			}
-			// A flat hit larger than current life leaves 1 HP. Only a hit that lands exactly on 0
-			// kills.
-			UpdateLife((int)System.Math.Floor((double)(_data.life - value < 0 ? 1 : _data.life - value)));
+			// A flat hit that reaches or exceeds current life floors life at 0 and kills.
+			UpdateLife((int)System.Math.Floor((double)(_data.life - value < 0 ? 0 : _data.life - value)));
 		}
 
 		public void GainLifebyRate(float rate)
