@@ -58,6 +58,11 @@ namespace GreatBattle
 					_isEffectEnd = true;
 				});
 				RandomEvent randomEvent = RandomEvent.CreateByEventId(player.square.eventId);
+				if (randomEvent == null)
+				{
+					_isMotionEnd = true;
+					return;
+				}
 				randomEvent.SetBoard(GetBoard());
 				randomEvent.SetPlayer(GetPlayer());
 
