@@ -619,7 +619,7 @@ namespace GreatBattle
             float rhino_offset = 0.0f;
             Vector3 pos = _squareObjects[_player.square.id].transform.localPosition;
             MovePlayer(new Vector2(pos.x + 0.5f + rhino_offset, pos.z), 0.3f, null);
-            WeaponType weaponType = DataManager.weapon.get(enemyParam.main_weapon_id).type;
+            WeaponType weaponType = enemyParam != null ? DataManager.weapon.get(enemyParam.main_weapon_id).type : default(WeaponType);
             // Infantry with a lance moves 0.6 nearer the centre, so it ends at x - 0.4 instead of
             // x - 1.
             rhino_offset = (enemyParam != null && enemyParam.job_type == JobType.Attacker && weaponType == WeaponType.LANCE) ? -0.6f : 0.0f;
