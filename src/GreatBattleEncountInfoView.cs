@@ -73,8 +73,8 @@ public class GreatBattleEncountInfoView : BaseObject
 	float _scale;
 
 	/// <summary>
-	/// Set once the model is built and never cleared in this class, so SetEnemy3DModel builds the
-	/// model at most once per instance.
+	/// Set once the model is built and cleared by Clear3DView, so SetEnemy3DModel builds the
+	/// model at most once until it is cleared.
 	/// </summary>
 	bool _modelInitialized;
 
@@ -543,6 +543,7 @@ public class GreatBattleEncountInfoView : BaseObject
 		// Is3DModelEmpty true again.
 		Destroy( _enemy3DView.rootObject );
 		_enemy3DView = null;
+		_modelInitialized = false;
 	}
 
 	/// <summary>
