@@ -199,6 +199,7 @@ public class GreatBattleEnemyBodyView : BaseObject
         }
 
         this.StopAllCoroutines();
+        this._waitMotion = false;
 
         this.PlayMotionEternally(name, path, horseName, horsePath);
     }
