@@ -68,6 +68,7 @@ public class GreatBattleItemSelectDialog : BaseObject
     public void Show(System.Action<int[]> callback, Type type, int[] abilityIds, GreatBattle.Player player = null)
     {
         _type = type;
+        _onClickCallback = callback;
 
 		// Also the denominator of the selection counter, e.g. three offered abilities show "n/3".
 		_maxCount = abilityIds.Length;
@@ -115,9 +116,9 @@ public class GreatBattleItemSelectDialog : BaseObject
 				}
 			}
 
-			// On the goal square every offered ability starts selected. In DeleteConfirm mode the
-			// first call fires the callback and destroys the dialog.
-			if(player.square.IsGoal())
+			// On the goal square every offered ability starts selected. A discard (DeleteConfirm)
+			// is left to the player.
+			if(player.square.IsGoal() && _type == Type.SelectConfirm)
 			{
 				for(int i = 0; i < abilityIds.Length; i++)
 				{
@@ -127,9 +128,6 @@ public class GreatBattleItemSelectDialog : BaseObject
 		}
 		
 		
-        // Assigned after the goal preselection, so a DeleteConfirm preselection finds no callback
-        // yet and reports nothing.
-        _onClickCallback = callback;
     }
 
 	void SetButtonText(int[] abilityIds, UILabel[] labelButtons)
