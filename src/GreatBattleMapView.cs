@@ -118,7 +118,7 @@ public class GreatBattleMapView : BaseObject
 		// An unfinished pan is snapped to its target first so the zoom starts from a settled
 		// position.
 		if(_duration > 0f) {
-			FocusPoint(_forcusPoint, 0f);
+			FocusPoint(_forcusPoint, 0f, _onFocusFinished);
 		}
 
 		var targetPoint = new Vector3(point.x, cachedTransform.localPosition.y, point.y);
