@@ -149,11 +149,22 @@ public class GreatBattlePartyStatusCharacterView : BaseObject
         if (_model == null)
             return;
 
-        // Handlers are added on every Initialize and never removed, so initializing the same view
-        // twice runs each handler twice.
-        _model.OnLifeUpdated += () => OnLifeUpdated();
+        // Handlers are added on every Initialize and removed only on destroy, so initializing the
+        // same view twice runs each handler twice.
+        _model.OnLifeUpdated += OnLifeUpdated;
         _model.OnLifeGained += OnLifeGained;
         _player.OnSwitchedPartyInfo += OnSwitchedPartyInfo;
+    }
+
+    void OnDestroy()
+    {
+        if (_model != null)
+        {
+            _model.OnLifeUpdated -= OnLifeUpdated;
+            _model.OnLifeGained -= OnLifeGained;
+        }
+        if (_player != null)
+            _player.OnSwitchedPartyInfo -= OnSwitchedPartyInfo;
     }
 
     // ライフ変化
