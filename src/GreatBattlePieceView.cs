@@ -311,6 +311,7 @@ public class GreatBattlePieceView : BaseObject
 			_horse.GetComponent<Animation>().Stop();
 		}
 		StopAllCoroutines();
+		_waitMotion = false;
 
 		PlayMotionEternally(name, path, horseName, horsePath);
 	}
