@@ -593,10 +593,10 @@ public class GreatBattleSquareView : BaseObject
 
             // 矢印の向きを計算
             float arctan = Mathf.Atan2(next.y - current.y, next.x - current.x);
-            float r = 565.4867f;
+            float r = 0f;
             if (arctan != 0f)
             {
-                r = (180f * Mathf.PI) / arctan;
+                r = arctan * 180f / Mathf.PI;
             }
             trans.localRotation = Quaternion.Euler(0f, 180f + r, 0f);
 
