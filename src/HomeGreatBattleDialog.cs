@@ -150,7 +150,7 @@ public class HomeGreatBattleDialog : BaseObject
 				Destroy( gameObject );
 			}
 		);
-		_closingStep.SetEndStepCondition( () => _tw.tweenFactor > 0f );
+		_closingStep.SetEndStepCondition( () => _tw.tweenFactor <= 0f );
 
 		return this;
 	}
