@@ -430,7 +430,10 @@ public class LoadingTransition : MonoBehaviour
     // デバッグ用Y座標表示を非表示にする
     public void HideDebugLabels(bool hide)
     {
-        _debugObj.SetActive(!hide);
+        if (_debugObj != null)
+        {
+            _debugObj.SetActive(!hide);
+        }
     }
 
     #region DownLoadProgress
