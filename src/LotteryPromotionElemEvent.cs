@@ -259,7 +259,11 @@ public class LotteryPromotionElemEvent : BaseObject
             {
                 // Waits for each character's whole sequence before starting the next, so the
                 // cycles never overlap.
-                yield return StartCoroutine( this.CoEffectForOne( paramArr, pickupArr, i ) );
+                IEnumerator coOne = this.CoEffectForOne( paramArr, pickupArr, i );
+                while ( coOne.MoveNext() )
+                {
+                    yield return coOne.Current;
+                }
             }
         }
     }
