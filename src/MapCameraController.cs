@@ -425,7 +425,7 @@ public class MapCameraController
 			_trCamera3D.localPosition = _CamfollowFingerInfo._vCamLocalPosFirstPress;
 			// The camera is reset to its press-time position and the whole drag offset is applied
 			// again each frame, so per-frame errors do not add up.
-			_trCamera3D.Translate( vMoreToScreenPos,Space.World );
+			_trCamera3D.Translate( vMoreToScreenPos,Space.Self );
 
 			// ちょっとめり込んでも大丈夫な箇所だけ抽出して、めり込みすぎないようにする.
 			_trCamera3D.position = LimitCameraWorldPos(_trCamera3D, _trCamera3D.position);
