@@ -56,6 +56,7 @@ public class MapPlayerInfoDetailScrollView : BaseObject
         SetMoney(info.money);
         SetRevenantCoin(info.gachaPt);
         SetRevenantMemory(info.GetOwnItem(ItemCode.TOKEN_ITEM));
+        SetSP(info.GetOwnItem(ItemCode.SHIMATORA_PT));
 
         // Total power comes from the currently selected deck. If that deck has no status, the
         // power label is left unchanged.
