@@ -111,6 +111,7 @@ public class DispQuestInfo
             _ownFragmentTotal = this._ownFragmentTotal,
             _heroOrWeaponID = this._heroOrWeaponID,
             _stepNow = this._stepNow,
+            _winCnt = this._winCnt,
             _resultRank = this._resultRank,
             _sortNo = _sortNo,
             _difficultyLevel = this._difficultyLevel,
