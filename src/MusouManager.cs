@@ -51,14 +51,14 @@ public class MusouManager : SingletonMonoBehaviour<MusouManager>
 			}
 			if (flag && item.IsAlive())
 			{
-				// A hero with two special abilities is added twice, so the player list can hold
-				// duplicates.
+				// A hero with two special abilities is still added only once.
 				foreach (AbilityInfo abilityInfo in item._heroWork._battleParam.AbilityInfos)
 				{
 					if (abilityInfo.Param.ability_type == AbilityType.Musou)
 					{
 						_musouPlayers.Add(item);
 						musouResult.awakening = 1;
+						break;
 					}
 				}
 			}
