@@ -69,6 +69,8 @@ public class NGUIColorInheritance : MonoBehaviour {
 			//子供のlistがまだ
 			if (_children == null) {
 				_children = new List<ChildWidget>(num);
+			} else {
+				_children.Clear();
 			}
 
 			for (int i = 0; i < num; i++) {
@@ -113,6 +115,7 @@ public class NGUIColorInheritance : MonoBehaviour {
 	//外部から色を強制的に更新したいときのメソッド
 	public void ForceUpdateColor()
 	{
+		OnDisable();
 		OnEnable();
 	}
 
