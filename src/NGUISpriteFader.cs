@@ -34,11 +34,11 @@ public class NGUISpriteFader : MonoBehaviour {
 			_delay -= Time.deltaTime;
 			return;
 		}
-		if( _counter > 0.0f )
+		if( _counter > 0.0f || _duration <= 0.0f )
 		{
 			// Each frame adds deltaTime/duration of alpha; e.g. with duration 0.5 and dt 0.02 that
-			// is 0.04 per frame. A zero duration gives a non-finite step.
-			float	value = _mul * ( 1.0f / (_duration / Time.deltaTime) );
+			// is 0.04 per frame. A zero duration applies no step and finishes at once.
+			float	value = _duration > 0.0f ? _mul * ( 1.0f / (_duration / Time.deltaTime) ) : 0.0f;
 
 			_sprite.alpha += value;
 
