@@ -75,7 +75,7 @@ public class OptionRevenantCharElem : BaseObject
 
         // The face is left blank unless the parent allows face loading, so scrolling does not
         // start texture loads.
-        if(refreshFace)
+        if(refreshFace && heroInfo._hasOwned)
         {
             SetFaceTex(heroInfo._heroCharaParam.cid);
         }
