@@ -95,13 +95,13 @@ public class OptionRevenantInfoCache
 	/// </summary>
 	public void Refresh()
 	{
-		// Only the combined list is cleared here; the per-area lists are only appended to, so a
-		// second Refresh adds every hero again.
+		// The combined list and each per-area list are cleared before being rebuilt.
 		this._heroInfoAllArray.Clear();
 		var areaKeys = this._heroInfoArrDic.Keys;
 		foreach (int areaID in areaKeys)
 		{
 			List<OptionRevenantCharList.HeroInfo> heroInfoList = this._heroInfoArrDic[areaID];
+			heroInfoList.Clear();
 			RefreshHeroInfoList(areaID, heroInfoList);
 			this._heroInfoAllArray.AddRange(heroInfoList);
 		}
