@@ -82,6 +82,7 @@ public class OptionScenarioViewEvent : BaseObject
 	Select( 0 ) ;
 	
 	// With fewer than 3 categories, scrolling is turned off.
+	_scrollViewCategory.enabled = true ;
 	if ( diEventList.Count < 3 ) {
 	    _scrollViewCategory.enabled = false ;
 	}
@@ -150,6 +151,7 @@ public class OptionScenarioViewEvent : BaseObject
 	WidgetUtil.SafeSetLabel( _labelQuestStep, step.ToString() ) ;
 
 	if ( arr == null ) {
+	    _questList.Refresh( new DispOptionScenarioQuest[ 0 ] ) ;
 	    return ;
 	}
 
