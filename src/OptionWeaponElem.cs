@@ -64,10 +64,13 @@ public class OptionWeaponElem : BaseObject
 		{
 			if( b )
 			{
-				// Clear runs on every unowned refresh, and the cached delegate is re-added for
-				// each owned one. The delegate is built once in Awake so the same instance is
-				// added each time.
-				_uiEvTrigger.onClick.Add(_cachedEvDelegate);
+				// Clear runs on every unowned refresh, and the cached delegate is added on an
+				// owned one only if not already present. The delegate is built once in Awake so
+				// the same instance is added each time.
+				if (!_uiEvTrigger.onClick.Contains(_cachedEvDelegate))
+				{
+					_uiEvTrigger.onClick.Add(_cachedEvDelegate);
+				}
 			}
 			else
 			{
