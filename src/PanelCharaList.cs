@@ -66,8 +66,14 @@ public class PanelCharaList : PartyBaseScrollView
 						charaItem = _listItems[i];
 					}
 
+					charaItem.gameObject.SetActive(true);
 					charaItem.Initialize(_initDesc._partyMgr, gameObject, members[i]._charaInfo);
 				}
+			}
+
+			int usedCount = (members != null) ? members.Count : 0;
+			for (int i = usedCount; i < _listItems.Count; i++) {
+				_listItems[i].gameObject.SetActive(false);
 			}
 
 			ResetListPosition();
