@@ -69,6 +69,7 @@ public class PanelEquipConfirm : MonoBehaviour
 		_newWeaponInfo.SetActive(true);
 		// The new weapon always sits on the right here, next to the old one.
 		_newWeaponInfo.gameObject.transform.parent	= _transRight;
+		_newWeaponInfo.gameObject.transform.localPosition = Vector3.zero;
 		
 		_objAlert.SetActive(false);
 		_objWarning.SetActive(false);
