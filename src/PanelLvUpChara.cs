@@ -225,12 +225,12 @@ public class PanelLvUpChara : MonoBehaviour {
 		
 		//限界突破の設定
 		for( int k = 0; k < _objGenkaiMark.Length; ++k ){
-			if( k < pm.limit_break && k < cardInfo.limit_break ){
+			if( pm != null && cardInfo != null && k < pm.limit_break && k < cardInfo.limit_break ){
 				_objGenkaiBase[k].SetActive( true );
 				_objGenkaiMark[k].SetActive( true );
 				_objGenkaiMark[k].GetComponent<TweenScale>().enabled = (k >= _info.prev.limitBreak);
 				_objGenkaiEff[k].SetActive( k >= _info.prev.limitBreak );
-			}else if( k < pm.limit_break && k >=cardInfo.limit_break ){
+			}else if( pm != null && cardInfo != null && k < pm.limit_break && k >=cardInfo.limit_break ){
 				_objGenkaiBase[k].SetActive( true );
 				_objGenkaiMark[k].SetActive( false );
 				_objGenkaiEff[k].SetActive( false );
@@ -243,7 +243,7 @@ public class PanelLvUpChara : MonoBehaviour {
 		if( _info.prev.limitBreak != _info.now.limitBreak ){
 			// The max-break animation plays only on the step that makes the card's break count
 			// equal the hero's limit.
-			if( pm.limit_break == cardInfo.limit_break ){
+			if( pm != null && cardInfo != null && pm.limit_break == cardInfo.limit_break ){
 				//限界突破完了だね
 				_animGenkaiMax.Play();
 			}
