@@ -121,8 +121,8 @@ public class PanelMakeConfirm : MonoBehaviour {
 	// 素材の所持数を設定
 	//---------------------------------------------------- 
 	private void SetMaterialInfo(NeedMaterial[] materialArray) {
-		// Icons are added under _nullMaterial[i] on every call and the old ones are never removed,
-		// so repeated calls stack icons in the same slot.
+		// Icons are added under _nullMaterial[i] on every call, and the icons from an earlier call
+		// in that slot are destroyed first.
 		GameObject prefab = LoadUtil.ResourcesLoad(kPrefabPath_MaterialIcon) as GameObject;
 
 		// Slot count comes from the serialized arrays, not the recipe. Recipe entries beyond the
@@ -142,6 +142,11 @@ public class PanelMakeConfirm : MonoBehaviour {
 			}
 			_objMaterialInfo[i].SetActive(true);
 
+			foreach(Transform child in _nullMaterial[i].transform) {
+				if(child.GetComponent<MaterialIcon>() != null) {
+					Destroy(child.gameObject);
+				}
+			}
 			GameObject	icon = NGUITools.AddChild(_nullMaterial[i],  prefab);
 			icon.name        = "Material_" + i;
 			MaterialIcon	material = icon.GetComponent<MaterialIcon>();
