@@ -34,6 +34,7 @@ public class PanelOptionDownloadAll : PanelOptionBase
     int _nRetryCount;
 
     bool _onClickBtn;
+    bool _bFileListRequested;
 
     private enum State
     {
@@ -272,10 +273,16 @@ public class PanelOptionDownloadAll : PanelOptionBase
         // The retry count resets only here, so all automatic retries of one download share the
         // limit in ST_DownloadFailWait.
         _nRetryCount = 0;
+        _bFileListRequested = false;
         
     }
     void ST_HttpCheck()
     {
+        if (_bFileListRequested)
+        {
+            return;
+        }
+
         if (!NativePlugin.IsConnectNetwork())
         {
             _stateMachine.SetNextStateImmediate(State.ErrorCheck);
@@ -283,6 +290,7 @@ public class PanelOptionDownloadAll : PanelOptionBase
         }
 
         SequenceManager.ShowProgressIcon(true);
+        _bFileListRequested = true;
         DataManager.accessor.getDeliverFileList((res)=>
             {
                 updateState( res );
