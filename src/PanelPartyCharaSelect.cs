@@ -69,6 +69,7 @@ public class PanelPartyCharaSelect : PartyBaseScrollView
 					charaItem.Initialize(_initDesc._partyMgr, gameObject, members[i]._charaInfo);
 				} else {
 					charaItem = _listItems[i];
+					charaItem.Initialize(_initDesc._partyMgr, gameObject, members[i]._charaInfo);
 				}
 
 				SelectStatus status = SelectStatus.None;
@@ -112,7 +113,7 @@ public class PanelPartyCharaSelect : PartyBaseScrollView
 				charaItem.SetCardStatus(status, partyOrder);
 			}
 		}
-		_ownedNumTxt.text = members.Count.ToString();
+		_ownedNumTxt.text = (members != null ? members.Count : 0).ToString();
 
 		if (scrollReset) {
 			ResetListPosition();
