@@ -734,12 +734,12 @@ public class PanelPartyList : MonoBehaviour
 	public void ChangeMainParty( int no )
 	{
 		int count = _listItems.Count;
-		// The tag is applied per item, but the leader check compares the flat item index with no;
-		// with no = 1 that is slot 1 of deck 0.
+		// The tag is applied per item, and the leader check compares the deck of each item with no;
+		// with no = 1 that is slot 0 of deck 1.
 		for ( int ii = 0 ; ii < count ; ii++ )
 		{
 			int j = ii % 4;
-			bool flg = ( ii == no );
+			bool flg = ( ii / 4 == no );
 			_listItems[ii].SetPartyTag( j );
 			if ( flg && j == 0 ) {
 				SetLeaderTag( _listItems[ii]._transLeader );
@@ -827,6 +827,7 @@ public class PanelPartyList : MonoBehaviour
 				// If no pair fits, the cap rises in steps from 12 to 16 to the whole remaining
 				// cost, then the best result is accepted as it is.
 				if ( !maxComb.valid
+					&& curLimit != limitCost
 					&& ( curLimit == _costBorder1
 						|| curLimit == _costBorder2 ) )
 				{
