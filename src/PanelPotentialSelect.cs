@@ -203,9 +203,10 @@ public class PanelPotentialSelect : MonoBehaviour {
 			Sound.SE.PlaySE("SE_HANYOU_TOUCH_04", null);
 			
 			_releaseWindow.gameObject.SetActive(true);
-			// _potentialList is indexed by the slot value, which lands on the matching row only
-			// when no earlier data entry was skipped for ability_id of zero or less.
-			_releaseWindow.Refresh(_info, _potentialList[slot]._initDesc.data, slot);
+			// The row is looked up by its stored slot, since skipped data entries leave gaps
+			// between slot values and row positions.
+			var row = _potentialList.Find(x => x._initDesc.slot == slot);
+			_releaseWindow.Refresh(_info, row._initDesc.data, slot);
 
 			_stateMachine.SetNextStateImmediate(State.Confirm);
 		}
