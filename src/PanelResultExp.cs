@@ -268,9 +268,9 @@ public class PanelResultExp : MonoBehaviour
 
         for( int i = drawDigitMax-digitNum; i < drawDigitMax; i++ )
         {
-            // Within the used slots, the digit count runs from idx 0, so the first used sprite
-            // shows the ones digit; e.g. 123 on 4 sprites gives 3, 2, 1 in slots 1 to 3.
-            int idx = i - (drawDigitMax-digitNum);
+            // Within the used slots, idx 0 is the last sprite, so the last sprite shows the
+            // ones digit; e.g. 123 on 4 sprites gives 1, 2, 3 in slots 1 to 3.
+            int idx = drawDigitMax - 1 - i;
             int sub = (int)Mathf.Pow( 10.0f, idx );	// 使うのは１桁まで
             int maxNum = (int)Mathf.Pow( 10.0f, idx+1 );
             _numSpr[i].gameObject.SetActive( true );
