@@ -233,8 +233,8 @@ public class PanelRevenantEquip : MonoBehaviour
             item.text = string.Empty;
         }
 
-        // Only the first _abilityIcon.Length ability ids are read. The sprite and text are indexed
-        // by type, but the icon made visible is indexed by position i.
+        // Only the first _abilityIcon.Length ability ids are read. The sprite, text and the icon
+        // made visible are all indexed by type.
         for (int i = 0; i < chara.ability_id.Length; i++)
         {
             if (this._abilityIcon.Length > i)
@@ -254,7 +254,7 @@ public class PanelRevenantEquip : MonoBehaviour
                                 // locked ability keeps the generic type sprite.
                                 this._abilityIcon[(int)param.ability_type - 1].spriteName = GlobalUtil.GetAbilityTypeSpName(param, true, false, false);
                             }
-                            this._abilityIcon[i].gameObject.SetActive(true);
+                            this._abilityIcon[(int)param.ability_type - 1].gameObject.SetActive(true);
                             this._abilityTxt[(int)param.ability_type - 1].text = param.name;
                             break;
                     }
