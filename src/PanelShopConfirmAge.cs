@@ -49,9 +49,10 @@ public class PanelShopConfirmAge : BaseObject
 	//	表示リクエスト
     public    void    Bringin()
     {
-		// _onClickCancel is not reset here, so a cancel from an earlier showing carries over.
+		// All click flags are reset here, so nothing from an earlier showing carries over.
 		_onClickBirthday = false;
         _onClickOK       = false;
+        _onClickCancel   = false;
         _statemachine.SetNextState(State.In);
     }
 	//	表示終了
