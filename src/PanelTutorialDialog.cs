@@ -29,16 +29,16 @@ public class PanelTutorialDialog : MonoBehaviour
 	PointDir _pointDir;
 
 	/// <summary>
-	/// These tables are indexed by (int)PointDir. The enum order is Right then Left, while the
-	/// tables list L before R, so Right plays an "L" clip. Keep the enum and the tables in the same
+	/// These tables are indexed by (int)PointDir. The enum order is Right then Left, and the
+	/// tables list R before L to match. Keep the enum and the tables in the same
 	/// order.
 	/// </summary>
 	static readonly string[] _pointerTapAnimTbl = {
-		"TapT", "TapB", "TapL", "TapR", "TapTL", "TapTR", "TapBL", "TapBR"
+		"TapT", "TapB", "TapR", "TapL", "TapTL", "TapTR", "TapBL", "TapBR"
 	};
 
 	static readonly string[] _pointerAnimTbl = {
-		"TapT_01", "TapB_01", "TapL_01", "TapR_01", "TapTL_01", "TapTR_01", "TapBL_01", "TapBR_01"
+		"TapT_01", "TapB_01", "TapR_01", "TapL_01", "TapTL_01", "TapTR_01", "TapBL_01", "TapBR_01"
 	};
 
 	public enum PointDir
