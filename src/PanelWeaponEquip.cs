@@ -465,9 +465,8 @@ public class PanelWeaponEquip : MonoBehaviour
     
     if(finished == true)
     {
-      // After equipping, the message names the main weapon slot, so it assumes the equipped slot
-      // became the main one.
-      int idx  = info.primary_widx;
+      // After equipping, the message names the slot that was chosen for the weapon.
+      int idx  = (_selectedSlot >= 0) ? _selectedSlot : info.primary_widx;
       int wid  = info.weapons[idx].wid;
       weaponParameter para2 = DataManager.weapon.get(wid);
       _confirmTxt.text = "「" + para2.name + "」をスロット" + (idx+1).ToString() + "にセットしました";
