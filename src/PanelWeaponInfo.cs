@@ -107,6 +107,9 @@ public class PanelWeaponInfo : MonoBehaviour
 		_weaponIdx = Idx;
 		// Clears the busy flag, so a lock request can be sent again for the new weapon.
 		_bConnect  = false;
+		_scView.enabled = true;
+		_objBtnRecycle.SetActive( true );
+		_objBtnRecycleBG.SetActive( true );
 
 		WeaponInfo info = DataManager.user.player.GetWeapon( Idx );
 		if ( info == null )
@@ -211,7 +214,7 @@ public class PanelWeaponInfo : MonoBehaviour
 
 		ResetListPosition();
 
-		// Disables scrolling in this mode; SetInfoByIdx never turns it back on.
+		// Disables scrolling in this mode; SetInfoByIdx turns it back on.
 		_scView.enabled = false;
 	}
 
@@ -287,6 +290,7 @@ public class PanelWeaponInfo : MonoBehaviour
 			exists = PartyTextureUtil.ApplyTo(_texture, _texName);
 			yield return null;
 		}
+		_coLoadTexture = null;
 		yield return null;
 	}
 
@@ -295,6 +299,8 @@ public class PanelWeaponInfo : MonoBehaviour
 		if (_coLoadTexture != null)
 		{
 			StopCoroutine(_coLoadTexture);
+			_coLoadTexture = null;
+			_texName = string.Empty;
 		}
 	}
 
