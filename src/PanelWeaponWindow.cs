@@ -114,7 +114,7 @@ public class PanelWeaponWindow : MonoBehaviour {
 
 
 	/// <summary>
-	/// Starts a load only when the file name changes; showing the same weapon again keeps the
+	/// Starts a load only when the file name changes or an earlier load was stopped; showing the same weapon again keeps the
 	/// current texture.
 	/// </summary>
 	private	void	LoadTexture(int id){
@@ -142,12 +142,15 @@ public class PanelWeaponWindow : MonoBehaviour {
 			exists = PartyTextureUtil.ApplyTo(_weaponTex, _texName);
 			yield return null;
 		}
+		_coLoadTexture = null;
 		yield return null;
 	}
 
 	private	void	StopCoroutines(){
 		if(_coLoadTexture != null){
 			StopCoroutine(_coLoadTexture);
+			_coLoadTexture = null;
+			_texName = null;
 		}
 	}
 }
