@@ -346,13 +346,13 @@ public class PanelWebDialog : BaseObject
 		ResetFlg();
 
 		// The view is destroyed and this object hidden before the warning opens, so the warning
-		// appears alone on screen. Closing the warning moves to Dismiss.
+		// appears alone on screen. Closing the warning moves to Done.
 		WcUtil.SafeDestroyGameObject(ref _webViewer);
 		cachedGameObject.SetActive(false);
 
 		// 大決戦参加中の警告表示
 		InfoWindow.Show((bool sel) => {
-            _statemachine.SetNextState(State.Dismiss);
+            _statemachine.SetNextState(State.Done);
             InfoWindow.Hide();
             Sound.SE.PlaySE("SE_FIX");
         },
