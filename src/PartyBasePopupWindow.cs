@@ -80,7 +80,7 @@ public class PartyBasePopupWindow : BaseObject
 	}
 
 	/// <summary>
-	/// Without a scale tween, Dismiss leaves the window visible, because Hide is only reached
+	/// Without a scale tween, Dismiss hides the window at once; otherwise Hide is reached
 	/// through the tween's finish callback.
 	/// </summary>
 	public void Dismiss()
@@ -89,6 +89,10 @@ public class PartyBasePopupWindow : BaseObject
 		{
 			_twScale.SetOnFinished(Hide);
 			_twScale.PlayReverse();
+		}
+		else
+		{
+			Hide();
 		}
 	}
 
