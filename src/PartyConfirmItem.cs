@@ -67,8 +67,8 @@ public class PartyConfirmItem : BaseObject
 	public void SetInvalid(bool flag)
 	{
 		_conditions.SetActive(flag);
-		// The companion icon is always hidden here, whatever the flag is.
-		_textureRevenant.gameObject.SetActive(value: false);
+		// The companion icon is hidden while the slot is invalid and shown otherwise.
+		_textureRevenant.gameObject.SetActive(!flag);
 	}
 
 	private void SetCardInfo(PartyManager.MemberData memberData, bool showSpEffect)
