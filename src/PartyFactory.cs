@@ -31,10 +31,12 @@ public class PartyFactory : MonoBehaviour
 	public static void LoadHero(int heroId, CardInfo.WeaponData[] weapons)
 	{
 		heroCharaParameter param = DataManager.hero.get( heroId );
-		int motionID = CharacterFactory.GetMotionID(weapons[0].wid, param.job_type);
+		int motionID = 0;
 
 		if (param != null)
 		{
+			int firstWeaponId = (weapons != null && weapons.Length > 0 && weapons[0] != null) ? weapons[0].wid : 0;
+			motionID = CharacterFactory.GetMotionID(firstWeaponId, param.job_type);
 			// A positive motion_id on the hero overrides the motion chosen from the first weapon.
 			// This must match CreateHero, or the clips that were loaded will not be the ones
 			// looked up.
@@ -48,7 +50,7 @@ public class PartyFactory : MonoBehaviour
 
 		// Riders also need the horse model and a second set of clips with the "horse" bone prefix.
 		// Both use the same motion entry.
-		if (IsNeedHorseByJob(param.job_type))
+		if (param != null && IsNeedHorseByJob(param.job_type))
 		{ 
 			LoadRequest(typeof(GameObject), "Bundle/Character", CharacterFactory.GetHorseModel(param.horse_id));
 			LoadMotion(param.job_type, param.sex, motionID, true);
@@ -115,7 +117,7 @@ public class PartyFactory : MonoBehaviour
 	public static GameObject[] CreateHero(int heroId, CardInfo.WeaponData[] weapons, Transform parent)
 	{
 		heroCharaParameter param = DataManager.hero.get( heroId );
-		int motionID = CharacterFactory.GetMotionID(weapons[0].wid, param.job_type);
+		int motionID = CharacterFactory.GetMotionID((weapons.Length > 0 && weapons[0] != null) ? weapons[0].wid : 0, param.job_type);
 		if (param != null)
 		{
 			if (param.motion_id > 0)
@@ -143,7 +145,7 @@ public class PartyFactory : MonoBehaviour
 		{
 			// Every main weapon goes to the same main socket, so several of them overlap at its
 			// origin.
-			GameObject currentWeapon = CreateWeapon( weapons[ i ].wid );
+			GameObject currentWeapon = (weapons[ i ] != null) ? CreateWeapon( weapons[ i ].wid ) : null;
 			
 			if (currentWeapon != null)
 			{
@@ -221,6 +223,10 @@ public class PartyFactory : MonoBehaviour
 		// Keeps animating even when the renderer is not visible, so the motion state stays
 		// current.
 		bodyanim.cullingType = AnimationCullingType.AlwaysAnimate;
+		if (param == null)
+		{
+			return;
+		}
 		// Example: bone type b gives the path "Bundle/Motion/b_r" and file names "b_r-r_" followed
 		// by the clip field.
 		string path = "Bundle/Motion/" + (isHorse ? "horse" : param._boneType) + "_r";
