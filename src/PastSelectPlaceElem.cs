@@ -44,7 +44,12 @@ public class PastSelectPlaceElem : BaseObject
 		WidgetUtil.SafeSetLabel( _labelPlaceName, diInfo._name );
 
 		// Any running name rotation is stopped first so a reused entry never runs two loops.
-		if( _coBossNameScroll != null ){ StopCoroutine(_coBossNameScroll); _coBossNameScroll = null; }
+		if( _coBossNameScroll != null )
+		{
+			StopCoroutine(_coBossNameScroll); _coBossNameScroll = null;
+			if( _twForOut != null ){ _twForOut.enabled = false; }
+			if( _labelBossName != null ){ _labelBossName.alpha = 1.0f; }
+		}
 		if( diInfo._mode == DispPastPlaceSelectInfo.Mode.FreeBoss )
 		{
 			var heroArr = diInfo._heroArr;
