@@ -64,8 +64,7 @@ public class PastSelectPlaceScrollView : BaseObject
 		} );
 		_elemList.Clear();
 		
-		// Null entries are skipped without taking an index, so an element's index can differ from
-		// its position in the list it reports into.
+		// Null entries are skipped; each element's index is its position in the list it reports into.
 		int idxCnt = 0;
 		for(int i=0; i<list.Count; ++i)
 		{
@@ -81,7 +80,7 @@ public class PastSelectPlaceScrollView : BaseObject
 				//初期化
 				PastSelectPlaceMainElem.InitDesc desc = new PastSelectPlaceMainElem.InitDesc(); 
 				{
-					desc._index = idxCnt;
+					desc._index = i;
 					desc._onClickBtn = OnClickElem;
 				}
 				elem.Init(desc);
@@ -100,7 +99,7 @@ public class PastSelectPlaceScrollView : BaseObject
 				//初期化
 				PastSelectPlaceElem.InitDesc desc = new PastSelectPlaceElem.InitDesc(); 
 				{
-					desc._index = idxCnt;
+					desc._index = i;
 					desc._onClickBtn = OnClickElem;
 				}
 				elem.Init(desc);
