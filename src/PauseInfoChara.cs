@@ -89,8 +89,8 @@ public class PauseInfoChara : MonoBehaviour
 		{
 			var t = state.time + elapsed;
 			// Wraps the time so it loops: length 1.0 with t 2.3 gives 1.3, then 0.3. A zero-length
-			// state would never leave this loop.
-			while (state.length < t)
+			// state is not wrapped.
+			while (state.length > 0.0f && state.length < t)
 			{
 				t -= state.length;
 			}
