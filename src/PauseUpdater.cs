@@ -155,7 +155,7 @@ public class PauseUpdater
                 // Reducing startDelay by the same step keeps a delayed emitter's start in line
                 // with the paused clock, since Simulate is given only the step and not the total.
                 particle.startDelay -= deltaTime;
-                particle.Simulate( deltaTime, true, false );
+                particle.Simulate( deltaTime, false, false );
                 particle.Play( true );
             }
         }
