@@ -82,15 +82,14 @@ public class PotentialAbilityListItem : MonoBehaviour
     }
 
     /// <summary>
-    /// The tooltip is destroyed both when the row is disabled and when it is destroyed, so a hidden
-    /// row never leaves a balloon on screen.
+    /// The tooltip is hidden when the row is disabled and destroyed when the row is destroyed, so a
+    /// hidden row never leaves a balloon on screen.
     /// </summary>
     private void OnDisable()
     {
         if (this._balloon != null)
         {
-            this._balloon.Destroy();
-            this._balloon = null;
+            this._balloon.Disable();
         }
     }
 
