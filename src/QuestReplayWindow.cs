@@ -142,9 +142,12 @@ public class QuestReplayWindow : PartyBasePopupWindow
 				if (episode.quest != null) {
 					foreach (int questID in episode.quest) {
 						if (DataManager.quest.isCleared(questID)) {
-							// findDigest may return null here and the entry is added as is; the
+							// findDigest may return null here and such entries are skipped; the
 							// later sort and loop read quest_id from every entry.
-							_digestQuestList.Add(DataManager.quest.findDigest(questID));
+							QuestDigest questDigest = DataManager.quest.findDigest(questID);
+							if (questDigest != null) {
+								_digestQuestList.Add(questDigest);
+							}
 						}
 					}
 				}
@@ -161,7 +164,10 @@ public class QuestReplayWindow : PartyBasePopupWindow
 				if (episode.quest != null) {
 					foreach (int questID in episode.quest) {
 						if (DataManager.quest.isCleared(questID)) {
-							_digestQuestList.Add(DataManager.quest.findDigest(questID));
+							QuestDigest questDigest = DataManager.quest.findDigest(questID);
+							if (questDigest != null) {
+								_digestQuestList.Add(questDigest);
+							}
 						}
 					}
 				}
