@@ -254,8 +254,8 @@ public class RaidBookBanner : BaseObject {
 			coreLength = coreIds.Length;
 		}
 		// Pattern index = core count - 1. For example, 3 cores use pattern 2. A count of zero, or
-		// one not below the pattern array length, shows no pattern.
-		if (coreLength > 0 && coreLength < _nullCorePattern.Length) {
+		// one above the pattern array length, shows no pattern.
+		if (coreLength > 0 && coreLength <= _nullCorePattern.Length) {
 			int arrayIndex = coreLength - 1;
 			for (int i = 0; i < _nullCorePattern.Length; i++) {
 				if (i == arrayIndex) {
@@ -272,7 +272,7 @@ public class RaidBookBanner : BaseObject {
 	}
 
 	private GameObject GetCorePattern(int coreLength) {
-		if (coreLength > 0 && coreLength < _nullCorePattern.Length) {
+		if (coreLength > 0 && coreLength <= _nullCorePattern.Length) {
 			int arrayIndex = coreLength - 1;
 			return _nullCorePattern [arrayIndex];
 		}
