@@ -265,7 +265,7 @@ public class RaidBookIcon : BaseObject
 
 	/// <summary>
 	/// Pattern index is count minus one; for example, 3 cores activate _nullCorePattern[2]. A count
-	/// equal to or above the array length hides every pattern.
+	/// above the array length hides every pattern.
 	/// </summary>
 	void SetupCorePattern(int[] coreIds)
 	{
@@ -274,7 +274,7 @@ public class RaidBookIcon : BaseObject
 		{
 			corelength = coreIds.Length;
 		}
-		if (corelength > 0 && corelength < _nullCorePattern.Length)
+		if (corelength > 0 && corelength <= _nullCorePattern.Length)
 		{
 			int pettern = corelength - 1;
 			for(int i = 0; i < _nullCorePattern.Length; i++)
@@ -304,7 +304,7 @@ public class RaidBookIcon : BaseObject
 	/// </summary>
 	GameObject GetCorePattern(int coreLength)
 	{
-		if(coreLength > 0 && coreLength < _nullCorePattern.Length)
+		if(coreLength > 0 && coreLength <= _nullCorePattern.Length)
 		{
 			int pettern = coreLength - 1;
 			return _nullCorePattern[pettern];
@@ -319,9 +319,12 @@ public class RaidBookIcon : BaseObject
 			return;
 		}
 
-		// This can be null when the core count is out of range, and the FindChild call below would
-		// then fail.
+		// This can be null when the core count is out of range, in which case no icons are loaded.
 		GameObject corePattern = GetCorePattern(coreIds.Length);
+		if (corePattern == null)
+		{
+			return;
+		}
 
 		for(int i = 0; i < coreIds.Length; i++)
 		{
