@@ -84,9 +84,10 @@ public abstract class RaidBookSortBtnBase : BaseObject
         if (string.IsNullOrEmpty(spriteOff) == false) _spriteOff = spriteOff;
         if (string.IsNullOrEmpty(spriteNone) == false) _spriteNone = spriteNone;
 
-        // The flag is reset without touching the sprite, so a following ChangeSelected(false)
-        // returns early and leaves the sprite as it was.
+        // The flag and the sprite are reset together, so a following ChangeSelected(false)
+        // returns early with the sprite already showing the unselected state.
         _bSelected = false;
+        _sprite.spriteName = _spriteOff;
 		_collider.enabled = true;
 	}
 	#endregion
