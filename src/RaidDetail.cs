@@ -101,6 +101,7 @@ public class RaidDetail : BaseObject
 			// Below ten the left digit is hidden so no leading zero shows; negative values leave
 			// the sprites as they were.
 			_spriteFragOwnL.enabled = false;
+			_spriteFragOwnL.spriteName = s_spnumArr[0];
 			_spriteFragOwnR.spriteName = s_spnumArr[n];
 		}
 	}
