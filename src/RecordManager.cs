@@ -303,8 +303,8 @@ public class RecordManager : SingletonMonoBehaviour<RecordManager>
         case BattleBonusId.NoMusou :
             return (musouNum == 0);
         case BattleBonusId.MusouUpper :
-            // Passes after any Musou use; condition.val is ignored.
-            return (musouNum >= 1);
+            // Passes once Musou has been used at least condition.val times.
+            return (musouNum >= condition.val);
         case BattleBonusId.NoSupport :
             return (supportNum == 0);
         case BattleBonusId.LastSupport :
