@@ -100,12 +100,13 @@ public class ScrollViewWithAutoScroll : BaseObject
     public int GetSelectedIdx() { return _selectedIdx; }
 
     /// <summary>
-    /// Clears the list but leaves _focusIdx as it was, so ProcCenterImpl must not be reached before
+    /// Clears the list and resets _focusIdx to -1, so ProcCenterImpl must not be reached before
     /// elements are added again.
     /// </summary>
     public void ClearElem()
     {
         _elemList.Clear();
+        _focusIdx = -1;
     }
 
     public void AddElem( IElem elem )
