@@ -50,9 +50,9 @@ public static class SearchTargetAI
         List<CharaBehavior> list = CharacterManager.Instance.GetCharas(chara._type.GetOpposition());
         if (list.Count > 0)
         {
-            // If no listed opponent is targetable, index stays 0 and the first entry is returned
-            // even though it cannot be targeted.
-            int index = 0;
+            // If no listed opponent is targetable, index stays -1 and null is returned so that
+            // Get can fall back to a random targetable opponent.
+            int index = -1;
             Vector3 charaPos = chara._transform.position;
             float length = float.MaxValue;
             for (int i = 0; i < list.Count; ++i)
@@ -69,7 +69,7 @@ public static class SearchTargetAI
                     index = i;
                 }
             }
-            target = list[index];
+            if (index >= 0) target = list[index];
         }
 
         return target;
@@ -82,10 +82,10 @@ public static class SearchTargetAI
         List<CharaBehavior> list = CharacterManager.Instance.GetCharas(chara._type.GetOpposition());
         if (list.Count > 0)
         {
-            int index = 0;
+            int index = -1;
             Vector3 charaPos = chara._transform.position;
             // Starting from zero means an opponent at exactly the same horizontal spot is never
-            // chosen over index 0.
+            // chosen.
             float length = 0f;
             for (int i = 0; i < list.Count; ++i)
             {
@@ -99,7 +99,7 @@ public static class SearchTargetAI
                     index = i;
                 }
             }
-            target = list[index];
+            if (index >= 0) target = list[index];
         }
 
         return target;
@@ -112,7 +112,7 @@ public static class SearchTargetAI
         List<CharaBehavior> list = CharacterManager.Instance.GetCharas(chara._type.GetOpposition());
         if (list.Count > 0)
         {
-            int index = 0;
+            int index = -1;
             int hp = int.MaxValue;
             for (int i = 0; i < list.Count; ++i)
             {
@@ -123,7 +123,7 @@ public static class SearchTargetAI
                     index = i;
                 }
             }
-            target = list[index];
+            if (index >= 0) target = list[index];
         }
 
         return target;
@@ -136,8 +136,8 @@ public static class SearchTargetAI
         List<CharaBehavior> list = CharacterManager.Instance.GetCharas(chara._type.GetOpposition());
         if (list.Count > 0)
         {
-            int index = 0;
-            // Starting from zero means an opponent with 0 HP is never picked over index 0.
+            int index = -1;
+            // Starting from zero means an opponent with 0 HP is never picked.
             int hp = 0;
             for (int i = 0; i < list.Count; ++i)
             {
@@ -148,7 +148,7 @@ public static class SearchTargetAI
                     index = i;
                 }
             }
-            target = list[index];
+            if (index >= 0) target = list[index];
         }
 
         return target;
