@@ -641,7 +641,7 @@ public class SeqChainStory : _BaseSeqSubMap
 		// which the owner reads through IsClickHome, IsClickBack and IsClickRaid.
 		_statemachine = new StateMachine<State>(State.Idle, "SeqChainStory");
 		_statemachine.Add(State.Idle,		ST_Idle_Enter, ST_Idle, null);
-		_statemachine.Add(State.Exception,	ST_Exception_Enter, null, null);
+		_statemachine.Add(State.Exception,	ST_Exception_Enter, ST_Exception, null);
 		_statemachine.Add(State.QuestDetail,ST_Detail_Enter, ST_Detail, ST_Detail_Exit);
 		_statemachine.Add(State.LackofAP,	ST_LackofAP_Enter,   ST_LackofAP, null);
 		_statemachine.Add(State.PreBattle,  ST_PreBattle_Enter,   ST_PreBattle, ST_PreBattle_Exit);
