@@ -509,10 +509,11 @@ public class SeqGreatBattleBriefing : _BaseSeqSubMap
 
     private void ST_GreatBattleDetail()
     {
-        // Android back here does not clear the back flag, and the same press then falls through to
+        // Android back here clears the back flag, closes the window, and then falls through to
         // the _onClickBack check below.
         if(SequenceManager.IsAndroidBack() && _detailWindow != null)
         {
+            SequenceManager.SetAndroidBack(false);
             GameObject.Destroy(_detailWindow.cachedGameObject);
             _detailWindow = null;
             _onClickBack = true;
