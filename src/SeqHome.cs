@@ -115,7 +115,7 @@ public class SeqHome : _BaseSeqSubMap
 		
 		/// ランダムでリライターを取ってくる
 		CharaInfo[] charaInfoArr	= DataManager.user.player.chara;
-        int i = Random.Range(1, charaInfoArr.Length);
+        int i = Random.Range(0, charaInfoArr.Length);
 		CharaInfo initCharaInfo		= charaInfoArr[i];
 		{
 			// A saved avatar ID above 1 replaces the random pick, but only if the player owns that
