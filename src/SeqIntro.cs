@@ -422,6 +422,7 @@ public class SeqIntro : MonoBehaviour
 						}
 						else
 						{
+							this._stateMachine.SetNextStateImmediate(SeqIntro.State.NameEntry);
 							this.SetNameErrorDialog();
 						}
 					}, 1, name, name);
