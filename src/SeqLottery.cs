@@ -918,9 +918,12 @@ public class SeqLottery : MonoBehaviour
 	{
 		ResetFlg();
 		_CurIdleState = State.GachaNormal;
-		// -1 when no Normal gacha exists. SetActiveUIs then indexes out of range.
+		// -1 when no Normal gacha exists. The screen then shows no gacha parts.
 		_selectedElemIdx = _gachaInfoList.FindIndex(p => { return p.type == GachaInfo.LotteryType.Normal; });
-		SetActiveUIs(UIStateType.Normal, _selectedElemIdx);
+		if (_selectedElemIdx < 0)
+			SetActiveUIs(UIStateType.None, 0);
+		else
+			SetActiveUIs(UIStateType.Normal, _selectedElemIdx);
 	}
 
 
@@ -1289,6 +1292,16 @@ public class SeqLottery : MonoBehaviour
 				// cubes.
 				string name = btnInfo.type == GachaButtonInfo.PayType.pay_stone ? "有償Eキューブ" : "Eキューブ";
 				string msg = name + "が足りません。";
+				InfoWindow.Show(
+					(bool sel) => { _stateMachine.SetNextState(GetCurIdleState()); },
+					PanelCommonDialog.TitleType.None, null, msg, "閉じる", null,
+					true, true, PanelCommonDialog.WindowType.Type04, 0, 0, true, true
+					);
+			}
+			break;
+		case GachaButtonInfo.PayType.ticket:
+			{
+				string msg = "チケットが足りません。";
 				InfoWindow.Show(
 					(bool sel) => { _stateMachine.SetNextState(GetCurIdleState()); },
 					PanelCommonDialog.TitleType.None, null, msg, "閉じる", null,
