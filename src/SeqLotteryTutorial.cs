@@ -178,6 +178,7 @@ public class SeqLotteryTutorial : MonoBehaviour
 			{
 				Vector3 position = gameObject.transform.position;
 				position *= num;
+				zero = position;
 			}
 			dir = PanelTutorialDialog.PointDir.Bottom;
 		}
