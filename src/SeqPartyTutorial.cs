@@ -192,14 +192,15 @@ public class SeqPartyTutorial : MonoBehaviour
 			
 			_state = TutorialSeqState.DramaEnd;
 			
-			// While the tutorial flow is active, hand over to the next sequence; outside it, just
-			// hide the dialog and mark this helper disabled.
+			// While the tutorial flow is active, hand over to the next sequence; outside it, hide
+			// the dialog, unlock the party list scroll and mark this helper disabled.
 			if( TutorialManager.IsTutorial() ) {
 				DataManager.user.player.deck = _seqParty.GetPartyDeck();
 				TutorialManager.NextTutorialSequence( true );
 			}
 			else {
 				_isEnabled = false;
+				_panelPartyList.DisableScrollList( false );
 				_panelTutorial.gameObject.SetActive( false );
 			}
 		}
