@@ -1596,7 +1596,7 @@ public class SeqPast : _BaseSeqSubMap
 
         //--------------------------------
         // 特殊対応：演出の最初だけ「成功か前のターンの表示」にしてるから、最初だけは更新する.
-        if (!(oldSelectedIdx < oldDiInfoList.Count))
+        if ((oldSelectedIdx < 0) || !(oldSelectedIdx < oldDiInfoList.Count))
         {
             yield break;
         }
