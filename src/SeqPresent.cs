@@ -434,9 +434,9 @@ public class SeqPresent : MonoBehaviour
 			{
 				num2 += item._value;
 			}
-			// treasureKind starts as item, and this test only passes once it is no longer item. So
-			// with the starting value this block never runs, and the kind stays item.
-			if (treasureKind != TreasureKind.item)
+			// treasureKind starts as item, and this test only passes while it is still item. So
+			// the first requested gift missing from the received list sets the kind.
+			if (treasureKind == TreasureKind.item)
 			{
 				bool flag = false;
 				foreach (long item2 in lastReceivedIdxList)
@@ -455,7 +455,7 @@ public class SeqPresent : MonoBehaviour
 		}
 		int num3 = ((player.card != null) ? player.card.Length : 0);
 		int num4 = ((player.weapon != null) ? player.weapon.Length : 0);
-		if (treasureKind == TreasureKind.item || treasureKind == TreasureKind.card_rf || treasureKind == TreasureKind.card_lb)
+		if (treasureKind == TreasureKind.item || treasureKind == TreasureKind.card || treasureKind == TreasureKind.card_rf || treasureKind == TreasureKind.card_lb)
 		{
 			// The cap is hit when owned plus requested reaches cardMax. For example, 95 owned plus
 			// 5 requested against a cap of 100 triggers the message.
