@@ -300,8 +300,11 @@ public class SeqRaid
 	{
 		var enesetInfo = DataManager.raid.GetLastPlayedEnesetInfo();
 
-		var enesetStamina = enesetInfo.stamina;
-		yield return StartCoroutine(MapUtil.CoConfirmBattleRetireCureAP(enesetStamina));
+		if (enesetInfo != null)
+		{
+			var enesetStamina = enesetInfo.stamina;
+			yield return StartCoroutine(MapUtil.CoConfirmBattleRetireCureAP(enesetStamina));
+		}
 
 		SetNextStateAfterResult();
 	}
@@ -381,8 +384,8 @@ public class SeqRaid
 		{
 			var curResultRank = earning.resultRank;
 			// oldEnesetInfo stays null when no saved difficulty matches the last played one, and
-			// this comparison and the reward box below read it without a check.
-			if (curResultRank > oldEnesetInfo.result_rank)
+			// then this comparison and the reward box below are skipped.
+			if (oldEnesetInfo != null && curResultRank > oldEnesetInfo.result_rank)
 			{
 				var selectedIdx = DataManager.raid.FindLastPlayedEnesetInfoIdx();
 				if (selectedIdx >= 0)
@@ -395,7 +398,7 @@ public class SeqRaid
 		}
 
 		// コンプリート報酬
-		if(earning.quest_reward != null) {
+		if(earning.quest_reward != null && oldEnesetInfo != null) {
 			var itemTreasure = ItemTreasureBox.Create(cachedGameObject);
 			itemTreasure.SetDepth(50);
 
