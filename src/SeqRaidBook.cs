@@ -520,6 +520,13 @@ public class SeqRaidBook : _BaseSeqSubMap, UnityEngine.EventSystems.IEventSystem
 			MapLocalSave.SetRaidBookExperienceDone();
 		}
 
+		if( isAvailable == false )
+		{
+			_error = Error.ClickScheduleOutRaid;
+			DisplayError();
+			return;
+		}
+
 		_statemachine.SetNextStateImmediate( State.GoToRaid );
 	}
 
