@@ -719,6 +719,7 @@ public class SeqReward : MonoBehaviour, PanelGetCardList.IExit
 		{
 			yield return null;
 		}
+		this._onClickScreen = false;
 		RewardCommonInterface.EnableScreenButton(false);
 		RewardCommonInterface.GetNewcommer().PlayAnim("rwd_newcomer_out");
 		while (!RewardCommonInterface.GetNewcommer().IsDone())
