@@ -134,8 +134,8 @@ public class SeqRewardTutorial : MonoBehaviour
 	private void SetPointerIcon( string keyword )
 	{
 		Vector2 offset = Vector2.zero;
-		// The scale is used to convert the button position into UI units, but the pointer is still
-		// placed at offset zero with the TopRight direction.
+		// The scale is used to convert the button position into UI units, and the pointer is
+		// placed at that offset with the TopRight direction.
 		float scale = 1f / _uiRoot.localScale.y;
 		PanelTutorialDialog.PointDir dir = PanelTutorialDialog.PointDir.BottomRight;
 		PointCommand pc;
@@ -153,6 +153,7 @@ public class SeqRewardTutorial : MonoBehaviour
 			if( objExit != null ) {
 				Vector3 pos = objExit.transform.position;
 				pos *= scale;
+				offset = pos;
 				dir = PanelTutorialDialog.PointDir.TopRight;
 			}
 			break;
