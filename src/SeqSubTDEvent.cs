@@ -359,9 +359,9 @@ public class SeqSubTDEvent : BaseObject
 
 	string GetRaidConditionStr(AvailableEventInfo info)
 	{
-		// This returns a condition only for type None. CreateEventScrollView already skips type
-		// None, so for listed entries the result is always null.
-		if ((info.type != AvailableEventInfo.Type.None))
+		// Only raid events have a condition, returned when the raid setting for the event has an
+		// uncleared one.
+		if ((info.type != AvailableEventInfo.Type.Raid))
 		{
 			return null;
 		}
