@@ -501,6 +501,11 @@ public class SeqSubjugation : _BaseSeqSubMap
 	private IEnumerator CoEffectBattleLose()
 	{
 		EventEnesetInfo enesetInfo = DataManager.subjugation.GetLastPlayedEnesetInfo();
+		if (enesetInfo == null)
+		{
+			_statemachine.SetNextState(SeqSubjugation.State.Idle);
+			yield break;
+		}
 		int stamina = enesetInfo.stamina;
 		yield return StartCoroutine(MapUtil.CoConfirmBattleRetireCureAP(stamina));
 		_statemachine.SetNextState(SeqSubjugation.State.Idle);
