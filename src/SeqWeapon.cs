@@ -992,11 +992,13 @@ public class SeqWeapon : MonoBehaviour {
 				return;
 			}
 			if (res == DP_RESULT.OK) { // success
-				// Only the RevenantInfo screen is refreshed on success here. The failure path also
-				// handles the equip screen.
+				// The RevenantInfo screen is refreshed on success here. The equip screen returns to
+				// its selection sub-state.
 				if (_stateMachine.CurrentState == State.RevenantInfo) {
 					_panelRevenantInfo.ChangeMainWeapon(param.Sidx, true);
 					_subStateMachine.SetNextStateImmediate(SubState.RevenantInfo);
+				} else if (_stateMachine.CurrentState == State.WeaponEquip) {
+					_subStateMachine.SetNextStateImmediate(SubState.EquipSelect);
 				}
 				
 			} else { // failed
