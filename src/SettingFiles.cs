@@ -64,8 +64,8 @@ public class SettingFiles
 		}
 
 		/// <summary>
-		/// A request starts at most once. After call() this returns false even if the condition
-		/// still holds.
+		/// A request starts at most once until reset(). After call() this returns false even if the
+		/// condition still holds.
 		/// </summary>
 		public bool callable(SettingFiles self)
 		{
@@ -110,6 +110,13 @@ public class SettingFiles
 			{
 				_postDelegate(self);
 			}
+		}
+
+		public void reset()
+		{
+			_called = false;
+			_worker = null;
+			_result = DP_RESULT.ERR_UNKNOWN;
 		}
 	}
 
@@ -197,8 +204,7 @@ public class SettingFiles
 	}
 
 	/// <summary>
-	/// Also the retry path from the error dialog. It does not reset _callMasterCount or the
-	/// per-request started flags.
+	/// Also the retry path from the error dialog. It resets the counters and every request.
 	/// </summary>
 	private void Init(bool isNewGame)
 	{
@@ -206,6 +212,12 @@ public class SettingFiles
 		_state = State.GetTutorialBundle;
 		_finMasterCount = 0;
 		_recvMasterCount = 0;
+		_callMasterCount = 0;
+		finishEpisode = false;
+		for (int i = 0; i < _getMasterList.Length; i++)
+		{
+			_getMasterList[i].reset();
+		}
 	}
 
 	/// <summary>
