@@ -33,7 +33,7 @@ public class ShopRevenantAbility : BaseObject
         {
             cachedGameObject.SetActive(true);
 
-            _texCtrAbilityIcon.SetMainTexture(null);
+            if (_texCtrAbilityIcon != null) _texCtrAbilityIcon.SetMainTexture(null);
         }
         else
         {
