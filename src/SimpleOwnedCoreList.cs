@@ -64,8 +64,8 @@ public class SimpleOwnedCoreList : BaseObject
             foreach( CoreParam one in coreInfos )
             {
                 // Each matching entry takes the next slot; if more entries match than there are
-                // _cores slots, the index runs past the array.
-                if( one.cid <= 0 )
+                // _cores slots, the extra entries are not shown.
+                if( one.cid <= 0 && coreIdx < _cores.Length )
                 {
                     CoreData data = DataManager.user.player.GetOwnedCoreData( one.id );
 
