@@ -24,6 +24,10 @@ public class SkillListItem : MonoBehaviour
     private bool _touchEnable = false;
     private int _id = 0;
     private Type _skillType;
+    private Color _lvStrColor;
+    private Color _lvNumColor;
+    private Color _nameColor;
+    private Color _kindColor;
 
     public int Id 
     {
@@ -43,6 +47,10 @@ public class SkillListItem : MonoBehaviour
     private void Awake()
     {
         _evTrigger.onClick.Add(new EventDelegate(EventClickSkill));
+        _lvStrColor = _skillLvStrTxt.color;
+        _lvNumColor = _skillLvNumTxt.color;
+        _nameColor = _skillNameTxt.color;
+        _kindColor = _skillKindTxt.color;
     }
 
     public void Initialize(GameObject owner)
@@ -112,6 +120,10 @@ public class SkillListItem : MonoBehaviour
         {
             _touchEnable = true;
             _id = abilityParam.ability_id;
+            _skillLvStrTxt.color = _lvStrColor;
+            _skillLvNumTxt.color = _lvNumColor;
+            _skillNameTxt.color = _nameColor;
+            _skillKindTxt.color = _kindColor;
             // The 2 passed to GetCharaGrowthInfo is taken as is. With no growth record, the level
             // stays "--".
             CharaGrowthInfo growth = DataManager.user.player.GetCharaGrowthInfo(itCharaInfo.ID, 2, _id);
