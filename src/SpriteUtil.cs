@@ -33,10 +33,12 @@ public static class SpriteUtil
             for(int i = 0; i < spr.Length; i++) {
 
                 if(!bZeroPadding) {
-                    // Slots above the digit count are hidden but never shown again, so reusing the
-                    // array for a longer number leaves them hidden.
+                    // Slots above the digit count are hidden, and slots within it are shown again,
+                    // so reusing the array for a longer number shows every digit.
                     if(n < i + 1) {
                         spr[i].gameObject.SetActive(false);
+                    } else {
+                        spr[i].gameObject.SetActive(true);
                     }
                     Vector3 pos = spr[i].transform.localPosition;
                     // Positions are shifted relative to where they are now, so calling again
