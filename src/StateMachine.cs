@@ -363,6 +363,7 @@ public class StateMachineWithTransition<T> : StateMachineBase
 			// Counting starts on the first Update after entry, unlike StateMachine, which skips
 			// its entry frame.
 			_count += 1;
+			_prevTime = _time;
 			_time += UnityEngine.Time.deltaTime;
 			_currentState.Update();
 		}
