@@ -139,8 +139,7 @@ public class SystemWindow : MonoBehaviour
 		if( !_onShow){
 			GameObject obj = Instantiate(Resources.Load("2D_WC/Prefab/System/SystemWindow")) as GameObject;	
 			obj.name = "SystemWindow";
-			// Only the first window survives scene loads; windows made from the queue do not get
-			// this.
+			// Windows survive scene loads; windows made from the queue get this too.
 			DontDestroyOnLoad(obj);
 			SystemWindow wnd = obj.GetComponent<SystemWindow>();
 			wnd.ShowErrorWindow(new WindowElement(callback, message, okButton, cancelButton)
@@ -159,6 +158,7 @@ public class SystemWindow : MonoBehaviour
 			GameObject obj = Instantiate(Resources.Load("2D_WC/Prefab/System/SystemWindow")) as GameObject;	
 			obj.name = "SystemWindow";
 			
+			DontDestroyOnLoad(obj);
 			SystemWindow wnd = obj.GetComponent<SystemWindow>();
 			wnd.ShowErrorWindow(elem);
 		}else{
