@@ -335,8 +335,8 @@ public static class TutorialManager
 	public static int GetQuestID(Step step)
 	{
 		int questID = -1;
-		// Switches on the current _tutorialStep; the step argument is not read.
-		switch( _tutorialStep )
+		// Switches on the given step.
+		switch( step )
 		{
 		case Step.Prologue:
 			questID = _questID_01;
