@@ -8,7 +8,8 @@ public class WcAnime
     public static void PlayStart(Animation anime, string name)
     {
         AnimationState a = anime[name];
-        // Speed is not reset here, so a state reversed earlier still plays backwards.
+        // Speed is made positive here, so a state reversed earlier plays forwards again.
+        a.speed = Mathf.Abs(a.speed);
         a.time = 0f;
         anime.Play(a.name);
 	}
