@@ -195,6 +195,7 @@ public class WeaponListItem : MonoBehaviour
 		else
 		{
 			PartyTextureUtil.Default(this._weaponTex, null, null);
+			this._texName = string.Empty;
 		}
 		if (this._bLock)
 		{
@@ -393,6 +394,8 @@ public class WeaponListItem : MonoBehaviour
 			{
 				this._owner.SendMessage("RecvMsgLongTapWeapon", this);
 				this._bPress = false;
+				this._tapCounter = 0f;
+				return;
 			}
 			this._tapCounter += Time.deltaTime;
 		}
