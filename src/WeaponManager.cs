@@ -1126,7 +1126,7 @@ public class WeaponManager : SingletonMonoBehaviour<WeaponManager>
 			return CompareRarityDescending(a, b);
 		}
 
-		return b_name.CompareTo(a_name);
+		return string.Compare(b_name, a_name);
 	}
 
 	//レシピ表示での名前比較
@@ -1140,7 +1140,7 @@ public class WeaponManager : SingletonMonoBehaviour<WeaponManager>
 			return CompareRarityAscending(a, b);
 		}
 
-		return a_name.CompareTo(b_name);
+		return string.Compare(a_name, b_name);
 	}
 
 	//レシピ表示での個数比較
