@@ -42,9 +42,9 @@ public class WebViewer : BaseObject
 		webViewObject.Init(parentBase.WebViewCallback, true, AppInit.userAgent);
 		parentBase._webViewObject = webViewObject;
 		
-		// Passes the left, top, right and bottom edges: Rect(10,20,300,400) gives 10, 20, 310,
-		// 420.
-		webViewObject.SetMargins((int)window.x, (int)window.y, (int)(window.x + window.width), (int)(window.y + window.height));
+		// Passes the left, top, right and bottom margins from the screen edges: Rect(10,20,300,400)
+		// gives 10, 20, Screen.width - 310, Screen.height - 420.
+		webViewObject.SetMargins((int)window.x, (int)window.y, (int)(Screen.width - (window.x + window.width)), (int)(Screen.height - (window.y + window.height)));
 
 		// クッキー設定
 		if (DataManager.session != null && DataManager.accessor != null)
