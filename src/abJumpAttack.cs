@@ -318,8 +318,11 @@ public class abJumpAttack : abActionBase
 				}
 				
 				// Entries come nearest first, so a character that is already the attack target is
-				// returned at once. Otherwise the last, farthest valid entry is kept.
-				retTarget = entry.Chara;
+				// returned at once. Otherwise the first, nearest valid entry is kept.
+				if( retTarget == null )
+				{
+					retTarget = entry.Chara;
+				}
 			}
 		}
 	
