@@ -55,8 +55,8 @@ public class abRangeSlipDamage : abBase
 					int threshold = (int)(obj._param.hpMax * Param.GetFloat(1));
 					// Foes already at or below the floor take no slip damage, though the fixed
 					// attack below still applies.
-					if (obj._param.hp <= threshold){ continue; }
-					if (obj._param.hp-slip < threshold)
+					if (obj._param.hp <= threshold){ slip = 0; }
+					else if (obj._param.hp-slip < threshold)
 					{
 						// Clamp so HP lands exactly on the floor, e.g. hpMax 1000, floor 0.3, hp
 						// 350, slip 100 gives 50.
@@ -64,7 +64,7 @@ public class abRangeSlipDamage : abBase
 						if (slip <= 0){ continue; }
 					}
 
-                    CharaBehavior.AttackOther(DamageType.Normal, obj, slip, 0, 0, 0, 0);
+                    if (slip > 0){ CharaBehavior.AttackOther(DamageType.Normal, obj, slip, 0, 0, 0, 0); }
                 }
 			
                 if(fixAttack > 0 || stun > 0)
