@@ -50,7 +50,10 @@ public class bhAttackNearSimple : bhAttackNear {
 				FinishBaseTask();
 
 				// 次の攻撃を準備する.
-				_exAttack = _chara._exAttack;
+				if(!_chara.IsShooterMove())
+				{
+					_exAttack = _chara._exAttack;
+				}
 				if(_exAttack != null)
 				{
 					_exAttack.CheckEntry();
