@@ -58,7 +58,7 @@ public class bhMoveOffset : bhMoveBase
 			nowZ = 4 - z;
 		}
 
-		SetTarget(GroundManager.GetPos(nowX, nowZ));
+		SetTarget(GroundManager.GetPos(nowX + x, nowZ + z));
 	}
 
 }
