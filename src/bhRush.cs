@@ -357,7 +357,7 @@ public class bhRush : bhBase
 		// ラッシュ攻撃変更アビリティ
 		int attackFlag = chara.GetAttackFlag();
 		int atkFix = 0;
-		AbilityEffect rushEffect = _chara._ability.GetAbility( AbilitySkillType.RushEffect );
+		AbilityEffect rushEffect = chara._ability.GetAbility( AbilitySkillType.RushEffect );
 		if( rushEffect != null )
 		{
 			// 攻撃力計算
@@ -369,7 +369,7 @@ public class bhRush : bhBase
 		}
 
 		// ラッシュ攻撃力増加アビリティ
-		List<AbilityEffect> upAbilities = _chara._ability.GetAbilityList( AbilitySkillType.RushUp );
+		List<AbilityEffect> upAbilities = chara._ability.GetAbilityList( AbilitySkillType.RushUp );
 		if( upAbilities != null )
 		{
 			foreach( var upAbility in upAbilities )
