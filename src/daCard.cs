@@ -338,7 +338,7 @@ public class CardInfo
 	public abilityParameter GetPotentialAbility(int slotId)
 	{
 		// With no potential levels nothing is cached and the single slot is looked up directly;
-		// the later length check then hits the null cache.
+		// the later length check then returns null for the empty cache.
 		if (potentialAbilityCaches == null) {
 			if (potentialSlotCount == 0) {
 				potentialData potentialData = GetPotentialData(slotId);
@@ -355,7 +355,7 @@ public class CardInfo
 				}
 			}
 		}
-		if (slotId < potentialAbilityCaches.Length) {
+		if (potentialAbilityCaches != null && slotId < potentialAbilityCaches.Length) {
 			return potentialAbilityCaches[slotId];
 		}
 		return null;
