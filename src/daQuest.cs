@@ -618,8 +618,8 @@ public class QuestDigest
     /// </summary>
     public int GetScoreWithClamp(int idx)
     {
-        if (score_list == null) return 0;
-        // An empty score_list makes the range 0..-1; Clamp then yields -1 and the read throws.
+        if (score_list == null || score_list.Length == 0) return 0;
+        // An empty score_list gives 0, the same as a missing one.
         idx = Mathf.Clamp(idx, 0, score_list.Length - 1);
         return score_list[idx];
     }
