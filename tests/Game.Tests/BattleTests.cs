@@ -124,6 +124,9 @@ public class BattleTests
 			Host.Tap("InfoWindow(Clone)/_buttonCancel");
 			return Scene == "BattleResult" && Host.Find("CardExp_0") != null;
 		}, "the heroes' exp", 30000);
+		// The first hero's exp gained, its digits read left to right on the sprites shown.
+		UISprite[] digits = Host.Find("CardExp_0").GetComponent<PanelResultExp>()._numSpr;
+		Assert.Equal(DataManager.battle.earning.chara_exp[0].ToString(), string.Concat(digits.Where(s => s.gameObject.activeSelf).Select(s => s.spriteName.Last())));
 		Func<Func<bool>, Func<bool>> closingLevelUps = done => () =>
 		{
 			if (Time.frameCount % 30 == 0 && !Host.Tap("Panel_FirstDescTexture(Clone)/_evTrigger"))
