@@ -293,6 +293,25 @@ public class ShopTests
 		TapUntil("_cmnExit", () => Host.Find("_sliderBGM/_uiSlider") == null, "the config to close");
 	}
 
+	// Download-all on a device that lacks a delivered file: the check asks for the file list once, fetches the file and
+	// says the download is done.
+	[Fact]
+	public void DownloadAllFetchesAFileTheDeviceLacksAndSaysItIsDone()
+	{
+		Open("Option", user => { });
+		OpenOption("btn08", "null_DownloadAll/btn/com_btn_blue");
+		string font = AssetBundleManager.GetBundleSaveRoot() + "Font/wc_font.bdl";
+		if (File.Exists(font))
+			File.Delete(font);
+		Host.Tap("null_DownloadAll/btn/com_btn_blue");
+		Until(() => Text("InfoWindow(Clone)/_txtMessage") != null, "the check's answer");
+		Host.Frames(300);
+		Assert.Equal("ダウンロードが完了しました。", Text("InfoWindow(Clone)/_txtMessage"));
+		Assert.True(File.Exists(font));
+		TapUntil("InfoWindow(Clone)/_buttonOK", () => Host.Find("InfoWindow(Clone)") == null, "the message to close");
+		TapUntil("_cmnExit", () => Host.Find("null_DownloadAll") == null, "the download panel to close");
+	}
+
 	// The revenant list counts the revenants owned (the user's card kinds among the twelve) and opens an owned one's
 	// profile; no fragment counts in the stories' mode, the switch shows fragments, the sort button orders the list by name.
 	[Fact]
