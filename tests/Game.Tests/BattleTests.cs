@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The quest and battle job (issue 10), driven from the screens as the quest script goes: the map's past era, the
+// The quest and battle job, driven from the screens as the quest script goes: the map's past era, the
 // place of the main story's quest, the quest, a helper and the party, the battle to its result, and back to the map.
 [Collection("game")]
 public class BattleTests

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The great battle job (issues 15 and 22): the briefing, the party check and level choice, the board from its master
+// The great battle job: the briefing, the party check and level choice, the board from its master
 // data (treasure, token, item and dice squares, the branch, the enemy's square), the battle given up, the party's edit
 // from the board and its revival items, the rematch won, the HP square and the goal, retiring, and what lands in the
 // user's state.

@@ -6,10 +6,10 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The lottery, present box and login bonus jobs (issue 11): draws paid from the user's state and shown through
+// The lottery, present box and login bonus jobs: draws paid from the user's state and shown through
 // the reward scene, the era box and its reset, the login bonus landing in the present box and received from it;
 // the step-up gacha's rate list and its draws from its page, cards past a full card box sent to the present box,
-// and a new card's meeting drama (issue 23).
+// and a new card's meeting drama.
 [Collection("game")]
 public class LotteryTests
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The map's screens and the stories (issue 14 parts 1-2, issue 21): home's banners and missions, the past's places and
+// The map's screens and the stories: home's banners and missions, the past's places and
 // quests, the search's partners and fortune telling, time drive's pages, the chain story (its drama and battle
 // chapters, its special reward), the daily battle (its cost, pay and daily limit), raids (key, battle, skip), the hero
 // quest, a drama played in the Event scene and the story's clear effects; each job from its screen to the server's

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The party, card growth and weapon jobs (issues 12 and 19), driven through the party and weapon scenes: decks
+// The party, card growth and weapon jobs, driven through the party and weapon scenes: decks
 // edited and kept, incomplete decks refused, the card list sorted and filtered, a rewriter's record, the deck
 // filled by auto edit, cards composed, locked, sold and their potentials released, weapons equipped, made main,
 // locked and sold, the weapon list filtered.

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The shop, option and friend jobs (issues 13 and 24): goods bought and boxes extended with stones, the RM exchange
+// The shop, option and friend jobs: goods bought and boxes extended with stones, the RM exchange
 // paid in revenant memory up to its goods' limit, the store's birthday, the name, the push switch and a volume kept,
 // the revenant list, the transfer password and the title's transfer panel, friends found, asked, accepted, refused
 // and removed, a quest's helpers.

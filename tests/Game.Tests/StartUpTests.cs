@@ -6,7 +6,7 @@ using System.Text.Json.Nodes;
 using Xunit;
 using static GameFixture;
 
-// The start-up job (issue 9): logo, data check, title, terms, login, all data, the first scene after the title.
+// The start-up job: logo, data check, title, terms, login, all data, the first scene after the title.
 [Collection("game")]
 public class StartUpTests
 {
@@ -93,9 +93,9 @@ public class StartUpTests
 		Assert.Equal((int)user["stoneGiven"] + (int)user["stonePay"], DataManager.user.player.eCube.Total);
 	}
 
-	// The back key before the first login (issue 51): right after launch (a host of its own, as the game's statics
+	// The back key before the first login: right after launch (a host of its own, as the game's statics
 	// live once per process), on a new device, it closes the title's transfer panel; then, on the title, it asks
-	// whether to quit, and はい ends the run (issue 54).
+	// whether to quit, and はい ends the run.
 	[Fact]
 	public void RightAfterLaunchTheBackKeyClosesTheTitlesTransferPanelThenQuitsOnYes()
 	{
@@ -130,7 +130,7 @@ public class StartUpTests
 		LogIn(_game);
 	}
 
-	// The tutorial's name entry (issue 14): a blank name is refused by the game's own check before anything is
+	// The tutorial's name entry: a blank name is refused by the game's own check before anything is
 	// sent; a name given is sent with the step and the tutorial moves on.
 	[Fact]
 	public void TheNameEntryRefusesABlankNameAndTakesAGivenOne()
@@ -161,7 +161,7 @@ public class StartUpTests
 		Assert.Equal("ハルト", (string)_game.ServerUser()["name"]);
 	}
 
-	// The tutorial's last step (issue 14): the guide's last talk read, the map is free and the server holds the
+	// The tutorial's last step: the guide's last talk read, the map is free and the server holds the
 	// tutorial as finished.
 	[Fact]
 	public void TheTutorialsLastTalkFreesTheMap()
@@ -216,7 +216,7 @@ public class StartUpTests
 		return Host.PathOf(Host.ActiveObjects().First(fits).transform.parent.gameObject);
 	}
 
-	// The tutorial's guided steps (issue 33), as tutorial.txt takes them from the story's second drama: the time
+	// The tutorial's guided steps, as tutorial.txt takes them from the story's second drama: the time
 	// drive's clock and the past era, the first tutorial quest's lesson (the hero's panel and the enemy it points at,
 	// the wave beaten, then the skip button), the draw whose new card's record has the guide's line, and the party
 	// edit, whose third place, given ナギサ and her partner, is sent with the next step.
