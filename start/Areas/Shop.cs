@@ -378,7 +378,7 @@ public static partial class Conventions
 			ShopFillPlain(child, plain);
 			return plain;
 		}
-		return type == typeof(GameObject) ? (object)child : child.GetComponent(type) ?? EngineHost.AddFilled(child, type);
+		return type == typeof(GameObject) ? child : child.GetComponent(type) ?? EngineHost.AddFilled(child, type);
 	}
 
 	static object ShopGet(object target, string field)

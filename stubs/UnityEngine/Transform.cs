@@ -138,7 +138,7 @@ namespace UnityEngine
 
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
-			if ((object)p == (object)m_parent) return;
+			if ((object)p == m_parent) return;
 			Vector3 pos = position;
 			Quaternion rot = rotation;
 			Vector3 scale = lossyScale;

@@ -186,8 +186,7 @@ namespace MiniJSON
 			}
 			if (t.IsEnum) {
 				string name = value as string;
-				long number;
-				if (name != null && !long.TryParse(name, NumberStyles.Integer, CultureInfo.InvariantCulture, out number)) {
+				if (name != null && !long.TryParse(name, NumberStyles.Integer, CultureInfo.InvariantCulture, out _)) {
 					return Enum.Parse(t, name, true);
 				}
 				return Enum.ToObject(t, Convert.ToInt64(value, CultureInfo.InvariantCulture));
