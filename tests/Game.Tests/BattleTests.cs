@@ -145,7 +145,7 @@ public class BattleTests
 		Assert.Equal(1, (int)QuestOf(after)["win_cnt"]);
 		Assert.Equal((int)earning.resultRank, (int)QuestOf(after)["result_rank"]);
 		float rate = new[] { 1.0f, 1.3f, 1.6f, 2.0f }[(int)earning.resultRank];
-		Assert.Equal(Item(before, 11) + (int)(earning.battlePoint * rate), Item(after, 11));
+		Assert.Equal(Item(before, (int)ItemCode.GACHA_COIN) + (int)(earning.battlePoint * rate), Item(after, (int)ItemCode.GACHA_COIN));
 		foreach (JsonNode member in after["deck"]["deck" + (int)after["playParty"]]["party"].AsArray().Where(m => (long)m["hero"] > 0))
 		{
 			JsonObject card = Card(after, (long)member["hero"]);
@@ -154,7 +154,7 @@ public class BattleTests
 		}
 		Assert.NotEqual(((int)before["lv"], (int)before["exp"]), ((int)after["lv"], (int)after["exp"]));
 		Assert.Equal(((int)after["lv"], (int)after["exp"]), (DataManager.user.player.lv, DataManager.user.player.exp));
-		Assert.True(Item(after, 14) > Item(before, 14), "the treasure's drop (a stamina drink) is paid");
+		Assert.True(Item(after, (int)ItemCode.STAMINA_DRINK) > Item(before, (int)ItemCode.STAMINA_DRINK), "the treasure's drop (a stamina drink) is paid");
 	}
 
 	// A lost battle (its heroes too weak to stand, on manual play; all fallen, it is lost whatever the helper called
