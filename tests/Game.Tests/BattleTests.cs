@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static GameFixture;
 
-// The quest and battle job (issue 10), driven from the screens as the quest script goes: the map's past era, the
+// The quest and battle job, driven from the screens as the quest script goes: the map's past era, the
 // place of the main story's quest, the quest, a helper and the party, the battle to its result, and back to the map.
 [Collection("game")]
 public class BattleTests
@@ -148,7 +148,7 @@ public class BattleTests
 		Assert.Equal(1, (int)QuestOf(after)["win_cnt"]);
 		Assert.Equal((int)earning.resultRank, (int)QuestOf(after)["result_rank"]);
 		float rate = new[] { 1.0f, 1.3f, 1.6f, 2.0f }[(int)earning.resultRank];
-		Assert.Equal(Item(before, 11) + (int)(earning.battlePoint * rate), Item(after, 11));
+		Assert.Equal(Item(before, (int)ItemCode.GACHA_COIN) + (int)(earning.battlePoint * rate), Item(after, (int)ItemCode.GACHA_COIN));
 		foreach (JsonNode member in after["deck"]["deck" + (int)after["playParty"]]["party"].AsArray().Where(m => (long)m["hero"] > 0))
 		{
 			JsonObject card = Card(after, (long)member["hero"]);
@@ -157,7 +157,7 @@ public class BattleTests
 		}
 		Assert.NotEqual(((int)before["lv"], (int)before["exp"]), ((int)after["lv"], (int)after["exp"]));
 		Assert.Equal(((int)after["lv"], (int)after["exp"]), (DataManager.user.player.lv, DataManager.user.player.exp));
-		Assert.True(Item(after, 14) > Item(before, 14), "the treasure's drop (a stamina drink) is paid");
+		Assert.True(Item(after, (int)ItemCode.STAMINA_DRINK) > Item(before, (int)ItemCode.STAMINA_DRINK), "the treasure's drop (a stamina drink) is paid");
 	}
 
 	// A lost battle (its heroes too weak to stand, on manual play; all fallen, it is lost whatever the helper called
