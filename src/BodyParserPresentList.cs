@@ -55,7 +55,7 @@ public class BodyParserPresentList : BaseBodyParser
                         }
                     } );
             
-            // The removal is keyed on kIDKey, not on "idx".
+            // RemoveImpl matches on each present's _uniqueKey (its idx) and does not read kIDKey.
             player.presentList = RemoveImpl<PresentInfo>(
                 player.presentList, data, kIDKey );
         }

@@ -76,7 +76,7 @@ public class ExplosionBullet : Bullet
 		CharaBehavior parent = null;
 		if (_parentChara != null)
 		{
-			// The explosion is credited to the parent's Target, not the parent; with no parent
+			// _parentChara is a weak reference, whose Target is the parent itself; with no parent
 			// character the explosion is skipped.
 			parent = _parentChara.Target;
 		}
