@@ -593,11 +593,7 @@ public class GreatBattleSquareView : BaseObject
 
             // 矢印の向きを計算
             float arctan = Mathf.Atan2(next.y - current.y, next.x - current.x);
-            float r = 0f;
-            if (arctan != 0f)
-            {
-                r = arctan * 180f / Mathf.PI;
-            }
+            float r = arctan * 180f / Mathf.PI;
             trans.localRotation = Quaternion.Euler(0f, 180f + r, 0f);
 
             // 矢印の長さを計算
