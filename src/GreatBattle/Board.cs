@@ -365,6 +365,7 @@ namespace GreatBattle
         {
             List<Square> squares = new List<Square>();
 
+            List<Square> branches = GetBranches();
             Square cur = from;
             // Walks from the root to the target square but does not include it; it stops early at
             // a goal or when cur becomes null.
@@ -380,7 +381,7 @@ namespace GreatBattle
                 else if (nexts.Count > 1) {
                     // Each branch met takes the inferred index at its position in the GetBranches
                     // list.
-                    next = nexts[selectedIndexes[GetBranches().IndexOf(cur)]];
+                    next = nexts[selectedIndexes[branches.IndexOf(cur)]];
                 }
                 if (next == null) {
                     break;
