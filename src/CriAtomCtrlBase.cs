@@ -107,14 +107,15 @@ public class CriAtomCtrlBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Applies the new volume to current playbacks now. The stored _volume scales later plays in
-	/// prepareToPlay.
+	/// Applies the new volume to current playbacks now, each rescaled from the old controller volume
+	/// with its own pitch and pan (from 0 the caller's share is lost, so the new volume is used as
+	/// is). The stored _volume scales later plays in prepareToPlay.
 	/// </summary>
 	public void SetVolume (float volume) {
-		_player.SetVolume (volume);
 		foreach (CriAtomPlayValue playValue in _play_value_list)
 		{
-			_player.Update(playValue._playback);
+			playValue._params.volume = (_volume > 0f) ? playValue._params.volume / _volume * volume : volume;
+			playValue.Update();
 		}
 		_volume = volume;
 	}
