@@ -43,7 +43,7 @@ public class WeaponMakeAbilitySlot : MonoBehaviour
 		else
 		{
 			_animNameIn = "pat_wep_ability_slot_in_normal";
-			_animNameLoop = "pat_wep_ability_slot_in_loop";
+			_animNameLoop = "pat_wep_ability_slot_loop_normal";
 			_animNameOut = "pat_wep_ability_slot_out_normal";
 		}
 	}
