@@ -6,12 +6,12 @@ public class bhMoveTurn : bhMoveNear {
     bool _start;
     public bhMoveTurn(CharaBehavior chr):base(chr) { mode = BehaviorState.MoveTurn; }
     public override bool CheckEntry() {
-        if (!base.CheckEntry()) {
-            return false;
-        }
-
         if (_chara.GroundX() == 8) {
             _start = true;
+        }
+
+        if (!base.CheckEntry()) {
+            return false;
         }
         return _start && base.CheckEntry();
     }
