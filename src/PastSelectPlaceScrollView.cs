@@ -31,9 +31,8 @@ public class PastSelectPlaceScrollView : BaseObject
 	}
 	public bool IsDone()
 	{
-		// True when no fade group is assigned; otherwise the inverse of the group's own IsDone
-		// result is returned.
-		return ((_twFade != null) ? (!_twFade.IsDone()) : true);
+		// True when no fade group is assigned; otherwise the group's own IsDone result is returned.
+		return ((_twFade != null) ? _twFade.IsDone() : true);
 	}
 	public DispPastPlaceSelectInfo GetDiInfoByIdx(int idx)
 	{
