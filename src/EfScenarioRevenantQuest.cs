@@ -179,7 +179,7 @@ public class EfScenarioRevenantQuest : BaseObject
             else if ( i == _curClearedIdx + 1 && flagShowNext )
             {
                 // クリアした次
-                elem.Refresh( i, epInfo, EfScenarioStoryElem.Mode.Deactive, true );
+                elem.Refresh( i, epInfo, EfScenarioStoryElem.Mode.Next, true );
             }
             else
             {
