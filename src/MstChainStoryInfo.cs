@@ -90,8 +90,7 @@ public class MstChainStoryInfo {
 	}
 
 	/// <summary>
-	/// Each call moves this.start back onto the local-midnight boundary of its day, so start is
-	/// changed in place. The step is 0 once start is already aligned, so repeated calls leave it as
+	/// Resets are counted from the local-midnight boundary of start's day; start itself is left as
 	/// it is.
 	/// </summary>
 	private int CalcResetTimeStampImpl(int interval, int now) {
@@ -104,12 +103,12 @@ public class MstChainStoryInfo {
 		// The offset is read for DateTime.Now, not for start, so across a daylight-saving change
 		// the alignment uses today's offset.
 		var extra = (start + offsetSecond) % (24 * 60 * 60);
-		this.start -= extra;
+		var dayStart = this.start - extra;
 
-		// Example with a 86400 interval: now = start + 90000 gives now - 3600 + 86400 = start +
-		// 172800, the second boundary after start. When now sits exactly on a boundary, the result
-		// is a full interval later.
-		return now - (now - this.start) % interval + interval;
+		// Example with a 86400 interval: now = dayStart + 90000 gives now - 3600 + 86400 = dayStart
+		// + 172800, the second boundary after dayStart. When now sits exactly on a boundary, the
+		// result is a full interval later.
+		return now - (now - dayStart) % interval + interval;
 	}
 
 	/// <summary>
