@@ -92,7 +92,7 @@ public class SearchSelectPartnerElem : BaseObject {
 
 	private void OnClickElem()
 	{
-		Sound.SE.PlaySE("SE_CANNOT_TOUCH");
+		Sound.SE.PlaySE("SE_HANYOU_TOUCH_04");
 		if (_onClickCallback != null) {
 			_onClickCallback(_index);
 		}
