@@ -17,12 +17,12 @@ public class RaidBookPage : BaseObject
 	public UITable uiTable { get { return _table; } }
 	protected PageStructure	_pageStructure;
 	protected UITable _table;
-	private int	_bannerNum;
+	protected int	_bannerNum;
 	protected GameObject _receiver;
 
 	/// <summary>
-	/// The banner count is never assigned in this class, so this stays true unless a subclass
-	/// changes it.
+	/// The banner count is set by a subclass as it adds banners; the beginner and soon pages keep a
+	/// count and isEmpty of their own, which hide these.
 	/// </summary>
 	public bool isEmpty { get { return _bannerNum == 0; } } 
 
