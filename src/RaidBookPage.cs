@@ -21,8 +21,7 @@ public class RaidBookPage : BaseObject
 	protected GameObject _receiver;
 
 	/// <summary>
-	/// The banner count is set by a subclass as it adds banners; the beginner and soon pages keep a
-	/// count and isEmpty of their own, which hide these.
+	/// The banner count is set by a subclass as it adds banners (the beginner and soon pages).
 	/// </summary>
 	public bool isEmpty { get { return _bannerNum == 0; } } 
 

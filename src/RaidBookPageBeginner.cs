@@ -15,8 +15,6 @@ public class RaidBookPageBeginner : RaidBookPage
         }
     }
 
-    int _bannerNum;
-
     List< RaidBookUnitBeginner > _unitList = new List< RaidBookUnitBeginner >();
 
     const string kPanelUnitPath = "2D_WC/Prefab/Map/RaidBook/Panel_Unit_Beginner";

@@ -19,8 +19,6 @@ public class RaidBookPageSoon : RaidBookPage
     [SerializeField]
     protected UILabel _labelDate;
     
-    int _bannerNum;
-
     List< RaidBookUnitSoon > _unitList = new List<RaidBookUnitSoon>();
 
     const string kPanelUnitPath = "2D_WC/Prefab/Map/RaidBook/Panel_Unit_Soon";
