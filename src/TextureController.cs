@@ -107,14 +107,13 @@ public class TextureController : BaseObject {
 				// If ApplyTo fails, the state stays Loading and the attempt repeats every frame.
 				if( TextureManager.ApplyTo( _uiTex, _texName, isForceApply ) ){
 
-					if( _onLoadDone != null )
-						_onLoadDone();
-				
-
-					// Done after the callback, so a new LoadWaitAndSet call made inside the
-					// callback is overwritten back to End.
+					// Done before the callback, so a new LoadWaitAndSet call made inside the
+					// callback keeps its Loading state.
 					enabled			= false;
 					_state			= State.End;
+
+					if( _onLoadDone != null )
+						_onLoadDone();
 				}
 			}
 			break;
