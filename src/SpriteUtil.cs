@@ -25,9 +25,12 @@ public static class SpriteUtil
             if(spr.Length > 1 && align == Align.Left) {
                 Vector3 N0PosX = spr[0].transform.localPosition;
                 Vector3 N1PosX = spr[1].transform.localPosition;
-                // Shift for left alignment: unused slots times the spacing between spr[0] and
-                // spr[1]. For example, 3 slots, 1 digit and spacing -20 give an offset of -40.
-                offsetPosX = (spr.Length - n) * (N1PosX.x - N0PosX.x);
+                // Shift for left alignment: slots shown now (all of them before the first call) less
+                // the digits, times the spacing between spr[0] and spr[1]. For example, 3 slots shown,
+                // 1 digit and spacing -20 give an offset of -40; a second call with 1 digit gives 0.
+                int shown = 0;
+                foreach(UISprite s in spr) if(s.gameObject.activeSelf) shown++;
+                offsetPosX = (shown - n) * (N1PosX.x - N0PosX.x);
             }
 
             for(int i = 0; i < spr.Length; i++) {
@@ -41,8 +44,8 @@ public static class SpriteUtil
                         spr[i].gameObject.SetActive(true);
                     }
                     Vector3 pos = spr[i].transform.localPosition;
-                    // Positions are shifted relative to where they are now, so calling again
-                    // accumulates the offset.
+                    // Positions are shifted relative to where they are now; the offset counts the
+                    // slots the last call left shown, so calling again does not accumulate it.
                     spr[i].transform.localPosition = new Vector3(pos.x + offsetPosX, pos.y, pos.z);
                 }
 
