@@ -66,6 +66,8 @@ public class ShopElemRevenant : ShopScViewElemBase
         SetMaxHP(chara.maxhp);
         // ATK.
         SetMaxATK(chara.maxap);
+        // 特性.
+        SetAbilities(chara.ability_id);
     }
 
     private void SetTexture(int id)
