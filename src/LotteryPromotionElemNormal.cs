@@ -12,8 +12,8 @@ public class LotteryPromotionElemNormal : BaseObject
     [SerializeField] private TextureController _texCtrNormal    = null;
 
     /// <summary>
-    /// Set after the first background load. It also prevents the normal background from replacing a
-    /// premium picture that was loaded earlier.
+    /// Set after the normal background load. A premium picture clears it, so the next normal gacha
+    /// loads the normal background again.
     /// </summary>
     private bool _bRefreshDone                                  =   false;
 
@@ -47,7 +47,7 @@ public class LotteryPromotionElemNormal : BaseObject
         if (this._texCtrNormal != null && this._bRefreshDone == false)
         {
             this._bRefreshDone = true;
-            // The fixed normal background is loaded only once per component.
+            // The fixed normal background is loaded once until a premium picture replaces it.
             TextureManager.LoadLotteryBannerTexture(LotteryPromotionElemNormal.kBannerBGName);
             this._texCtrNormal.LoadWaitAndSet(LotteryPromotionElemNormal.kBannerBGName, null);
         }
@@ -70,8 +70,8 @@ public class LotteryPromotionElemNormal : BaseObject
 
         if (this._texCtrNormal != null)
         {
-            // 一回リフレッシュしたらしない.
-            this._bRefreshDone = true;
+            // 次の通常表示で通常背景を読み直す.
+            this._bRefreshDone = false;
 
             TextureManager.LoadLotteryBannerTexture(picture);
             this._texCtrNormal.LoadWaitAndSet(picture, null);
