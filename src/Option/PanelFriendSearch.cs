@@ -307,13 +307,13 @@ namespace Option
 			DataManager.accessor.friendCommand(
 				delegate (DP_RESULT result)
 				{
+					SequenceManager.ShowProgressIcon(false);
+
 					// 終了後PanelFriendManagerは削除されることがあるため、その場合はスキップする
 					if(this == null)
 					{
 						return;
 					}
-					
-					SequenceManager.ShowProgressIcon(false);
 
 					if(result == DP_RESULT.OK)
 					{
