@@ -321,6 +321,11 @@ public abstract class _BaseDragBg : BaseObject
 	{
 		DebugAddFingerGestureLog(DebugFingerGestureLog.CallbackType.OnFingerDown);
 
+		if (_curFingerIdx != fingerIndex)
+		{
+			return;
+		}
+
 		_fingerIdx = fingerIndex;
 		_fingerPosLocal = ConvertScreenToLocal(fingerPos);
 		_fingerPosScreen = fingerPos;
